@@ -1,0 +1,9 @@
+namespace TeacherBoard.ViewModels
+{
+    internal class BoardWindowViewModel
+    {
+        public BoardWindowViewModel()
+        {
+        }
+    }
+}

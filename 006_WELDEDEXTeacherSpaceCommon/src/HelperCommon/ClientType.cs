@@ -1,0 +1,10 @@
+namespace WELDEDEX.TeacherSpace.Common.HelperCommon
+{
+    public enum ClientType
+    {
+        ctProduct,
+        ctPreProduct,
+        ctTest,
+        ctDevelop,
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows;
+using System.Windows.Controls;
+using SELMELIO.Logs;
+using SELMELIO.Utilities;
+
+namespace lanvoto.books.View
+{
+    /// <summary>
+    /// 图书批量下载loading蒙版
+    /// </summary>
+    public partial class TextBookDownloadLoadingMask : UserControl
+    {
+        public TextBookDownloadLoadingMask()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,50 @@
+using SELMELIO.Models;
+
+namespace lanvoto.books.ViewModel
+{
+	/// <summary>
+	/// 审核状态
+	/// </summary>
+	public class AuditStateEntity : BaseModel
+	{
+		private int state;
+		/// <summary>
+		/// 状态
+		/// 1未通过
+		/// 2待审核
+		/// 3已通过
+		/// </summary>
+		public int State
+		{
+			get
+			{
+				return state;
+			}
+			set
+			{
+				state = value;
+				OnPropertyChanged("State");
+			}
+		}
+		/// <summary>
+		/// 状态文字
+		/// </summary>
+		private string stateText;
+        public string StateText
+		{
+			get
+			{
+				return stateText;
+			}
+			private set
+			{
+				stateText = value;
+				OnPropertyChanged("StateText");
+			}
+		}
+
+		public AuditStateEntity()
+        {
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace SELMELIO.SelvaRa.Model
+{
+    public class PresetResDataModelList : System.Collections.ObjectModel.ObservableCollection<PresetResDataModel>
+    {
+
+    }
+}

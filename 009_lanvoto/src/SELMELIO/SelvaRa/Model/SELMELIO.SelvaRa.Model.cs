@@ -1,0 +1,9 @@
+namespace SELMELIO.SelvaRa.Model
+{
+	public enum EditType
+	{
+		None,
+		Pencil,
+		Highlight
+	}
+}

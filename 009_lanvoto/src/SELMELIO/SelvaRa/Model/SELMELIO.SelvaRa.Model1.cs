@@ -1,0 +1,8 @@
+namespace SELMELIO.SelvaRa.Model
+{
+	public enum PencilType
+	{
+		PencilLine,
+		PencilCurve
+	}
+}

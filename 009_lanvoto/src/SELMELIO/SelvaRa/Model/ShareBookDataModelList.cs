@@ -1,0 +1,7 @@
+namespace SELMELIO.SelvaRa.Model
+{
+    public  class ShareBookDataModelList:System.Collections.ObjectModel.ObservableCollection<ShareBookDataModel>
+    {
+
+    }
+}

@@ -1,0 +1,8 @@
+using System.Collections.ObjectModel;
+
+namespace lanvoto.models
+{
+    public class QuestionList : ObservableCollection<Question>
+    {
+    }
+}

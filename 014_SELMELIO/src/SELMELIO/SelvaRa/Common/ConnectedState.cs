@@ -1,0 +1,8 @@
+namespace SELMELIO.SelvaRa.Common;
+
+public enum ConnectedState
+{
+	Ok,
+	NoInternet,
+	InvalidToken
+}

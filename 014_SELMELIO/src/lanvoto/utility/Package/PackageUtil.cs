@@ -1,0 +1,62 @@
+/*
+ * Frames a package stream with a fixed header: an ASCII marker string, a version number and a
+ * creation time. WriteHeader writes them in that order and TryReadHeader reads them back in the
+ * same order, so both must change together and the stream must sit at the header start.
+ */
+using SELMELIO.Data;
+using SELMELIO.Utilities.FileServer;
+using lanvoto.models;
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using SELMELIO.Logs;
+
+namespace lanvoto.utility.Package
+{
+    public class PackageUtil
+    {
+        public static readonly string Mark = "{9530BC3E-F482-457A-93AC-34C4E7381D40}";
+        public static void WriteHeader(Stream zipStream, PackageMeta meta)
+        {
+            BinaryWriter bw = new BinaryWriter(zipStream, Encoding.ASCII);
+            bw.Write(Encoding.ASCII.GetBytes(PackageUtil.Mark));
+            bw.Write(meta.LantevanVersion);
+            bw.Write(meta.CreateTime);
+            // The writer is flushed but not disposed, so the caller's stream stays open for what
+            // follows the header.
+            bw.Flush();
+        }
+
+        public static int TryReadHeader(Stream zipStream, out PackageMeta defaultMeta)
+        {
+            defaultMeta = new PackageMeta();
+
+            try
+            {
+                BinaryReader br = new BinaryReader(zipStream, Encoding.ASCII);
+                // Reads exactly as many bytes as the marker has in ASCII, since the marker is
+                // written raw with no length prefix.
+                byte[] markBuffer = br.ReadBytes(Encoding.ASCII.GetByteCount(PackageUtil.Mark));
+                string mark = Encoding.ASCII.GetString(markBuffer);
+
+                if (mark != PackageUtil.Mark)
+                {
+                    // A wrong marker returns -1 with defaultMeta left as a fresh, unfilled object;
+                    // an exception returns -2 with it set to null; 0 means both fields were read.
+                    return -1;
+                }
+
+                defaultMeta.LantevanVersion = br.ReadInt32();
+                defaultMeta.CreateTime = br.ReadDateTime();
+
+                return 0;
+            }
+            catch (Exception ex)
+            {
+                defaultMeta = null;
+                return -2;
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace lanvoto.utility.View;
+
+public enum SDKWindowType
+{
+	Normal,
+	ModeWindow,
+	HideWindow
+}

@@ -1,0 +1,8 @@
+namespace WELDEDEX.TeacherSpace.Core.Model
+{
+    public enum AccountEnum
+    {
+        telNum,
+        email
+    }
+}

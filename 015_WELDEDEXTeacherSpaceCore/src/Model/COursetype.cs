@@ -1,0 +1,8 @@
+namespace WELDEDEX.TeacherSpace.Core.Model
+{
+    public enum CourseType
+    {
+        onlineclass,
+        offlineclass
+    }
+}

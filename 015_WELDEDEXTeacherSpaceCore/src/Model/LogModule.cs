@@ -1,0 +1,11 @@
+namespace WELDEDEX.TeacherSpace.Core.Model
+{
+    public class LogModule
+    {
+        public enum LogModuleEnum
+        {
+            WELDEDEXTeacherSpaceModule,
+            LantevanEditionModule
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace IxneRix
+{
+    public class DemoLoginEventArgs : EventArgs
+    {
+        public DemoLoginModel LoginData { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace IxneRix.utils
+{
+    public class HttpHelper0
+    {
+        public HttpHelper0()
+        {
+
+        }
+    }
+}
