@@ -1,0 +1,34 @@
+// Stand-in for Prism (not served here): only the members this suite calls.
+using System.Collections.Generic;
+
+namespace Prism.Common
+{
+    public static class ParametersExtensions
+    {
+        /// <summary>True when the key is present with a value of type T.</summary>
+        public static bool TryGetValue<T>(IDictionary<string, object> parameters, string key, out T value)
+        {
+            if (parameters != null && parameters.TryGetValue(key, out var found) && found is T typed)
+            {
+                value = typed;
+                return true;
+            }
+            value = default(T);
+            return false;
+        }
+    }
+}
+
+namespace System.Collections.ObjectModel
+{
+    public static class CollectionExtensions
+    {
+        public static void AddRange<T>(this Collection<T> collection, IEnumerable<T> items)
+        {
+            foreach (var item in items)
+            {
+                collection.Add(item);
+            }
+        }
+    }
+}
