@@ -2991,7 +2991,7 @@ namespace WELDEDEX.TeacherSpace.ViewModels
 
         private void ToolVM_CommandChanged(EToolSelectedStatus obj)
         {
-            if (obj == EToolSelectedStatus.画笔)
+            if (obj == EToolSelectedStatus.Pen)
             {
                 if (_goCourseOnlineView != null)
                 {

@@ -180,7 +180,7 @@ namespace WELDEDEX.TeacherBoard.CommonUI.ViewModels
 
                     imageView.ResetState();
 
-                    byte[] data = UIElementHelper.GetPngImage(imageView.inkCanvas, 1);
+                    byte[] data = UIElementHelper.GetPngImage(imageView.inkCanvas, 1, 100);
                     if (data == null || data.Length == 0)
                     {
                         throw new Exception("empty data");

@@ -26,7 +26,12 @@ namespace WELDEDEX.TeacherBoard.CommonUI.ViewModels
         void ExecuteEndTimeCommand()
         {
             _ea.GetEvent<QuitClockEvent>().Publish();
-            this.Closed<QuitClockTips>();
+            // DialogResult true closes the dialog and lets BeginCountDownWindowViewModel (ShowDialog() == true) stop the count-down.
+            var tips = Application.Current.Windows.OfType<QuitClockTips>().FirstOrDefault();
+            if (tips != null)
+            {
+                tips.DialogResult = true;
+            }
 
             string eventId = "teacher_click_newwhiteboard_timerover";
             BigMessage message = DataManager.Instance.GetMessageInfo(eventId, "", "");

@@ -12,6 +12,11 @@ public partial class ImageEditWindow : Window
         InitializeComponent();
     }
 
+    private void Window_Loaded(object sender, RoutedEventArgs e)
+    {
+        (DataContext as ViewModels.ImageEditWindowViewModel)?.LoadedCommand.Execute(e);
+    }
+
     private void MultiImageButton_Click(object sender, RoutedEventArgs e)
     {
         Owner?.Activate();

@@ -9,7 +9,6 @@ using WELDEDEX.TeacherSpace.Application;
 using ZXing;
 using ZXing.Common;
 using ZXing.QrCode;
-using WELDEDEX.TeacherSpace.Core.Extensions;
 
 namespace WELDEDEX.TeacherBoard.CommonUI.Views
 {
@@ -109,7 +108,7 @@ namespace WELDEDEX.TeacherBoard.CommonUI.Views
                     Directory.CreateDirectory(tempFolder);
                 }
                 var imagePath = System.IO.Path.Combine(tempFolder, fileName);
-                qrCodeBitmap.Save(imagePath, IxneRix.Png);
+                qrCodeBitmap.Save(imagePath, ImageFormat.Png);
                 qrCodeBitmap.Dispose();
                 // 返回图片路径
                 retPath = imagePath;
