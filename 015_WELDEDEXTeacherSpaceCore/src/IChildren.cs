@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 
-public interface IChildren<T>
+namespace Helper
 {
-    List<T> children { get; set; }
+    public interface IChildren<T>
+    {
+        List<T> children { get; set; }
+    }
 }

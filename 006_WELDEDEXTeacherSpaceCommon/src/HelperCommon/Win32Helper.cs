@@ -6,7 +6,6 @@
  * refresh rate from the desktop device context. All members are static and share no state.
  */
 using Newtonsoft.Json.Linq;
-using PaperRecognition.Interface.Enumeration;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,6 +23,7 @@ namespace WELDEDEX.TeacherSpace.Common.HelperCommon
         public const int WM_SYSCOMMAND = 274;
         public const int SC_MOVE = 61456;
         public const int HTCAPTION = 2;
+        public const int WM_CLOSE = 16;
         /// <summary>
         /// ShowWindow commands, passed as cmdShow to ShowWindowAsync.
         /// </summary>

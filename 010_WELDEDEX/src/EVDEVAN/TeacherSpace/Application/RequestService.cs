@@ -1,6 +1,6 @@
 /*
  * Wraps the platform's HTTP access in static helpers that share one RestClient and one HttpClient.
- * Both clients are rooted at RequestUrl.BaseAddress and both carry the token once UpdateToken has
+ * The RestClient is rooted at RequestUrl.BaseAddress and both carry the token once UpdateToken has
  * run. Downloads stream the response body straight into a local FileStream through a response
  * writer. The download variants differ in whether they skip existing files, delete partial files
  * on failure, or report progress through FileHelper.CopyFileWithProgress. GetFile, GetObject and
@@ -23,25 +23,32 @@ namespace EVDEVAN.TeacherSpace.Application
     /// </summary>
     public class RequestService
     {
+        private static RestClient _restClient;
         /// <summary>
         /// Shared RestClient used by every download and GET helper except DownloadFileLocationUrl;
-        /// UpdateToken manages its default token header.
+        /// UpdateToken manages its default token header. It follows RequestUrl.BaseAddress, which
+        /// AppVersion.SetLoginUrl may change after this class was first used.
         /// </summary>
-        public static RestClient restClient;
+        public static RestClient restClient
+        {
+            get
+            {
+                var baseUrl = new Uri(RequestUrl.BaseAddress());
+                if (_restClient.BaseUrl != baseUrl)
+                    _restClient.BaseUrl = baseUrl;
+                return _restClient;
+            }
+        }
         /// <summary>
-        /// Used only by DownloadFileLocationUrl, and it keeps its own copy of the token header.
+        /// Used by DownloadFileLocationUrl and MediaService's upload, both with full URLs; it keeps
+        /// its own copy of the token header.
         /// </summary>
         public static HttpClient httpClient;
 
-        /// <summary>
-        /// Runs once, before the class is first used, so both clients capture the base address as
-        /// it is at that moment.
-        /// </summary>
         static RequestService()
         {
-            restClient = new RestClient(RequestUrl.BaseAddress());
+            _restClient = new RestClient(RequestUrl.BaseAddress());
             httpClient = new HttpClient();
-            httpClient.BaseAddress = new Uri(RequestUrl.BaseAddress());
         }
 
         public RestRequest GetRequest(string url)

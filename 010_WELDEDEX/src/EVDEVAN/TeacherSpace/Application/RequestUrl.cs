@@ -2,7 +2,7 @@
  * Collects the relative API paths the client calls on the teaching platform, grouped by service
  * prefix (course, media, conf, auth, bigdata), together with the RSA key strings. The paths are
  * meant to be joined to the base address that BaseAddress reads from the shared AppVersion
- * settings. RequestService builds its RestClient and HttpClient on that same base, so it passes
+ * settings. RequestService roots its RestClient on that same base, so it passes
  * these constants as request resources rather than as full URLs. GetFileUrl is the one helper that
  * builds a complete, ready-to-fetch address.
  */
@@ -221,9 +221,8 @@ namespace EVDEVAN.TeacherSpace.Application
         /// <returns></returns>
         public static string BaseAddress()
         {
-            // Single source of the server root for all the path constants. RequestService's static
-            // constructor reads it only once, so changing the setting after that class is first
-            // used does not move its clients.
+            // Single source of the server root for all the path constants; RequestService's
+            // RestClient follows it on every use.
             return WELDEDEX.TeacherSpace.Common.HelperCommon.AppVersion.BaseAddress;
         }
 

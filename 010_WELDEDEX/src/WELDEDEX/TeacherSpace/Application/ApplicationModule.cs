@@ -3,7 +3,7 @@ using Prism.Ioc;
 using Prism.Modularity;
 using Prism.Regions;
 using WELDEDEX.TeacherSpace.Core;
-using WELDEDEX.TeacherSpace.Core.Properties;
+using WELDEDEX.TeacherSpace.Application.UserInfoData;
 using WELDEDEX.TeacherSpace.Interface;
 
 namespace WELDEDEX.TeacherSpace.Application
@@ -29,6 +29,9 @@ namespace WELDEDEX.TeacherSpace.Application
             containerRegistry.Register<IMediaService, MediaService>();
             containerRegistry.Register<IBookService, BookService>();
             containerRegistry.Register<IAuditingStoreService, AuditingStoreService>();
+            containerRegistry.Register<IBigDataService, BigDataService>();
+            containerRegistry.Register<IUnReadMsgDataService, UnReadMsgDataService>();
+            containerRegistry.Register<IUserInfoService, UserInfoService>();
         }
     }
 }

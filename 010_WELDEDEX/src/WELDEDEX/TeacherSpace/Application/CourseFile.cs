@@ -229,7 +229,7 @@ namespace WELDEDEX.TeacherSpace.Application
                                     var resourceItem = course.GetResourceItem(localFileName);
                                     if (resourceItem != null && resourceItem.resourceType != "9")
                                     {
-                                        var resourceName = resourceItem.resourceName.RemoveInvalidateChar();
+                                        var resourceName = FileHelper.RemoveInvalidateChar(resourceItem.resourceName);
                                         if (resourceName.Length > 60)
                                             resourceName = resourceName.Substring(0, 60);
 
@@ -505,7 +505,7 @@ namespace WELDEDEX.TeacherSpace.Application
                     int nFirstIndex = content.IndexOf("\"", startIndex, StringComparison.OrdinalIgnoreCase);
                     startIndex = nFirstIndex + 1;
                     int nSecondIndex = content.IndexOf("\"", startIndex, StringComparison.OrdinalIgnoreCase);
-                    string imagePath = content.Substring(nFirstIndex + 1, nSecondIndex - nFirstIndex - 2);
+                    string imagePath = content.Substring(nFirstIndex + 1, nSecondIndex - nFirstIndex - 1);
                     string remoteName = imagePath;
                     if (!string.IsNullOrEmpty(remoteName))
                     {
@@ -543,7 +543,7 @@ namespace WELDEDEX.TeacherSpace.Application
                             if (!string.IsNullOrWhiteSpace(destFile))
                             {
                                 string destUrl = "./course/" + item.CourseID + "/" + item.ID + "/" + filename;
-                                sb.Remove(nFirstIndex + 1, nSecondIndex - nFirstIndex - 2);
+                                sb.Remove(nFirstIndex + 1, nSecondIndex - nFirstIndex - 1);
                                 sb.Insert(nFirstIndex + 1, destUrl);
                                 content = sb.ToString();
                                 startIndex += destUrl.Length;

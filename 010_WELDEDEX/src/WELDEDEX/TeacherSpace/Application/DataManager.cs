@@ -16,8 +16,6 @@ using WELDEDEX.TeacherSpace.Common;
 using WELDEDEX.TeacherSpace.Common.HelperCommon;
 using WELDEDEX.TeacherSpace.Common.Utility;
 using WELDEDEX.TeacherSpace.Core;
-using WELDEDEX.TeacherSpace.Core.Api.Response.Endpoint;
-using WELDEDEX.TeacherSpace.Core.DataService;
 using WELDEDEX.TeacherSpace.Core.Model;
 using WELDEDEX.TeacherSpace.Interface;
 
@@ -28,7 +26,7 @@ namespace WELDEDEX.TeacherSpace.Application
         static string _className = MethodBase.GetCurrentMethod().DeclaringType.Name;
 
         public static string SoftName { get; set; } = "weldedex_course_teacher";
-        public static string SoftVersion { get; set; } = HelperCommon.AppVersion.VERSION_CODE;
+        public static string SoftVersion { get; set; } = AppVersion.VERSION_CODE;
 
         static DataManager()
         {
@@ -253,7 +251,7 @@ namespace WELDEDEX.TeacherSpace.Application
                         {
                             foreach (var wnd in activeWnds)
                             {
-                                HelperCommon.Win32Helper.SendMessage(wnd.Key, HelperCommon.Win32Helper.WM_CLOSE, 0, 0);
+                                Win32Helper.SendMessage(wnd.Key, Win32Helper.WM_CLOSE, 0, 0);
                                 Thread.Sleep(100);
                             }
                             process.Kill();
@@ -338,7 +336,7 @@ namespace WELDEDEX.TeacherSpace.Application
         public Dictionary<IntPtr, string> GetWindow(string title)
         {
             var wnds = new Dictionary<IntPtr, string>();
-            var titles = HelperCommon.Win32Helper.FindAllWindow();
+            var titles = Win32Helper.FindAllWindow();
             foreach (var wnd in titles)
             {
                 if (wnd.Value?.Contains(title) == true)
@@ -649,7 +647,7 @@ namespace WELDEDEX.TeacherSpace.Application
             FileHelper.DeleteDirectory(examCourseFolder, DateTime.Now.AddDays(-60));
 
             var tempFolder = TeacherSpaceCoreConst.GetTempFolder();
-            FileHelper.DeleteDirectory(webDataFolder, DateTime.Now.AddDays(-60));
+            FileHelper.DeleteDirectory(tempFolder, DateTime.Now.AddDays(-60));
 
             var localCourseFolder = TeacherSpaceCoreConst.GetLocalCourseDataFolder();
             FileHelper.DeleteDirectory(localCourseFolder, DateTime.Now.AddDays(-90));

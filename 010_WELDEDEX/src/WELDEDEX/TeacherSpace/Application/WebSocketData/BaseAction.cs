@@ -158,6 +158,11 @@ namespace WELDEDEX.TeacherSpace.Application.WebSocketData
                         case Action_VideoSet:
                             resultValue = JsonConvert.DeserializeObject<ActionVideoSet>(data.Data);
                             break;
+                        case Action_Penundo:
+                        case Action_Penredo:
+                            // 撤回/重做没有参数，只带 Action 名
+                            resultValue = new ActionBase { Action = data.Action };
+                            break;
                         default:
                             break;
                     }
