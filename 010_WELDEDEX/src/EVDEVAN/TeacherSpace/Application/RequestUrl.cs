@@ -236,7 +236,7 @@ namespace EVDEVAN.TeacherSpace.Application
             // gives
             // {base}/api/course/api/v1/courseResource/necipub/getFile?id=42&type=school&getdate=
             // followed by the value ToTicks produces from DateTime.Now.
-            return string.Format("{0}{1}?id={2}&type={3}&getdate={4}", BaseAddress(), GET_FILE, id, type, DateTime.Now.ToTicks());
+            return string.Format("{0}{1}?id={2}&type={3}&getdate={4}", BaseAddress().TrimEnd('/'), GET_FILE, id, type, DateTime.Now.ToTicks());
         }
     }
 }
