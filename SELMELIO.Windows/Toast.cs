@@ -1,0 +1,135 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Media;
+using System.Windows.Threading;
+
+namespace SELMELIO.Windows
+{
+    /// <summary>Icon (colour) of a toast. 成功, 错误 and correct are other names the callers use.</summary>
+    public enum ToastMessageIconType
+    {
+        Info,
+        Success,
+        Correct,
+        Caution,
+        Warning,
+        Error,
+        成功 = Success,
+        错误 = Error,
+        correct = Correct
+    }
+
+    /// <summary>Kind of a toast built with a title (SDK windows).</summary>
+    public enum ToastType
+    {
+        INFO,
+        WARN
+    }
+
+    /// <summary>A short message shown by a toaster for a few seconds.</summary>
+    public class ToastInfo
+    {
+        public ToastInfo()
+        {
+        }
+
+        public ToastInfo(string content)
+        {
+            Content = content;
+        }
+
+        public ToastInfo(string title, string content, ToastType type)
+        {
+            Title = title;
+            Content = content;
+            IconType = type == ToastType.WARN ? ToastMessageIconType.Warning : ToastMessageIconType.Info;
+        }
+
+        public string Title { get; set; }
+
+        public string Content { get; set; }
+
+        /// <summary>The message text (same as Content).</summary>
+        public string Info
+        {
+            get { return Content; }
+        }
+
+        public ToastMessageIconType IconType { get; set; }
+
+        /// <summary>Request id of the SDK message the toast answers.</summary>
+        public string Token { get; set; }
+
+        /// <summary>Action the toast reports (receivers may react to it, e.g. a purchase).</summary>
+        public string Action { get; set; }
+    }
+
+    /// <summary>Process-wide toast callback that views subscribe to.</summary>
+    public static class ToastHanlder
+    {
+        public static Action<ToastInfo> toastHandler;
+    }
+
+    /// <summary>Toaster of one element: shows a toast over it and hides it after three seconds.</summary>
+    public class ToastWin : Popup
+    {
+        private static readonly ConditionalWeakTable<FrameworkElement, ToastWin> sToasters = new ConditionalWeakTable<FrameworkElement, ToastWin>();
+
+        private readonly TextBlock mText = new TextBlock { Foreground = Brushes.White, FontSize = 16, TextWrapping = TextWrapping.Wrap, MaxWidth = 480 };
+        private readonly Border mBorder;
+        private readonly DispatcherTimer mTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(3) };
+
+        private ToastWin(FrameworkElement target, bool center)
+        {
+            PlacementTarget = target;
+            Placement = center ? PlacementMode.Center : PlacementMode.Relative;
+            AllowsTransparency = true;
+            mBorder = new Border { CornerRadius = new CornerRadius(4), Padding = new Thickness(20, 10, 20, 10), Child = mText };
+            Child = mBorder;
+            mTimer.Tick += (s, e) =>
+            {
+                mTimer.Stop();
+                IsOpen = false;
+            };
+        }
+
+        /// <summary>The toaster of the target (made on first use); center places toasts in its middle, else at its top left.</summary>
+        public static ToastWin GetToaster(FrameworkElement target, bool center)
+        {
+            return sToasters.GetValue(target, t => new ToastWin(t, center));
+        }
+
+        public void ShowInfo(ToastInfo info)
+        {
+            if (info == null)
+            {
+                return;
+            }
+            mText.Text = string.IsNullOrEmpty(info.Title) ? info.Content : info.Title + " " + info.Content;
+            mBorder.Background = new SolidColorBrush(ColorOf(info.IconType));
+            IsOpen = true;
+            mTimer.Stop();
+            mTimer.Start();
+        }
+
+        private static Color ColorOf(ToastMessageIconType type)
+        {
+            switch (type)
+            {
+                case ToastMessageIconType.Error:
+                    return Color.FromArgb(0xE0, 0xC0, 0x39, 0x2B);
+                case ToastMessageIconType.Warning:
+                case ToastMessageIconType.Caution:
+                    return Color.FromArgb(0xE0, 0xD3, 0x84, 0x00);
+                case ToastMessageIconType.Success:
+                case ToastMessageIconType.Correct:
+                    return Color.FromArgb(0xE0, 0x27, 0xAE, 0x60);
+                default:
+                    return Color.FromArgb(0xE0, 0x33, 0x33, 0x33);
+            }
+        }
+    }
+}

@@ -1,0 +1,25 @@
+namespace SELMELIO.Logs
+{
+    /// <summary>Operation log (OperLogs.SaveLog), written beside the main log.</summary>
+    public static class OperLogs
+    {
+        public enum LogLevel
+        {
+            Debug,
+            Info,
+            Warn,
+            Error,
+            Fatal
+        }
+
+        public static void SaveLog(string msg)
+        {
+            SaveLog(LogLevel.Info, msg);
+        }
+
+        public static void SaveLog(LogLevel level, string msg)
+        {
+            LogHelper.Write(level.ToString().ToUpperInvariant(), msg, "oper");
+        }
+    }
+}

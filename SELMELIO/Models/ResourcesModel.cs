@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using SQLite;
+
+namespace SELMELIO.Models
+{
+    /// <summary>
+    /// A publisher resource of a textbook (hot zone, media, answer) placed on a page. Stored in table Resources.
+    /// </summary>
+    [Table("Resources")]
+    public class ResourcesModel : BaseModel
+    {
+        public string ID { get; set; }
+        public string ResId { get; set; }
+        public string pkId { get; set; }
+        public string VBOOKID { get; set; }
+        public string VCHAPTERSID { get; set; }
+        public string VSECTIONSID { get; set; }
+        public string VRESTYPEID { get; set; }
+        public string VNAME { get; set; }
+        public string VTYPE { get; set; }
+        public string VALIAS { get; set; }
+        public string ChapterID { get; set; }
+        public string ProdID { get; set; }
+        public string Title { get; set; }
+        public string Label { get; set; }
+        public string Key { get; set; }
+        public string ResType { get; set; }
+        public string ResFormat { get; set; }
+        public string FileFormat { get; set; }
+        public string FilePath { get; set; }
+        public string LivePath { get; set; }
+        public string URL { get; set; }
+        public string URLs { get; set; }
+        public string ValidName { get; set; }
+        public string PASSWORD { get; set; }
+        public string RELATIVEPATH { get; set; }
+        public int PageNum { get; set; }
+        public int PageNo { get; set; }
+        public int H5PageNum { get; set; }
+        public string OriTreePos { get; set; }
+        public int LinkType { get; set; }
+        public int LinkColor { get; set; }
+        public int Gallery { get; set; }
+        public string TurnPage { get; set; }
+        public int IORDER { get; set; }
+        public int WIDTH { get; set; }
+        public int HEIGHT { get; set; }
+        public string SCREENSHOT_URL { get; set; }
+        public long SCREENSHOT_SIZE { get; set; }
+        public long size { get; set; }
+        public string packageTimestamp { get; set; }
+        public string resTimestamp { get; set; }
+        public string DOWNTIMESTAMP { get; set; }
+        public string EXTRA1 { get; set; }
+        public string EXTRA2 { get; set; }
+        public bool DownCache { get; set; }
+        public string ResourceId { get; set; }
+        public string availablestate { get; set; }
+
+        [Ignore]
+        public string ResID { get { return ResId; } set { ResId = value; } }
+
+        [Ignore]
+        public bool IsSelected { get; set; }
+
+        /// <summary>Size in bytes as text, shown in the download tree.</summary>
+        [Ignore]
+        public string Size { get; set; }
+
+        /// <summary>"on" when the resource is ticked for download.</summary>
+        [Ignore]
+        public string IsCheck { get; set; }
+    }
+
+    public class ResourcesModelList : ObservableCollection<ResourcesModel>
+    {
+        public ResourcesModelList()
+        {
+        }
+
+        public ResourcesModelList(IEnumerable<ResourcesModel> items) : base(items)
+        {
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using SQLite;
+
+namespace SELMELIO.Models
+{
+    /// <summary>
+    /// A textbook (title, cover, page range). Stored in table Textbooks, keyed by TextbookId.
+    /// </summary>
+    [Table("Textbooks")]
+    public class TextbookModel : BaseModel
+    {
+        [PrimaryKey]
+        public string TextbookId { get; set; }
+        public string pkId { get; set; }
+        public string Name { get; set; }
+        public string BookName { get; set; }
+        public string ShortName { get; set; }
+        public string CoverPath { get; set; }
+        public string ListPic { get; set; }
+        public int OrderNum { get; set; }
+        public string VersionId { get; set; }
+        /// <summary>Index of the first page of the book body in the PDF.</summary>
+        public string BookS { get; set; }
+        /// <summary>Index of the last page of the book body in the PDF.</summary>
+        public string BookE { get; set; }
+        /// <summary>Printed number of the first body page.</summary>
+        public string PageS { get; set; }
+
+        [Ignore]
+        public string Id { get { return TextbookId; } set { TextbookId = value; } }
+    }
+}

@@ -1,0 +1,391 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Data;
+using System.IO;
+using System.Reflection;
+using Newtonsoft.Json;
+using SELMELIO.Data.DataModels;
+using SQLite;
+
+namespace SELMELIO.Models
+{
+    /// <summary>
+    /// A textbook on the user's shelf together with its download (transfer) state. Stored in table
+    /// TransferTextbook, one row per user and textbook.
+    /// </summary>
+    [Table("TransferTextbook")]
+    public class TransferTextbookModel : BaseModel
+    {
+        private int mTransProgress;
+        private int mTransState;
+        private string mSpeed;
+        private bool mIsShowContinue;
+        private bool mIsShowUpdate;
+        private string mCoverPath;
+        private bool mIsMask;
+        private string mMaskText;
+        private bool mIsShowDownloading;
+        private string mImageSource;
+        private TransferState mTransferState = TransferState.NoStart;
+
+        public TransferTextbookModel()
+        {
+        }
+
+        /// <summary>Fills the model from a row whose column names match property names.</summary>
+        public TransferTextbookModel(DataRow row)
+        {
+            foreach (DataColumn column in row.Table.Columns)
+            {
+                var property = typeof(TransferTextbookModel).GetProperty(column.ColumnName, BindingFlags.Public | BindingFlags.Instance);
+                object value = row[column];
+                if (property == null || !property.CanWrite || value == null || value is DBNull)
+                {
+                    continue;
+                }
+                var type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                if (type == typeof(string) || type.IsPrimitive || type.IsEnum)
+                {
+                    property.SetValue(this, type.IsEnum ? Enum.ToObject(type, Convert.ToInt64(value)) : Convert.ChangeType(value, type));
+                }
+            }
+        }
+
+        // identity
+        public string ID { get; set; }
+        [Column("Id_")]
+        public string Id { get; set; }
+        public string IDKey { get; set; }
+        public string TBId { get; set; }
+        [Column("tbid_")]
+        public string tbid { get; set; }
+        [Column("bookid_")]
+        public string bookid { get; set; }
+        public string BookId { get; set; }
+        public string TextBookId { get; set; }
+        public string TransferID { get; set; }
+        public string UserID { get; set; }
+        [Column("UserId_")]
+        public string UserId { get; set; }
+        public string UploadUserId { get; set; }
+        public string ProductID { get; set; }
+
+        // description
+        public string Name { get; set; }
+        public string TBName { get; set; }
+        public string BookName { get; set; }
+        public string bookTitle { get; set; }
+        public string ModelName { get; set; }
+        public string ChineseName { get; set; }
+        public string ChineseSingleNameClass { get; set; }
+        public string ClassText { get; set; }
+        public string Category { get; set; }
+        public string BookCategories { get; set; }
+        public string Barcode { get; set; }
+        public string RemarkText { get; set; }
+        public string Edition { get; set; }
+        public string Volume { get; set; }
+        public string Level { get; set; }
+        public string Grade { get; set; }
+        public string GradeId { get; set; }
+        public string GradeText { get; set; }
+        public string PhaseCode { get; set; }
+        public string PhaseName { get; set; }
+        public string SubjectCode { get; set; }
+        public string SubjectId { get; set; }
+        public string SubjectName { get; set; }
+        public string SubjectText { get; set; }
+        public string PublisherCode { get; set; }
+        public string PublisherName { get; set; }
+        public string PublishId { get; set; }
+        public string PublishText { get; set; }
+        public string XD { get; set; }
+        public string XK { get; set; }
+        public string LYCN { get; set; }
+        public string DvXmlSource { get; set; }
+        public string Come_in { get; set; }
+        public string Come_in_ex { get; set; }
+        public string Tag { get; set; }
+        public bool IsAuthorizeBook { get; set; }
+        public bool IsUseFreeResource { get; set; }
+        public bool HasChild { get; set; }
+        public string AnandEncryption { get; set; }
+
+        // versions and dates
+        public int Version { get; set; }
+        public int TbVersion { get; set; }
+        public int ResVersion { get; set; }
+        public string LatestVersion { get; set; }
+        public string LastestTime { get; set; }
+        public string CreatedAt { get; set; }
+        public string AddTime { get; set; }
+        public string DownloadTime { get; set; }
+        public string opentime { get; set; }
+        public string ThumbTimestamp { get; set; }
+        public int CanUpdateFlag { get; set; }
+        public bool IsNew { get; set; }
+
+        // files
+        public string Path { get; set; }
+        public string DirPath { get; set; }
+        public string TempDir { get; set; }
+        public string DownloadDirectory { get; set; }
+        public string ImageUrl { get; set; }
+        public string ThumbNail { get; set; }
+        public string NdBackup { get; set; }
+        public string TbResRootPath { get; set; }
+        public string Thumb { get; set; }
+        public string GitlabPath { get; set; }
+        public string Parent { get; set; }
+        public long SumSize { get; set; }
+        public int pages { get; set; }
+        public int DirSize_TotalJpgsNum { get; set; }
+        public int DirSize_DownloadedCompletedJpgsNum { get; set; }
+
+        public string CoverPath
+        {
+            get { return mCoverPath; }
+            set { mCoverPath = value; RaisePropertyChanged(nameof(CoverPath)); }
+        }
+
+        // transfer state
+        public int State { get; set; }
+        public int Progress { get; set; }
+        public int TransType { get; set; }
+        public int OperatType { get; set; }
+        public int DownState { get; set; }
+        public int CheckState { get; set; }
+        public int DOrder { get; set; }
+        public int IsDownloadResource { get; set; }
+        public bool CacheRes { get; set; }
+        public string DownloadState { get; set; }
+        public int committype { get; set; }
+        public int downtype { get; set; }
+        public int pause { get; set; }
+        public int pccache { get; set; }
+        public string TransferContent { get; set; }
+        public int DownloadType { get; set; }
+        public bool IsNeedUpdate { get; set; }
+
+        public int TransProgress
+        {
+            get { return mTransProgress; }
+            set { mTransProgress = value; RaisePropertyChanged(nameof(TransProgress)); }
+        }
+
+        public int TransState
+        {
+            get { return mTransState; }
+            set { mTransState = value; RaisePropertyChanged(nameof(TransState)); }
+        }
+
+        public string Speed
+        {
+            get { return mSpeed; }
+            set { mSpeed = value; RaisePropertyChanged(nameof(Speed)); }
+        }
+
+        public bool IsShowContinue
+        {
+            get { return mIsShowContinue; }
+            set { mIsShowContinue = value; RaisePropertyChanged(nameof(IsShowContinue)); }
+        }
+
+        public bool IsShowUpdate
+        {
+            get { return mIsShowUpdate; }
+            set { mIsShowUpdate = value; RaisePropertyChanged(nameof(IsShowUpdate)); }
+        }
+
+        // view state (not stored in the table)
+        [Ignore]
+        public bool IsMask
+        {
+            get { return mIsMask; }
+            set { mIsMask = value; RaisePropertyChanged(nameof(IsMask)); }
+        }
+
+        [Ignore]
+        public string MaskText
+        {
+            get { return mMaskText; }
+            set { mMaskText = value; RaisePropertyChanged(nameof(MaskText)); }
+        }
+
+        [Ignore]
+        public bool IsShowDownloading
+        {
+            get { return mIsShowDownloading; }
+            set { mIsShowDownloading = value; RaisePropertyChanged(nameof(IsShowDownloading)); }
+        }
+
+        /// <summary>Path of the cover picture shown on the shelf.</summary>
+        [Ignore]
+        public string ImageSource
+        {
+            get { return mImageSource; }
+            set { mImageSource = value; RaisePropertyChanged(nameof(ImageSource)); }
+        }
+
+        // related objects (not stored in the table)
+        [Ignore]
+        public TextbookModel TextbookModel { get; set; }
+
+        [Ignore]
+        public TextBook TextBook { get; set; }
+
+        [Ignore]
+        public ChaptersModelList ChapterModelList { get; set; }
+
+        [Ignore]
+        public List<ChaptersModel> bookList { get; set; }
+
+        [Ignore]
+        public List<TransferChapterModel> Chapters { get; set; }
+
+        [Ignore]
+        public ResourcesModelList Resources { get; set; }
+
+        [Ignore]
+        public List<TransferTextbookModel> Childs { get; set; }
+
+        /// <summary>Reads a textbook state file (JSON) of an imported package; null when the file is missing or empty.</summary>
+        public static TransferTextbookModel GetBookState(string jsonFile)
+        {
+            if (string.IsNullOrEmpty(jsonFile) || !File.Exists(jsonFile))
+            {
+                return null;
+            }
+            return JsonConvert.DeserializeObject<TransferTextbookModel>(File.ReadAllText(jsonFile));
+        }
+
+        /// <summary>Makes a new model with the same values (used before a new download starts).</summary>
+        public static TransferTextbookModel ModeConverter(TransferTextbookModel source)
+        {
+            if (source == null)
+            {
+                return null;
+            }
+            var model = new TransferTextbookModel();
+            model.RefreshModel(source);
+            return model;
+        }
+
+        /// <summary>Copies every value of another model into this one and refreshes the bindings.</summary>
+        public void RefreshModel(TransferTextbookModel source)
+        {
+            if (source == null)
+            {
+                return;
+            }
+            foreach (var property in typeof(TransferTextbookModel).GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0)
+                {
+                    property.SetValue(this, property.GetValue(source));
+                }
+            }
+            mTransferState = source.mTransferState;
+            RaisePropertyChanged(string.Empty);
+        }
+
+        /// <summary>Takes the description of a textbook fetched from the server.</summary>
+        public void MapFrom(TextbookModel textbook)
+        {
+            if (textbook == null)
+            {
+                return;
+            }
+            TextbookModel = textbook;
+            TBId = textbook.TextbookId ?? textbook.Id;
+            TBName = textbook.Name ?? textbook.BookName;
+            Name = TBName;
+            CoverPath = textbook.CoverPath;
+        }
+
+        /// <summary>The textbook behind this download.</summary>
+        public TextbookModel Trans2TextBook()
+        {
+            return new TextbookModel
+            {
+                TextbookId = ID,
+                Name = Name ?? TBName,
+                BookName = BookName ?? Name ?? TBName,
+                CoverPath = CoverPath,
+                VersionId = Version.ToString()
+            };
+        }
+
+        /// <summary>Refreshes the bindings after the book was shown in the book centre.</summary>
+        public void IsCenterState()
+        {
+            RaisePropertyChanged(string.Empty);
+        }
+
+        /// <summary>Refreshes the bindings after the book was shown on the shelf.</summary>
+        public void IsShelfState()
+        {
+            RaisePropertyChanged(string.Empty);
+        }
+
+        /// <summary>Whether this is a point-read (PN) textbook, whose product id starts with "PN".</summary>
+        public bool IsPNTextbook()
+        {
+            return !string.IsNullOrEmpty(ProductID) && ProductID.StartsWith("PN", StringComparison.OrdinalIgnoreCase);
+        }
+
+        public TransferState GetTransferState()
+        {
+            return mTransferState;
+        }
+
+        public void Start(bool downloadResource)
+        {
+            CacheRes = downloadResource;
+            SetTransferState(TransferState.Start);
+        }
+
+        public void Wait()
+        {
+            SetTransferState(TransferState.Wait);
+        }
+
+        public void Pause()
+        {
+            SetTransferState(TransferState.Pause);
+        }
+
+        public void Restart()
+        {
+            SetTransferState(TransferState.Wait);
+        }
+
+        /// <summary>Clears a pause left from an earlier download before a new one begins.</summary>
+        public void SetStopFlagFalse()
+        {
+            if (mTransferState == TransferState.Pause)
+            {
+                SetTransferState(TransferState.NoStart);
+            }
+        }
+
+        private void SetTransferState(TransferState state)
+        {
+            mTransferState = state;
+            DownloadState = state.ToString();
+            RaisePropertyChanged(nameof(DownloadState));
+        }
+    }
+
+    public class TransferTextbookModelList : ObservableCollection<TransferTextbookModel>
+    {
+        public TransferTextbookModelList()
+        {
+        }
+
+        public TransferTextbookModelList(IEnumerable<TransferTextbookModel> items) : base(items)
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Threading.Tasks;
+
+namespace SELMELIO.Threading
+{
+    public static class TaskEx
+    {
+        public static Task Run(Action action)
+        {
+            return Task.Run(action);
+        }
+    }
+}

@@ -1,0 +1,112 @@
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using Newtonsoft.Json;
+
+namespace SELMELIO.Utilities
+{
+    /// <summary>
+    /// JSON through Newtonsoft.Json. Instances are cheap; Instance is a shared one.
+    /// </summary>
+    public class JsonHelper
+    {
+        public static JsonHelper Instance { get; } = new JsonHelper();
+
+        /// <summary>The "data" member of a server envelope read into a JsonHelper.</summary>
+        public object data { get; set; }
+
+        /// <summary>Folder of the flag file written by SaveDownloadCommonResSuccess.</summary>
+        internal static string FlagFolder { get; set; } = Path.Combine(
+            System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "SELMELIO");
+
+        public static JsonHelper CreateInstance()
+        {
+            return new JsonHelper();
+        }
+
+        public static string SerializeObject(object obj)
+        {
+            return JsonConvert.SerializeObject(obj);
+        }
+
+        public static T DeserializeJsonToObject<T>(string json)
+        {
+            return string.IsNullOrWhiteSpace(json) ? default(T) : JsonConvert.DeserializeObject<T>(json);
+        }
+
+        public static string Struct2Json(object obj)
+        {
+            return JsonConvert.SerializeObject(obj);
+        }
+
+        public T DeserializeObject<T>(string json)
+        {
+            return DeserializeJsonToObject<T>(json);
+        }
+
+        public T JsonsDeserialize<T>(string json)
+        {
+            return DeserializeJsonToObject<T>(json);
+        }
+
+        public T DeserializeJson<T>(string json)
+        {
+            return DeserializeJsonToObject<T>(json);
+        }
+
+        public T FromJson<T>(string json)
+        {
+            return DeserializeJsonToObject<T>(json);
+        }
+
+        public List<T> JSONStringToList<T>(string json)
+        {
+            return DeserializeJsonToObject<List<T>>(json) ?? new List<T>();
+        }
+
+        public string ListToJson<T>(IEnumerable<T> list)
+        {
+            return JsonConvert.SerializeObject(list);
+        }
+
+        public string ToJson(object obj)
+        {
+            return JsonConvert.SerializeObject(obj);
+        }
+
+        public string SerializeString<T>(T obj)
+        {
+            return JsonConvert.SerializeObject(obj);
+        }
+
+        public string ScriptSerialize(object obj)
+        {
+            return JsonConvert.SerializeObject(obj);
+        }
+
+        public string ModelToString(object model)
+        {
+            return JsonConvert.SerializeObject(model);
+        }
+
+        /// <summary>A table as an array of objects, one per row, keyed by column name.</summary>
+        public string TableToJSON(DataTable table)
+        {
+            return table == null ? "[]" : JsonConvert.SerializeObject(table);
+        }
+
+        /// <summary>True once SaveDownloadCommonResSuccess has been called on this machine.</summary>
+        public bool CheckDownloadCommonResIsSuccess()
+        {
+            return File.Exists(CommonResFlagFile);
+        }
+
+        public void SaveDownloadCommonResSuccess()
+        {
+            Directory.CreateDirectory(FlagFolder);
+            File.WriteAllText(CommonResFlagFile, "1");
+        }
+
+        private static string CommonResFlagFile => Path.Combine(FlagFolder, "commonres.ok");
+    }
+}
