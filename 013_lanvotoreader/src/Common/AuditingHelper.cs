@@ -81,7 +81,7 @@ namespace lanvoto.reader.Common
                                                   (auditingModel.State == 1 ? WebApiConstants.SubAuditResult :
                                                       WebApiConstants.SubQuestionUrl), list, 
                     
-                    securityKey: SecurityConst.SecurityKey);
+                    skey: SecurityConst.SecurityKey);
                 if (string.IsNullOrEmpty(jsonStr))
                 {
                     auditingModel.Msg = "error";
@@ -117,7 +117,7 @@ namespace lanvoto.reader.Common
                 list.Add("tb_id", textbookId);
                 list.Add("terminal_type", "0");
                 var jsonStr = HttpHelper.HttpPost(WebApiConstants.AuditHost +
-                                                  WebApiConstants.REVIEW_ALL_PAGE_PASS, list, securityKey: SecurityConst.SecurityKey);
+                                                  WebApiConstants.REVIEW_ALL_PAGE_PASS, list, skey: SecurityConst.SecurityKey);
 
                 if (string.IsNullOrEmpty(jsonStr))
                 {
@@ -147,7 +147,7 @@ namespace lanvoto.reader.Common
             list.Add("chapter_id", ChapterId);
             list.Add("terminal_type", "0");
             var jsonStr = HttpHelper.HttpPost(WebApiConstants.AuditHost +
-                                              WebApiConstants.GET_TEXTBOOK_SIDEBAR_AUDIT_STATE, list, securityKey: SecurityConst.SecurityKey);
+                                              WebApiConstants.GET_TEXTBOOK_SIDEBAR_AUDIT_STATE, list, skey: SecurityConst.SecurityKey);
             if (!string.IsNullOrEmpty(jsonStr))
             {
                 sideBarAuditData = JsonHelper.Instance.JsonsDeserialize<SideBarAuditDataRoot>(jsonStr);

@@ -358,12 +358,13 @@ namespace lanvoto.reader.TextbookUtils
         {
             try
             {
-                if (lstFilePath == null || lstFilePath.Count == 0 || dicPicWin.ContainsKey(ad?.ResId))
+                string picKey = ad?.ResId ?? string.Empty;
+                if (lstFilePath == null || lstFilePath.Count == 0 || dicPicWin.ContainsKey(picKey))
                 {
                     return;
                 }
                 PicturePreview pic = new PicturePreview();
-                pic.ResId = ad?.ResId;
+                pic.ResId = picKey;
                 pic.Owner = owmer == null ? mHostWin : owmer;
                 pic.NotifyClosingCallBack = CloseCurPic;
                 bool isLoadOk = false;
@@ -393,7 +394,7 @@ namespace lanvoto.reader.TextbookUtils
                 pic.Show();
                 pic.Top = pic.Top < 0 ? 10 : pic.Top;
 
-                dicPicWin.TryAdd(ad?.ResId, pic);
+                dicPicWin.TryAdd(picKey, pic);
                 OpenResExMehtod?.Invoke(pic, resource);
             }
             catch (Exception ex)
@@ -412,7 +413,6 @@ namespace lanvoto.reader.TextbookUtils
         /// <param name="resource"></param>
         public void OpenH5Resource3(string h5Path, Dictionary<string, string> filePaths, Window owner = null, BookResAnalyticsData ad = null, BaseModel resource = null)
         {
-            H5ViewOverlay mH5ViewClose = null;
             if (filePaths == null || filePaths.Count == 0)
             {
                 return;
@@ -453,7 +453,7 @@ namespace lanvoto.reader.TextbookUtils
                 {
                     mH5ViewClose.ExcuteMethodOnClosed = null;
                     mH5ViewClose.Close();
-                    mH5ViewClose = null;
+                    this.mH5ViewClose = null;
                 }
                 if (mH5ViewPalyer != null)
                 {

@@ -46,6 +46,7 @@ namespace lanvoto.reader.View
         void AuditResourcesWindow_Loaded(object sender, RoutedEventArgs e)
         {
             auditingResourceViewModel.SetPagingControlCallBack = SetPagingData;
+            ucPagingControl.PageIndexChanngedCallBack = ChangePage;
         }
 
         public Action<int, NgRes> GotoPagePos;

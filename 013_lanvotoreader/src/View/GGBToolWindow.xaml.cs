@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using lanvoto.utility.View;
-using lanvoto.reader.Helper;
 using SELMELIO.Logs;
 using SELMELIO.WinAPI;
 using System.Runtime.InteropServices;

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using lanvoto.utility.View;
-using lanvoto.reader.Helper;
 using SELMELIO.Windows;
 using System.Diagnostics;
 using System.Windows.Interop;

@@ -3,6 +3,7 @@ using SELMELIO.Logs;
 using SELMELIO.LocalDB;
 using SELMELIO.Utilities;
 using lanvoto.reader.ViewModel;
+using lanvoto.reader.View.UserControls;
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;

@@ -29,7 +29,6 @@ using Implementation;
 using System.Windows.Interop;
 using System.Drawing.Imaging;
 using SELMELIO.WinAPI;
-using Screen = SELMELIO.Models.Screen;
 using IPlayer = Declarations.Players.IPlayer;
 using ScreenHelper = lanvoto.utility.Helper.ScreenHelper;
 using System.Windows.Threading;

@@ -142,7 +142,7 @@ namespace SELMELIO.SelvaRa.View
 
                 if (existCloudUserReses != null && existCloudUserReses.Count > 0)
                 {
-                    bool result = CustomMessageBox.Question("存在云端资源是否先同步再重新选择导出?", "确定", "取消", this);
+                    bool result = this.Dispatcher.Invoke(() => CustomMessageBox.Question("存在云端资源是否先同步再重新选择导出?", "确定", "取消", this));
                     if (result)
                     {
                         foreach (SELMELIO.Models.UserResourceModel model in existCloudUserReses)
