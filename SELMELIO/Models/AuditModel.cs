@@ -78,4 +78,24 @@ namespace SELMELIO.Models
 
         public Visibility ImageVisibility { get; set; } = Visibility.Visible;
     }
+
+    /// <summary>
+    /// What an AuditModel reviews (AuditModel.ObjectType): a book resource, the book's page, a topic, all pages, a user resource.
+    /// </summary>
+    public enum AuditingObjectType
+    {
+        Textbook = 0,
+        PageInfo = 1,
+        Subject = 2,
+        AllPage = 3,
+        Resource = 4
+    }
+
+    /// <summary>
+    /// AuditModel.State beside the review answers 0 (open), 1 (passed), 2 (sent back): kept on this machine only.
+    /// </summary>
+    public enum AuditState
+    {
+        OnLocal = 3
+    }
 }

@@ -20,7 +20,7 @@ namespace lanvoto.reader.Common
         /// <summary>
         /// 审核结果回调Handler
         /// </summary>
-        internal static EventHandler<AuditingEventArgs> AuditingResultEvnetHandler;
+        internal static System.EventHandler<AuditingEventArgs> AuditingResultEvnetHandler;
 
         /// <summary>
         /// 全部页面通过结果回调Handler

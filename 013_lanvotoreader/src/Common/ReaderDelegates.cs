@@ -14,6 +14,12 @@ namespace lanvoto.reader
     public delegate void OpenPyUserResById(string resId);
     public delegate void GetBookInfo(string bookId, string bookName, string xdId, string xkId, string keyword, string publisherId);
     public delegate void ExecuteSearchEventHandler(TextSearchViewModel vm);
+
+    public enum TextbookPageLayout
+    {
+        Single,
+        Double
+    }
 }
 
 namespace SELMELIO.SelvaRa.ViewModel

@@ -13,9 +13,6 @@ using SELMELIO.Models;
 using SELMELIO.SelvaRa.Common;
 using SELMELIO.SelvaRa.Paramter;
 using SELMELIO.ZaldeNix;
-using SELMELIO.Player.Behaviors;
-using SELMELIO.Player.Models;
-using SELMELIO.Player.Players;
 using SELMELIO.Threading;
 using SELMELIO.Utilities;
 using SELMELIO.Windows;
@@ -30,7 +27,6 @@ using System.Threading;
 using System.Windows.Controls;
 using SELMELIO.DataAnalytics.Bootstrap;
 using System.Runtime.CompilerServices;
-using SELMELIO.Utilities.Extensions;
 
 namespace lanvoto.reader.TextbookUtils
 {

@@ -4,10 +4,8 @@ namespace lanvoto.reader.View
     using SELMELIO.Logs;
     using SELMELIO.Models;
     using SELMELIO.SelvaRa.Common;
-    using SELMELIO.SelvaRa.Enum;
     using SELMELIO.SelvaRa.Model;
     using SELMELIO.SelvaRa.Paramter;
-    using SELMELIO.SelvaRa.Resource;
     using SELMELIO.ZaldeNix;
     using SELMELIO.Windows;
 

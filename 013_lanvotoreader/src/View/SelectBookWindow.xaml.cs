@@ -19,9 +19,6 @@ using SELMELIO.Windows;
 using lanvoto.reader.ViewModel;
 
 using SELMELIO.WpfConverters;
-using SELMELIO.WpfConverters.ImageConverter;
-using lanvoto.utility.Helper;
-using lanvoto.reader.AppConfig.ConfigBean;
 
 namespace lanvoto.reader.View
 {

@@ -34,10 +34,8 @@ using ScreenHelper = lanvoto.utility.Helper.ScreenHelper;
 using System.Windows.Threading;
 using SELMELIO.Utilities;
 using SELMELIO.ZaldeNix;
-using lanvoto.models.Service;
 using Newtonsoft.Json;
 using SELMELIO.Models;
-using lanvoto.models.Models;
 using SELMELIO.Windows;
 using System.Windows.Shell;
 

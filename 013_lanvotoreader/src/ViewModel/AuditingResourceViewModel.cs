@@ -4,7 +4,6 @@ using SELMELIO.SelvaRa.Common;
 using SELMELIO.Utilities;
 using lanvoto.dao;
 using lanvoto.models;
-using lanvoto.models.RequestModel;
 using lanvoto.reader.Common;
 using lanvoto.utility;
 using lanvoto.utility.Paramter;

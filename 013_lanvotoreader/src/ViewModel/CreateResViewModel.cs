@@ -18,7 +18,6 @@ using SELMELIO.DataAnalytics.Bootstrap;
 using SELMELIO.Logs;
 using SELMELIO.CalveNix;
 using SELMELIO.Data;
-using SELMELIO.Player;
 using SELMELIO.Threading;
 using SELMELIO.SelvaRa.Common;
 

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using WinForm = System.Windows.Forms;
 
 using SELMELIO.Models;
-using SELMELIO.Player;
 using SELMELIO.Data;
 using SELMELIO.Utilities;
 using SELMELIO.DataAnalytics.Bootstrap;

@@ -1,4 +1,5 @@
 using SELMELIO.Models;
+using SELMELIO.Data;
 using SELMELIO.CalveNix;
 using System.Collections.ObjectModel;
 using System.Linq;

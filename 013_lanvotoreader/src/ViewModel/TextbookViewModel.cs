@@ -1,5 +1,4 @@
 using SELMELIO.Data;
-using SELMELIO.Framework;
 using SELMELIO.Logs;
 using SELMELIO.Models;
 using SELMELIO.CalveNix;
