@@ -1,0 +1,155 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+
+namespace SELMELIO.Reader
+{
+    /// <summary>
+    /// Pages, single/double sheet paging, zoom and page &lt;-&gt; client coordinates of the Reader control.
+    /// Page coordinates are PDF points with y growing upwards; client coordinates are pixels of the view, y downwards.
+    /// In double sheet the left page of a spread has an even index: (0,1), (2,3), …
+    /// </summary>
+    public class PageLayout
+    {
+        /// <summary>
+        /// A4 in points: the size of a page whose size the document does not give.
+        /// </summary>
+        public static readonly SizeF DefaultPageSize = new SizeF(595f, 842f);
+
+        private readonly List<int> sourcePages = new List<int>();
+        private readonly List<SizeF> sizes = new List<SizeF>();
+
+        public int PageCount => sourcePages.Count;
+
+        public bool IsDouble { get; private set; }
+
+        public int CurLeftPage { get; private set; }
+
+        public int Zoom { get; set; } = 100;
+
+        public float ViewWidth { get; set; }
+
+        public float ViewHeight { get; set; }
+
+        private float Scale => Zoom / 100f;
+
+        public void Reset(int pageCount)
+        {
+            sourcePages.Clear();
+            sizes.Clear();
+            for (int i = 0; i < pageCount; i++)
+            {
+                sourcePages.Add(i);
+                sizes.Add(DefaultPageSize);
+            }
+            CurLeftPage = 0;
+        }
+
+        /// <summary>
+        /// Inserts a blank page before <paramref name="index"/> (index == PageCount appends it).
+        /// </summary>
+        public bool InsertBlankPage(int index, float width, float height)
+        {
+            if (index < 0 || index > PageCount)
+            {
+                return false;
+            }
+            sourcePages.Insert(index, -1);
+            sizes.Insert(index, width > 0 && height > 0 ? new SizeF(width, height) : DefaultPageSize);
+            return true;
+        }
+
+        /// <summary>
+        /// The page's index in the opened document, -1 for an inserted blank page or an index out of range.
+        /// </summary>
+        public int SourcePage(int index) => index >= 0 && index < PageCount ? sourcePages[index] : -1;
+
+        public SizeF PageSize(int index) => index >= 0 && index < PageCount ? sizes[index] : DefaultPageSize;
+
+        public void SetDouble(bool isDouble)
+        {
+            IsDouble = isDouble;
+            GoTo(CurLeftPage);
+        }
+
+        public bool GoTo(int index)
+        {
+            if (index < 0 || index >= PageCount)
+            {
+                return false;
+            }
+            CurLeftPage = IsDouble ? index - index % 2 : index;
+            return true;
+        }
+
+        public bool Next() => GoTo(CurLeftPage + (IsDouble ? 2 : 1));
+
+        public bool Prev() => CurLeftPage > 0 && GoTo(CurLeftPage - (IsDouble ? 2 : 1));
+
+        public bool IsShown(int index) => index >= 0 && index < PageCount && (index == CurLeftPage || (IsDouble && index == CurLeftPage + 1));
+
+        /// <summary>
+        /// The zoom at which the current sheet (one or two pages) fits the view.
+        /// </summary>
+        public int FitZoom()
+        {
+            var size = PageSize(CurLeftPage);
+            float width = size.Width * (IsDouble ? 2 : 1);
+            if (ViewWidth <= 0 || ViewHeight <= 0)
+            {
+                return 100;
+            }
+            return Math.Max(1, (int)(Math.Min(ViewWidth / width, ViewHeight / size.Height) * 100));
+        }
+
+        /// <summary>
+        /// Client position of a page's top-left corner: the sheet is centred across the view and drawn from the top.
+        /// </summary>
+        public PointF PageOrigin(int index)
+        {
+            float leftWidth = PageSize(CurLeftPage).Width * Scale;
+            float sheetWidth = IsDouble ? leftWidth + PageSize(CurLeftPage + 1).Width * Scale : leftWidth;
+            float left = Math.Max(0, (ViewWidth - sheetWidth) / 2);
+            if (IsDouble && index == CurLeftPage + 1)
+            {
+                left += leftWidth;
+            }
+            return new PointF(left, 0);
+        }
+
+        public PointF PageToClient(int index, PointF page)
+        {
+            var origin = PageOrigin(index);
+            return new PointF(origin.X + page.X * Scale, origin.Y + (PageSize(index).Height - page.Y) * Scale);
+        }
+
+        public PointF ClientToPage(int index, PointF client)
+        {
+            var origin = PageOrigin(index);
+            return new PointF((client.X - origin.X) / Scale, PageSize(index).Height - (client.Y - origin.Y) / Scale);
+        }
+
+        /// <summary>
+        /// Finds the shown page under a client point and the point in its coordinates.
+        /// </summary>
+        public bool HitPage(PointF client, out int index, out PointF page)
+        {
+            for (index = CurLeftPage; index <= CurLeftPage + (IsDouble ? 1 : 0); index++)
+            {
+                if (!IsShown(index))
+                {
+                    continue;
+                }
+                page = ClientToPage(index, client);
+                var size = PageSize(index);
+                if (page.X >= 0 && page.X <= size.Width && page.Y >= 0 && page.Y <= size.Height)
+                {
+                    return true;
+                }
+            }
+            index = -1;
+            page = PointF.Empty;
+            return false;
+        }
+    }
+}
