@@ -7,7 +7,6 @@ using SELMELIO.Windows;
 using SELMELIO.WmTouchDevice;
 using nVLC.WpfControl;
 using lanvoto.reader.View.UserControls;
-using lanvoto.utility.Utils;
 using lanvoto.utility.View;
 using System;
 using System.Windows;

@@ -11,7 +11,6 @@ using SELMELIO.DataAnalytics.Bootstrap;
 using SELMELIO.Enums;
 using SELMELIO.Logs;
 using SELMELIO.Models;
-using SELMELIO.Player;
 using SELMELIO.Reader;
 using SELMELIO.Threading;
 using SELMELIO.Utilities;
@@ -26,11 +25,7 @@ using SELMELIO.SelvaRa.View;
 using SELMELIO.ZaldeNix;
 using lanvoto.utility;
 using lanvoto.reader.TextbookUtils;
-using lanvoto.reader.View.Textbook.Additional;
 using lanvoto.reader.ViewModel;
-using SELMELIO.SelvaRa.Model.Report;
-using SELMELIO.SelvaRa.Dtpt.Model;
-using SELMELIO.Windows.Extensions;
 
 namespace lanvoto.reader.View.Textbook
 {

@@ -2,25 +2,18 @@ using FoxitPDFSDKProLib;
 using SELMELIO.Controls;
 using SELMELIO.Controls.Enums;
 using SELMELIO.CaptureLib;
-using SELMELIO.Data.Book;
 using SELMELIO.DataAnalytics.Activity;
 using SELMELIO.DataAnalytics.Bootstrap;
 using SELMELIO.HttpProxy;
 using SELMELIO.LocalDB;
 using SELMELIO.Logs;
 using SELMELIO.Models;
-using SELMELIO.Models.Enums;
-using SELMELIO.Models.Transfers;
 using SELMELIO.SelvaRa;
 using SELMELIO.SelvaRa.Paramter;
 using SELMELIO.SelvaRa.PackPorts;
 using SELMELIO.SelvaRa.View;
-using SELMELIO.SelvaRa.ZipFileOper;
-using SELMELIO.SelvaRa.ContentOpers;
 using SELMELIO.ZaldeNix;
-using SELMELIO.Player.TextBook;
 using SELMELIO.Reader;
-using SELMELIO.Reader.Document.FDF;
 using SELMELIO.Threading;
 using SELMELIO.Enums;
 using SELMELIO.Utilities;
@@ -32,7 +25,6 @@ using SELMELIO.WmTouchDevice;
 using SELMELIO.WpfConverters;
 using nVLC.WpfControl;
 using lanvoto.reader.Common;
-using lanvoto.reader.Enums;
 using lanvoto.reader.TextbookUtils;
 using lanvoto.reader.ViewModel;
 using lanvoto.utility.Common;
@@ -49,7 +41,6 @@ using System.Windows.Media;
 using System.Windows.Controls.Primitives;
 using lanvoto.models;
 using lanvoto.utility;
-using lanvoto.utility.Event;
 using System.Runtime.CompilerServices;
 using PdfAnnot = FoxitPDFSDKProLib.PDFAnnot;
 using Application = System.Windows.Application;
@@ -481,64 +472,6 @@ namespace lanvoto.reader.View.Textbook
                     { }
                 }));
             });
-        }
-
-        /// <summary>
-        ///     初始化翻页控件
-        /// </summary>
-        private void ResetPageControl()
-        {
-            mTextbookOverlay.root.DataContext = mTextBookReaderVM;
-            var x = 0;
-            var y = 0;
-            ucReader.ConvertPageCoordToClientCoord(ucReader.CurLeftPage, new Point(0, ucReader.SinglePageHeight), ref x,
-                ref y);
-            var point2 = ucReader.PointToScreen(new Point(x, y));
-
-            x = 0;
-            y = 0;
-            ucReader.ConvertPageCoordToClientCoord(ucReader.CurLeftPage, new Point(0, 0), ref x, ref y);
-            var point1 = ucReader.PointToScreen(new Point(x, y));
-
-            var isDbSheet = ucReader.IsDoubleSheet();
-            mTextBookReaderVM.IsDoubleSheet = isDbSheet;
-            var leftPage = ucReader.CurLeftPage;
-            mTextBookReaderVM.LeftPageIndex = leftPage;
-            mTextBookReaderVM.TotalCount = mDicPageNumByIndex.Count;
-            Point rightPoint2;
-            Point rightPoint1;
-            if (isDbSheet)
-            {
-                mTextBookReaderVM.RightPageIndex = leftPage + 1;
-                x = 0;
-                y = 0;
-                ucReader.ConvertPageCoordToClientCoord(ucReader.CurLeftPage,
-                    new Point(ucReader.SinglePageWidth * 2, ucReader.SinglePageHeight), ref x, ref y);
-                rightPoint2 = ucReader.PointToScreen(new Point(x, y));
-                x = 0;
-                y = 0;
-                ucReader.ConvertPageCoordToClientCoord(ucReader.CurLeftPage, new Point(ucReader.SinglePageWidth * 2, 0),
-                    ref x, ref y);
-                rightPoint1 = ucReader.PointToScreen(new Point(x, y));
-            }
-            else
-            {
-                mTextBookReaderVM.RightPageIndex = 0;
-                x = 0;
-                y = 0;
-                ucReader.ConvertPageCoordToClientCoord(ucReader.CurLeftPage,
-                    new Point(ucReader.SinglePageWidth, ucReader.SinglePageHeight), ref x, ref y);
-                rightPoint2 = ucReader.PointToScreen(new Point(x, y));
-                x = 0;
-                y = 0;
-                ucReader.ConvertPageCoordToClientCoord(ucReader.CurLeftPage, new Point(ucReader.SinglePageWidth, 0), ref x,
-                    ref y);
-                rightPoint1 = ucReader.PointToScreen(new Point(x, y));
-            }
-
-            mTextbookOverlay.ResetPageControl(new System.Windows.Point(point2.X, point2.Y), new System.Windows.Point(point1.X, point1.Y),
-                new System.Windows.Point(rightPoint2.X, rightPoint2.Y), new System.Windows.Point(rightPoint1.X, rightPoint1.Y), currentSacle / defaultSacle,
-                isDbSheet);
         }
 
         /// <summary>

@@ -1,8 +1,8 @@
+using Newtonsoft.Json;
 using SELMELIO.DataAnalytics.Activity;
 using SELMELIO.DataAnalytics.Bootstrap;
 using SELMELIO.DataAnalytics.Tracker;
 using SELMELIO.Enums;
-using SELMELIO.LedDigital;
 using SELMELIO.Logs;
 using SELMELIO.Models;
 using SELMELIO.OsInfo;
@@ -32,9 +32,6 @@ using lanvoto.reader.Common;
 using System.Linq;
 using System.Windows.Automation;
 using SELMELIO.Threading;
-using lanvoto.reader.Interfaces;
-using Newtonsoft.Json;
-using SELMELIO.WpfControl;
 
 namespace lanvoto.reader.View.Textbook
 {

@@ -1,31 +1,19 @@
+using Newtonsoft.Json.Linq;
 using SELMELIO.DataAnalytics.Activity;
 using SELMELIO.DataAnalytics.Bootstrap;
 using SELMELIO.DataAnalytics.Tracker;
 using SELMELIO.Data;
 using SELMELIO.Enums;
 using SELMELIO.HttpProxy;
-using SELMELIO.HttpProxy.Parameter;
 using SELMELIO.Logs;
 using SELMELIO.Models;
-using SELMELIO.LantevanBaseLib.Constants;
 using SELMELIO.SelvaRa.Common;
 using SELMELIO.SelvaRa.Paramter;
 using SELMELIO.ZaldeNix;
-using SELMELIO.Player.AudioPlayer;
 using SELMELIO.Reader;
-using SELMELIO.Reader.Interface;
-using SELMELIO.Reader.PageEventArgs;
-using SELMELIO.Reader.ReaderCore;
-using SELMELIO.Reader.ReaderCore.Annotations;
-using SELMELIO.Reader.ReaderCore.Annotations.Concrete;
-using SELMELIO.Reader.ReaderCore.DrawEngine;
-using SELMELIO.Reader.ReaderCore.PlayerBox;
-using SELMELIO.Reader.ReaderCore.ReaderWindow;
 using SELMELIO.Threading;
 using SELMELIO.Utilities;
 using SELMELIO.Windows;
-using nVLC.Player;
-using lanvoto.reader.Base;
 using lanvoto.reader.TextbookUtils;
 using lanvoto.reader.View.UserControls;
 using lanvoto.reader.ViewModel;
@@ -39,14 +27,12 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using SELMELIO.Data.Model;
 using SELMELIO.WinAPI;
 using System.Drawing;
 using System.Windows.Media.Animation;
 using System.Windows.Forms;
 using Point = System.Windows.Point;
 using SELMELIO.WmTouchDevice;
-using Newtonsoft.Json.Linq;
 
 namespace lanvoto.reader.View.Textbook
 {

@@ -8,13 +8,10 @@ using SELMELIO.Models;
 using SELMELIO.OsInfo;
 using SELMELIO.CalveNix;
 using SELMELIO.SelvaRa;
-using SELMELIO.SelvaRa.BaseDef;
 using SELMELIO.SelvaRa.Common;
-using SELMELIO.SelvaRa.Interface;
 using SELMELIO.SelvaRa.Model;
 using SELMELIO.SelvaRa.PackPorts;
 using SELMELIO.ZaldeNix;
-using SELMELIO.Player;
 using SELMELIO.Reader;
 using SELMELIO.Reader.Wrapper;
 using SELMELIO.SpotLightLib.SpotLight.View;
@@ -47,31 +44,16 @@ using Point = System.Windows.Point;
 using Cursor = System.Windows.Input.Cursor;
 using TaskStatus = System.Threading.Tasks.TaskStatus;
 using Timer = System.Threading.Timer;
-using SELMELIO.LocalDB.Data;
-using SELMELIO.SelvaRa.ViewModels;
 using SELMELIO.WinAPI;
 using SELMELIO.HttpProxy;
 using SELMELIO.SelvaRa.View;
-using SELMELIO.ZaldeNix.Helpers;
 using SELMELIO.SelvaRa.Paramter;
-using SELMELIO.SelvaRa.ModifyMoudle;
-using SELMELIO.Logs.Data;
 using System.Windows.Threading;
-using lanvoto.reader.Utils;
-using lanvoto.reader.Interfaces;
-using SELMELIO.ZaldeNix.JsonObjects;
-using SELMELIO.Models.SecondPackage;
-using Xilium.CefGlue.Wpf;
 using Xilium.CefGlue;
-using SELMELIO.Enums.Global;
-using SELMELIO.OperInfoDependency.Objects;
 using System.Windows.Shapes;
-using SELMELIO.SelvaRa.Extensions;
 using lanvoto.utility;
-using Microsoft.Expression.Controls;
+using lanvoto.utility.Interfaces;
 using SELMELIO.WpfConverters;
-using SELMELIO.Controls.Behaviours;
-using lanvoto.reader.View.Statics;
 using System.Drawing.Imaging;
 
 namespace lanvoto.reader.View.Textbook
@@ -109,22 +91,6 @@ namespace lanvoto.reader.View.Textbook
         private double auditTop = 0;
         Tuple<int, int, PDFAnnot> auditTempAnnotInfo;
         private Dictionary<int, string> PageImageDic = new Dictionary<int, string>();
-
-        /// <summary>
-        /// Book存储pageNum跟index
-        /// </summary>
-        public Dictionary<int, int> DicIndexByPageNum
-        {
-            get;
-        }
-
-        /// <summary>
-        /// Book存储file数据
-        /// </summary>
-        public Dictionary<int, int> DicPageNumByIndex
-        {
-            get;
-        }
 
         protected JsonHelper mJsHelper = new JsonHelper();
         protected SELMELIO.Data.UserResourceDataAccess mUserResourceDA;
@@ -213,7 +179,8 @@ namespace lanvoto.reader.View.Textbook
         private bool mShowErrInfo = false;
         private Dictionary<int, int> mDicIndexByPageNnum; //Book存储pageNnum跟index
         private Dictionary<int, int> mDicPageNumByIndex; //Book存储file数据
-        private readonly List<int> mlstPageNum = new List<int>();
+        protected SELMELIO.Reader.View.UserControls.Reader ucReader;
+        private List<int> mlstPageNum = new List<int>();
 
         private BackgroundWorker mOpenTextBook;
         private OperateRecordHelper mRecordOper;
@@ -626,13 +593,14 @@ namespace lanvoto.reader.View.Textbook
             AuditModel am = new AuditModel() { State = isPass == 2 ? 2 : (isPass == 1 ? 1 : 0), TbId = TextbookID, ObjectId = TextbookID, ObjectType = 1, Title = TextbookName };
             if (isLeftPage)
             {
-                if (pageNum == 0) return;
+                if (pageNum == 0 || !DicIndexByPageNum.ContainsKey(pageNum)) return;
                 int index = DicIndexByPageNum[pageNum];
                 am.PageNum = index;
             }
             else
             {
                 pageNum++;
+                if (!DicIndexByPageNum.ContainsKey(pageNum)) return;
                 int index = DicIndexByPageNum[pageNum];
                 am.PageNum = index;
             }

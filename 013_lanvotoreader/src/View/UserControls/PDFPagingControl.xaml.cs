@@ -1,6 +1,5 @@
 using SELMELIO.ZaldeNix;
 using SELMELIO.Reader.View.UserControls;
-using PictureRender;
 using System;
 using System.IO;
 using System.Threading.Tasks;
@@ -29,6 +28,15 @@ namespace lanvoto.reader.View.UserControls
         #endregion
 
         #region Property
+        /// <summary>
+        /// 导出翻页图片的阅读器
+        /// </summary>
+        public Reader PageReader
+        {
+            get;
+            set;
+        }
+
         /// <summary>
         /// 当前内容显示页索引
         /// </summary>

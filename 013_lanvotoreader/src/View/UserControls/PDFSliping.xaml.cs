@@ -6,7 +6,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.Animation;
 using System.Windows.Controls;
-using PictureRender;
 
 namespace lanvoto.reader.View.UserControls
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
-using SELMELIO.SelvaRa.Controls;
 
 namespace lanvoto.reader.View.UserControls
 {

@@ -11,4 +11,6 @@ namespace lanvoto.reader.View.UserControls
     public delegate void NavigateEventHandler(PDFTextSearchResult vm);
 
     public delegate void TextSearchClickEventHandler(SearchTextControl control);
+
+    public delegate void ExecuteSearchEventHandler(TextSearchViewModel vm);
 }

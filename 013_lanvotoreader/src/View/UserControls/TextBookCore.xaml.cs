@@ -1,7 +1,6 @@
 using SELMELIO.Controls;
 using SELMELIO.Data;
 using SELMELIO.Enums;
-using SELMELIO.Events;
 using SELMELIO.ZaldeNix;
 using SELMELIO.Reader.View.UserControls;
 using System.Windows;

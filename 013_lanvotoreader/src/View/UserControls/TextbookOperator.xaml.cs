@@ -1,8 +1,5 @@
 using SELMELIO.Controls;
-using SELMELIO.Reader.XmlSpeaker;
-using Microsoft.Expression.Drawing.Core;
 using Microsoft.Expression.Shapes;
-using lanvoto.reader.View.Controls;
 using System;
 using System.Threading;
 using System.Windows;
@@ -12,7 +9,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
-using SELMELIO.Models.Data;
 
 namespace lanvoto.reader.View.UserControls
 {

@@ -1,4 +1,3 @@
-using SELMELIO.Events;
 using SELMELIO.Logs;
 using SELMELIO.ZaldeNix;
 using System;

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using SELMELIO.SelvaRa.Data;
 using SELMELIO.SelvaRa.Paramter;
 
 namespace lanvoto.reader.View.UserControls

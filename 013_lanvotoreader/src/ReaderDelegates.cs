@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows;
+using SELMELIO.Models;
+
+namespace lanvoto.reader
+{
+    // Callbacks and events of the reader window (BaseBookReader and its tool windows).
+    public delegate void SortMyTextBook();
+
+    public delegate void UpdateMyTextBookOpenTime(string bookId, string openTime);
+
+    public delegate void SetOwnerVisibility(Visibility visibility);
+
+    public delegate void NotifyOpenBookReuslt(bool isSuccess, string bookId, string message);
+
+    public delegate void CreateGroupData(Window owner);
+
+    public delegate void GotoPage(int pageNum);
+
+    public delegate void TurnPage(int pageIndex);
+
+    public delegate void ChapterSelectedHandle(string bookId, List<string> chapterIds);
+
+    public delegate void SetBookChapterInfo(Tuple<string, string, string, string, string> bookChapterInfo);
+
+    public delegate void DelNote(int pageNum, string noteId);
+
+    public delegate void OpenNote(string noteId, int pageNum, float x, float y);
+
+    public delegate void GetThumbRect(Rectangle thumbRect, Rectangle selectionRect);
+
+    public delegate bool ExportFDFByIndex(int pageIndex, string fdfFile);
+
+    public delegate void DownnloadUserRes(UserResourceModel userResource);
+
+    public delegate void OpenPyUserRes(UserResourceModel userResource);
+
+    public enum TextbookPageLayout
+    {
+        Single,
+        Double
+    }
+}
