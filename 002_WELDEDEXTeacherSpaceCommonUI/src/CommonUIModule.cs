@@ -18,7 +18,6 @@ namespace WELDEDEX.TeacherSpace.CommonUI
         {
             // pptView -----
             containerRegistry.RegisterForNavigation<PPTView, PPTViewModel>();
-            containerRegistry.RegisterForNavigation<ProgressWindow>();
             containerRegistry.RegisterForNavigation<ExcelView, ExcelViewModel>();
             containerRegistry.RegisterDialogWindow<Views.LayoutWindow>();
             // 注册视图和ViewModel通知

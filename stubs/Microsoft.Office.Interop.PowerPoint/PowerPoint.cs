@@ -14,6 +14,10 @@ namespace Microsoft.Office.Interop.PowerPoint
 
         public Presentations Presentations { get; }
 
+        public COMAddIns COMAddIns { get; }
+
+        public event EApplication_SlideShowNextSlideEventHandler SlideShowNextSlide;
+
         public void Quit()
         {
         }
@@ -27,8 +31,16 @@ namespace Microsoft.Office.Interop.PowerPoint
         }
     }
 
+    public delegate void EApplication_SlideShowNextSlideEventHandler(SlideShowWindow Wn);
+
     public class Presentation
     {
+        public PageSetup PageSetup { get; }
+
+        public Slides Slides { get; }
+
+        public SlideShowSettings SlideShowSettings { get; }
+
         public void SaveAs(string FileName, PpSaveAsFileType FileFormat, MsoTriState EmbedTrueTypeFonts)
         {
             throw new COMException("Office is not installed");
@@ -37,6 +49,65 @@ namespace Microsoft.Office.Interop.PowerPoint
         public void Close()
         {
         }
+    }
+
+    public class PageSetup
+    {
+        public float SlideWidth { get; set; }
+        public float SlideHeight { get; set; }
+    }
+
+    public class Slides
+    {
+        public int Count { get; }
+    }
+
+    public class SlideShowSettings
+    {
+        public PpSlideShowType ShowType { get; set; }
+
+        public SlideShowWindow Run()
+        {
+            throw new COMException("Office is not installed");
+        }
+    }
+
+    public class SlideShowWindow
+    {
+        public int HWND { get; }
+        public SlideShowView View { get; }
+
+        public void Activate()
+        {
+        }
+    }
+
+    public class SlideShowView
+    {
+        public int CurrentShowPosition { get; }
+
+        public void Next()
+        {
+        }
+
+        public void Previous()
+        {
+        }
+
+        public void GotoSlide(int Index, MsoTriState ResetSlide = MsoTriState.msoTrue)
+        {
+        }
+
+        public void Exit()
+        {
+        }
+    }
+
+    public enum PpSlideShowType
+    {
+        ppShowTypeSpeaker = 1,
+        ppShowTypeWindow = 2,
+        ppShowTypeKiosk = 3
     }
 
     public enum PpSaveAsFileType

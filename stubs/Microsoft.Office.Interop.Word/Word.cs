@@ -18,6 +18,8 @@ namespace Microsoft.Office.Interop.Word
 
         public Documents Documents { get; }
 
+        public bool Visible { get; set; }
+
         public void Quit(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument)
         {
         }
@@ -37,6 +39,8 @@ namespace Microsoft.Office.Interop.Word
 
     public class Document
     {
+        public Window ActiveWindow { get; }
+
         public void ExportAsFixedFormat(string OutputFileName, WdExportFormat ExportFormat, bool OpenAfterExport,
             WdExportOptimizeFor OptimizeFor, WdExportRange Range, int From, int To, WdExportItem Item,
             bool IncludeDocProps, bool KeepIRM, WdExportCreateBookmarks CreateBookmarks, bool DocStructureTags,
@@ -48,6 +52,11 @@ namespace Microsoft.Office.Interop.Word
         public void Close(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument)
         {
         }
+    }
+
+    public class Window
+    {
+        public int Hwnd { get; }
     }
 
     public enum WdExportFormat

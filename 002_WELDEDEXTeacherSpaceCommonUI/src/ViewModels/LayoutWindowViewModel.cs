@@ -224,8 +224,13 @@ namespace WELDEDEX.TeacherSpace.CommonUI.ViewModels
 
         public virtual void ExecuteYesCommand()
         {
-            Result = ButtonResult.OK;
-            RequestClose?.Invoke(new DialogResult(ButtonResult.OK, GetDialogParam()));
+            // The caller may refuse to close, e.g. when a name is taken (it then sets Status).
+            if (CanCloseCallBack != null && !CanCloseCallBack(this))
+            {
+                return;
+            }
+            Result = ButtonResult.Yes;
+            RequestClose?.Invoke(new DialogResult(ButtonResult.Yes, GetDialogParam()));
         }
         #endregion
 

@@ -49,9 +49,9 @@ namespace WELDEDEX.TeacherSpace.CommonUI.Views
             var title = "退出提示";
             var message = "退出将会导致安装停止，是否退出？";
             var dialogType = EDialogType.Warning;
-            IsCanceled = true;
             if (TipsView.SShowMessage(title, message, dialogType, option => { }))
             {
+                IsCanceled = true;
                 this.Close();
             }
         }

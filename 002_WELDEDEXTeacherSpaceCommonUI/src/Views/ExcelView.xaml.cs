@@ -7,7 +7,6 @@ using WELDEDEX.TeacherSpace.CommonUI.Common;
 using Win32;
 using System.Drawing;
 using System.IO;
-using WELDEDEX.TeacherSpace.Interface;
 
 namespace WELDEDEX.TeacherSpace.CommonUI.Views
 {

@@ -94,7 +94,7 @@ namespace WELDEDEX.TeacherSpace.CommonUI.Views
 
         private void UpdateView()
         {
-            if (this.docHwnd != 0 && this.pptHost.Handle != 0)
+            if (this.docHwnd != 0 && this.pptHost.Handle != IntPtr.Zero)
             {
                 var containerWidth = pptHost.ActualWidth;
                 var containerHeight = pptHost.ActualHeight;

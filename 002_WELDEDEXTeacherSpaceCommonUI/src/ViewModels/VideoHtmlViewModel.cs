@@ -1,0 +1,10 @@
+using Prism.Mvvm;
+
+namespace WELDEDEX.TeacherSpace.CommonUI.ViewModels
+{
+    public class VideoHtmlViewModel : BindableBase
+    {
+        private string fileName;
+        public string FileName { get => fileName; set => SetProperty(ref fileName, value); }
+    }
+}

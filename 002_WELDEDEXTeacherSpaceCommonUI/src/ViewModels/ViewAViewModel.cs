@@ -1,0 +1,8 @@
+using Prism.Mvvm;
+
+namespace WELDEDEX.TeacherSpace.CommonUI.ViewModels
+{
+    public class ViewAViewModel : BindableBase
+    {
+    }
+}
