@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Office.Core;
+using Prism.Commands;
 using Prism.Mvvm;
 using WELDEDEX.TeacherSpace.CommonUI.Event;
 using Win32;
@@ -120,6 +121,14 @@ namespace WELDEDEX.TeacherSpace.CommonUI.ViewModels
                 // the show was ended in PowerPoint
             }
         }
+
+        public DelegateCommand UpCommand => new DelegateCommand(() => GotoPage(SelIndex - 1));
+
+        public DelegateCommand DownCommand => new DelegateCommand(() => GotoPage(SelIndex + 1));
+
+        public DelegateCommand AnimateUpCommand => new DelegateCommand(ExecuteAnimateUpCommand);
+
+        public DelegateCommand AnimateDownCommand => new DelegateCommand(ExecuteAnimateDownCommand);
 
         public void GotoPage(int page)
         {
