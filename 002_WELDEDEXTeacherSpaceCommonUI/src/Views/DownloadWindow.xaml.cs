@@ -2,6 +2,7 @@ using Prism.Ioc;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using WELDEDEX.TeacherSpace.Common;
 using WELDEDEX.TeacherSpace.CommonUI.ViewModels;
 
 namespace WELDEDEX.TeacherSpace.CommonUI.Views

@@ -1,4 +1,5 @@
 using WELDEDEX.TeacherSpace.CommonUI.ViewModels;
+using WELDEDEX.TeacherSpace.Common;
 using WELDEDEX.TeacherSpace.Common.HelperCommon;
 using System;
 using System.Collections.Generic;
