@@ -9,9 +9,10 @@ namespace WELDEDEX.TeacherSpace.CommonUI
             Loading,
             EventMsg,
             Error,
-            // names used by the shell for the same icons
+            // names used by the shell and the course part for the same icons
             正确 = Success,
             错误 = Error,
+            Fail = Error,
             XWW = Warning,
         }
     }
