@@ -163,7 +163,7 @@ namespace WELDEDEX.TeacherSpace.Login.ViewModels
             info.password = MD5Helper.GetMD5(pwd);
             info.repeatPassword = MD5Helper.GetMD5(confPwd);
             string errorMessage = "";
-            _loginService.UpdatePassword(info, out errorMessage);
+            _loginService.UpdatePassword(info, ref errorMessage);
             //判断请求是否成功
             if (string.IsNullOrWhiteSpace(errorMessage))
             {

@@ -3,8 +3,6 @@ using Prism.Mvvm;
 using Prism.Regions;
 using Prism.Services.Dialogs;
 using WELDEDEX.TeacherSpace.Application;
-using WELDEDEX.TeacherSpace.Application.Log;
-using WELDEDEX.TeacherSpace.Application.SystemServices;
 using WELDEDEX.TeacherSpace.Core;
 using WELDEDEX.TeacherSpace.Core.Model;
 using WELDEDEX.TeacherSpace.Login.HelperCommon;

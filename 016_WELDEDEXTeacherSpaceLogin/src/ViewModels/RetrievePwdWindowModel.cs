@@ -11,11 +11,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using WELDEDEX.TeacherSpace.Application;
-using WELDEDEX.TeacherSpace.Application.Log;
 using WELDEDEX.TeacherSpace.Core;
 using WELDEDEX.TeacherSpace.Core.Model;
 using WELDEDEX.TeacherSpace.CommonUI.Views;
-using WELDEDEX.TeacherSpace.Application.SystemServices;
 using WELDEDEX.TeacherSpace.Login.Views;
 
 namespace WELDEDEX.TeacherSpace.Login.ViewModels
@@ -187,6 +185,7 @@ namespace WELDEDEX.TeacherSpace.Login.ViewModels
             IRegionManager regionManager = _containerProvider.Resolve<IRegionManager>();
             Dictionary<string, System.Windows.Controls.TextBox> aa = obj as Dictionary<string, System.Windows.Controls.TextBox>;
             string curTemp = "";
+            DataManager.Instance.TypeAccount = "email";
             foreach (var item in aa)
             {
                 if (item.Key.Contains("telNumType"))
@@ -210,7 +209,7 @@ namespace WELDEDEX.TeacherSpace.Login.ViewModels
                     TelHintContent = "电话号码不能为空，请您输入电话号码";
                     return;
                 }
-                else if (LoginTelNum.Trim().Length != 11 && !System.Text.RegularExpressions.Regex.IsMatch(LoginTelNum, @"^0?(13[0-9]|14[5-9]|15[012356789]|166|17[0-8]|18[0-9]|19[89])[0-9]{8}$"))
+                else if (telNumber.Trim().Length != 11 || !System.Text.RegularExpressions.Regex.IsMatch(telNumber.Trim(), @"^0?(13[0-9]|14[5-9]|15[012356789]|166|17[0-8]|18[0-9]|19[89])[0-9]{8}$"))
                 {
                     TelHintVisibility = Visibility.Visible;
                     TelHintContent = "请输入正确的手机号";
@@ -275,7 +274,7 @@ namespace WELDEDEX.TeacherSpace.Login.ViewModels
             }
 
             string errmessage = "";
-            _loginService.VerifyUserInfo(verifyUserInfo, out errmessage);
+            _loginService.VerifyUserInfo(verifyUserInfo, ref errmessage);
             if (!string.IsNullOrWhiteSpace(errmessage))
             {
                 TipsView tipsView = new TipsView();

@@ -46,7 +46,7 @@ namespace WELDEDEX.TeacherSpace.Login.Views
             SelectSchoolTipText.Visibility = Visibility.Hidden;
             InputNumText.Visibility = Visibility.Collapsed;
             LoginService = new LoginService(log);
-            SchoolInfos = new ObservableCollection<SchoolInfo>(LoginService.GetSchoolList("", out msg));
+            SchoolInfos = new ObservableCollection<SchoolInfo>(LoginService.GetSchoolList("", ref msg));
             
             searchThreshold = 0;//搜索词长度阀值
             delayTime = 100;//延迟时间;
@@ -75,7 +75,7 @@ namespace WELDEDEX.TeacherSpace.Login.Views
                 comboBox.Items.Clear();
                 if (textBox.Text.Length >= searchThreshold)
                 {
-                    SchoolInfos= new System.Collections.ObjectModel.ObservableCollection<SchoolInfo>(LoginService.GetSchoolList(textBox.Text.ToString(), out msg));
+                    SchoolInfos= new System.Collections.ObjectModel.ObservableCollection<SchoolInfo>(LoginService.GetSchoolList(textBox.Text.ToString(), ref msg));
                     if (SchoolInfos.Count != 0)
                     {
                         foreach (var item in SchoolInfos)
@@ -196,7 +196,7 @@ namespace WELDEDEX.TeacherSpace.Login.Views
                 return;
             }
             string msg = "";
-            LoginService.RegistrationCodeCheck(schoolInfo.id, this.RegisterCodeNum.Text.ToString(), out msg);
+            LoginService.RegistrationCodeCheck(schoolInfo.id, this.RegisterCodeNum.Text.ToString(), ref msg);
             if (msg != "")
             {
                 new TipsView() { ViewModel = { Info = msg.ToString() } }.ShowDialog();
