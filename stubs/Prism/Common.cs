@@ -17,6 +17,15 @@ namespace Prism.Common
             return false;
         }
     }
+
+    public static class MvvmHelpers
+    {
+        /// <summary>The object itself when it is a T, otherwise the DataContext of the view when that is a T.</summary>
+        public static T GetImplementerFromViewOrViewModel<T>(object view) where T : class
+        {
+            return view as T ?? (view as System.Windows.FrameworkElement)?.DataContext as T;
+        }
+    }
 }
 
 namespace System.Collections.ObjectModel

@@ -87,7 +87,7 @@ namespace System.Windows.Interactivity
         }
     }
 
-    public static class Interaction
+    public static partial class Interaction
     {
         private static readonly DependencyProperty BehaviorsProperty =
             DependencyProperty.RegisterAttached("Behaviors", typeof(BehaviorCollection), typeof(Interaction));

@@ -385,7 +385,7 @@ namespace WELDEDEX.TeacherSpace.Course.Domain
                 }
                 if (control == null)
                 {
-                    var data = new WebPageBoundObject(HelperCommon.AppVersion.BaseAddress, DataManager.Instance.LoginUser?.Token, _event);
+                    var data = new WebPageBoundObject(Common.HelperCommon.AppVersion.BaseAddress, DataManager.Instance.LoginUser?.Token, _event);
                     data.ExamData = clip.ToJson();
                     var view = container.Resolve<CefSharpView>();
                     view.StopCheck = false;
@@ -427,7 +427,7 @@ namespace WELDEDEX.TeacherSpace.Course.Domain
                             if (fileExist)
                             {
                                 var data = new WebPageBoundObject(
-                                HelperCommon.AppVersion.BaseAddress,
+                                Common.HelperCommon.AppVersion.BaseAddress,
                                     DataManager.Instance.LoginUser?.Token,
                                     _event);
                                 if (clip.fileInfo == null)
@@ -459,7 +459,7 @@ namespace WELDEDEX.TeacherSpace.Course.Domain
                             var cview = container.Resolve<CefSharpView>();
                             var cvm = cview.DataContext as CefSharpViewModel;
                             var data = new WebPageBoundObject(
-                                HelperCommon.AppVersion.BaseAddress,
+                                Common.HelperCommon.AppVersion.BaseAddress,
                                 DataManager.Instance.LoginUser?.Token, _event);
                             if (fileExist)
                             {

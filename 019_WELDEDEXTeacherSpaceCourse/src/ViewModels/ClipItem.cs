@@ -111,7 +111,7 @@ namespace WELDEDEX.TeacherSpace.Course.ViewModels
                         return;
                     });
                 }
-                return playCommand;
+                return openTeachingMaterial;
             }
         }
 

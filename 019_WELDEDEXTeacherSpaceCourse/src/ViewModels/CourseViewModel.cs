@@ -2,8 +2,6 @@ using Prism.Commands;
 using Prism.Mvvm;
 using System.Windows;
 using System.Windows.Controls;
-using WELDEDEX.TeacherSpace.Course.Controllers;
-using WELDEDEX.TeacherSpace.Common.Const;
 using WELDEDEX.TeacherSpace.Common.Extentions;
 using System.Collections.ObjectModel;
 using Prism.Events;
@@ -11,13 +9,9 @@ using Prism.Regions;
 
 using System.Windows.Threading;
 using WELDEDEX.TeacherSpace.Course.Views;
-using WELDEDEX.TeacherSpace.Core.Services;
 using WELDEDEX.TeacherSpace.Core.Model;
-using WELDEDEX.TeacherSpace.Core.Event;
-using WELDEDEX.TeacherSpace.Core.EventAggregatorCommon;
 using WELDEDEX.TeacherSpace.CommonUI;
-using WELDEDEX.TeacherSpace.Interface.Course;
-using WELDEDEX.TeacherSpace.CommonUI.Tools;
+using WELDEDEX.TeacherSpace.CommonUI.Views;
 
 
 namespace WELDEDEX.TeacherSpace.Course.ViewModels

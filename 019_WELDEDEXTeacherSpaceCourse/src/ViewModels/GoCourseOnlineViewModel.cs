@@ -35,7 +35,7 @@ using WELDEDEX.TeacherSpace.Course.Domain;
 using WELDEDEX.TeacherSpace.CommonUI;
 using WELDEDEX.TeacherSpace.CommonUI.Common;
 using WELDEDEX.TeacherSpace.CommonUI.Event;
-using WELDEDEX.TeacherSpace.CommonUI.ToastEnum;
+using static WELDEDEX.TeacherSpace.CommonUI.ToastEnum;
 using WELDEDEX.TeacherSpace.CommonUI.ViewModels;
 using WELDEDEX.TeacherSpace.CommonUI.Views;
 using WELDEDEX.TeacherSpace.Interface;
@@ -1852,7 +1852,7 @@ namespace WELDEDEX.TeacherSpace.Course.ViewModels
 
             DataManager.Instance.WatcheredDownloadResource.TryRemove(item.resourceId, out object value);
 
-            if (RefreshType == ERefreshResource.SyncResource)
+            if (RefreshType == ERefreshResource.Sync)
             {
                 System.Windows.Application.Current.Dispatcher.InvokeAsync(() =>
                 {
@@ -1861,7 +1861,7 @@ namespace WELDEDEX.TeacherSpace.Course.ViewModels
                     if (localRecord.State == EFileState.fail_download)
                     {
                         tip = "同步失败，请稍后重试";
-                        imgEnum = ImageEnum.Fail;
+                        imgEnum = ImageEnum.Error;
                         this._remoteLogService.SaveErrorAsync(new Exception("下载课件失败"), "下载课件失败", item?.ToJson() ?? "");
                     }
                     var tw = new ToastWindow(tip, imgEnum);
@@ -1869,7 +1869,7 @@ namespace WELDEDEX.TeacherSpace.Course.ViewModels
                 });
 
             }
-            else if (RefreshType == ERefreshResource.ResourceBuilder && !this.SyncResourceId.IsNullOrEmpty())
+            else if (RefreshType == ERefreshResource.Edit && !this.SyncResourceId.IsNullOrEmpty())
             {
 
                 if (localRecord.State == EFileState.fail_download)

@@ -6,8 +6,6 @@ using WELDEDEX.TeacherSpace.Application;
 using WELDEDEX.TeacherSpace.Common;
 using WELDEDEX.TeacherSpace.CommonUI;
 using WELDEDEX.TeacherSpace.Core.Model;
-using WELDEDEX.TeacherSpace.Core.Services;
-using WELDEDEX.TeacherSpace.Interface.Course;
 
 namespace WELDEDEX.TeacherSpace.Course.Views
 {

@@ -7,14 +7,9 @@ using System.Windows.Input;
 using WELDEDEX.TeacherSpace.CefSharp;
 using WELDEDEX.TeacherSpace.CefSharp.RequestHandler;
 using WELDEDEX.TeacherSpace.Common;
-using WELDEDEX.TeacherSpace.Common.Factory;
-using WELDEDEX.TeacherSpace.Common.Log;
 using WELDEDEX.TeacherSpace.Core.Model;
-using WELDEDEX.TeacherSpace.Core.Services;
 using WELDEDEX.TeacherSpace.Course.ViewModels;
 using WELDEDEX.TeacherSpace.CommonUI;
-using WELDEDEX.TeacherSpace.Course.Controllers;
-using WELDEDEX.TeacherSpace.Common.Const;
 using WELDEDEX.TeacherSpace.Common.Extentions;
 using System.Windows.Controls.Primitives;
 
