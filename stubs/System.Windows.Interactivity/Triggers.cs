@@ -3,6 +3,7 @@
 // <i:Interaction.Triggers><i:EventTrigger EventName="Loaded"><i:InvokeCommandAction Command="{Binding X}"/>…
 // Triggers and actions are Freezables held as property values, so their bindings see the element's DataContext.
 using System.Collections.Specialized;
+using System.Reflection;
 using System.Windows.Input;
 using System.Windows.Markup;
 
@@ -44,7 +45,8 @@ namespace System.Windows.Interactivity
             {
                 throw new ArgumentException($"{obj.GetType().Name} has no event {EventName}.");
             }
-            info.AddEventHandler(obj, Delegate.CreateDelegate(info.EventHandlerType, this, nameof(OnEvent)));
+            var onEvent = typeof(EventTrigger).GetMethod(nameof(OnEvent), BindingFlags.NonPublic | BindingFlags.Instance);
+            info.AddEventHandler(obj, Delegate.CreateDelegate(info.EventHandlerType, this, onEvent));
         }
 
         private void OnEvent(object sender, EventArgs e)
