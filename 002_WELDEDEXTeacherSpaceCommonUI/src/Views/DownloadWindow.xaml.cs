@@ -2,6 +2,7 @@ using Prism.Ioc;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using WELDEDEX.TeacherSpace.Common;
 using WELDEDEX.TeacherSpace.CommonUI.ViewModels;
 
 namespace WELDEDEX.TeacherSpace.CommonUI.Views
@@ -49,9 +50,9 @@ namespace WELDEDEX.TeacherSpace.CommonUI.Views
             var title = "退出提示";
             var message = "退出将会导致安装停止，是否退出？";
             var dialogType = EDialogType.Warning;
-            IsCanceled = true;
             if (TipsView.SShowMessage(title, message, dialogType, option => { }))
             {
+                IsCanceled = true;
                 this.Close();
             }
         }
