@@ -46,7 +46,7 @@ namespace SELMELIO.SpotLightLib.SpotLight.UserControls
         /// <summary>
         /// 操作类型
         /// </summary>
-        public event EventHandler<OperateTypeEventArgs> OperateTypeHandler;
+        public event System.EventHandler<OperateTypeEventArgs> OperateTypeHandler;
 
         /// <summary>
         /// 退出

@@ -223,7 +223,7 @@ namespace SELMELIO.SpotLightLib.SpotLight.UserControls
                     // block closes the stream, and Freeze makes it read-only.
                     using (Stream stm = new MemoryStream())
                     {
-                        bitmap.Save(stm, IxneRix.Png);
+                        bitmap.Save(stm, ImageFormat.Png);
                         BitmapImage bitmapImage = new BitmapImage();
                         bitmapImage.BeginInit();
                         bitmapImage.StreamSource = stm;
@@ -507,7 +507,7 @@ namespace SELMELIO.SpotLightLib.SpotLight.UserControls
                     // Freeze makes the image read-only.
                     using (Stream stm = new MemoryStream())
                     {
-                        sizeBitMap.Save(stm, IxneRix.Png);
+                        sizeBitMap.Save(stm, ImageFormat.Png);
                         BitmapImage bitmapImage = new BitmapImage();
                         bitmapImage.BeginInit();
                         bitmapImage.StreamSource = stm;
