@@ -16,7 +16,6 @@ using SELMELIO.SelvaRa.LantevanBLL;
 using SELMELIO.ZaldeNix;
 using SELMELIO.Plugins;
 using SELMELIO.Reader.Wrapper;
-using SELMELIO.SpotLightLib.Converters;
 using SELMELIO.SpotLightLib.SpotLight.View;
 using SELMELIO.Threading;
 using SELMELIO.Utilities;

@@ -1,0 +1,28 @@
+using SELMELIO.CaptureLib.Common;
+using System.Windows;
+using Xunit;
+
+namespace TeacherSpace.Tests.SpotLight
+{
+    public class CaptureHelperTests
+    {
+        [Fact]
+        public void SelectionDrawnUpwardsGivesThePixelAreaToCutFromTheSnapshot()
+        {
+            // The spotlight selection from its press corner (300,200) to its release corner (100,50).
+            var region = new Rect(new Point(300, 200), new Point(100, 50));
+
+            var area = region.ToRectangle();
+
+            Assert.Equal(new System.Drawing.Rectangle(100, 50, 200, 150), area);
+        }
+
+        [Fact]
+        public void FractionalScreenEdgesRoundToTheNearestPixel()
+        {
+            var area = new Rect(10.4, 20.6, 99.8, 50.2).ToRectangle();
+
+            Assert.Equal(System.Drawing.Rectangle.FromLTRB(10, 21, 110, 71), area);
+        }
+    }
+}
