@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Microsoft.Practices.Prism.Commands;
 using SELMELIO.Models;
 
 namespace lanvoto.models

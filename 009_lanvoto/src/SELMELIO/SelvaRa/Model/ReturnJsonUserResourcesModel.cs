@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using SELMELIO.Utilities.Tools;
 
 namespace SELMELIO.SelvaRa.Model
 {

@@ -40,6 +40,7 @@ namespace lanvoto.models.LessonData
 	public enum PreviewResource : uint
 	{
 		None = 0u,
+		Image = 1u,
 		StaticClip = 16u,
 		DynamicClip = 32u,
 		Card = 64u,

@@ -1,0 +1,9 @@
+namespace lanvoto.models.LessonData.Card.Animations
+{
+    /// <summary>
+    /// 元素的动画设置
+    /// </summary>
+    public class AnimationSettings
+    {
+    }
+}
