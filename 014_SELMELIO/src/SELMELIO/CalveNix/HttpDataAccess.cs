@@ -9,11 +9,9 @@
  */
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SQLite;
 using System.Linq;
 
 using SELMELIO.LocalDB;
-using SELMELIO.CalveNix.Model;
 
 namespace SELMELIO.CalveNix
 {

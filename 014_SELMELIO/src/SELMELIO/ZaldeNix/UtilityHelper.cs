@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO.Compression;
 using System.Runtime.InteropServices;
 using System.Windows.Controls;
-using SELMELIO.Cef.Model;
 using SELMELIO.Logs;
 using SELMELIO.Models;
 using SELMELIO.OsInfo;

@@ -15,5 +15,13 @@ public enum SdkCommand
 	DownLoadJournal,
 	DownLoadJournalFinish,
 	TokenInvalid,
-	AuditBookDetailResult
+	AuditBookDetailResult,
+	SetAuditBookState,
+	DataWillBeChange,
+	FinalReviewData,
+	ACC_LOGIN,
+	ACC_LOGOUT,
+	SDK_LOGIN,
+	SDK_LOGOFF,
+	DATA_ADD
 }

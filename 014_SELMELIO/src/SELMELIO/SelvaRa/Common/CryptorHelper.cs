@@ -5,8 +5,6 @@ using SELMELIO.Models;
 using SELMELIO.Configuration;
 using SELMELIO.Data;
 using SELMELIO.Logs;
-using SELMELIO.Models.RunStates;
-using SELMELIO.WmTouchDevice.Configuration;
 using SELMELIO.Enums;
 using SELMELIO.Utilities;
 

@@ -8,8 +8,6 @@ using SELMELIO.Logs.LogTools;
 using SELMELIO.Models;
 using SELMELIO.Utilities;
 
-using SELMELIO.SelvaRa.Models;
-using SELMELIO.WmTouchDevice.Models;
 namespace SELMELIO.SelvaRa.Common
 {
     /// <summary>

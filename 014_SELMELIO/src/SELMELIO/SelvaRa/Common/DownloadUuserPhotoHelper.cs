@@ -2,8 +2,6 @@ using System;
 using System.ComponentModel;
 using SELMELIO.Models;
 using SELMELIO.Logs.LogTools;
-using SELMELIO.SelvaRa.Common.BaseDataOperate;
-using SELMELIO.SelvaRa.Models;
 using SELMELIO.Utilities;
 using SELMELIO.Enums;
 

@@ -14,7 +14,6 @@ using SELMELIO.SelvaRa.Model;
 using System.Net;
 using Newtonsoft.Json;
 using SELMELIO.Utilities;
-using lanvoto.models.Client;
 
 namespace SELMELIO.SelvaRa.Common
 {

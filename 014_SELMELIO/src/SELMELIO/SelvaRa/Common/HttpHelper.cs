@@ -9,6 +9,7 @@ using System.Web.Security;
 using System.Data;
 using System.Diagnostics;
 using System.IO;
+using SELMELIO.Models;
 
 namespace SELMELIO.SelvaRa.Common 
 {

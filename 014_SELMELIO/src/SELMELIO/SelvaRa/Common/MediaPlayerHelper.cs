@@ -1,8 +1,5 @@
 using System;
 
-using SELMELIO.Configuration.Helpers;
-using SELMELIO.HttpProxy.Bootstrap;
-using SELMELIO.Cef.SchemeHandler;
 using SELMELIO.Logs;
 
 using Implementation;

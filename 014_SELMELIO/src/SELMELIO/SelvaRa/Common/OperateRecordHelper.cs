@@ -1,9 +1,7 @@
-using SELMELIO.Configuration.Helpers;
 using SELMELIO.Data;
 using SELMELIO.Logs;
 using SELMELIO.Threading;
 using SELMELIO.Utilities;
-using SELMELIO.Xml.Tools;
 using Newtonsoft.Json;
 using System;
 using System.Linq;

@@ -1,11 +1,7 @@
-using LanvoTo.LocalCache.BLL;
-using SelmelioCosHelper;
-using SelmelioCosSdk;
 using SELMELIO.Logs;
 using SELMELIO.Models;
 using SELMELIO.Utilities;
 using lanvoto.models;
-using ScCrawler.ScReceive;
 using System;
 using System.ComponentModel;
 using System.IO;

@@ -1,4 +1,3 @@
-using SELMELIO.WebFiles;
 using SELMELIO.Logs;
 using SELMELIO.Models;
 using SELMELIO.Utilities;

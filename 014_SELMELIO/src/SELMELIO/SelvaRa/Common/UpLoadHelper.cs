@@ -1,10 +1,8 @@
-using SELMELIO.WebFiles;
 using SELMELIO.Data;
 using SELMELIO.LocalDB;
 using SELMELIO.Models;
 using SELMELIO.Utilities;
 using SELMELIO.Windows;
-using LanvoTo.LocalCache.BLL;
 using System;
 using System.Windows;
 

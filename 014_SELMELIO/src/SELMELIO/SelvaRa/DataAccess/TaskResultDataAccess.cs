@@ -8,7 +8,6 @@
  */
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SQLite;
 
 using SELMELIO.LocalDB;
 using SELMELIO.SelvaRa.Model;

@@ -1,4 +1,3 @@
-using CSharpZip;
 using System;
 using System.Configuration;
 using System.IO;
@@ -11,6 +10,9 @@ using SELMELIO.Threading;
 using SELMELIO.Enums;
 using SELMELIO.OsInfo;
 using SELMELIO.HttpProxy;
+using SetProcessValue = SELMELIO.Utilities.SetProcessValue;
+using AddMyTextBook = SELMELIO.Utilities.AddMyTextBook;
+using ShowQuestionMessgae = SELMELIO.Utilities.ShowQuestionMessgae;
 using System.Windows.Controls;
 using System.ComponentModel;
 

@@ -1,4 +1,3 @@
-using CSharpZip;
 using SELMELIO.Configuration;
 using SELMELIO.Data;
 using SELMELIO.Models;

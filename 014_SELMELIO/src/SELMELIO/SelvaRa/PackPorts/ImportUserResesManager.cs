@@ -10,7 +10,6 @@ using SELMELIO.Data;
 using SELMELIO.Utilities;
 using SELMELIO.SelvaRa.Common;
 using SELMELIO.SelvaRa.Paramter;
-using SELMELIO.SelvaRa.FileOpers;
 
 
 namespace SELMELIO.SelvaRa.PackPorts

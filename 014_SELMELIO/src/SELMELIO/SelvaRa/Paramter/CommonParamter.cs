@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 using SELMELIO.Configuration;
-using SELMELIO.Cs.Utility;
-using SELMELIO.Configuration.Model;
 using SELMELIO.SelvaRa.Common;
 using lanvoto.models;
 using SELMELIO.Logs;
 using SELMELIO.Utilities;
-using IxtaLin.JFYY.Cache;
 
 namespace SELMELIO.SelvaRa.Paramter {
     /// <summary>

@@ -6,5 +6,8 @@ public enum ExChangeEnum
 	NormalImport,
 	NormalExport,
 	OutImport,
-	OutExport
+	OutExport,
+	ExChange_YY,
+	ExChange_SE_YY,
+	PackDataSyncCloudToLocal
 }

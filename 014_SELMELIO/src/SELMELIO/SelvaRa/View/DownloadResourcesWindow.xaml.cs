@@ -14,7 +14,6 @@ using SELMELIO.SelvaRa;
 using SELMELIO.SelvaRa.Common;
 using SELMELIO.SelvaRa.Model;
 using SELMELIO.SelvaRa.DataAccess;
-using SELMELIO.SelvaRa.Converter;
 
 using SELMELIO.Utilities;
 using SELMELIO.DataAnalytics;

@@ -1,8 +1,4 @@
 using System;
-using SELMELIO.VelmeVel.ViewModels;
-using SELMELIO.VelmeVel.Enums;
-using SELMELIO.VelmeVel.Frame;
-using SELMELIO.VelmeVel.PageSlider;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Windows;
@@ -10,13 +6,8 @@ using SELMELIO.VelmeVel.Common;
 using System.Windows.Threading;
 using System.Threading;
 using System.Windows.Controls;
-using SELMELIO.VelmeVel.Enums.WhiteboardPages;
-using SELMELIO.VelmeVel.Common.TreeAdvertise;
 using System.Windows.Media.Animation;
-using SELMELIO.VelmeVel.VideoSerive;
-using SELMELIO.VelmeVel.Common.TreeViewHelper;
 using System.Windows.Interop;
-using SELMELIO.VelmeVel.Common.Print;
 
 namespace SELMELIO.VelmeVel.Common
 {

@@ -6,7 +6,6 @@
  * first downloads a path that is not on disk, and BitmapFrom turns a resolved path into a bitmap.
  */
 using SELMELIO.Data;
-using SELMELIO.Utilities.FileServer;
 using System;
 using System.Windows.Data;
 using System.Windows.Media.Imaging;

@@ -4,7 +4,6 @@
  * same order, so both must change together and the stream must sit at the header start.
  */
 using SELMELIO.Data;
-using SELMELIO.Utilities.FileServer;
 using lanvoto.models;
 using System;
 using System.IO;

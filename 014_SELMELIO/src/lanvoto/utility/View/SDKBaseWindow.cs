@@ -1,5 +1,4 @@
 using SELMELIO.Windows;
-using lanvoto.utility.Events;
 using System;
 using System.Windows;
 using System.Windows.Input;

@@ -4,5 +4,6 @@ public enum SDKWindowType
 {
 	Normal,
 	ModeWindow,
-	HideWindow
+	HideWindow,
+	NoteNormalWindow
 }
