@@ -89,8 +89,8 @@ namespace SELMELIO.Models
         public string ClientACCESSID { get; set; }
         public string ClientACCESSKEY { get; set; }
         public string ClientBUCKET { get; set; }
-        public bool Create { get; set; }
-        public int FilePutType { get; set; }
+        public string Create { get; set; }
+        public string FilePutType { get; set; }
 
         // sizes and progress
         public long Size { get; set; }

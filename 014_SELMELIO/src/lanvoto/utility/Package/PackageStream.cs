@@ -25,7 +25,10 @@ namespace lanvoto.utility.Package
         public PackageStream(Stream underlyingStream)
         {
             this.mUnderlyingStream = underlyingStream;
-            this.mMeta = new PackageMeta();
+            // 读出文件头；没有文件头时整个流都是内容
+            PackageMeta meta;
+            this.mUnderlyingStream.Position = 0;
+            this.mMeta = PackageUtil.TryReadHeader(underlyingStream, out meta) == 0 ? meta : new PackageMeta();
 
             this.mUnderlyingStream.Position = this.mMeta.HeaderLength;
         }

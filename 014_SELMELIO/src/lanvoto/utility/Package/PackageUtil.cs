@@ -1,7 +1,8 @@
 /*
  * Frames a package stream with a fixed header: an ASCII marker string, a version number and a
- * creation time. WriteHeader writes them in that order and TryReadHeader reads them back in the
- * same order, so both must change together and the stream must sit at the header start.
+ * creation time (DateTime.ToBinary). WriteHeader writes them in that order and TryReadHeader reads
+ * them back in the same order, so both must change together and the stream must sit at the header
+ * start (position 0: HeaderLength is the stream position after the header).
  */
 using SELMELIO.Data;
 using lanvoto.models;
@@ -20,11 +21,12 @@ namespace lanvoto.utility.Package
         {
             BinaryWriter bw = new BinaryWriter(zipStream, Encoding.ASCII);
             bw.Write(Encoding.ASCII.GetBytes(PackageUtil.Mark));
-            bw.Write(meta.LantevanVersion);
-            bw.Write(meta.CreateTime);
+            bw.Write(meta.Version);
+            bw.Write(meta.CreateTime.ToBinary());
             // The writer is flushed but not disposed, so the caller's stream stays open for what
             // follows the header.
             bw.Flush();
+            meta.HeaderLength = (int)zipStream.Position;
         }
 
         public static int TryReadHeader(Stream zipStream, out PackageMeta defaultMeta)
@@ -46,8 +48,9 @@ namespace lanvoto.utility.Package
                     return -1;
                 }
 
-                defaultMeta.LantevanVersion = br.ReadInt32();
-                defaultMeta.CreateTime = br.ReadDateTime();
+                defaultMeta.Version = br.ReadInt32();
+                defaultMeta.CreateTime = DateTime.FromBinary(br.ReadInt64());
+                defaultMeta.HeaderLength = (int)zipStream.Position;
 
                 return 0;
             }
