@@ -12,6 +12,14 @@ using SELMELIO.Data.DataModels;
 namespace SELMELIO.SelvaRa.PackPorts
 {
     /// <summary>
+    /// 导出方式
+    /// </summary>
+    public enum ExportTpEnum
+    {
+        Normal
+    }
+
+    /// <summary>
     /// 教材包导出处理
     /// </summary>
     public class ExportTbFiles
@@ -58,6 +66,32 @@ namespace SELMELIO.SelvaRa.PackPorts
         /// </summary>
         private PackHelper mPackOper;
 
+        public ExportTbFiles()
+        {
+            mTbDAOper = new TextbooksDataAccess();
+            mChapterDAOper = new ChaptersDataAccess();
+            mResDAOper = new ResourcesDataAccess();
+            mTransTbDAOper = new TransferTextBookDataAccess();
+            mTransChapterDAOper = new TransferChaptersDataAccess();
+            mTopicResourceDA = new TopicResourceDataAccess();
+            mJsonOper = JsonHelper.Instance;
+            mPackOper = new PackHelper();
+        }
+
+        /// <summary>
+        /// 导出一本教材的数据文件 (教材状态、教材、目录、章节下载状态、答疑与资源) 到 destPath
+        /// </summary>
+        public bool ExportBookFiles(string bookId, string destPath, ExportTpEnum exportType = ExportTpEnum.Normal, string versionId = null)
+        {
+            bool result = ExportBookStateInfo(bookId, destPath) && ExportBookInfo(bookId, destPath)
+                && ExportChaptersInfo(bookId, destPath) && ExportChaptersDownloadInfo(bookId, destPath);
+            if (result)
+            {
+                ExportPageAnswerResInfo(bookId, destPath);
+            }
+            return result;
+        }
+
         /// <summary>
         /// 导出教材状态表JSON数据
         /// </summary>
@@ -73,8 +107,8 @@ namespace SELMELIO.SelvaRa.PackPorts
                 string bookStateJsonStr = mJsonOper.TableToJSON(dtBookState);
 
                 //导出
-                mPackOper.ClearAllLog(Path.Combine(destPath,"BookStateInfo.json"));
-                result = mPackOper.WriteJsonFile(destPath, "BookStateInfo.json", bookStateJsonStr);
+                mPackOper.ClearAllLog(Path.Combine(destPath, mPackOper.BookStateJson));
+                result = mPackOper.WriteJsonFile(destPath, mPackOper.BookStateJson, bookStateJsonStr);
 
             }
             catch (Exception ex)
@@ -100,8 +134,8 @@ namespace SELMELIO.SelvaRa.PackPorts
                 string bookInfoJsonStr = mJsonOper.ModelToString(model);
 
                 //导出
-                mPackOper.ClearAllLog(Path.Combine(destPath,"BookInfo.json"));
-                result = mPackOper.WriteJsonFile(destPath, "BookInfo.json", bookInfoJsonStr);
+                mPackOper.ClearAllLog(Path.Combine(destPath, mPackOper.BookJson));
+                result = mPackOper.WriteJsonFile(destPath, mPackOper.BookJson, bookInfoJsonStr);
 
             }
             catch (Exception ex)
@@ -125,7 +159,7 @@ namespace SELMELIO.SelvaRa.PackPorts
 
                 DataTable dtChapter = mChapterDAOper.GetTbSectionList(bookId);
                 String chaptersJsonStr = mJsonOper.TableToJSON(dtChapter);
-                result = mPackOper.WriteJsonFile(destPath, "TbInfo.json", chaptersJsonStr);
+                result = mPackOper.WriteJsonFile(destPath, mPackOper.ChaptersJson, chaptersJsonStr);
             }
             catch (Exception ex)
             {
@@ -147,7 +181,7 @@ namespace SELMELIO.SelvaRa.PackPorts
             {
                 DataTable dtChapterState = mTransChapterDAOper.GetTransferState(bookId);
                 string chaptersStateJsonStr = mJsonOper.TableToJSON(dtChapterState);
-                result = mPackOper.WriteJsonFile(destPath, "ChaptersDownloadInfo.json", chaptersStateJsonStr);
+                result = mPackOper.WriteJsonFile(destPath, mPackOper.ChaptersStateJson, chaptersStateJsonStr);
             }
             catch (Exception ex)
             {
@@ -182,8 +216,8 @@ namespace SELMELIO.SelvaRa.PackPorts
 
 
                 //导出
-                mPackOper.ClearAllLog(Path.Combine(destPath , "PageAnswerInfo.json"));
-                if (mPackOper.WriteJsonFile(destPath, "PageAnswerInfo.json", resJsonStr))
+                mPackOper.ClearAllLog(Path.Combine(destPath, mPackOper.PageAnswerResJson));
+                if (mPackOper.WriteJsonFile(destPath, mPackOper.PageAnswerResJson, resJsonStr))
                 {
                     //导出资源JSON数据===目前无序转换直接导出数据库的保存数据
                     this.ExportResourcesInfo(bookId, destPath);
@@ -207,7 +241,7 @@ namespace SELMELIO.SelvaRa.PackPorts
                 DataTable dt = mResDAOper.GetResOfTb(bookId, destPath);
                 string resJsonStr = mJsonOper.TableToJSON(dt);
 
-                mPackOper.WriteJsonFile(destPath, "PageInfo.json", resJsonStr);
+                mPackOper.WriteJsonFile(destPath, mPackOper.ResourcesJson, resJsonStr);
             }
             catch (Exception ex)
             {
@@ -225,7 +259,7 @@ namespace SELMELIO.SelvaRa.PackPorts
             try
             {
                 string userJsonStr = mJsonOper.ListToJson(lstSelectedUserRes);
-                mPackOper.WriteJsonFile(destPath, "UserResourceInfo.json", userJsonStr);
+                mPackOper.WriteJsonFile(destPath, mPackOper.UserResourcesJson, userJsonStr);
             }
             catch (Exception ex)
             {
@@ -243,7 +277,7 @@ namespace SELMELIO.SelvaRa.PackPorts
             try
             {
                 string lstSelectedUserResJsonStr = mJsonOper.ListToJson(lstSelectedUserRes);
-                mPackOper.WriteJsonFile(destPath, "UserBookMarkInfo.json", lstSelectedUserResJsonStr);
+                mPackOper.WriteJsonFile(destPath, mPackOper.UserBookMarkJson, lstSelectedUserResJsonStr);
             }
             catch (Exception ex)
             {
