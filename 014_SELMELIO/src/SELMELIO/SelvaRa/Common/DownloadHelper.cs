@@ -91,6 +91,7 @@ namespace SELMELIO.SelvaRa.Common
                     {
                         break;
                     }
+                    System.Threading.Thread.Sleep(100);
                 }
             }
         }
@@ -179,6 +180,7 @@ namespace SELMELIO.SelvaRa.Common
                         {
                             break;
                         }
+                        System.Threading.Thread.Sleep(100);
                     }
 
                     // 记录下载的教材
@@ -229,6 +231,7 @@ namespace SELMELIO.SelvaRa.Common
                 {
                     if (downloadInfo.mTransferInfo.mTransferState == TransferState.eTsCompleted)
                         break;
+                    System.Threading.Thread.Sleep(100);
                 }
 
                 //文件下载完成后 . 把对应的txt文件写为当前版本的version.txt
@@ -289,7 +292,7 @@ namespace SELMELIO.SelvaRa.Common
         /// <param name="photoPathName"></param>
         public bool DownloadUserPhoto(string photoPathName)
         {
-            if (!photoPathName.Contains("up_photo/default.png")) return true;
+            if (photoPathName.Contains("up_photo/default.png")) return true;
             if (photoPathName.Length > 0)
             {
                 ///获取文件名称

@@ -138,7 +138,7 @@ namespace SELMELIO.SelvaRa.PackPorts
                 string strOutDir = SELMELIO.Configuration.BookConfigManager.GetValue(SELMELIO.AppType.PackPort.GetEnumDescription(), PathKey.PackImportPath) +
                     "\\" + newPathName;
 
-                ZipHelper.UnZipFile(fileName, strOutDir);
+                new SELMELIO.Utilities.ZipHelper().UnZipFile(fileName, strOutDir);
 
                 mImportOper = new ImportTbFiles();
                 if (!mImportOper.InitData(strOutDir + "\\" + new PackHelper().ToolJsonFName))

@@ -2,6 +2,6 @@ namespace lanvoto.utility.Paramter
 {
     class SecurityConst
     {
-        internal static readonly object SecurityKey = "SECURITY_KEY_PLACEHOLDER";
+        internal static readonly string SecurityKey = "SECURITY_KEY_PLACEHOLDER";
     }
 }
