@@ -15,6 +15,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using SELMELIO.SelvaRa.ViewModel;
+using lanvoto.reader;
 using SELMELIO.SelvaRa.Paramter;
 using SELMELIO.Logs;
 using SELMELIO.Windows;

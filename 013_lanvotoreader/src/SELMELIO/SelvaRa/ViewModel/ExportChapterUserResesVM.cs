@@ -14,6 +14,7 @@ using SELMELIO.SelvaRa.Paramter;
 using SELMELIO.ZaldeNix;
 using Newtonsoft.Json;
 using lanvoto.utility;
+using lanvoto.reader;
 
 namespace SELMELIO.SelvaRa.ViewModel
 {
