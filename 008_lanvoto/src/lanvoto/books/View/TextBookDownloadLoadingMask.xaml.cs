@@ -14,5 +14,13 @@ namespace lanvoto.books.View
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// 显示蒙版，直到加载完成时由宿主隐藏
+        /// </summary>
+        public void Init()
+        {
+            Visibility = Visibility.Visible;
+        }
     }
 }

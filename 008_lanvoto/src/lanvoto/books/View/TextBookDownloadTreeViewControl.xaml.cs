@@ -75,6 +75,7 @@ namespace lanvoto.books.View
         public void InitData(string tdId, ChaptersModelList sortedContentChapters)
         {
             mTbId = tdId;
+            TvList = new ObservableCollection<ChaptersModel>(sortedContentChapters.Where(c => string.IsNullOrEmpty(c.PId) || c.PId == "0"));
             SetEnableState(sortedContentChapters);
         }
         /// <summary>

@@ -156,13 +156,13 @@ namespace lanvoto.books.ViewModel
 			set { mTotlePage = value; this.OnPropertyChanged("TotlePage"); }
 		}
 
-		public BookCenterViewModel.SetPagingControl SetPagingControlCallBack
+		public SetPagingControl SetPagingControlCallBack
 		{
 			get { return mc; }
 			set { mc = value; this.OnPropertyChanged("mc"); }
 		}
 
-		BookCenterViewModel.SetPagingControl mc;
+		SetPagingControl mc;
 
 		private string currentKey;
 
@@ -202,7 +202,7 @@ namespace lanvoto.books.ViewModel
 			this.TotlePage = (int)Math.Ceiling(this.questionListRoot.Pagingparameter.Total / (double)PAGESIZE);
 			if (question_list == null ) { return; }
 			var ret_data = (from q in question_list select q.theme_name + " (" + q.question_times + ")").ToArray();
-			SetPagingControlCallBack(ret.Data.Pagingparameter);
+			SetPagingControlCallBack?.Invoke(CurPageNum, TotlePage);
 		}
 	}
 }

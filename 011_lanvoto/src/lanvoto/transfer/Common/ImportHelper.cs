@@ -1,4 +1,5 @@
 using SELMELIO.SelvaRa.PackPorts;
+using SELMELIO.Utilities;
 using System;
 using System.ComponentModel;
 
@@ -33,10 +34,19 @@ namespace lanvoto.transfer.Common
         public void InportBook(string[] strFilePaths,
                                DoWorkEventArgs doWorkEventArgs = null,
                                ShowQuestionMessgae showQuestionMessage = null,
-                               EventHandler<StringEventArg> showCurrentImportFilePath = null,
+                               System.EventHandler<StringEventArg> showCurrentImportFilePath = null,
                                AddMyTextBook addMyTextBookCallback = null,
                                SetProcessValue setImportProgressValueCallBack = null)
         {
+            var manager = new ImportTbManager
+            {
+                DoWorkerArg = doWorkEventArgs ?? new DoWorkEventArgs(null),
+                ShowQuestionMessgaeCallBack = showQuestionMessage,
+                AddMyTextBookCallBack = addMyTextBookCallback,
+                SetProcessValueCallBack = setImportProgressValueCallBack,
+                ShowCurrentTitleHandler = showCurrentImportFilePath
+            };
+            manager.ImportBook(strFilePaths);
         }
     }
 }

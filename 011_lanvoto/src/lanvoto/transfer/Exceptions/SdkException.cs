@@ -12,8 +12,13 @@ namespace lanvoto.transfer.Exceptions
 
     public class SDKException : Exception
     {
+        public SDKException(string textBookId, string message, SDKErrorNoEnum errorCode) : base(message)
+        {
+            TextBookId = textBookId;
+            ErrorCode = errorCode;
+        }
+
         public string TextBookId { get; private set; }
-        public string Message { get; private set; }
         public SDKErrorNoEnum ErrorCode { get; private set; }
     }
     
