@@ -32,6 +32,13 @@ namespace SELMELIO.SelvaRa.Transfer
 
         internal event SELMELIO.Utilities.EventHandler<TransferFileModel> OnTransFileFailed;
 
+        private static readonly TransFileList mInstance = new TransFileList();
+
+        public static TransFileList GetInstance()
+        {
+            return mInstance;
+        }
+
         public TransFileList()
         {
             this.Init();
@@ -83,6 +90,7 @@ namespace SELMELIO.SelvaRa.Transfer
                     {
                         if (willTransFile != null)
                         {
+                            willTransFile.State = TransferState.Transfering;
                             if (willTransFile.TransferType == TransferType.Download)
                             {
                                 this.mTransHelper.DownloadedSize = willTransFile.DownloadedSize;
@@ -93,17 +101,25 @@ namespace SELMELIO.SelvaRa.Transfer
                                 this.mTransHelper.DownloadedSize = willTransFile.DownloadedSize;
                                 this.mTransHelper.UploadFile(willTransFile.OriginalPath);
                             }
+                            if (willTransFile.State == TransferState.Transfering)
+                            {
+                                willTransFile.State = File.Exists(willTransFile.SavePath) ? TransferState.Finished : TransferState.Failed;
+                            }
                         }
                     }
                 }
                 catch (System.Exception)
                 {
+                    if (transFile.State == TransferState.Transfering)
+                    {
+                        transFile.State = TransferState.Failed;
+                    }
                 }
                 finally
                 {
                     var lstCarryingTransFiles = this.LstTransFiles.Where(a => a.State == TransferState.Transfering || a.State == TransferState.Pending);
                     var lstTransFiles = this.LstTransFiles.Where(a => a.State != TransferState.Transfering && a.State != TransferState.Pending);
-                    if (lstTransFiles.Count() > 0 && this.OnTransFileFinished != null && lstCarryingTransFiles.Count() == 1)
+                    if (lstTransFiles.Count() > 0 && this.OnTransFileFinished != null && lstCarryingTransFiles.Count() == 0)
                     {
                         foreach (var item in lstTransFiles)
                         {
@@ -173,11 +189,12 @@ namespace SELMELIO.SelvaRa.Transfer
 
         internal void ResumeTrans()
         {
-            var canceledTransFiles = this.LstTransFiles.Where(tFile => tFile.State == TransferState.Canceled);
-            foreach (var transFile in canceledTransFiles)
+            var pausedTransFiles = this.LstTransFiles.Where(tFile => tFile.State == TransferState.Canceled || tFile.State == TransferState.Suspended);
+            foreach (var transFile in pausedTransFiles)
             {
-                transFile.State = TransferState.Suspended;
+                transFile.State = TransferState.Pending;
             }
+            this.mIsAbort = false;
 
             var willTransFile = this.LstTransFiles.FirstOrDefault(a => a.State == TransferState.Pending);
             lock (this.objLock)
@@ -214,6 +231,49 @@ namespace SELMELIO.SelvaRa.Transfer
             }
             this.mWorkThreads.Clear();
             TransFileCommonHelper.Instance.Abort();
+        }
+
+        internal void Add(string proID, string ChapName, string ChapID, TransferFileModel fileInfo)
+        {
+            lock (this.objLock)
+            {
+                fileInfo.State = TransferState.Pending;
+                this.LstTransFiles.Add(fileInfo);
+            }
+        }
+
+        internal void CancelTransFilesByTbId(string tbId)
+        {
+            lock (this.objLock)
+            {
+                foreach (var item in this.LstTransFiles.Where(a => a.Id == tbId || (a.SavePath ?? "").Contains(tbId)).ToList())
+                {
+                    item.State = TransferState.Canceled;
+                    this.LstTransFiles.Remove(item);
+                }
+            }
+        }
+
+        internal void RemoveByFileName(string key, string fileName)
+        {
+            lock (this.objLock)
+            {
+                foreach (var item in this.LstTransFiles.Where(a => a.FileName == fileName && (a.SavePath ?? "").Contains(key ?? "")).ToList())
+                {
+                    this.LstTransFiles.Remove(item);
+                }
+            }
+        }
+
+        internal void ChangeProgressForXjplayerData(string userId, string tbId, string prodId)
+        {
+            lock (this.objLock)
+            {
+                foreach (var item in this.LstTransFiles.Where(a => a.State == TransferState.Finished && (a.SavePath ?? "").Contains(tbId)))
+                {
+                    item.FinishedSize = item.Size;
+                }
+            }
         }
 
         private void ThreadFunc()
