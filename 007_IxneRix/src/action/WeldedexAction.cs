@@ -35,11 +35,6 @@ namespace IxneRix.action
 
         public WeldedexAction()
         {
-            System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
-            {
-                SELMELIO.Windows.CustomMessageBox.Question("1个资源文件下载失败，是否重试？", "是", "否");
-            }));
-
             SDKContext.Instance.SetNotificationDownloadProgressCallBack(bookDownLoadFinashHandler);
             SDKContext.Instance.SetOwnerVisibilityCallBack(OwnerStateChange);
             SDKContext.Instance.SetNotificationMessageCallBack(SetMessage);

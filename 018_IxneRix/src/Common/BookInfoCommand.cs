@@ -15,6 +15,7 @@ namespace IxneRix.Common
     public abstract class BookInfoCommand
     {
         public const string Command_OPENBOOK = "OPENBOOK";
+        public const string Command_OPENBOOK_LIVE = "OPENBOOKLIVE";
         public const string Command_EXPORT = "EXPORT";
         public const string Command_BOOKINFO = "BOOKINFO";
         public const string Command_DOWNLOAD_PROGRESS = "EXPORT_DOWNLOADPROGRESS";
@@ -26,6 +27,8 @@ namespace IxneRix.Common
         public const string Command_EXIT = "EXIT";
 
         public const string Command_ERROR = "ERROR";
+
+        public const string Command_RESPONSE = "RESPONSE";
 
 
         public BookInfoCommand()
@@ -56,12 +59,15 @@ namespace IxneRix.Common
             try
             {
                 var msgParse = JsonConvert.DeserializeObject<MsgData>(msgData);
-                if(msgData != null)
+                if(msgParse != null)
                 {
                     switch (msgParse.Command)
                     {
                         case BookInfoCommand.Command_OPENBOOK:
                             bookInfoCommand = JsonConvert.DeserializeObject<OpenBookCmd>(msgParse.Data);
+                            break;
+                        case BookInfoCommand.Command_OPENBOOK_LIVE:
+                            bookInfoCommand = JsonConvert.DeserializeObject<OpenBookLiveCmd>(msgParse.Data);
                             break;
                         case BookInfoCommand.Command_BOOKINFO:
                             bookInfoCommand = JsonConvert.DeserializeObject<BookInfoCmd>(msgParse.Data);
@@ -86,6 +92,9 @@ namespace IxneRix.Common
                             break;
                         case BookInfoCommand.Command_EXIT:
                             bookInfoCommand = JsonConvert.DeserializeObject<ExitReaderCmd>(msgParse.Data);
+                            break;
+                        case BookInfoCommand.Command_RESPONSE:
+                            bookInfoCommand = JsonConvert.DeserializeObject<ResponseCmd>(msgParse.Data);
                             break;
                         default:
                             break;

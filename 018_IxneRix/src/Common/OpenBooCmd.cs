@@ -88,7 +88,26 @@ namespace IxneRix.Common
     {
         public ExitReaderCmd()
         {
-            Command = BookInfoCommand.Command_ERROR;
+            Command = BookInfoCommand.Command_EXIT;
+        }
+    }
+    //打开课堂直播（教师端发送，回复 RESPONSE）
+    public class OpenBookLiveCmd : BookInfoCommand
+    {
+        public OpenBookLiveCmd()
+        {
+            Command = BookInfoCommand.Command_OPENBOOK_LIVE;
+        }
+        public string BookUrl { get; set; }
+        public string ChapterId { get; set; }
+        public string BookFile { get; set; }
+    }
+    //响应
+    public class ResponseCmd : BookInfoCommand
+    {
+        public ResponseCmd()
+        {
+            Command = BookInfoCommand.Command_RESPONSE;
         }
     }
 }

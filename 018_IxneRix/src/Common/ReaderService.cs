@@ -20,6 +20,8 @@ namespace IxneRix.Common
     public class ReaderService
     {
         public static OpenBookParams LastConfig;
+        // not App.Logger: the pipe service runs without WPF (tests under Mono)
+        private static readonly NLog.ILogger Logger = NLog.LogManager.GetCurrentClassLogger();
         //导出 异步回调事件
         public event Action<string, int> PackBookProgress;
         //下载 异步回调事件
@@ -259,7 +261,7 @@ namespace IxneRix.Common
             }
             catch (Exception ex)
             {
-                App.Logger.Error(ex);
+                Logger.Error(ex);
                 auditingStoreService.SaveAsync("导入教材失败", importPath + ", " + bookId, ex, "");
                 // 进度事件 -1 为错误
                 ImportProgress?.Invoke(ImportBookId, -1);

@@ -42,6 +42,8 @@ namespace IxneRix.action
         /// </summary>
         public ReaderType OpType { get; set; }
 
+        // not App.Logger: the pipe service runs without WPF (tests under Mono)
+        private static readonly NLog.ILogger Logger = NLog.LogManager.GetCurrentClassLogger();
         public static RunManager Instance = new RunManager();
 
         #region 导入导出
@@ -51,7 +53,10 @@ namespace IxneRix.action
         /// </summary>
         private ExportBookCmd LastExportCmd;
         PipeServerHelper pipeServer;
-        StreamWriter pipStream;
+        /// <summary>
+        /// 请求导出/导入的客户端管道（按教材ID），每个客户端只收到自己教材的进度
+        /// </summary>
+        Dictionary<string, StreamWriter> pipStreams = new Dictionary<string, StreamWriter>();
         ReaderService newReader = new ReaderService();
         #endregion
 
@@ -59,7 +64,7 @@ namespace IxneRix.action
         /// <summary>
         /// 教材进度(导出和导入为-1——100)
         /// </summary>
-        int oldProgress = 0;
+        Dictionary<string, int> oldProgress = new Dictionary<string, int>();
 
         static object lockOpenBook = new object();
         /// <summary>
@@ -107,7 +112,6 @@ namespace IxneRix.action
             AppConstants.ORDER_TYPE = "product";
             string server = string.Empty;
             string httpMode = string.Empty;
-            Application.Current.MainWindow = new MainWindow();
             try
             {
                 if ("product".Equals(AppConstants.ORDER_TYPE))
@@ -134,7 +138,7 @@ namespace IxneRix.action
             }
             catch (Exception e)
             {
-                 App.Logger.Error(e);
+                 Logger.Error(e);
                 auditingStoreService.SaveAsync("读取配置文件失败", "读取配置文件失败，请检查配置项中是否有host节点和httpMode节点,错误详情", e, "");
                 throw e;
             }
@@ -156,7 +160,7 @@ namespace IxneRix.action
 
         private void SetMessage(string tbId, string message, DownloadMsgEnum downloadMsgEnum)
         {
-            App.Logger.Info(string.Format("SetMessage {0},{1},{2}",tbId,message, downloadMsgEnum));
+            Logger.Info(string.Format("SetMessage {0},{1},{2}",tbId,message, downloadMsgEnum));
             if (downloadMsgEnum == DownloadMsgEnum.AccountStateException)
             {
                 string numAll = ObjExtension.ToYMDHMSCode(DateTime.Now);
@@ -165,7 +169,7 @@ namespace IxneRix.action
                 {
                     case ReaderType.OpenBook:
                         string msg = "您的账户状态异常,请重新登录!\n错误码：" + numAll;
-                        App.Logger.Info("您的账户状态异常,请重新登录!");
+                        Logger.Info("您的账户状态异常,请重新登录!");
                         MessageBox.Show(msg);
                         App.Quit("");
                         break;
@@ -176,14 +180,15 @@ namespace IxneRix.action
                             {
                                 DownloadProgressCmd cmd = new DownloadProgressCmd();
                                 cmd.CommandID = LastExportCmd.CommandID;
+                                cmd.BookID = LastExportCmd.BookId;
                                 cmd.Success = false;
                                 cmd.Data = "您的账户状态异常，可能没有权限";
-                                pipStream.WriteLine(cmd.ToMsgDataStr());
+                                SendProgress(cmd.BookID, null, cmd);
                             }
                         }
                         catch (Exception e)
                         {
-                            App.Logger.Error(e, "导出教材出错，可能没有权限!");
+                            Logger.Error(e, "导出教材出错，可能没有权限!");
                         }
                         break;
                 }
@@ -199,25 +204,25 @@ namespace IxneRix.action
                 {
                     MyTextbookList.Remove(book);
                     SDKContext.Instance.DeleteTextBook(tbId);
-                    App.Logger.Info("RemoveDownloadFailTB " + tbId);
+                    Logger.Info("RemoveDownloadFailTB " + tbId);
                 }
                 catch(Exception ex)
                 {
-                    App.Logger.Error(ex, "RemoveDownloadFailTB " + tbId);
+                    Logger.Error(ex, "RemoveDownloadFailTB " + tbId);
                 }
             }
         }
 
         private bool ShowAskWindow()
         {
-            App.Logger.Info("ShowAskWindow");
+            Logger.Info("ShowAskWindow");
             bool close = false;
             return close;
         }
 
         private bool AskRetryDownloadResouce(int failResoourceCount)
         {
-            App.Logger.Info(string.Format("AskRetryDownloadResouce {0}", failResoourceCount));
+            Logger.Info(string.Format("AskRetryDownloadResouce {0}", failResoourceCount));
             bool result = false;
             return result;
         }
@@ -287,7 +292,7 @@ namespace IxneRix.action
             string server = AppConstants.SERVER_URL; 
             //1.初始化sdk
             bool result = SDKContext.Instance.Init(server, AppConstants.CLIENT_ID, OsExtensions.IsLessThan(Environment.OSVersion, OsVersion.Win10), "161");
-            App.Logger.Info(string.Format("NormalRun success {0}", result));
+            Logger.Info(string.Format("NormalRun success {0}", result));
             if (!result)
             {
                 auditingStoreService.SaveAsync("InitSDK " + server + ", " + AppConstants.CLIENT_ID, "初始化sdk失败", new Exception("初始化sdk失败"), "");
@@ -306,17 +311,17 @@ namespace IxneRix.action
         /// <param name="msg">失败的失败消息</param>
         private void OpenResult(bool result, string bookid, string msg)
         {
-            App.Logger.Info("打开" + bookid + ", " + (result?"成功":"失败") + ",消息:"+msg);
+            Logger.Info("打开" + bookid + ", " + (result?"成功":"失败") + ",消息:"+msg);
             if (!result && string.Compare("教材加载失败", msg, true) == 0)
             {
                 try
                 {
                     SDKContext.Instance.DeleteTextBook(bookid);
-                    App.Logger.Info("DeleteTextBook " + bookid + " success");
+                    Logger.Info("DeleteTextBook " + bookid + " success");
                 }
                 catch(Exception ex)
                 {
-                    App.Logger.Error(ex, "DeleteTextBook " + bookid + " failed");
+                    Logger.Error(ex, "DeleteTextBook " + bookid + " failed");
                 }
                 auditingStoreService.SaveAsync("教材加载失败", "bookId:" + bookid, ELogLevel.Error);
                 IxneRix.ui.Test test = new ui.Test();
@@ -374,7 +379,7 @@ namespace IxneRix.action
                             HttpHelper0.Get(AppService.GetUpdateLoginTime(), loginPara2);
                         }
                     }
-                    App.Logger.Info("用户登录成功");
+                    Logger.Info("用户登录成功");
                     return true;
                 }
             }
@@ -450,7 +455,7 @@ namespace IxneRix.action
             }
             catch (Exception ex)
             {
-                App.Logger.Error(ex,"本地服务器连接失败，重新打开");
+                Logger.Error(ex,"本地服务器连接失败，重新打开");
                 NormalRun(false);
                 auditingStoreService.SaveAsync("", "HttpRun-本地服务器连接失败，重新打开", ex, "");
             }
@@ -466,7 +471,7 @@ namespace IxneRix.action
             }
             catch (Exception ex)
             {
-                App.Logger.Error(ex, "打开教材传入参数有误");
+                Logger.Error(ex, "打开教材传入参数有误");
                 auditingStoreService.SaveAsync(param, "打开教材传入参数有误", ex, "");
             }
             try
@@ -476,7 +481,7 @@ namespace IxneRix.action
             }
             catch(Exception ex)
             {
-                App.Logger.Error(ex, "更新星河插件失败");
+                Logger.Error(ex, "更新星河插件失败");
                 auditingStoreService.SaveAsync(param, "更新星河插件失败", ex, "");
             }
             StartService();
@@ -497,51 +502,68 @@ namespace IxneRix.action
 
         private void PipeServer_Closed()
         {
-            App.Logger.Info("client close");
+            Logger.Info("client close");
         }
 
         private void PipeServer_Received(StreamWriter pipStream, string msg)
         {
-            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            Application.Current.Dispatcher.BeginInvoke(new Action(() => Dispatch(pipStream, msg)));
+        }
+
+        /// <summary>
+        /// 处理一条管道消息，回复写入该客户端的管道
+        /// </summary>
+        public void Dispatch(StreamWriter pipStream, string msg)
+        {
+            try
             {
-                try
+                OpenBookCmd openBook = BookInfoCommand.ToCommand<OpenBookCmd>(msg);
+                if (openBook != null)
                 {
-                    OpenBookCmd openBook = BookInfoCommand.ToCommand<OpenBookCmd>(msg);
-                    if (openBook != null)
-                    {
-                        OpenBook(openBook);
-                        return;
-                    }
-                    BookInfoCmd book = BookInfoCommand.ToCommand<BookInfoCmd>(msg);
-                    if (book != null)
-                    {
-                        BookInfo(pipStream, book);
-                        return;
-                    }
-                    ExportBookCmd exportBookCmd = BookInfoCommand.ToCommand<ExportBookCmd>(msg);
-                    if (exportBookCmd != null)
-                    {
-                        App.Logger.Info("exportBookCmd " + exportBookCmd.BookId + "," + exportBookCmd.SavePath);
-                        ExportBook(pipStream, exportBookCmd);
-                        return;
-                    }
-                    ImportBookCmd importCmd = BookInfoCommand.ToCommand<ImportBookCmd>(msg);
-                    if (importCmd != null)
-                    {
-                        ImportBook(pipStream, importCmd);
-                        return;
-                    }
-                    ExitReaderCmd exitReader = BookInfoCommand.ToCommand<ExitReaderCmd>(msg);
-                    if (exitReader != null)
-                    {
-                        App.Quit("");
-                    }
+                    OpenBook(openBook);
+                    return;
                 }
-                catch (Exception ex)
+                OpenBookLiveCmd openBookLive = BookInfoCommand.ToCommand<OpenBookLiveCmd>(msg);
+                if (openBookLive != null)
                 {
-                    auditingStoreService.SaveAsync(msg, "处理管道消息失败了", ex, "");
+                    OpenBook(new OpenBookCmd { BookUrl = openBookLive.BookUrl });
+                    pipStream.WriteLine(new ResponseCmd { CommandID = openBookLive.CommandID }.ToMsgDataStr());
+                    return;
                 }
-            }));
+                BookInfoCmd book = BookInfoCommand.ToCommand<BookInfoCmd>(msg);
+                if (book != null)
+                {
+                    BookInfo(pipStream, book);
+                    return;
+                }
+                ExportBookCmd exportBookCmd = BookInfoCommand.ToCommand<ExportBookCmd>(msg);
+                if (exportBookCmd != null)
+                {
+                    Logger.Info("exportBookCmd " + exportBookCmd.BookId + "," + exportBookCmd.SavePath);
+                    ExportBook(pipStream, exportBookCmd);
+                    return;
+                }
+                ImportBookCmd importCmd = BookInfoCommand.ToCommand<ImportBookCmd>(msg);
+                if (importCmd != null)
+                {
+                    ImportBook(pipStream, importCmd);
+                    return;
+                }
+                ExitReaderCmd exitReader = BookInfoCommand.ToCommand<ExitReaderCmd>(msg);
+                if (exitReader != null)
+                {
+                    Exit();
+                }
+            }
+            catch (Exception ex)
+            {
+                auditingStoreService.SaveAsync(msg, "处理管道消息失败了", ex, "");
+            }
+        }
+
+        private void Exit()
+        {
+            App.Quit("");
         }
 
 
@@ -571,8 +593,7 @@ namespace IxneRix.action
 
         private void ExportBook(StreamWriter pipStream, ExportBookCmd exportBook)
         {
-            this.pipStream = pipStream;
-            oldProgress = 0;
+            SetPipStream(exportBook.BookId, pipStream);
             OpType = ReaderType.ExportBook;
             LastExportCmd = exportBook;
             Task.Factory.StartNew(() =>
@@ -594,11 +615,10 @@ namespace IxneRix.action
 
         private void ImportBook(StreamWriter pipStream, ImportBookCmd importCmd)
         {
-            this.pipStream = pipStream;
-            oldProgress = 0;
             //2.取出需要数据
             string bookUrl = importCmd.BookUrl;
             OpenBookParams curParam = ReaderService.ParseParam(bookUrl);
+            SetPipStream(curParam.BOOK_ID, pipStream);
             if (IsInitialSDK == false && !string.IsNullOrWhiteSpace(bookUrl))
             {
                 //参数转换(切换用户)
@@ -679,19 +699,45 @@ namespace IxneRix.action
         }
 
 
+        private void SetPipStream(string bookId, StreamWriter pipStream)
+        {
+            lock (pipStreams)
+            {
+                pipStreams[bookId ?? ""] = pipStream;
+                oldProgress[bookId ?? ""] = 0;
+            }
+        }
+
+        /// <summary>
+        /// 把进度写给请求该教材的客户端（progress 为 null 时总是发送）
+        /// </summary>
+        private void SendProgress(string bookId, int? progress, BookInfoCommand cmd)
+        {
+            bookId = bookId ?? "";
+            lock (pipStreams)
+            {
+                StreamWriter pipStream;
+                if (!pipStreams.TryGetValue(bookId, out pipStream)
+                    || (progress != null && oldProgress[bookId] == progress))
+                {
+                    return;
+                }
+                if (progress != null)
+                {
+                    oldProgress[bookId] = progress.Value;
+                }
+                pipStream.WriteLine(cmd.ToMsgDataStr());
+            }
+        }
+
         private void NewReader_DownloadBookProgress(string bookId, int progress)
         {
             try
             {
-                if (oldProgress != progress)
-                {
-                    oldProgress = progress;
-
-                    DownloadProgressCmd cmd = new DownloadProgressCmd();
-                    cmd.BookID = bookId;
-                    cmd.Progress = progress;
-                    pipStream.WriteLine(cmd.ToMsgDataStr());
-                }
+                DownloadProgressCmd cmd = new DownloadProgressCmd();
+                cmd.BookID = bookId;
+                cmd.Progress = progress;
+                SendProgress(bookId, progress, cmd);
             }
             catch (Exception)
             {
@@ -702,15 +748,10 @@ namespace IxneRix.action
         {
             try
             {
-                if (oldProgress != progress)
-                {
-                    oldProgress = progress;
-
-                    PackProgressCmd cmd = new PackProgressCmd();
-                    cmd.BookID = bookId;
-                    cmd.Progress = progress;
-                    pipStream.WriteLine(cmd.ToMsgDataStr());
-                }
+                PackProgressCmd cmd = new PackProgressCmd();
+                cmd.BookID = bookId;
+                cmd.Progress = progress;
+                SendProgress(bookId, progress, cmd);
             }
             catch (Exception)
             {
@@ -726,15 +767,11 @@ namespace IxneRix.action
         {
             try
             {
-                if (oldProgress != progress)
-                {
-                    oldProgress = progress;
-                    ImportProgressCmd cmd = new ImportProgressCmd();
-                    cmd.BookID = bookId;
-                    cmd.Progress = progress;
-                    cmd.Success = progress == -1 ? false : true;
-                    pipStream.WriteLine(cmd.ToMsgDataStr());
-                }
+                ImportProgressCmd cmd = new ImportProgressCmd();
+                cmd.BookID = bookId;
+                cmd.Progress = progress;
+                cmd.Success = progress == -1 ? false : true;
+                SendProgress(bookId, progress, cmd);
             }
             catch (Exception)
             {

@@ -50,10 +50,6 @@ namespace IxneRix.action
 
         public WeldedexAction()
         {
-            Application.Current.Dispatcher.Invoke(new Action(() =>
-            {
-                CustomMessageBox.Question("1个资源文件下载失败，是否重试？", "是", "否", null, WindowStartupLocation.CenterOwner);
-            }), null);
             SDKContext.Instance.SetOwnerVisibilityCallBack(OwnerStateChange);
             currentAction = this;
         }
