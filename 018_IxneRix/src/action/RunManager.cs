@@ -665,18 +665,8 @@ namespace IxneRix.action
                     {
                         //3.1 初始化SDK 
                         InitSDK();
-                        //3.2 登录
-                        try
-                        {
-                            Login();
-                        }
-                        catch (Exception e)
-                        {
-                            ErrorInfoCmd cmd = new ErrorInfoCmd();
-                            cmd.Data = e.Message;
-                            pipStream.WriteLine(cmd.ToMsgDataStr());
-                            return;
-                        }
+                        //3.2 登录（失败时回复 Success=false 的 BOOKINFO：教师端只等 BOOKINFO）
+                        Login();
                     }
 
                     ChangeUser(curParam.CLIENT_ID, curParam.USER_ID);
