@@ -2,7 +2,6 @@ using SELMELIO.Data;
 using SELMELIO.Logs;
 using SELMELIO.SelvaRa.Paramter;
 using SELMELIO.Utilities;
-using SELMELIO.Utilities.GeneratorCode;
 using SELMELIO.Windows;
 using Newtonsoft.Json;
 using lanvoto.context;
@@ -18,7 +17,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Xilium.CefGlue;
 using Xilium.CefGlue.WindowsForms;
-using WELDEDEX.TeacherSpace.Common.EyeProtection;
 
 namespace IxneRix
 {

@@ -8,7 +8,6 @@ using lanvoto.models;
 using lanvoto.sdkContext;
 using IxneRix.action;
 using IxneRix.Common;
-using IxneRix.props;
 using IxneRix.WeldedexApplication;
 using System;
 using System.Collections.Generic;

@@ -2,14 +2,12 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.IO.Pipes;
-using CefGlueBrowser.js;
 using IxneRix.Common;
 using IxneRix.WeldedexApplication;
 using Newtonsoft.Json;
 using IxneRix.utils;
 using SELMELIO.Models;
 using System.Diagnostics;
-using IxneRix.js;
 using lanvoto.sdkContext;
 using System.Windows.Threading;
 

@@ -7,14 +7,12 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.IO;
 using System.IO.Pipes;
-using CefGlueBrowser.js;
 using IxneRix.Common;
 using IxneRix.WeldedexApplication;
 using Newtonsoft.Json;
 using IxneRix.utils;
 using SELMELIO.Models;
 using SELMELIO.SelvaRa.Common;
-using IxneRix.js;
 using lanvoto.sdkContext;
 using IxneRix.constant;
 using IxneRix.WeldedexModel;
@@ -24,7 +22,6 @@ using Microsoft.Win32;
 using SELMELIO.OsInfo;
 using SELMELIO.SelvaRa.Paramter;
 using IxneRix.updater;
-using ElectronicSchoolBag;
 
 namespace IxneRix.action
 {
