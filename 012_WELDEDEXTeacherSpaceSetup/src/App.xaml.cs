@@ -4,7 +4,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
-using WELDEDEX.TeacherSpace.CommonUI.Models;
 using WELDEDEX.TeacherSpace.CommonUI.ViewModels;
 using WELDEDEX.TeacherSpace.CommonUI.Views;
 using WELDEDEX.TeacherSpace.Common.HelperCommon;
@@ -19,7 +18,7 @@ namespace WELDEDEX.TeacherSpace.Setup
     public partial class App : Application
     {
         DownloadWindowViewModel DownloadVM = new DownloadWindowViewModel();
-        DownloadWindow downloadWnd = new DownloadWindow();
+        DownloadWindow downloadWnd;
         private DispatcherTimer showProgress;
         private Process ExeProcess;
 
@@ -43,6 +42,7 @@ namespace WELDEDEX.TeacherSpace.Setup
             }
             #endregion
             var plugInArgs = string.Join(" ", plugInArgList);
+            downloadWnd = new DownloadWindow();
             downloadWnd.Closed += DownloadWnd_Closed;
             downloadWnd.DataContext = DownloadVM;
             showProgress = new DispatcherTimer();

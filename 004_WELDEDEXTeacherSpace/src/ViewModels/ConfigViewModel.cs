@@ -9,6 +9,9 @@ using WELDEDEX.TeacherSpace.Common.Utility;
 using WELDEDEX.TeacherSpace.CefSharp;
 using WELDEDEX.TeacherSpace.Core;
 using WELDEDEX.TeacherSpace.CommonUI;
+using WELDEDEX.TeacherSpace.CommonUI.Event;
+using HelperCommon = WELDEDEX.TeacherSpace.Common.HelperCommon;
+using VersionUpdate = WELDEDEX.TeacherSpace.Common.VersionUpdate;
 using WELDEDEX.TeacherSpace.Views;
 using WELDEDEX.TeacherSpace.Application;
 

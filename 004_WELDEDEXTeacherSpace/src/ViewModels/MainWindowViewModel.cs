@@ -537,7 +537,7 @@ namespace WELDEDEX.TeacherSpace.ViewModels
                             var scaling = ScreenHelper.GetScalingForPoint(new System.Drawing.Point(0, 0));
                             machineInfo.ScreenSize = $"{windowInfo.Width}*{windowInfo.Height}";
                             machineInfo.ScreenScale = $"{scaling}";
-                            _auditingStoreService.SaveInfoAsync("安装", machineInfo.ToJson(), ELogLevel.Standard).ContinueWith(t =>
+                            _auditingStoreService.SaveInfoAsync("安装", machineInfo.ToJson(), ELogLevel.Install).ContinueWith(t =>
                               {
                                   if (t.IsCompleted)
                                   {
@@ -928,9 +928,13 @@ namespace WELDEDEX.TeacherSpace.ViewModels
 
         public async Task GetUnReadMsgNum()
         {
-            var info = await _unReadMsgDataService?.UnReadMessageAsync();
+            if (_unReadMsgDataService == null)
+            {
+                return;
+            }
+            var info = await _unReadMsgDataService.UnReadMessageAsync();
             int num = 0;
-            if (int.TryParse(info.Result, out num))
+            if (int.TryParse(info?.Result, out num))
             {
                 UnReadMessageNum = num;
             }

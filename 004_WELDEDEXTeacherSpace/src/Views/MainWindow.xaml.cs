@@ -115,6 +115,7 @@ namespace WELDEDEX.TeacherSpace.Views
                 _loginWnd.Title = "课堂助手";
             });
 
+            (DataContext as MainWindowViewModel)?.MainLoadedCommand.Execute(this);
             Drop += MainWindow_Drop;
             DragEnter += MainWindow_DragEnter;
             AllowDrop = true;
@@ -160,7 +161,7 @@ namespace WELDEDEX.TeacherSpace.Views
 
                 if (DataManager.Instance.LoginUser != null)
                 {
-                    _auditingStoreService.SaveInfoAsync("退出登录", DataManager.Instance.LoginUser.ToJson() ?? "", Core.Model.ELogLevel.Information);
+                    _auditingStoreService.SaveInfoAsync("退出登录", DataManager.Instance.LoginUser.ToJson() ?? "", Core.Model.ELogLevel.Logout);
                     var bigMessage1 = DataManager.Instance.GetMessageInfo("teacher_click_homepage_exit", "OnExit");
                     var pointService = new BigDataService();
                     pointService?.SendMessageAsync(bigMessage1);
@@ -404,6 +405,7 @@ namespace WELDEDEX.TeacherSpace.Views
 
         private void Mainwindow_SizeChanged(object sender, SizeChangedEventArgs e)
         {
+            (DataContext as MainWindowViewModel)?.WinSizeChanged.Execute(ActualWidth);
             if (this.WindowState == WindowState.Maximized)
                 CheckBoxMaxName.IsChecked = true;
             else

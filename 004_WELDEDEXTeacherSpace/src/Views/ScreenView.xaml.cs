@@ -10,7 +10,6 @@ using System.Windows.Documents;
 using System.Windows.Forms;
 using WELDEDEX.TeacherSpace.Application;
 using WELDEDEX.TeacherSpace.Common;
-using WELDEDEX.TeacherSpace.Common.FileHelper;
 using WELDEDEX.TeacherSpace.Common.Utility;
 using WELDEDEX.TeacherSpace.Core.Model;
 

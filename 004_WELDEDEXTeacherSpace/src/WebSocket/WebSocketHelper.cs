@@ -75,6 +75,7 @@ namespace WELDEDEX.TeacherSpace.WebSocket
                 int port = 8080;
 
                 bool isStart = false;
+                int tries = 0;
                 RootConfig rootConfig = new RootConfig() { DisablePerformanceDataCollector=true};
                 do
                 {
@@ -97,7 +98,12 @@ namespace WELDEDEX.TeacherSpace.WebSocket
                         port = port + 1;
 
                     }
-                } while (isStart == false);
+                } while (isStart == false && ++tries < 100);
+                if (!isStart)
+                {
+                    Logger?.Error($"server did not start on {IPAddress}, ports up to {port}");
+                    return false;
+                }
 
                 Port = port;
                 Logger?.Info($"server start {server.State} on {IPAddress}:{port}");
@@ -419,10 +425,8 @@ namespace WELDEDEX.TeacherSpace.WebSocket
 
         public string GetConnectAddress()
         {
-            string url = ConfigurationManager.AppSettings["phoneAddress"];
-            string address = $"{url}?ip={Instance.IPAddress}:{Instance.Port}";
-            address += $"&account={DataManager.Instance.LoginUser.ID}&time={Common.DateTimeExtension.ToTicks(DateTime.Now)}";
-            return address;
+            return PhoneAddress.Build(ConfigurationManager.AppSettings["phoneAddress"], Instance.IPAddress, Instance.Port,
+                DataManager.Instance.LoginUser?.ID, DateTime.Now);
         }
 
         private void UploadImage(List<string> images)

@@ -1,7 +1,6 @@
 /*
  * Keeps the app version strings and, as static state, the server address taken from the login
- * address. SetLoginUrl must run before GetLoginUrl, because until then LoginUrl is null and its
- * ToLower call throws.
+ * address (SetLoginUrl, called by the app start). Until then GetLoginUrl works from BaseAddress.
  */
 using System;
 
@@ -25,7 +24,7 @@ namespace WELDEDEX.TeacherSpace.Common.HelperCommon
             if (IsFullUrl)
                 return LoginUrl;
             string end = "zjyzwebmain/#/login?from=pc";
-            if (LoginUrl.ToLower().Contains("teachportal"))
+            if ((LoginUrl ?? BaseAddress).ToLower().Contains("teachportal"))
                 end = "#/login?from=pc";
             return BaseAddress + end;
         }

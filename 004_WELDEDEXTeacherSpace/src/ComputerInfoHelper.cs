@@ -1,0 +1,34 @@
+using System;
+
+namespace WELDEDEX.TeacherSpace
+{
+    /// <summary>
+    /// The machine facts sent with the first-start ("安装") audit record.
+    /// </summary>
+    public class ComputerInfo
+    {
+        public string MachineName { get; set; }
+        public string OSVersion { get; set; }
+        public bool Is64BitOS { get; set; }
+        public int ProcessorCount { get; set; }
+        public string ClrVersion { get; set; }
+        public string ScreenSize { get; set; }
+        public string ScreenScale { get; set; }
+    }
+
+    public static class ComputerInfoHelper
+    {
+        /// <summary>The machine's facts; the caller adds the screen size and scale.</summary>
+        public static ComputerInfo GetComputerInfo()
+        {
+            return new ComputerInfo
+            {
+                MachineName = Environment.MachineName,
+                OSVersion = Environment.OSVersion.VersionString,
+                Is64BitOS = Environment.Is64BitOperatingSystem,
+                ProcessorCount = Environment.ProcessorCount,
+                ClrVersion = Environment.Version.ToString()
+            };
+        }
+    }
+}
