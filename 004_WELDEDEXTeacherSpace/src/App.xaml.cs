@@ -17,7 +17,7 @@ using WELDEDEX.TeacherSpace.CefSharp;
 using WELDEDEX.TeacherSpace.Common;
 using WELDEDEX.TeacherSpace.Common.HelperCommon;
 using WELDEDEX.TeacherSpace.CommonUI;
-using WELDEDEX.TeacherSpace.Course;
+using WELDEDEX.TeacherSpace.Module;
 using WELDEDEX.TeacherSpace.Interface;
 using WELDEDEX.TeacherSpace.Views;
 

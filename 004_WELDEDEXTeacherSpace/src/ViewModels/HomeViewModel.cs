@@ -40,8 +40,10 @@ using WELDEDEX.TeacherSpace.Course.Web;
 using WELDEDEX.TeacherSpace.Event;
 using WELDEDEX.TeacherSpace.Interface;
 using WELDEDEX.TeacherSpace.Model;
+using WELDEDEX.TeacherSpace.Views;
 using User32 = Win32.User32;
 using WELDEDEX.TeacherSpace.WebSocket;
+using WELDEDEX.TeacherBoard.CommonUI;
 using WELDEDEX.TeacherBoard.CommonUI.ViewModels;
 using WELDEDEX.TeacherBoard.CommonUI.Controls;
 using WELDEDEX.TeacherBoard.CommonUI.Views;
@@ -1099,15 +1101,15 @@ namespace WELDEDEX.TeacherSpace.ViewModels
                 {
                     return;
                 }
-                if (refreshData.DataType == ERefreshResource.新建)
+                if (refreshData.DataType == ERefreshResource.Add)
                 {
                     AddPPT(refreshData.CourseId);
                 }
-                else if (refreshData.DataType == ERefreshResource.重新编辑)
+                else if (refreshData.DataType == ERefreshResource.Edit)
                 {
                     EditPPT(refreshData.CourseId, refreshData.ResourceId);
                 }
-                else if (refreshData.DataType == ERefreshResource.同步)
+                else if (refreshData.DataType == ERefreshResource.Sync)
                 {
                     SyncPPT(refreshData.CourseId, refreshData.ResourceId);
                 }
@@ -1291,7 +1293,7 @@ namespace WELDEDEX.TeacherSpace.ViewModels
                     CourseId = courseId,
                     ResourceId = resourceId
                 };
-                courseVM.RefreshType = ERefreshResource.重新编辑;
+                courseVM.RefreshType = ERefreshResource.Edit;
                 courseVM.DownloadProgress.ViewModel.TbOpeningOrLoading = "正在加载资源,请稍后...";
                 courseVM.DownloadProgress.Show();
                 courseVM.DownloadFinish += (p) =>
@@ -1390,7 +1392,7 @@ namespace WELDEDEX.TeacherSpace.ViewModels
                     CourseId = courseId,
                     ResourceId = resourceId
                 };
-                courseVM.RefreshType = ERefreshResource.同步;
+                courseVM.RefreshType = ERefreshResource.Sync;
                 RefreshResourceState(courseId, resourceId);
                 Task.Run(() =>
                 {
@@ -2948,7 +2950,7 @@ namespace WELDEDEX.TeacherSpace.ViewModels
                 {
                     PhoneCodeWindow.PhoneCode = WebSocketHelper.Instance.GetConnectAddress();
                     phoneWnd = new PhoneCodeWindow();
-                    phoneWnd.ShowDialogWithMatte( string.Empty, System.Windows.Application.Current.MainWindow);
+                    phoneWnd.ShowDialogWithMatte();
                 }
                 else
                 {

@@ -505,7 +505,7 @@ namespace WELDEDEX.TeacherSpace.ViewModels
                 {
                     var _bigdata = _container.Resolve<IBigDataService>();
                     var messageInfo = DataManager.Instance.GetMessageInfo("teacher_click_login_userid", "LoadPage");
-                    if (loginType == LoginType.WeChat)
+                    if (loginType == LoginType.Weixin)
                     {
                         messageInfo = DataManager.Instance.GetMessageInfo("teacher_click_login_code", "LoadPage");
                     }
@@ -513,7 +513,7 @@ namespace WELDEDEX.TeacherSpace.ViewModels
                     {
                         messageInfo = DataManager.Instance.GetMessageInfo("teacher_click_login_phone", "LoadPage");
                     }
-                    else if (loginType == LoginType.Canton)
+                    else if (loginType == LoginType.Area)
                     {
                         messageInfo = DataManager.Instance.GetMessageInfo("teacher_click_login_cantonplatform", "LoadPage");
                     }

@@ -57,7 +57,7 @@ namespace WELDEDEX.TeacherSpace.Course.Web
                 loginArgs.UserInfo.user.humanName = user.HumanName;
                 loginArgs.UserInfo.user.id = user.ID;
                 loginArgs.UserInfo.user.token = user.Token;
-                loginArgs.LoginType = LoginType.AutoLogin;
+                loginArgs.LoginType = LoginType.Account;
                 _event.GetEvent<LoginEvent>().Publish(loginArgs);
             }
             catch(Exception ex)
