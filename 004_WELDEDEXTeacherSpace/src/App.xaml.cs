@@ -1,6 +1,5 @@
 using System;
 using System.Configuration;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -27,6 +26,7 @@ namespace WELDEDEX.TeacherSpace
     public partial class App : System.Windows.Application
     {
         private static Mutex instanceMutex;
+        private bool started;
 
         protected override void OnStartup(StartupEventArgs e)
         {
@@ -43,6 +43,7 @@ namespace WELDEDEX.TeacherSpace
             AppVersion.SetLoginUrl(ConfigurationManager.AppSettings["webAddress"] ?? "http://127.0.0.1/");
             CefInit.Initialize();
             DataManager.Instance.Init();
+            started = true;
 
             var container = new UnityContainerExtension();
             ViewModelLocationProvider.SetDefaultViewModelFactory(t => container.Instance.Resolve(t));
@@ -69,7 +70,10 @@ namespace WELDEDEX.TeacherSpace
 
         protected override void OnExit(ExitEventArgs e)
         {
-            DataManager.Instance.UnInit();
+            if (started)
+            {
+                DataManager.Instance.UnInit();
+            }
             base.OnExit(e);
         }
 
@@ -79,9 +83,9 @@ namespace WELDEDEX.TeacherSpace
             {
                 return;
             }
-            var self = Process.GetCurrentProcess();
-            var other = Process.GetProcessesByName(self.ProcessName).FirstOrDefault(p => p.Id != self.Id);
-            if (other == null || other.MainWindowHandle == IntPtr.Zero)
+            // The main window keeps its title (MainWindowViewModel.Title) while hidden in the tray.
+            var mainWindow = global::Win32.User32.FindWindow(null, "星光智慧教学平台");
+            if (mainWindow == IntPtr.Zero)
             {
                 return;
             }
@@ -91,7 +95,7 @@ namespace WELDEDEX.TeacherSpace
             {
                 Marshal.Copy(data, 0, buffer, data.Length);
                 var copy = new Win32.COPYDATASTRUCT { cbData = data.Length, lpData = buffer };
-                Win32.SendMessage(other.MainWindowHandle, Win32.WM_COPYDATA, IntPtr.Zero, ref copy);
+                Win32.SendMessage(mainWindow, Win32.WM_COPYDATA, IntPtr.Zero, ref copy);
             }
             finally
             {
