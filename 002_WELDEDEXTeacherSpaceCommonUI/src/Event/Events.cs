@@ -48,5 +48,8 @@ namespace WELDEDEX.TeacherSpace.CommonUI.Event
         public bool IsWebView { get; set; }
 
         public bool IsSelfTitle { get; set; }
+
+        /// <summary>A ready view for the tab; null opens the address in Tag in a browser.</summary>
+        public System.Windows.UIElement ChildView { get; set; }
     }
 }
