@@ -118,6 +118,15 @@ namespace SELMELIO.Models
         [Ignore]
         public Dictionary<string, string> attrs { get; set; }
 
+        private bool mIsChecked;
+        /// <summary>Ticked in the "my resources" list (017 MyResourcesControl); not stored.</summary>
+        [Ignore]
+        public bool IsChecked
+        {
+            get { return mIsChecked; }
+            set { mIsChecked = value; RaisePropertyChanged("IsChecked"); }
+        }
+
         public UserResourceModel Clone()
         {
             var copy = (UserResourceModel)MemberwiseClone();

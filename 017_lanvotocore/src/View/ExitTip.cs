@@ -1,7 +1,8 @@
 /*
  * Shows a modal prompt that reports unfinished textbook transfers and lets the user stay or leave.
  * Window_Loaded fills the labels from the transfer records and the online flag. The Ok button
- * hands the decision to the ExitHandleCallBack set by the caller, and the Cancel button makes
+ * runs AborTransfer, hands the decision to the ExitHandleCallBack set by the caller and closes with
+ * a true DialogResult; the Cancel button makes
  * ShowDialog return false. AborTransfer is the shutdown sequence: it flags exit, aborts the worker
  * threads, settles the states of running and waiting cached files, then records the book and
  * writes the cache list. The button captions come from two dependency properties that the window's
@@ -80,10 +81,11 @@ namespace lanvoto.core.View
         /// <param name="e"></param>
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
-            // The caller decides what exiting means; ExitHandleCallBack must be assigned before
-            // the dialog is shown.
-            this.ExitHandleCallBack();
-            this.Close();
+            // Settles the running transfers, lets the caller decide what exiting means (when it set
+            // ExitHandleCallBack), then closes with a true DialogResult.
+            AborTransfer();
+            this.ExitHandleCallBack?.Invoke();
+            ExitFunc();
         }
         /// <summary> 加载窗口
         /// </summary>
@@ -96,7 +98,8 @@ namespace lanvoto.core.View
             // The info label shows the incomplete-resource summary from the transfer records;
             // AborTransfer later compares this same text against the completed message.
             lblInfo.Text = mTransTBRecords.GetIncompleteMsg();
-            lblMsg.Text = string.Empty;
+            var doc = (FlowDocument)System.Windows.Markup.XamlReader.Parse(message);
+            lblMsg.Text = new TextRange(doc.ContentStart, doc.ContentEnd).Text.Trim();
             if (!IsOnline)//没有连接网络
             {
                 // Assigning Content directly replaces the ElementName bindings, so when offline
@@ -189,8 +192,9 @@ namespace lanvoto.core.View
                 return;
             }                
              //保存下载数据
-            if (!Updater.DownloadListData.downLoadCompleteBookList.ContainsKey(BookMgr.GetInstance().BookId)) 
-                Updater.DownloadListData.downLoadCompleteBookList.Add(BookMgr.GetInstance().BookId, BookMgr.GetInstance().BookName);
+            var bookMgr = SELMELIO.Reader.SelvaRa.BookMgr.GetInstance();
+            if (!Updater.DownloadListData.downLoadCompleteBookList.ContainsKey(bookMgr.BookId)) 
+                Updater.DownloadListData.downLoadCompleteBookList.Add(bookMgr.BookId, bookMgr.BookName);
             // Persists the states set above, so the next session sees which files are Error and
             // which are Completed.
             LantevanTransferManager.SaveCacheListToXml();

@@ -12,6 +12,7 @@ using lanvoto.core.Windows;
 using lanvoto.models;
 using lanvoto.utility;
 using System;
+using System.Diagnostics;
 using System.Windows;
 
 namespace lanvoto.core.ViewModel

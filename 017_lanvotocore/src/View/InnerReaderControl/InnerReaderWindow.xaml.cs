@@ -291,7 +291,7 @@ namespace lanvoto.core.View.InnerReaderControl
 
         /// <summary>
         /// Asks CasBLL for the chapter's V3 resource info for LocalChapterID and sorts the response
-        /// lists into a new myResorce. It expects the response, its data and each list to be
+        /// lists into a new myResorce, kept in DataServer.Lit.myResource. It expects the response, its data and each list to be
         /// non-null. Empty lists are skipped.
         /// </summary>
         public void LoadMyResData()
@@ -347,6 +347,8 @@ namespace lanvoto.core.View.InnerReaderControl
 
                 }
             }
+            // Kept as the current resource set (MenuNavigateTo reads its mySourceNum).
+            DataServer.DataServer.Lit.myResource = myResource;
         }
 
         /// <summary>

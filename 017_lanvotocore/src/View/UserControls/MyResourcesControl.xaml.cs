@@ -1,5 +1,6 @@
 using SELMELIO.Data;
 using SELMELIO.Enums;
+using SELMELIO.Logs;
 using SELMELIO.LogsApis;
 using SELMELIO.LogsApis.LogsModel;
 using SELMELIO.Models;
@@ -150,6 +151,8 @@ namespace lanvoto.core.View.UserControls
 
                 // 分页
                 mMyResesVM.SetData(lstUserRes);
+                ChangePage(1);
+                SetPagingData();
 
                 #endregion
             }
@@ -180,6 +183,8 @@ namespace lanvoto.core.View.UserControls
 
             // 分页
             mMyResesVM.SetData(lstUserRes);
+            ChangePage(1);
+            SetPagingData();
         }
         #endregion
 
@@ -455,14 +460,14 @@ namespace lanvoto.core.View.UserControls
 
             string strServerPath = UserServiceAPI.GetServerPath();
 
-            newUserResMdl.sourceurl = strServerPath + @"+" +
-                                     @"static/image/" + newUserResMdl.uploadluid + @"+" + newUserResMdl.resourceid + @".jpg";
+            newUserResMdl.sourceurl = strServerPath + @"/" +
+                                     @"static/image/" + newUserResMdl.uploadluid + @"/" + newUserResMdl.resourceid + @".jpg";
 
-            newUserResMdl.jsonurl = strServerPath + @"+" + @"static/jsons/" + newUserResMdl.uploadluid + @"+" +
+            newUserResMdl.jsonurl = strServerPath + @"/" + @"static/jsons/" + newUserResMdl.uploadluid + @"/" +
                                     newUserResMdl.resourceid + @".jsons";
 
-            newUserResMdl.fileurl = strServerPath + @"+" +
-                                    @"static/files/" + newUserResMdl.uploadluid + @"+" + newUserResMdl.resourceid + @".pdf";
+            newUserResMdl.fileurl = strServerPath + @"/" +
+                                    @"static/files/" + newUserResMdl.uploadluid + @"/" + newUserResMdl.resourceid + @".pdf";
 
             // 新建数据写
             #region 写资源
@@ -1169,27 +1174,24 @@ namespace lanvoto.core.View.UserControls
         /// <param name="e"></param>
         private void rbtnType_Click(object sender, RoutedEventArgs e)
         {
-            mSelectChapterWin = new TextbookSelectChapter();
+            // 按学段筛选：按钮的 Tag 为学段值，"全部"没有 Tag
+            List<UserResourceModel> lstUserRes = mUserResourceDA?.GetMyUserResources();
+            if (lstUserRes == null || mMyResesVM == null)
+            {
+                return;
+            }
 
-            mSelectChapterWin.Closed -= mSelectChapterWin_Closed;
-            mSelectChapterWin.Closed += mSelectChapterWin_Closed;
+            string strZyType = (sender as FrameworkElement)?.Tag as string;
+            HashSet<string> bookIds = null;
+            if (!string.IsNullOrEmpty(strZyType) && ReaderGlobalClass.CurrentUserTextBookModels != null)
+            {
+                bookIds = new HashSet<string>(ReaderGlobalClass.CurrentUserTextBookModels
+                                              .Where(o => o.zyType.ToString() == strZyType).Select(o => o.bookId));
+            }
 
-            mSelectChapterWin.ChaptersSelectedEvent -= MSelectChapterWin_ChaptersSelectedEvent;
-            mSelectChapterWin.ChaptersSelectedEvent += MSelectChapterWin_ChaptersSelectedEvent;
-
-            // 注入数据
-            var tupleInfo = new Tuple<string, string, string, string, string>(mResParamter.TMK,
-                                                                            mResParamter.XdId,
-                                                                            mResParamter.skUrl,
-                                                                            mResParamter.cloudUrl,
-                                                                            mResParamter.CourseTea);
-
-            SetSelectChapterInfo(tupleInfo);         // 设置选择章节信息
-            mSelectChapterWin.InitData(true, tupleInfo);
-
-            ControlHelper.CenterWindowOnOwner(mSelectChapterWin, ownerWin);
-            mSelectChapterWin.ShowDialog();
-
+            mMyResesVM.SetData(MyResesViewModel.FilterByBooks(lstUserRes, bookIds));
+            ChangePage(1);
+            SetPagingData();
         }
 
         /// <summary>
@@ -1663,15 +1665,22 @@ namespace lanvoto.core.View.UserControls
 
             foreach (var item in v)
             {
-                ZyTypeModel zyTypeModel = ConstProperty.Const_ZyLx.Find(o => o.Val == item.Key);
+                ZyTypeModel zyTypeModel = ConstProperty.Const_ZyLx.Find(o => o.Id == item.Key);
                 if (zyTypeModel != null)
                 {
-                    if (lstZylx.Find(o => o.Title == zyTypeModel.Title) == null)
+                    if (lstZylx.Find(o => o.ShowText == zyTypeModel.ShowText) == null)
                     {
                         lstZylx.Add(zyTypeModel);
                     }
 
                 }
+            }
+
+            foreach (ZyTypeModel zyType in lstZylx)
+            {
+                RadioButton rbtn = new RadioButton { Content = zyType.ShowText, Tag = zyType.Id };
+                rbtn.Click += rbtnType_Click;
+                lxPanel.Children.Add(rbtn);
             }
 
             if (lstZylx.Count > 0)
