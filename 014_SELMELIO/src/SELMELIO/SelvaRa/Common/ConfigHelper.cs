@@ -18,7 +18,7 @@ namespace SELMELIO.SelvaRa.Common
         {
             get
             {
-                return _WebServerUrl ?? ConfigHelper.GetConfigKeyValue("WebServerUrl");
+                return _WebServerUrl ?? ConfigHelper.GetConfigKeyValue("WebServerUrl") ?? "http://127.0.0.1/";
             }
             set
             {

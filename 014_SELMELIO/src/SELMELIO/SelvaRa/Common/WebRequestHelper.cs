@@ -21,7 +21,7 @@ namespace SELMELIO.SelvaRa.Common
         /// <returns></returns>
         public static bool WebSubmitDataRequest(string interInfo)
         {
-            return true;
+            return HttpGetRequest(interInfo) != null;
         }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace SELMELIO.SelvaRa.Common
         /// <returns></returns>
         public static string HttpGetRequest(string api, int? timeout = 30000, int retryCnt = 0, bool throwExp = false)
         {
-            return null;
+            return Retry(() => HttpHelper.HttpGet(ToUrl(api), timeout), retryCnt, throwExp);
         }
 
         /// <summary>
@@ -48,6 +48,29 @@ namespace SELMELIO.SelvaRa.Common
         /// <returns></returns>
         public static string HttpPostRequest(string api, Dictionary<string, string> parameters, int? timeout = 30000, int retryCnt = 0, bool throwExp = false)
         {
+            return Retry(() => HttpHelper.HttpPost(ToUrl(api), parameters ?? new Dictionary<string, string>(), timeout), retryCnt, throwExp);
+        }
+
+        /// <summary>
+        /// 相对路径的API接在 ConfigHelper.WebServerUrl 之后
+        /// </summary>
+        private static string ToUrl(string api)
+        {
+            if (api == null || api.StartsWith("http://") || api.StartsWith("https://")) return api;
+            return ConfigHelper.WebServerUrl.TrimEnd('/') + "/" + api.TrimStart('/');
+        }
+
+        /// <summary>
+        /// 失败(无应答)时重试 retryCnt 次; 最终失败时 throwExp 为 true 则抛出异常, 否则返回 null
+        /// </summary>
+        private static string Retry(System.Func<string> request, int retryCnt, bool throwExp)
+        {
+            for (int i = 0; i <= retryCnt; i++)
+            {
+                string result = request();
+                if (!string.IsNullOrEmpty(result)) return result;
+            }
+            if (throwExp) throw new System.Net.WebException("request failed");
             return null;
         }
     }

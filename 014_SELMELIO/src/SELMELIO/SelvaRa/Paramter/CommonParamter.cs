@@ -337,7 +337,7 @@ namespace SELMELIO.SelvaRa.Paramter {
         /// </summary>
         public bool IsTokenExist {
             get {
-                if (CommonParamter.Instance.AccToken == null || string.IsNullOrEmpty(CommonParamter.Instance.AccToken.access_token))
+                if (CommonParamter.Instance.AccToken == null || string.IsNullOrEmpty(CommonParamter.Instance.AccToken.Token))
                     return false;
                 return true;
             }
