@@ -22,6 +22,7 @@ namespace lanvoto.utility
             get { return ConfigHelper.WebServerUrl + "tools/charcard/index.html"; }
         }
 
+        public const string UPLOAD_FILE_URL = "file/upload.json";
         public const string LOGIN_URL = "auth/login.json";
         public const string SAVE_RESOURCE_URL = "resource/user/save.json";
         public const string LIST_RESOURCE_URL = "resource/user/list.json";

@@ -82,6 +82,7 @@ namespace SELMELIO.SelvaRa.Common
             {
                 Thread workThread = new Thread(new ThreadStart(TransFileFunc));
                 workThread.Priority = ThreadPriority.BelowNormal;
+                workThread.IsBackground = true;
                 this.mWorkThreads.Add(workThread);
                 workThread.Start();
             }
