@@ -25,6 +25,13 @@ namespace SELMELIO.Data
             return SQLiteHelper.ExecuteDataTable(Conn, "SELECT * FROM TransferChapters WHERE TbId = ?", bookId);
         }
 
+        /// <summary>The textbook's record when it has downloaded chapters (the local tables keep no subject: SubjectID None), else null.</summary>
+        public eBookRow GetEntityBook(string textBookId)
+        {
+            bool exists = Conn.ExecuteScalar<int>("SELECT COUNT(*) FROM TransferChapters WHERE TbId = ?", textBookId) > 0;
+            return exists ? new eBookRow { BookId = textBookId } : null;
+        }
+
         public bool Exist(string chapterId)
         {
             return IsExistsChapter(chapterId);

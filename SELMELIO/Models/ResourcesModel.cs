@@ -30,6 +30,7 @@ namespace SELMELIO.Models
         public string FileFormat { get; set; }
         public string FilePath { get; set; }
         public string LivePath { get; set; }
+        public InnerResourceType InnerType { get; set; }
         public string URL { get; set; }
         public string URLs { get; set; }
         public string ValidName { get; set; }

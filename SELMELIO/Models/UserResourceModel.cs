@@ -37,6 +37,8 @@ namespace SELMELIO.Models
         public string EcryType { get; set; }
         public bool IsCompress { get; set; }
         public int TextBookUId { get; set; }
+        public SELMELIO.SelvaRa.Models.ContentType ContentType { get; set; }
+        public ResModuleType ResModuleType { get; set; }
         public string ResourceUrl { get; set; }
         public string MachineID { get; set; }
         public string SourceApp { get; set; }

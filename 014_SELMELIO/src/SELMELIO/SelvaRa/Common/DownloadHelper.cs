@@ -299,11 +299,10 @@ namespace SELMELIO.SelvaRa.Common
                 string GetFile;
                 ///获取文件名称
                 string strFileName = photoPathName.Substring(photoPathName.LastIndexOf("/") + 1);
-                string strUrl = photoPathName.Substring(0, photoPathName.LastIndexOf("/"));
-                GetFile = Util.folderPath + @"up_photo\" + strFileName;
+                GetFile = Path.Combine(SelvaRaMain.UserPhotoDownloadPath, strFileName);
                 if (!File.Exists(GetFile))
                 {
-                    return DownLoadFile(strUrl, Util.folderPath + @"up_photo", true, false);
+                    return DownLoadFile(photoPathName, SelvaRaMain.UserPhotoDownloadPath, true, false);
                 }
             }
             return false;

@@ -67,9 +67,8 @@ namespace SELMELIO.SelvaRa.Common
                 {
                     ///获取到图片地址
                     string strPhotoPath = (string)e.Argument;
-                    string strUrl = strPhotoPath.Substring(0, strPhotoPath.LastIndexOf("/"));
                     SELMELIO.SelvaRa.Common.DownloadHelper objectDown = new DownloadHelper();
-                    objectDown.DownLoadFileAsync(strUrl, SelvaRaMain.UserPhotoDownloadPath, true, false, DeviceFlags.Win);
+                    objectDown.DownLoadFileAsync(strPhotoPath, SelvaRaMain.UserPhotoDownloadPath, true, false, DeviceFlags.Win);
                     
                 }
                 catch (Exception ex)

@@ -12,7 +12,57 @@ namespace SELMELIO.SelvaRa.Common
 {
     public class TextBookFileHelper
     {
-        private TransferChaptersDataAccess mTransChaptersDAOper;
+        private TransferChaptersDataAccess mTransChaptersDAOper = new TransferChaptersDataAccess();
+        private int mTextBookUId;
+
+        public TextBookFileHelper()
+        {
+        }
+
+        public TextBookFileHelper(int textBookUId, DeviceFlags deviceFlg)
+        {
+            mTextBookUId = textBookUId;
+        }
+
+        /// <summary>
+        /// 教材压缩包的密码
+        /// </summary>
+        public string PassWord
+        {
+            get { return new EncryptorHelper().GetTextBookPwd(mTextBookUId.ToString()); }
+        }
+
+        /// <summary>
+        /// 已下载教材的记录文件 (内容为服务端文件的修改时间)
+        /// </summary>
+        private string RecordFile
+        {
+            get { return System.IO.Path.Combine(DownloadPath.Root, "tbnum", mTextBookUId + ".txt"); }
+        }
+
+        public bool Exists()
+        {
+            return System.IO.File.Exists(RecordFile);
+        }
+
+        /// <summary>
+        /// 服务端文件比记录的新 (或未记录) 时需要更新
+        /// </summary>
+        public bool IsUpdate(string lastWriteTime)
+        {
+            return !Exists() || System.IO.File.ReadAllText(RecordFile) != (lastWriteTime ?? "");
+        }
+
+        public void WriteFile(string lastWriteTime)
+        {
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(RecordFile));
+            System.IO.File.WriteAllText(RecordFile, lastWriteTime ?? "");
+        }
+
+        private void DeletePageTBNum(string tbId)
+        {
+            IOHelper.DeletePath(System.IO.Path.Combine(DownloadPath.Root, "tbnum", tbId + ".txt"));
+        }
         public string GetTextBookZipName(string textBookId)
         {
             string zipName = string.Empty;
@@ -139,5 +189,22 @@ namespace SELMELIO.SelvaRa.Common
             IOHelper.DeletePath(DownloadPath.BuildPageAnswerResRootPath(tbId));
             LogHelper.mLoggerDev.Write(LogLevel.Info, string.Format("Delete page answer resources Successed, tbId = {0}", tbId));
         }
+    }
+
+    /// <summary>
+    /// 教材下载文件的目录 (Util.folderPath 之下)
+    /// </summary>
+    public static class DownloadPath
+    {
+        public static string Root
+        {
+            get { return System.IO.Path.Combine(SELMELIO.Logs.LogTools.Util.folderPath, "textbooks"); }
+        }
+
+        public static string BuildThumbnailPath(string tbId) { return System.IO.Path.Combine(Root, "thumbnail", tbId); }
+        public static string BuildPagePath(string tbId) { return System.IO.Path.Combine(Root, "pages", tbId); }
+        public static string BuildTextBookEmbeddedResRootPath(string tbId) { return System.IO.Path.Combine(Root, "embedded", tbId); }
+        public static string BuildPresetResDownloadPath(string tbId) { return System.IO.Path.Combine(Root, "preset", tbId); }
+        public static string BuildPageAnswerResRootPath(string tbId) { return System.IO.Path.Combine(Root, "pageanswer", tbId); }
     }
 }

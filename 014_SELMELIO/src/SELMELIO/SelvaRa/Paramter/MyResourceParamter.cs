@@ -51,5 +51,41 @@ namespace SELMELIO.SelvaRa.Paramter
         /// 绘本分组ID
         /// </summary>
         public string GroupId { get; set; }
+
+        /// <summary>
+        /// 教材/学科/学段/教师 等查询条件 (由阅读器传入)
+        /// </summary>
+        public string TMK { get; set; }
+        public string XdId { get; set; }
+        public string CourseTea { get; set; }
+        public string skUrl { get; set; }
+        public string cloudUrl { get; set; }
+
+        /// <summary>
+        /// 当前用户
+        /// </summary>
+        public string uid { get; set; }
+        public string realName { get; set; }
+        public string userId { get; set; }
+
+        /// <summary>
+        /// 是否走易校本 ("yes"/"no")
+        /// </summary>
+        public string IsEzApply { get; set; } = "no";
+
+        /// <summary>
+        /// 分页与检索
+        /// </summary>
+        public int Page { get; set; } = 1;
+        public string SearchKey { get; set; }
+        public string SearchType { get; set; }
+        public string SortType { get; set; }
+
+        /// <summary>
+        /// 教材, 教材类型, 章节
+        /// </summary>
+        public string bookId { get; set; }
+        public string bookType { get; set; }
+        public string chapterId { get; set; }
     }
 }
