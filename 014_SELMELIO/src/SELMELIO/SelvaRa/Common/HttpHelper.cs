@@ -890,9 +890,18 @@ namespace SELMELIO.SelvaRa.Common
         /// <param name="isAdd">true为添加token信息；false为移除token信息</param>
         /// <param name="keyValues"></param>
         /// <returns></returns>
+        /// <summary>
+        /// 登录后的 access_token (LoginHelper 设置), 附加到请求地址上
+        /// </summary>
+        public static string AccessToken { get; set; }
+
         private static string AppendTokenInfo(object requestUrl, bool isAdd = true, Dictionary<string, string> keyValues = null)
         {
-            return Convert.ToString(requestUrl);
+            string url = Convert.ToString(requestUrl);
+            string token = AccessToken;
+            if (string.IsNullOrEmpty(token)) return url;
+            if (!isAdd || url.Contains("access_token=")) return url;
+            return url + (url.Contains("?") ? "&" : "?") + "access_token=" + Uri.EscapeDataString(token);
         }
 
         private static void GetServerTime()

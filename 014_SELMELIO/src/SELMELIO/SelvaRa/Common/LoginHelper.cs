@@ -3,6 +3,8 @@ using SELMELIO.Models;
 using SELMELIO.Utilities;
 using lanvoto.models;
 using System.Collections.Generic;
+using Newtonsoft.Json;
+using SELMELIO.SelvaRa.Paramter;
 
 namespace SELMELIO.SelvaRa.Common
 {
@@ -89,7 +91,37 @@ namespace SELMELIO.SelvaRa.Common
         /// <returns></returns>
         public LoginResultModel GetLoginInfo(string code, string ticket,string userId)
         {
-            return null;
+            var result = RequestLogin(code, ticket, userId, CommonParamter.Instance.ClientId);
+            // 登录成功: 记下 token 与用户
+            if (HttpHelper.AccessToken != null && result?.Data?.AccToken?.Token == HttpHelper.AccessToken)
+            {
+                CommonParamter.Instance.AccToken = result.Data.AccToken;
+                CommonParamter.Instance.LoginUserId = result.Data.AccToken.UserId ?? userId;
+                CommonParamter.Instance.CurrentUserId = CommonParamter.Instance.LoginUserId;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// 用登录凭证换取 token (POST WebServerUrl + LOGIN_URL); 成功 (返回了 token) 时之后的请求都带上它
+        /// </summary>
+        public static LoginResultModel RequestLogin(string code, string ticket, string userId, string clientId)
+        {
+            var paramDict = new Dictionary<string, string>
+            {
+                { "code", code ?? "" },
+                { "ticket", ticket ?? "" },
+                { "user_id", userId ?? "" },
+                { "client_id", clientId ?? "" }
+            };
+            string json = HttpHelper.HttpPost(ConfigHelper.WebServerUrl.TrimEnd('/') + "/" + lanvoto.utility.WebApiConstants.LOGIN_URL, paramDict, SdkConstant.DefaultTimeout);
+            if (string.IsNullOrEmpty(json)) return null;
+            var result = JsonConvert.DeserializeObject<LoginResultModel>(json);
+            if (!string.IsNullOrEmpty(result?.Data?.AccToken?.Token))
+            {
+                HttpHelper.AccessToken = result.Data.AccToken.Token;
+            }
+            return result;
         }
 
         public void SetUserAuthorityInfo(UserModel userMdl)
