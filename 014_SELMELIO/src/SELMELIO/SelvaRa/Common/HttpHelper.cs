@@ -194,7 +194,7 @@ namespace SELMELIO.SelvaRa.Common
         /// <param name="strUrl">POST URL</param>
         /// <param name="dicParamter">请求参数字典</param>
         /// <returns></returns>
-        public static string HttpPost(string strUrl, Dictionary<string, string> dicParamter, int? timeout = 300000, string skey = "")
+        public static string HttpPost(string strUrl, Dictionary<string, string> dicParamter, int? timeout = 300000, string securityKey = "")
         {
             try
             {
@@ -224,7 +224,7 @@ namespace SELMELIO.SelvaRa.Common
                 var reqContent = new FormUrlEncodedContent(dicParamter);
                 string requestContent = GetWebRequestContent(request, reqContent).Result;
                 #region 请求监听
-                responseContent = GetWebResponse(request, 1, skey: skey);
+                responseContent = GetWebResponse(request, 1, skey: securityKey);
                 #endregion
                 #endregion
                 Debug.WriteLine("请求完成，原始应答内容:" + responseContent);
@@ -890,9 +890,18 @@ namespace SELMELIO.SelvaRa.Common
         /// <param name="isAdd">true为添加token信息；false为移除token信息</param>
         /// <param name="keyValues"></param>
         /// <returns></returns>
+        /// <summary>
+        /// 登录后的 access_token (LoginHelper 设置), 附加到请求地址上
+        /// </summary>
+        public static string AccessToken { get; set; }
+
         private static string AppendTokenInfo(object requestUrl, bool isAdd = true, Dictionary<string, string> keyValues = null)
         {
-            return Convert.ToString(requestUrl);
+            string url = Convert.ToString(requestUrl);
+            string token = AccessToken;
+            if (string.IsNullOrEmpty(token)) return url;
+            if (!isAdd || url.Contains("access_token=")) return url;
+            return url + (url.Contains("?") ? "&" : "?") + "access_token=" + Uri.EscapeDataString(token);
         }
 
         private static void GetServerTime()
