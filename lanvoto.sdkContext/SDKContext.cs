@@ -139,15 +139,28 @@ namespace lanvoto.sdkContext
         public bool ActiveTextbook(string tbId, string code, out string msg)
         {
             msg = "";
+            if (mToken == null)
+            {
+                msg = "激活失败：未登录";
+                return false;
+            }
             string json = PostSigned(ActiveTextbookApi, new Dictionary<string, string> { { "tb_id", tbId }, { "active_code", code } });
             if (string.IsNullOrEmpty(json))
             {
                 msg = "激活失败：服务器无应答";
                 return false;
             }
-            JObject answer = JObject.Parse(json);
-            msg = (string)answer["errmsg"] ?? "";
-            return (string)answer["errno"] == "0";
+            try
+            {
+                JObject answer = JObject.Parse(json);
+                msg = (string)answer["errmsg"] ?? "";
+                return (string)answer["errno"] == "0";
+            }
+            catch (JsonException)
+            {
+                msg = "激活失败：服务器应答无法解析";
+                return false;
+            }
         }
 
         /// <summary>Removes the user's textbook from this computer (stops its download first); false when it is not there.</summary>

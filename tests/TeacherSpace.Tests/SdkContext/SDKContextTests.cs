@@ -29,7 +29,9 @@ namespace TeacherSpace.Tests.SdkContext
             Directory.CreateDirectory(mDir);
             SQLiteHelper.DataDirectory = mDir;
             mServer = new TestServer(r => r.Path.EndsWith("/auth/accessToken.json") ? mLoginAnswer
-                : r.Path.EndsWith("/textbook/list.json") ? mListAnswer : null);
+                : r.Path.EndsWith("/textbook/list.json") ? mListAnswer
+                : r.Path.EndsWith("/textbook/active.json") ? (r.Body.Contains("active_code=GOOD") ? "{\"errno\":\"0\",\"errmsg\":\"done\"}" : "{\"errno\":\"7\",\"errmsg\":\"wrong code\"}")
+                : null);
             Assert.True(SDKContext.Instance.Init(mServer.Url + "jxw-sdk-web/saas", "c1", false, "161"));
         }
 
@@ -72,6 +74,20 @@ namespace TeacherSpace.Tests.SdkContext
             Assert.False(SDKContext.Instance.Init("", "c1", false, "161"));
             Assert.Equal(-1, SDKContext.Instance.Login("", "u1"));
             Assert.Empty(mServer.Requests);
+        }
+
+        [Fact]
+        public void ActivationFollowsTheServersAnswer()
+        {
+            string msg;
+            Assert.False(SDKContext.Instance.ActiveTextbook("tb1", "GOOD", out msg));
+            Assert.Empty(mServer.Requests);
+            SDKContext.Instance.Login("code", "u1");
+
+            Assert.False(SDKContext.Instance.ActiveTextbook("tb1", "BAD", out msg));
+            Assert.Equal("wrong code", msg);
+            Assert.True(SDKContext.Instance.ActiveTextbook("tb1", "GOOD", out msg));
+            Assert.Contains("tb_id=tb1", mServer.Requests.Last().Body);
         }
 
         [Fact]
