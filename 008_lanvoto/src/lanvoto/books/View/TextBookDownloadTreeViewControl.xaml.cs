@@ -3,13 +3,11 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using SELMELIO.Controls.Windows;
 using SELMELIO.Enums;
 using SELMELIO.Logs;
 using SELMELIO.Models;
 using SELMELIO.Utilities;
 using lanvoto.books.Business;
-using lanvoto.books.Models;
 using System.Linq;
 using System.Windows.Media;
 using SELMELIO.Windows;
@@ -75,6 +73,7 @@ namespace lanvoto.books.View
         public void InitData(string tdId, ChaptersModelList sortedContentChapters)
         {
             mTbId = tdId;
+            TvList = new ObservableCollection<ChaptersModel>(sortedContentChapters.Where(c => string.IsNullOrEmpty(c.PId) || c.PId == "0"));
             SetEnableState(sortedContentChapters);
         }
         /// <summary>
