@@ -410,7 +410,7 @@ namespace lanvoto.reader.View.Textbook
                 }
 
                 var url = ConfigHelper.WebServerUrl + WebApiConstants.COPY_RESOURCE_URL;
-                var ret = HttpHelper.HttpPost(url, postData, securityKey: SecurityConst.SecurityKey);
+                var ret = HttpHelper.HttpPost(url, postData, skey: SecurityConst.SecurityKey);
                 if (string.IsNullOrEmpty(ret))
                 {
                     return;

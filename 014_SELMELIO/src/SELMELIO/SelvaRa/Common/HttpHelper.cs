@@ -194,7 +194,7 @@ namespace SELMELIO.SelvaRa.Common
         /// <param name="strUrl">POST URL</param>
         /// <param name="dicParamter">请求参数字典</param>
         /// <returns></returns>
-        public static string HttpPost(string strUrl, Dictionary<string, string> dicParamter, int? timeout = 300000, string securityKey = "")
+        public static string HttpPost(string strUrl, Dictionary<string, string> dicParamter, int? timeout = 300000, string skey = "")
         {
             try
             {
@@ -224,7 +224,7 @@ namespace SELMELIO.SelvaRa.Common
                 var reqContent = new FormUrlEncodedContent(dicParamter);
                 string requestContent = GetWebRequestContent(request, reqContent).Result;
                 #region 请求监听
-                responseContent = GetWebResponse(request, 1, skey: securityKey);
+                responseContent = GetWebResponse(request, 1, skey: skey);
                 #endregion
                 #endregion
                 Debug.WriteLine("请求完成，原始应答内容:" + responseContent);
