@@ -178,7 +178,7 @@ namespace lanvoto.reader.View
         {
             if (!mIsRectInDrag)
             {
-                mMouseHitType = this.SetHitType(this.rectSelection, System.Windows.Input.Mouse.GetPosition(this.dragContainer));
+                mMouseHitType = SetHitType(this.rectSelection, System.Windows.Input.Mouse.GetPosition(this.dragContainer));
                 var cursor = GetMouseCursor(mMouseHitType);
                 if (this.Cursor != cursor) this.Cursor = cursor;
                 return;

@@ -611,11 +611,11 @@ namespace lanvoto.reader.View.Textbook
 
                 if (data is Image)
                 {
-                    (data as Image).Save(saveFilePath, IxneRix.Jpeg);
+                    (data as Image).Save(saveFilePath, ImageFormat.Jpeg);
                 }
                 else if (data is BitmapSource)
                 {
-                    if (!ImageHelper.SaveBitmapToFile(data as BitmapSource, saveFilePath, IxneRix.Jpeg))
+                    if (!ImageHelper.SaveBitmapToFile(data as BitmapSource, saveFilePath, ImageFormat.Jpeg))
                     {
                         return Tuple.Create(false, true);
                     }

@@ -25,7 +25,6 @@ using System.Windows.Threading;
 using AxFoxitPDFSDKProLib;
 using FoxitPDFSDKProLib;
 using System.Drawing;
-using MessageBox = SELMELIO.Windows.MessageBox;
 using System.Xml.Linq;
 using System.Collections.Concurrent;
 using SELMELIO.HttpProxy;

@@ -1,0 +1,50 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace lanvoto.reader.View
+{
+    /// <summary>
+    /// Asks the title of a screenshot or resource: TitleName is shown and, on "确定", holds the typed title
+    /// (ShowDialog returns true); "取消" returns false. An empty title is not accepted.
+    /// </summary>
+    public class TextbookCaptureTitle : Window
+    {
+        private readonly TextBox mTitleBox = new TextBox { Margin = new Thickness(10), MaxLength = 100 };
+
+        public string TitleName
+        {
+            get { return mTitleBox.Text.Trim(); }
+            set { mTitleBox.Text = value; }
+        }
+
+        public TextbookCaptureTitle()
+        {
+            Title = "请输入标题";
+            Width = 360;
+            SizeToContent = SizeToContent.Height;
+            ResizeMode = ResizeMode.NoResize;
+            WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            ShowInTaskbar = false;
+
+            var ok = new Button { Content = "确定", Width = 80, Margin = new Thickness(4), IsDefault = true };
+            ok.Click += (s, e) =>
+            {
+                if (string.IsNullOrEmpty(TitleName)) return;
+                DialogResult = true;
+            };
+            var cancel = new Button { Content = "取消", Width = 80, Margin = new Thickness(4), IsCancel = true };
+            var buttons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right, Margin = new Thickness(6) };
+            buttons.Children.Add(ok);
+            buttons.Children.Add(cancel);
+            var root = new StackPanel();
+            root.Children.Add(mTitleBox);
+            root.Children.Add(buttons);
+            Content = root;
+            Loaded += (s, e) =>
+            {
+                mTitleBox.Focus();
+                mTitleBox.SelectAll();
+            };
+        }
+    }
+}
