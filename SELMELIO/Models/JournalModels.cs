@@ -73,6 +73,14 @@ namespace SELMELIO.Models
         public string TBBookUrl { get; set; }
         public string TBBookLocalPath { get; set; }
 
+        /// <summary>Download data of the journal while it is on the shelf (not stored).</summary>
+        [SQLite.Ignore, System.Xml.Serialization.XmlIgnore]
+        public TransferJournalData Data { get; set; }
+
+        /// <summary>The object that carries out the journal's transfer (not stored).</summary>
+        [SQLite.Ignore, System.Xml.Serialization.XmlIgnore]
+        public object TransObject { get; set; }
+
         public bool IsNewBook
         {
             get { return mIsNewBook; }
@@ -105,6 +113,35 @@ namespace SELMELIO.Models
             {
                 dispatcher.Invoke(action, parameter);
             }
+        }
+    }
+
+    /// <summary>Where a journal on the shelf is read from.</summary>
+    public enum JournalState
+    {
+        Online,
+        PlayByLocal
+    }
+
+    /// <summary>Flags of a journal's download type.</summary>
+    public enum TransferJournalType
+    {
+        Download = 1,
+        Pause = 4
+    }
+
+    /// <summary>Download data of a journal: its state, download type and model.</summary>
+    public class TransferJournalData : IDisposable
+    {
+        public JournalState _JournalState { get; set; }
+        public int _DownloadType { get; set; }
+        public bool IsCompleted { get; set; }
+        public TransferJournalModel Model { get; set; }
+
+        /// <summary>Drops the link to the model; the data is not used afterwards.</summary>
+        public void Dispose()
+        {
+            Model = null;
         }
     }
 }

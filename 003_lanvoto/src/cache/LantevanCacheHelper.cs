@@ -41,7 +41,7 @@ namespace lanvoto.cache
         /// <summary>
         /// ItemRemovedCallback calls these subscribers with the removed key as the sender.
         /// </summary>
-        public static EventHandler<CacheRemovedEventArgs> CacheItemRemovedHandler;
+        public static System.EventHandler<CacheRemovedEventArgs> CacheItemRemovedHandler;
 
         private static readonly EncryptorHelper im;
         internal static EncryptorHelper EncryptorInstance
@@ -347,7 +347,7 @@ namespace lanvoto.cache
         /// </summary>
         public static void ItemRemovedCallback(object key, object value, CacheItemRemovedReason removedReason)
         {
-            EventHandler<CacheRemovedEventArgs> eventHandler = CacheItemRemovedHandler;
+            System.EventHandler<CacheRemovedEventArgs> eventHandler = CacheItemRemovedHandler;
             if (eventHandler != null)
             {
                 CacheRemovedEventArgs args = new CacheRemovedEventArgs();

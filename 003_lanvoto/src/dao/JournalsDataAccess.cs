@@ -9,8 +9,7 @@
 using SELMELIO.Models;
 using lanvoto.journal.Common;
 using lanvoto.reader.Common;
-using lanvoto.utility.entity;
-using SQLite.Net;
+using SQLite;
 using System.Collections.Generic;
 namespace lanvoto.dao
 {

@@ -2,7 +2,6 @@
  * Holds the fixed names of the magazine JSON files and arrays. The static constructor sets them
  * before any field is first read.
  */
-using lanvoto.utility.entity;
 using lanvoto.utility;
 using SELMELIO.Models;
 using Newtonsoft.Json;

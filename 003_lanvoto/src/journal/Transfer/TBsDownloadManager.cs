@@ -21,16 +21,13 @@ using System.Threading;
 using System.Windows.Forms;
 using SELMELIO.Models;
 using lanvoto.journal.MyTextbook;
-using lanvoto.reader.Book;
-using lanvoto.reader.SDF;
 using SELMELIO.Utilities.Helper;
 using lanvoto.models;
 using lanvoto.journal.DAO;
 using lanvoto.journal.DAO.ODBC;
 using SELMELIO.Utilities;
-using lanvoto.reader;
-using lanvoto.reader.Pagination;
 using SELMELIO.Threading;
+using SELMELIO.Logs;
 
 namespace lanvoto.journal.Transfer
 {
@@ -517,8 +514,8 @@ namespace lanvoto.journal.Transfer
                 // by 7.
                 if (0 != (nStateFlg & 2))
                 {
-                    transTB.SizeTotal += thumbInfo.State != TransferState.STATE_DOWNLOAD_FINISHED ? 1 : 0;
-                    transTB.SizeTotal += bookInfo.State != TransferState.STATE_DOWNLOAD_FINISHED ? 1 : 0;
+                    transTB.SizeTotal += thumbInfo.State != (int)TransferState.STATE_DOWNLOAD_FINISHED ? 1 : 0;
+                    transTB.SizeTotal += bookInfo.State != (int)TransferState.STATE_DOWNLOAD_FINISHED ? 1 : 0;
                     transTB.SizeTotal += lstPreData.Count();
                 }
 
@@ -1116,7 +1113,7 @@ namespace lanvoto.journal.Transfer
         {
             // A textbook already in STATE_DOWNLOADED has nothing to cancel and reports success
             // without touching the server or the queue.
-            if (transTB.State == TransferState.STATE_DOWNLOADED)
+            if (transTB.State == (int)TransferState.STATE_DOWNLOADED)
             {
                 return true;
             }
@@ -1196,7 +1193,7 @@ namespace lanvoto.journal.Transfer
             // A paused first textbook counts only if a transfer row for its user and textbook can
             // still be selected. A null or empty selection gives false, and a query error gives
             // true.
-            if (transferJn.State == TransferState.STATE_PAUSED_TEXTBOOK)
+            if (transferJn.State == (int)TransferState.STATE_PAUSED_TEXTBOOK)
             {
                 string[] arg = { transferJn.UserJn, transferJn.TbId };
                 mResultOfAccessDB = ((TransTBRecordDao)this.mTransTBDAOper).SelectBySql(SqlCondition.USER_JN + " AND " + SqlCondition.TB_ID, arg, true);
@@ -1275,9 +1272,9 @@ namespace lanvoto.journal.Transfer
             // states downloading, paused, other, downloading give 2.
             foreach (TransferJournalModel item in transfers)
             {
-                if (item.State == TransferState.STATE_DOWNLOADING_TEXTBOOK ||
-                    item.State == TransferState.STATE_DOWNLOADING_PAUSE ||
-                    item.State == TransferState.STATE_CONFIRM_DOWNLOAD)
+                if (item.State == (int)TransferState.STATE_DOWNLOADING_TEXTBOOK ||
+                    item.State == (int)TransferState.STATE_DOWNLOADING_PAUSE ||
+                    item.State == (int)TransferState.STATE_CONFIRM_DOWNLOAD)
                 {
                     nTBNumber++; ;
                 }
@@ -1373,9 +1370,9 @@ namespace lanvoto.journal.Transfer
                 foreach (TransferChapterModel item in chapters)
                 {
                     //更新状态
-                    if (this.mChapterStateSus && (item.State == TransferState.STATE_DOWNLOADING))
+                    if (this.mChapterStateSus && (item.State == (int)TransferState.STATE_DOWNLOADING))
                     {
-                        item.State = TransferState.STATE_DOWNLOADING_PAUSE;
+                        item.State = (int)TransferState.STATE_DOWNLOADING_PAUSE;
                     }
                     item.Downloaded = 0;
                     this.mResultOfAccessDB = ((TransChaptersRecordsDao)this.mTransChaptersDAOper).UpdateRecordById(item);

@@ -60,12 +60,14 @@ namespace lanvoto.journal.Transfer
         }
         private void Init()
         {
+            TransferHelper helper = TransferHelper.Create(Guid.NewGuid().ToString("N"));
+            helper.OnFinished += (sender, file) => this.OnTransFileFinished?.Invoke(this, file);
+            helper.OnFailed += (sender, file) => this.OnTransFileFailed?.Invoke(this, file);
+            this.mTransHelper = helper;
         }
         #region Operation
         internal void StartTrans(TransferFileModel transFile)
         {
-            if (this.LstTransFiles.Select(a => a.State != TransferState.Finished && a.State != TransferState.Failed).ToList().Count(b => b == true) == 0) return;
-            else { }
             // A file already in the list is not added a second time.
             lock (this.objLock) { if (false == this.LstTransFiles.Contains(transFile)) this.LstTransFiles.Add(transFile); else { } }
             // With the default limit of 7, the eighth call only queues its file, and running
@@ -129,7 +131,7 @@ namespace lanvoto.journal.Transfer
                   lock (this.objLock) { transFilenow = this.LstTransFiles.FirstOrDefault(a => a.Id == transFile.Id && a.State == TransferState.Pending); }
                   if (null == transFilenow) continue;
                   // Find one pending file and handle it
-                  switch (transFile.Type)
+                  switch ((TransferType)transFile.Type)
                   {
                       case TransferType.Upload:
                           TransferHelper.Create((this.mTransHelper as TransferHelper).Id).UploadFile(transFile);  //Support multi-thread to handle the files

@@ -16,7 +16,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
-using lanvoto.journal.View;
 
 using System.ComponentModel;
 using System.Reflection;
@@ -37,10 +36,10 @@ using SELMELIO.Download;
 using SELMELIO.Controls;
 using SELMELIO.Threading;
 using SELMELIO.Utilities;
+using SELMELIO.Common.Utils;
+using SELMELIO.Logs;
 
-using lanvoto.model;
 using lanvoto.utility;
-using lanvoto.reader;
 using lanvoto.journal;
 
 namespace lanvoto.journal.ViewModel
