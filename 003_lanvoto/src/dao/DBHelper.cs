@@ -21,6 +21,8 @@ namespace lanvoto.dao
         /// <summary>Opens a new connection on the database file; the caller disposes it.</summary>
         public SQLiteConnection GetConnection()
         {
+            // the shared connection creates the database's tables first
+            Prepare(SQLiteHelper.SqliteConn);
             return Prepare(SQLiteHelper.Open(SQLiteHelper.DefaultDbName));
         }
 
@@ -36,6 +38,9 @@ namespace lanvoto.dao
 
         private static SQLiteConnection Prepare(SQLiteConnection conn)
         {
+            // The transfer code writes text values in double quotes (tbId="…"): let this SQLite build take them.
+            int dqs;
+            SQLitePCL.raw.sqlite3_db_config(conn.Handle, SQLitePCL.raw.SQLITE_DBCONFIG_DQS_DML, 1, out dqs);
             conn.CreateTable<JournalModel>(CreateFlags.ImplicitPK);
             conn.CreateTable<TransferJournalModel>();
             return conn;

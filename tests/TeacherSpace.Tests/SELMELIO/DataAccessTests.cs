@@ -11,6 +11,7 @@ using Xunit;
 namespace TeacherSpace.Tests.SELMELIO
 {
     /// <summary>Local database reads and writes through the data-access classes, each test on a fresh database file.</summary>
+    [Collection("LocalDB")]
     public class DataAccessTests : IDisposable
     {
         private readonly string mDir;

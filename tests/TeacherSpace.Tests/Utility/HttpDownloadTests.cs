@@ -13,6 +13,7 @@ using Xunit;
 namespace TeacherSpace.Tests.Utility
 {
     /// <summary>HttpHelper's resumable multi-part download ("MINENABLE") against a local server that honours Range.</summary>
+    [Collection("LocalDB")]
     public class HttpDownloadTests : IDisposable
     {
         private readonly string mDir = Path.Combine(Path.GetTempPath(), "lanvoto-dl-" + Guid.NewGuid().ToString("N"));

@@ -10,6 +10,7 @@ using Xunit;
 namespace TeacherSpace.Tests.Utility
 {
     /// <summary>A textbook exported to a pack folder (ExportTbFiles) and imported into another database (ImportTbFiles).</summary>
+    [Collection("LocalDB")]
     public class TextbookPackTests : IDisposable
     {
         private readonly string mDir = Path.Combine(Path.GetTempPath(), "lanvoto-pack-" + Guid.NewGuid().ToString("N"));

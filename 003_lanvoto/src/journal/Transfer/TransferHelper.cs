@@ -1,6 +1,6 @@
 /*
  * Moves one file of a TransFileList over HTTP: a download from DownFileUrl to SavePath (through a .tmp
- * file) or an upload of SrcFullName to DestPath. The file's State goes Transing, then Finished or Failed,
+ * file) or an upload of SrcFullName to DestPath, of a file still Pending. Its State goes Transing, then Finished or Failed,
  * and OnFinished/OnFailed are raised. Helpers are kept by Id, so the workers of one list share theirs.
  */
 using System;
@@ -51,7 +51,15 @@ namespace lanvoto.journal.Transfer
 
         private void Run(TransferFileModel file, Action<WebClient> work)
         {
-            file.State = TransferState.Transing;
+            // Workers of one list may reach the same waiting file: the first one takes it.
+            lock (file)
+            {
+                if (file.State != TransferState.Pending)
+                {
+                    return;
+                }
+                file.State = TransferState.Transing;
+            }
             try
             {
                 using (var client = new WebClient())
