@@ -13,9 +13,6 @@ using SELMELIO.Models;
 using SELMELIO.SelvaRa.Common;
 using SELMELIO.SelvaRa.Paramter;
 using SELMELIO.ZaldeNix;
-using SELMELIO.Player.Behaviors;
-using SELMELIO.Player.Models;
-using SELMELIO.Player.Players;
 using SELMELIO.Threading;
 using SELMELIO.Utilities;
 using SELMELIO.Windows;
@@ -30,7 +27,6 @@ using System.Threading;
 using System.Windows.Controls;
 using SELMELIO.DataAnalytics.Bootstrap;
 using System.Runtime.CompilerServices;
-using SELMELIO.Utilities.Extensions;
 
 namespace lanvoto.reader.TextbookUtils
 {
@@ -358,12 +354,13 @@ namespace lanvoto.reader.TextbookUtils
         {
             try
             {
-                if (lstFilePath == null || lstFilePath.Count == 0 || dicPicWin.ContainsKey(ad?.ResId))
+                string picKey = ad?.ResId ?? string.Empty;
+                if (lstFilePath == null || lstFilePath.Count == 0 || dicPicWin.ContainsKey(picKey))
                 {
                     return;
                 }
                 PicturePreview pic = new PicturePreview();
-                pic.ResId = ad?.ResId;
+                pic.ResId = picKey;
                 pic.Owner = owmer == null ? mHostWin : owmer;
                 pic.NotifyClosingCallBack = CloseCurPic;
                 bool isLoadOk = false;
@@ -393,7 +390,7 @@ namespace lanvoto.reader.TextbookUtils
                 pic.Show();
                 pic.Top = pic.Top < 0 ? 10 : pic.Top;
 
-                dicPicWin.TryAdd(ad?.ResId, pic);
+                dicPicWin.TryAdd(picKey, pic);
                 OpenResExMehtod?.Invoke(pic, resource);
             }
             catch (Exception ex)
@@ -412,7 +409,6 @@ namespace lanvoto.reader.TextbookUtils
         /// <param name="resource"></param>
         public void OpenH5Resource3(string h5Path, Dictionary<string, string> filePaths, Window owner = null, BookResAnalyticsData ad = null, BaseModel resource = null)
         {
-            H5ViewOverlay mH5ViewClose = null;
             if (filePaths == null || filePaths.Count == 0)
             {
                 return;
@@ -453,7 +449,7 @@ namespace lanvoto.reader.TextbookUtils
                 {
                     mH5ViewClose.ExcuteMethodOnClosed = null;
                     mH5ViewClose.Close();
-                    mH5ViewClose = null;
+                    this.mH5ViewClose = null;
                 }
                 if (mH5ViewPalyer != null)
                 {

@@ -29,16 +29,13 @@ using Implementation;
 using System.Windows.Interop;
 using System.Drawing.Imaging;
 using SELMELIO.WinAPI;
-using Screen = SELMELIO.Models.Screen;
 using IPlayer = Declarations.Players.IPlayer;
 using ScreenHelper = lanvoto.utility.Helper.ScreenHelper;
 using System.Windows.Threading;
 using SELMELIO.Utilities;
 using SELMELIO.ZaldeNix;
-using lanvoto.models.Service;
 using Newtonsoft.Json;
 using SELMELIO.Models;
-using lanvoto.models.Models;
 using SELMELIO.Windows;
 using System.Windows.Shell;
 

@@ -15,6 +15,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using SELMELIO.SelvaRa.ViewModel;
+using lanvoto.reader;
 using SELMELIO.SelvaRa.Paramter;
 using SELMELIO.Logs;
 using SELMELIO.Windows;
@@ -142,7 +143,7 @@ namespace SELMELIO.SelvaRa.View
 
                 if (existCloudUserReses != null && existCloudUserReses.Count > 0)
                 {
-                    bool result = CustomMessageBox.Question("存在云端资源是否先同步再重新选择导出?", "确定", "取消", this);
+                    bool result = this.Dispatcher.Invoke(() => CustomMessageBox.Question("存在云端资源是否先同步再重新选择导出?", "确定", "取消", this));
                     if (result)
                     {
                         foreach (SELMELIO.Models.UserResourceModel model in existCloudUserReses)
