@@ -84,6 +84,7 @@ namespace lanvoto.journal.UserControls
         }
         private void Root_Loaded(object sender, RoutedEventArgs e)
         {
+            this.Init();
         }
         #region 搜索
         private void BtnSearch_Click(object sender, RoutedEventArgs e)
@@ -146,6 +147,7 @@ namespace lanvoto.journal.UserControls
             if (mTBViewModel == null)
             {
                 this.mTBViewModel = new MyJournalsViewModel();
+                this.DataContext = this.mTBViewModel;
                 mTBViewModel.DeleteTbProgressEvent += new Action<TransferJournalModel>(DelBookFinish);
                 if (mPrgBox == null)
                 {
@@ -280,22 +282,29 @@ namespace lanvoto.journal.UserControls
         #region 开始暂停下载
         private void btnStartPauseDownload_Click(object sender, RoutedEventArgs e)
         {
+            // A journal without download data starts; one with data is paused or resumed.
+            TransferJournalModel tbModel = (TransferJournalModel)(sender as Button).DataContext;
+            if (tbModel.Data == null) this.mTBViewModel.AddNewDownloadTB(tbModel.ReportID, (int)TransferJournalType.Download);
+            else this.mTBViewModel.StartPauseDownloadTB(tbModel.ReportID);
         }
         #endregion
         #region 取消下载
         private void btnCancelDownload_Click(object sender, RoutedEventArgs e)
         {
+            this.mTBViewModel.CancelDownloadTextBookByTBId(((TransferJournalModel)(sender as Button).DataContext).ReportID);
         }
         #endregion
         #region 继续下载
         private void btnContinueDownload_Click(object sender, RoutedEventArgs e)
         {
+            this.mTBViewModel.ContinueDownloadTextBook(((TransferJournalModel)(sender as Button).DataContext).ReportID);
         }
         #endregion
 
         #region 更新
         private void btnUpdateTextBook_Click(object sender, RoutedEventArgs e)
         {
+            this.mTBViewModel.UpdateTextBook(((TransferJournalModel)(sender as Button).DataContext).GUID);
         }
         #endregion
        
