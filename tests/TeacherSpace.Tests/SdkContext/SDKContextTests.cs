@@ -11,6 +11,7 @@ using Xunit;
 namespace TeacherSpace.Tests.SdkContext
 {
     /// <summary>The textbook SDK facade as the plug-in calls it, against a local SDK server and a local database.</summary>
+    [Collection("LocalDB")]
     public class SDKContextTests : IDisposable
     {
         private const string BookList = "{\"errno\":\"0\",\"errmsg\":\"success\",\"data\":{\"total\":\"1\",\"list\":[{\"id\":\"tb1\"}]}}";
