@@ -58,6 +58,10 @@ namespace SELMELIO.Models
         public string ResourceId { get; set; }
         public string availablestate { get; set; }
 
+        /// <summary>Download state shown in the chapter tree.</summary>
+        [Ignore]
+        public DownloadState? State { get; set; }
+
         [Ignore]
         public string ResID { get { return ResId; } set { ResId = value; } }
 
