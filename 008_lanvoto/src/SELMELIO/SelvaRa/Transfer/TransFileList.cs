@@ -14,6 +14,7 @@ namespace SELMELIO.SelvaRa.Transfer
         private int mMaxThreadCount;
         private List<Thread> mWorkThreads;
         private object objLock;
+        private readonly object mTransLock = new object();
         private TransFileCommonHelper mTransHelper;
         private TransferFileModelList mLstTransFiles;
         private bool mIsAbort;
@@ -79,107 +80,19 @@ namespace SELMELIO.SelvaRa.Transfer
                 }
             }
 
-            var transThread = new Thread(() =>
+            lock (this.objLock)
             {
-                try
-                {
-                    this.LstTransFiles.Add(transFile);
-
-                    var willTransFile = this.LstTransFiles.FirstOrDefault(a => a.State == TransferState.Pending);
-                    lock (this.objLock)
-                    {
-                        if (willTransFile != null)
-                        {
-                            willTransFile.State = TransferState.Transfering;
-                            if (willTransFile.TransferType == TransferType.Download)
-                            {
-                                this.mTransHelper.DownloadedSize = willTransFile.DownloadedSize;
-                                this.mTransHelper.DownloadFile(willTransFile.OriginalPath, willTransFile.SavePath, willTransFile.DepreciationPath);
-                            }
-                            else if (willTransFile.TransferType == TransferType.Upload)
-                            {
-                                this.mTransHelper.DownloadedSize = willTransFile.DownloadedSize;
-                                this.mTransHelper.UploadFile(willTransFile.OriginalPath);
-                            }
-                            if (willTransFile.State == TransferState.Transfering)
-                            {
-                                willTransFile.State = File.Exists(willTransFile.SavePath) ? TransferState.Finished : TransferState.Failed;
-                            }
-                        }
-                    }
-                }
-                catch (System.Exception)
-                {
-                    if (transFile.State == TransferState.Transfering)
-                    {
-                        transFile.State = TransferState.Failed;
-                    }
-                }
-                finally
-                {
-                    var lstCarryingTransFiles = this.LstTransFiles.Where(a => a.State == TransferState.Transfering || a.State == TransferState.Pending);
-                    var lstTransFiles = this.LstTransFiles.Where(a => a.State != TransferState.Transfering && a.State != TransferState.Pending);
-                    if (lstTransFiles.Count() > 0 && this.OnTransFileFinished != null && lstCarryingTransFiles.Count() == 0)
-                    {
-                        foreach (var item in lstTransFiles)
-                        {
-                            if (item.State == TransferState.Finished)
-                            {
-                                this.OnTransFileFinished(item);
-                            }
-                            else if (item.State == TransferState.Failed || item.State == TransferState.Canceled)
-                            {
-                                var failedHandler = this.OnTransFileFailed;
-                                if (failedHandler != null)
-                                {
-                                    failedHandler(item);
-                                }
-                            }
-                        }
-                        this.LstTransFiles.Clear();
-                    }
-                }
-            });
+                transFile.State = TransferState.Pending;
+                this.LstTransFiles.Add(transFile);
+            }
+            var transThread = new Thread(this.ThreadFunc);
             transThread.Start();
             this.mWorkThreads.Add(transThread);
         }
 
         internal void SuspendTrans()
         {
-            List<DateTime> lstExpires = new List<DateTime>();
-            foreach (var item in mTransHelper.LstDownloadServices)
-            {
-                lstExpires.Add(item.CookieExpires);
-            }
-
-            foreach (var item in mTransHelper.LstUploadServices)
-            {
-                lstExpires.Add(item.CookieExpires);
-            }
-
-            if (lstExpires.Any() == false)
-            {
-                return;
-            }
-
-            lstExpires.Sort();
-
-            if (TransFileCommonHelper.Instance.GetDownloadStatus() == true)
-            {
-                TransFileCommonHelper.Instance.SuduceDownloadSpeed();
-            }
-
-            while (this.mIsAbort == false && DateTime.Now < lstExpires[0].AddMinutes(-2))
-            {
-                Thread.Sleep(1000);
-            }
-
-            if (this.mIsAbort == true)
-            {
-                return;
-            }
-
-            var carryingTransFiles = this.LstTransFiles.Where(tFile => tFile.State == TransferState.Transfering);
+            var carryingTransFiles = this.LstTransFiles.Where(tFile => tFile.State == TransferState.Transfering).ToList();
             foreach (var transFile in carryingTransFiles)
             {
                 transFile.State = TransferState.Suspended;
@@ -189,30 +102,19 @@ namespace SELMELIO.SelvaRa.Transfer
 
         internal void ResumeTrans()
         {
-            var pausedTransFiles = this.LstTransFiles.Where(tFile => tFile.State == TransferState.Canceled || tFile.State == TransferState.Suspended);
-            foreach (var transFile in pausedTransFiles)
+            lock (this.objLock)
             {
-                transFile.State = TransferState.Pending;
+                var pausedTransFiles = this.LstTransFiles.Where(tFile => tFile.State == TransferState.Canceled || tFile.State == TransferState.Suspended);
+                foreach (var transFile in pausedTransFiles)
+                {
+                    transFile.State = TransferState.Pending;
+                }
             }
             this.mIsAbort = false;
 
-            var willTransFile = this.LstTransFiles.FirstOrDefault(a => a.State == TransferState.Pending);
-            lock (this.objLock)
-            {
-                if (willTransFile != null)
-                {
-                    if (willTransFile.TransferType == TransferType.Download)
-                    {
-                        this.mTransHelper.DownloadedSize = willTransFile.DownloadedSize;
-                        this.mTransHelper.DownloadFile(willTransFile.OriginalPath, willTransFile.SavePath, willTransFile.DepreciationPath);
-                    }
-                    else if (willTransFile.TransferType == TransferType.Upload)
-                    {
-                        this.mTransHelper.DownloadedSize = willTransFile.DownloadedSize;
-                        this.mTransHelper.UploadFile(willTransFile.OriginalPath);
-                    }
-                }
-            }
+            var transThread = new Thread(this.ThreadFunc);
+            transThread.Start();
+            this.mWorkThreads.Add(transThread);
         }
 
         internal void AbortTrans()
@@ -278,7 +180,74 @@ namespace SELMELIO.SelvaRa.Transfer
 
         private void ThreadFunc()
         {
-
+            TransferFileModel willTransFile = null;
+            try
+            {
+                while (this.mIsAbort == false)
+                {
+                    lock (this.mTransLock)
+                    {
+                        lock (this.objLock)
+                        {
+                            willTransFile = this.LstTransFiles.FirstOrDefault(a => a.State == TransferState.Pending);
+                            if (willTransFile == null)
+                            {
+                                break;
+                            }
+                            willTransFile.State = TransferState.Transfering;
+                        }
+                        bool isSuccess = false;
+                        if (willTransFile.TransferType == TransferType.Download)
+                        {
+                            this.mTransHelper.DownloadedSize = willTransFile.DownloadedSize;
+                            isSuccess = this.mTransHelper.DownloadFile(willTransFile.OriginalPath, willTransFile.SavePath, willTransFile.DepreciationPath);
+                        }
+                        else if (willTransFile.TransferType == TransferType.Upload)
+                        {
+                            this.mTransHelper.DownloadedSize = willTransFile.DownloadedSize;
+                            isSuccess = this.mTransHelper.UploadFile(willTransFile.OriginalPath);
+                        }
+                        if (willTransFile.State == TransferState.Transfering)
+                        {
+                            willTransFile.State = isSuccess ? TransferState.Finished : TransferState.Failed;
+                        }
+                    }
+                }
+            }
+            catch (System.Exception)
+            {
+                if (willTransFile != null && willTransFile.State == TransferState.Transfering)
+                {
+                    willTransFile.State = TransferState.Failed;
+                }
+            }
+            finally
+            {
+                lock (this.objLock)
+                {
+                    var lstCarryingTransFiles = this.LstTransFiles.Where(a => a.State == TransferState.Transfering || a.State == TransferState.Pending || a.State == TransferState.Suspended);
+                    var lstTransFiles = this.LstTransFiles.Where(a => a.State != TransferState.Transfering && a.State != TransferState.Pending);
+                    if (lstTransFiles.Count() > 0 && this.OnTransFileFinished != null && lstCarryingTransFiles.Count() == 0)
+                    {
+                        foreach (var item in lstTransFiles)
+                        {
+                            if (item.State == TransferState.Finished)
+                            {
+                                this.OnTransFileFinished(this, item);
+                            }
+                            else if (item.State == TransferState.Failed || item.State == TransferState.Canceled)
+                            {
+                                var failedHandler = this.OnTransFileFailed;
+                                if (failedHandler != null)
+                                {
+                                    failedHandler(this, item);
+                                }
+                            }
+                        }
+                        this.LstTransFiles.Clear();
+                    }
+                }
+            }
         }
 
         private void LogTransInfo(TransferFileModel transFile)
