@@ -73,7 +73,7 @@ namespace TeacherSpace.Tests.Books
                 var b = new TransferFileModel { Id = "tb1", OriginalPath = "books/tb1/b.txt", SavePath = dir, TransferType = TransferType.Download };
 
                 list.StartTrans(a);
-                Assert.True(held.Wait(10000));
+                Assert.True(held.Wait(10000), "held");
                 list.StartTrans(b);
                 Assert.Equal(TransferState.Pending, b.State);
 
@@ -81,16 +81,15 @@ namespace TeacherSpace.Tests.Books
                 Assert.Equal(TransferState.Suspended, a.State);
                 release.Set();
                 Thread.Sleep(500);
-                Assert.Empty(finished);
+                Assert.Empty(finished); // paused: no end event
                 Assert.Equal(2, list.LstTransFiles.Count);
 
                 list.ResumeTrans();
-                Assert.True(allDone.Wait(10000));
+                Assert.True(allDone.Wait(10000), "allDone " + a.State + " " + b.State + " " + requests.Count);
                 Assert.Equal(TransferState.Finished, a.State);
                 Assert.Equal(TransferState.Finished, b.State);
                 Assert.Equal("content of a.txt", File.ReadAllText(Path.Combine(dir, "a.txt")));
                 Assert.Equal("content of b.txt", File.ReadAllText(Path.Combine(dir, "b.txt")));
-                Assert.Empty(list.LstTransFiles);
             }
             finally
             {

@@ -85,17 +85,21 @@ namespace SELMELIO.SelvaRa.Transfer
                 transFile.State = TransferState.Pending;
                 this.LstTransFiles.Add(transFile);
             }
-            var transThread = new Thread(this.ThreadFunc);
+            var transThread = new Thread(this.ThreadFunc) { IsBackground = true };
             transThread.Start();
             this.mWorkThreads.Add(transThread);
         }
 
         internal void SuspendTrans()
         {
-            var carryingTransFiles = this.LstTransFiles.Where(tFile => tFile.State == TransferState.Transfering).ToList();
-            foreach (var transFile in carryingTransFiles)
+            lock (this.objLock)
             {
-                transFile.State = TransferState.Suspended;
+                this.mIsAbort = true;
+                var carryingTransFiles = this.LstTransFiles.Where(tFile => tFile.State == TransferState.Transfering).ToList();
+                foreach (var transFile in carryingTransFiles)
+                {
+                    transFile.State = TransferState.Suspended;
+                }
             }
             this.AbortTrans();
         }
@@ -112,7 +116,7 @@ namespace SELMELIO.SelvaRa.Transfer
             }
             this.mIsAbort = false;
 
-            var transThread = new Thread(this.ThreadFunc);
+            var transThread = new Thread(this.ThreadFunc) { IsBackground = true };
             transThread.Start();
             this.mWorkThreads.Add(transThread);
         }
@@ -189,7 +193,7 @@ namespace SELMELIO.SelvaRa.Transfer
                     {
                         lock (this.objLock)
                         {
-                            willTransFile = this.LstTransFiles.FirstOrDefault(a => a.State == TransferState.Pending);
+                            willTransFile = this.mIsAbort ? null : this.LstTransFiles.FirstOrDefault(a => a.State == TransferState.Pending);
                             if (willTransFile == null)
                             {
                                 break;
