@@ -16,6 +16,11 @@ namespace lanvoto.models
         [JsonProperty("zxxkc")] public int Zxxkc { get; set; }  //中小学课程
         [JsonProperty("ex_content_version")] public string Version { get; set; }
         public int PageSize { get; set; }   //电子课本页数, 增加的参数
+        // getActivateBook 的字段
+        public string UserID { get; set; }
+        public string BookID { get; set; }
+        public string BookName { get; set; }
+        public string BookInfoUrl { get; set; }
 
     }
 }

@@ -19,5 +19,9 @@ namespace lanvoto.models
         /// </summary>
         [JsonProperty("_APP_RESULT_OPT_CODE")]
         public string Code { get; set; }
+
+        // getActivateBook 的返回: 图书与激活码
+        public List<ActivatedBookModel> data { get; set; }
+        public string activationCode { get; set; }
     }
 }

@@ -2,380 +2,389 @@ using SELMELIO.Enums;
 using SELMELIO.OsInfo;
 using System;
 using System.Collections.Generic;
+using System.IO;
+using SELMELIO.LocalDB;
 using System.Windows;
 
 namespace SELMELIO.ZaldeNix
 {
     public class LantevanPathHelper
     {
+        /// <summary>User data: the folder of the local database (%APPDATA%\SELMELIO by default).</summary>
+        private static string DataRoot => SQLiteHelper.DataDirectory;
+        /// <summary>What ships with the program: its folder, its Images and Html folders.</summary>
+        private static string AppDir => AppDomain.CurrentDomain.BaseDirectory;
+        private static string ImageDir => Path.Combine(AppDir, "Images");
+        private static string HtmlDir => Path.Combine(AppDir, "Html");
+
         public static string GetDataDir()
         {
-            return null;
+            return Path.Combine(DataRoot, "Data");
         }
 
         public static string GetDataAesEncDir()
         {
-            return null;
+            return Path.Combine(DataRoot, "AesData");
         }
 
         public static string GetDataCommonDir(string strDirName)
         {
-            return null;
+            return Path.Combine(GetDataDir(), strDirName);
         }
 
         public static string GetDataFolderPath(string strDirName, string strBookID)
         {
-            return null;
+            return Path.Combine(GetDataDir(), strDirName, strBookID);
         }
 
         public static string GetDecryptDataFolderPath(string strDirName, string strBookID)
         {
-            return null;
+            return Path.Combine(DataRoot, "DecryptData", strDirName, strBookID);
         }
 
         public static string GetAesEncPath(string strDirName, string strBookID)
         {
-            return null;
+            return Path.Combine(GetDataAesEncDir(), strDirName, strBookID);
         }
 
         public static string GetUserDataFolder()
         {
-            return null;
+            return Path.Combine(DataRoot, "UserData");
         }
 
         public static string GetUserDataFolderLink()
         {
-            return null;
+            return Path.Combine(AppDir, "link", "UserData");
         }
 
         public static string GetAnnotFolderPath(string strUserID, string strBookID)
         {
-            return null;
+            return Path.Combine(GetUserDataFolderPath(strUserID), "Annot", strBookID);
         }
 
         public static string GetUserLessonFolder(string userId, string bookId, bool isOfficial)
         {
-            return null;
+            return Path.Combine(GetUserDataFolderPath(userId), isOfficial ? "Lesson" : "LessonDraft", bookId);
         }
 
         public static string GetLantevanLessonFilePath(string userId, string bookId, string chapterId, bool isOfficial)
         {
-            return null;
+            return Path.Combine(GetUserLessonFolder(userId, bookId, isOfficial), chapterId + SdkConstants.LANTEVAN_COURSEWARE_EXT);
         }
 
         public static string GetLantevanCollectionFilePath(string userId, string bookId, string chapterId)
         {
-            return null;
+            return Path.Combine(GetLantevanCollectionFolder(userId, bookId, chapterId), chapterId + SdkConstants.LANTEVAN_COLLECTION_EXT);
         }
 
         public static string GetLantevanCollectionFolder(string userId, string bookId, string chapterId)
         {
-            return null;
+            return Path.Combine(GetUserDataFolderPath(userId), "Collection", bookId, chapterId);
         }
 
         public static string GetResUserFolder(string strUserID)
         {
-            return null;
+            return Path.Combine(GetUserDataFolderPath(strUserID), "Res");
         }
 
         public static string GetUserPageAnswerFolder(string strUserID, string tbid)
         {
-            return null;
+            return Path.Combine(GetUserDataFolderPath(strUserID), "PageAnswer", tbid);
         }
 
         public static string GetResUserAesEncFolder(string strUserID)
         {
-            return null;
+            return Path.Combine(GetDataAesEncDir(), "UserRes", strUserID);
         }
 
         public static string GetJournalDataFolder()
         {
-            return null;
+            return Path.Combine(DataRoot, "Journal");
         }
 
         public static string GetUserInfoFilePath()
         {
-            return null;
+            return Path.Combine(DataRoot, "user.json");
         }
 
         public static string GetServerFilePath()
         {
-            return null;
+            return Path.Combine(DataRoot, "server.json");
         }
 
         public static string GetUserDataFolderPath(string strUserID)
         {
-            return null;
+            return Path.Combine(GetUserDataFolder(), strUserID);
         }
 
         public static string GetDataPageAnswerFolder(string tbid)
         {
-            return null;
+            return Path.Combine(GetDataDir(), "PageAnswer", tbid);
         }
 
         public static string GetDataTempFolder()
         {
-            return null;
+            return Path.Combine(GetDataDir(), "Temp");
         }
 
         public static string GetToolDir()
         {
-            return null;
+            return Path.Combine(AppDir, "Tools");
         }
 
         public static string GetAppToolPath(string applyId)
         {
-            return null;
+            return Path.Combine(GetToolDir(), applyId);
         }
 
         public static string GetToolDataPath(string applyId)
         {
-            return null;
+            return Path.Combine(DataRoot, "ToolData", applyId);
         }
 
         public static string GetToolImagePath()
         {
-            return null;
+            return Path.Combine(GetToolDir(), "Images");
         }
 
         public static string GetITReferenceTempFolder()
         {
-            return null;
+            return Path.Combine(GetTempFolderPath(), "ITReference");
         }
 
         public static string GetNoteIndexFile()
         {
-            return null;
+            return Path.Combine(HtmlDir, "note", "index.html");
         }
 
         public static string GetBooksSliderFolder()
         {
-            return null;
+            return Path.Combine(DataRoot, "BooksSlider");
         }
 
         public static string GetWirteIndexFile()
         {
-            return null;
+            return Path.Combine(HtmlDir, "write", "index.html");
         }
 
         public static string GetTempFolderPath()
         {
-            return null;
+            return Path.Combine(DataRoot, "Temp");
         }
 
         public static string GetCefCachePath()
         {
-            return null;
+            return Path.Combine(DataRoot, "CefCache");
         }
 
         public static string GetFlashSettingFolderPath()
         {
-            return null;
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Macromedia", "Flash Player", "#Security", "FlashPlayerTrust");
         }
 
         public static string GetImagePath(string strFormat, bool bNQFlg, bool bLocalFlg = true)
         {
-            return null;
+            return Path.Combine(ImageDir, "FileType", (bLocalFlg ? "" : "cloud_") + (strFormat ?? "").TrimStart('.').ToLowerInvariant() + (bNQFlg ? "_nq" : "") + ".png");
         }
 
         public static string GetTxtImagePath(int nColor)
         {
-            return null;
+            return Path.Combine(ImageDir, "txt_" + nColor + ".png");
         }
 
         public static string GetRectangleImagePath()
         {
-            return null;
+            return Path.Combine(ImageDir, "rectangle.png");
         }
 
         public static string GetLoadingImagePath()
         {
-            return null;
+            return Path.Combine(ImageDir, "loading.gif");
         }
 
         public static string GetNoteImagePath()
         {
-            return null;
+            return Path.Combine(ImageDir, "note.png");
         }
 
         public static string GetPencilCursor()
         {
-            return null;
+            return Path.Combine(ImageDir, "Cursors", "pencil.cur");
         }
 
         public static string GetHighlightCursor()
         {
-            return null;
+            return Path.Combine(ImageDir, "Cursors", "highlight.cur");
         }
 
         public static string GetJudgeRightPath()
         {
-            return null;
+            return Path.Combine(ImageDir, "judge_right.png");
         }
 
         public static string GetJudgeErrorPath()
         {
-            return null;
+            return Path.Combine(ImageDir, "judge_error.png");
         }
 
         public static string GetAnswerRightPath()
         {
-            return null;
+            return Path.Combine(ImageDir, "answer_right.png");
         }
 
         public static string GetAnswerErrorPath()
         {
-            return null;
+            return Path.Combine(ImageDir, "answer_error.png");
         }
 
         public static string GetAnswerImage(string tbid, string strName)
         {
-            return null;
+            return Path.Combine(GetDataPageAnswerFolder(tbid), strName);
         }
 
         public static string GetSelectImagePath()
         {
-            return null;
+            return Path.Combine(ImageDir, "select.png");
         }
 
         public static string GetInputTopicLogoImage()
         {
-            return null;
+            return Path.Combine(ImageDir, "input_topic.png");
         }
 
         public static string GetJudgeTopicAnswerFile(string tag)
         {
-            return null;
+            return Path.Combine(GetTempFolderPath(), "judge_" + tag + ".json");
         }
 
         public static string GetClassRootFolder(string classId)
         {
-            return null;
+            return Path.Combine(DataRoot, "Class", classId);
         }
 
         public static string GetClassUserPhotoFolder(string strGroupid)
         {
-            return null;
+            return Path.Combine(GetClassRootFolder(strGroupid), "UserPhoto");
         }
 
         public static string GetClassWhiteBoardImgFolder(string classId)
         {
-            return null;
+            return Path.Combine(GetClassRootFolder(classId), "WhiteBoardImg");
         }
 
         public static string GetClassStudentCaptureFolder(string classId)
         {
-            return null;
+            return Path.Combine(GetClassRootFolder(classId), "StudentCapture");
         }
 
         public static string GetClassWhiteBoardWorkFolder(string classId)
         {
-            return null;
+            return Path.Combine(GetClassRootFolder(classId), "WhiteBoardWork");
         }
 
         public static string GetClassScreenCaptureFolder(string classId)
         {
-            return null;
+            return Path.Combine(GetClassRootFolder(classId), "ScreenCapture");
         }
 
         public static string GetClassExaminationFolder(string classId)
         {
-            return null;
+            return Path.Combine(GetClassRootFolder(classId), "Examination");
         }
 
         public static string GetClassUserPhotoDefaultPath()
         {
-            return null;
+            return Path.Combine(ImageDir, "user_default.png");
         }
 
         public static string GetffmpegPath()
         {
-            return null;
+            return Path.Combine(AppDir, "ThirdLib", "ffmpeg", "ffmpeg.exe");
         }
 
         public static string GetVlcCacheGenPath()
         {
-            return null;
+            return Path.Combine(AppDir, "ThirdLib", "vlc", "vlc-cache-gen.exe");
         }
 
         public static string GetVlcPluginPath()
         {
-            return null;
+            return Path.Combine(AppDir, "ThirdLib", "vlc", "plugins");
         }
 
         public static string GetFoxitAxFilePath()
         {
-            return null;
+            return Path.Combine(AppDir, "ThirdLib", "Foxit", "FoxitPDFSDK.ocx");
         }
 
         public static string GetFoxitRegPath()
         {
-            return null;
+            return Path.Combine(AppDir, "ThirdLib", "Foxit", "reg.bat");
         }
 
         public static string GetH5PlayerPath()
         {
-            return null;
+            return Path.Combine(HtmlDir, "h5player", "index.html");
         }
 
         public static string GetTrackerFolder()
         {
-            return null;
+            return Path.Combine(DataRoot, "Tracker");
         }
 
         public static string GetTempJsonFolder()
         {
-            return null;
+            return Path.Combine(GetTempFolderPath(), "Json");
         }
 
         public static string GetTempImageFolder()
         {
-            return null;
+            return Path.Combine(GetTempFolderPath(), "Image");
         }
 
         public static string GetJournalVersionJson()
         {
-            return null;
+            return Path.Combine(GetJournalDataFolder(), "version.json");
         }
 
         public static string GetFDFTempName(string bookid)
         {
-            return null;
+            return bookid + "_temp.fdf";
         }
 
         public static string GetFDFName(string bookid)
         {
-            return null;
+            return bookid + ".fdf";
         }
 
         public static string GetExcelIndexFile()
         {
-            return null;
+            return Path.Combine(HtmlDir, "excel", "index.html");
         }
 
         public static string GetPDFIndexFile()
         {
-            return null;
+            return Path.Combine(HtmlDir, "pdf", "index.html");
         }
 
         public static string GetWordIndexFile()
         {
-            return null;
+            return Path.Combine(HtmlDir, "word", "index.html");
         }
 
         public static string GetPPTIndexFile()
         {
-            return null;
+            return Path.Combine(HtmlDir, "ppt", "index.html");
         }
 
         public static string GetDoucmentH5Dir()
         {
-            return null;
+            return Path.Combine(HtmlDir, "document");
         }
 
         public static string CourseExportDir()
         {
-            return null;
+            return Path.Combine(DataRoot, "CourseExport");
         }
     }
 

@@ -90,6 +90,15 @@ namespace SELMELIO.SelvaRa.Common
             return null;
         }
 
+        /// <summary>
+        /// 是否同步云资源 (Config.xml 的 EnableSyncYunResource, 默认否)
+        /// </summary>
+        public static bool GetEnableSyncYunResource()
+        {
+            bool enable;
+            return bool.TryParse(GetKeyValue("EnableSyncYunResource"), out enable) && enable;
+        }
+
         public static string GetConfigKeyValue(string key)
         {
             return GetKeyValue(key);

@@ -4,5 +4,13 @@ public enum ConnectedState
 {
 	Ok,
 	NoInternet,
-	InvalidToken
+	InvalidToken,
+	isOnline = Ok,
+	IntrenetConnected = Ok,
+	offline = NoInternet,
+	Offline = NoInternet,
+	offline_unplug = NoInternet,
+	DisNetwork = NoInternet,
+	Bad = NoInternet,
+	DisLogin = InvalidToken
 }

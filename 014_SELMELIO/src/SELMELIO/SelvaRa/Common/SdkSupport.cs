@@ -180,6 +180,11 @@ namespace SELMELIO.SelvaRa.Common
 
     public static class EncryptHelper
     {
+        public static string MD5EncryptFile(string fileFullName)
+        {
+            return ConvertHelper.ConvertMd5(fileFullName);
+        }
+
         public static string UrlDecode(string text, Encoding encoding)
         {
             return HttpUtility.UrlDecode(text, encoding);

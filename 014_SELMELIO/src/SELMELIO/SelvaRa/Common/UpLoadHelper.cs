@@ -44,7 +44,11 @@ namespace SELMELIO.SelvaRa.Common
         /// <param name="notifyChange">变更通知对象，如果为空则不通知变更</param>
         public void UpLoadFile(string fileUrl, string filePath, UserResourceModel userRm, bool isOverride = true, NotifyInfo notifyChange = null)
         {
-
+            TransferList.StartTrans(new TransferFileModel
+            {
+                TransType = TransferType.UpLoad, SrcFilePath = filePath, SrcFullName = filePath, FileName = System.IO.Path.GetFileName(filePath),
+                DestDir = fileUrl, UploadSubjoinPath = fileUrl, UserRm = userRm, DeviceFlag = DeviceFlags.SERVER
+            });
         }
 
         /// <summary>
