@@ -287,8 +287,9 @@ namespace SELMELIO.SelvaRa.Common
     /// <summary>
     /// The default dictionaries were kept in the obfuscator's string table, which is not part of the product:
     /// GuidTo16String gives an empty list, so only the local Constants table (LocalDataService) fills the lists.
+    /// Internal: it stands for System.Guid only in this namespace of this assembly (CommonHandle).
     /// </summary>
-    public static class Guid
+    internal static class Guid
     {
         public static string GuidTo16String(string key)
         {
