@@ -25,6 +25,15 @@ namespace lanvoto.models
         /// </summary>
         public int AuditState { get; set; }
 
+        // the textbook centre's details of a book (sizes in bytes), as the plug-in's ReaderService fills them
+        public long BookSize { get; set; }
+        public long ResSize { get; set; }
+        public string Content { get; set; }
+        public string ED { get; set; }
+        public string Series { get; set; }
+        public string SubHeading { get; set; }
+        public string ModifyTime { get; set; }
+
         /// <summary>
         /// 克隆自身对像
         /// </summary>
