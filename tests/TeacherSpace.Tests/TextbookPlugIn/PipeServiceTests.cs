@@ -1,4 +1,5 @@
 using System.IO;
+using System.Runtime.CompilerServices;
 using IxneRix;
 using IxneRix.action;
 using IxneRix.Common;
@@ -73,13 +74,13 @@ namespace TeacherSpace.Tests.TextbookPlugIn
         {
             using (var server = new TestServer(r => r.Path.EndsWith("authorizeCode.json") ? "{\"State\":\"500100\",\"Message\":\"no\"}" : null))
             {
-                // 014's ConfigHelper reads the plug-in's settings from Config.xml beside the program
-                File.WriteAllText(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Config.xml"),
+                // 014's ConfigHelper reads the plug-in's settings from BaseDirectory + "Config.xml" (no separator under Mono)
+                File.WriteAllText(System.AppDomain.CurrentDomain.BaseDirectory + "Config.xml",
                     $"<appSettings productHost=\"{server.Url}\" testHost=\"{server.Url}\" httpMode=\"http\" httpListenerPort=\"18888\" />");
                 var asking = new StringWriter();
                 var request = new Client.BookInfoCmd { BookUrl = BookUrl };
 
-                RunManager.Instance.Dispatch(new LineWriter(asking), request.ToMsgDataStr());
+                Dispatch(new LineWriter(asking), request.ToMsgDataStr());
 
                 var reply = Client.BookInfoCommand.ToCommand<Client.BookInfoCmd>(asking.ToString().Trim());
                 Assert.Equal(request.CommandID, reply.CommandID);
@@ -87,6 +88,13 @@ namespace TeacherSpace.Tests.TextbookPlugIn
                 Assert.False(string.IsNullOrEmpty(reply.Data));
                 Assert.Contains(server.Requests, r => r.Path.EndsWith("jxw-sdk-web/saas/auth/authorizeCode.json"));
             }
+        }
+
+        /// <summary>Apart from the test, so that Mono runs RunManager's initialiser (it reads Config.xml) only once the file is written.</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void Dispatch(StreamWriter pipe, string line)
+        {
+            RunManager.Instance.Dispatch(pipe, line);
         }
 
         /// <summary>A StreamWriter whose lines land in a StringWriter (the pipe's writer type is StreamWriter).</summary>
