@@ -9,7 +9,6 @@
  * markup binds to.
  */
 using SELMELIO.Models;
-using SELMELIO.SelvaRa.Message;
 using SELMELIO.SelvaRa.Transfer;
 using lanvoto.core.Controller;
 using System;
@@ -19,8 +18,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Threading;
-using SELMELIO.SelvaRa.Controller;
-using SELMELIO.Models.Book;
 
 namespace lanvoto.core.View
 {
