@@ -1,6 +1,7 @@
 /*
  * Code-behind for a search bar: a watermark text box next to a search button.
  */
+using lanvoto.core.Global;
 using System.Windows.Controls;
 
 namespace lanvoto.core.View.UserControls
@@ -14,6 +15,21 @@ namespace lanvoto.core.View.UserControls
         {
             // Loads the markup, creating txtKeyWord and btnSearch.
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// 搜索方式（默认按名称）
+        /// </summary>
+        public string SearchType { get; set; } = SysConstant.SearchCommand.DefaultSearch;
+
+        public string GetCurrentKeyWord()
+        {
+            return txtKeyWord.Text.Trim();
+        }
+
+        public string GetCurrentSearchType()
+        {
+            return SearchType;
         }
     }
 }

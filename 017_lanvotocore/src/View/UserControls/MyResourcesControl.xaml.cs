@@ -1,11 +1,8 @@
 using SELMELIO.Data;
 using SELMELIO.Enums;
 using SELMELIO.Logs;
-using SELMELIO.LogsApis;
-using SELMELIO.LogsApis.LogsModel;
 using SELMELIO.Models;
 using SELMELIO.SelvaRa;
-using SELMELIO.SelvaRa.Help;
 using SELMELIO.SelvaRa.Model;
 using SELMELIO.SelvaRa.Paramter;
 using SELMELIO.Reader;
@@ -353,7 +350,7 @@ namespace lanvoto.core.View.UserControls
             reqPara.CourseTea = mResParamter.CourseTea;
 
             // 获取本地章节信息
-            List<UserResourceModel> lstUserRes = mUserResourceDA.GetMyUserResources(strBookid, reqPara.SortType, true);
+            List<UserResourceModel> lstUserRes = mUserResourceDA.GetMyUserResources(strBookid, reqPara.SortType == "byName" ? 1 : 0, true);
             if (lstUserRes == null)
             {
                 return;
