@@ -16,6 +16,7 @@ using SELMELIO.ZaldeNix;
 using SELMELIO.Threading;
 using SELMELIO.Utilities;
 using SELMELIO.Windows;
+using SELMELIO.Player;
 using SELMELIO.HttpProxy.Files;
 using SELMELIO.Logs;
 using lanvoto.reader.View;

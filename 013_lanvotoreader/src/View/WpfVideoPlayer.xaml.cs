@@ -30,7 +30,6 @@ using System.Windows.Interop;
 using System.Drawing.Imaging;
 using SELMELIO.WinAPI;
 using IPlayer = Declarations.Players.IPlayer;
-using ScreenHelper = lanvoto.utility.Helper.ScreenHelper;
 using System.Windows.Threading;
 using SELMELIO.Utilities;
 using SELMELIO.ZaldeNix;
