@@ -696,7 +696,7 @@ namespace lanvoto.reader.View.Textbook
                 window.ShowDialog();
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    this.CorrectMouseCapture();
+                    VisualHelper.CorrectMouseCapture(this);
                 }));
                 return;
             }

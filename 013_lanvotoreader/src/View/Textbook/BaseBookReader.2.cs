@@ -293,7 +293,7 @@ namespace lanvoto.reader.View.Textbook
             }
         }
 
-        private Tuple<bool, PdfAnnotPoint> GetAnnotPosition(float left, float top, float right, float bottom, int nPageIndex, int annotIdnex, List<PdfAnnotPoint> lstCurPageAllPoint = null)
+        private Tuple<bool, PdfAnnotPoint> GetAnnotPosition(float left, float top, float right, float bottom, int nPageIndex, int annotIdnex = -1, List<PdfAnnotPoint> lstCurPageAllPoint = null)
         {
             PdfAnnotPoint curOldPoint = new PdfAnnotPoint() { Left = left, Top = top, Right = right, Bottom = bottom };
             float nWidth = right - left;

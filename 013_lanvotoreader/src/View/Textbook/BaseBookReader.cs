@@ -55,6 +55,7 @@ using lanvoto.utility;
 using lanvoto.utility.Interfaces;
 using SELMELIO.WpfConverters;
 using System.Drawing.Imaging;
+using SELMELIO.Data;
 
 namespace lanvoto.reader.View.Textbook
 {
@@ -773,7 +774,7 @@ namespace lanvoto.reader.View.Textbook
         {
             AnnotScreenData asd = new AnnotScreenData();
 
-            Matrix matrix = this.GetTransformFromDevice();
+            Matrix matrix = VisualHelper.GetTransformFromDevice(this);
             int index = this.DicPageNumByIndex[pageNum];
             int x = 0, y = 0;
             ucReader.ConvertPageCoordToClientCoord(index, new System.Drawing.Point((int)left, (int)top), ref x, ref y);
