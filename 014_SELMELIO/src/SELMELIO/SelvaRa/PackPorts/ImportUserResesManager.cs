@@ -8,6 +8,7 @@ using System.Windows.Threading;
 using SELMELIO.Models;
 using SELMELIO.Data;
 using SELMELIO.Utilities;
+using SELMELIO.Logs;
 using SELMELIO.SelvaRa.Common;
 using SELMELIO.SelvaRa.Paramter;
 
@@ -124,7 +125,7 @@ namespace SELMELIO.SelvaRa.PackPorts
                     string strTempregion = Path.Combine(Path.GetDirectoryName(packageFullName), "PublishData");
                     if (Directory.Exists(strTempregion))
                     {
-                        IoHelper.DeleteDir(strTempregion);
+                        IOHelper.DeletePath(strTempregion);
                     }
                     this.mImportPath = strTempregion;
                     this.mPackHelper.UnZipFile(packageFullName, this.mImportPath);
@@ -146,9 +147,9 @@ namespace SELMELIO.SelvaRa.PackPorts
                         }
 
                         this.ImportBookUserResesFiles(lastdi.FullName, currentBookID, strCurUserID);
-                        if (IoHelper.IsValidDir(mImportPath))
+                        if (IOHelper.DirectoryExists(mImportPath))
                         {
-                            IoHelper.DeleteDir(mImportPath);
+                            IOHelper.DeletePath(mImportPath);
                         }
                     }
                     
@@ -180,7 +181,7 @@ namespace SELMELIO.SelvaRa.PackPorts
                      string strUserResContent = mPackHelper.ReadFile2Json(userResPath);
                      if (!string.IsNullOrWhiteSpace(strUserResContent))
                      {
-                         lstUserRes = EntityConverter.Deserialize<List<UserResourceModel>>(strUserResContent);
+                         lstUserRes = JsonHelper.Instance.DeserializeJson<List<UserResourceModel>>(strUserResContent);
                          if (lstUserRes != null)
                          {
                              ImportUserResourcesInfo(lstUserRes, strCurUserID, userResPath);
@@ -188,14 +189,14 @@ namespace SELMELIO.SelvaRa.PackPorts
                      }
                  }
                  //导入附图、附件FileRes(包含附图、附件、userResPath)
-                 if (IoHelper.IsValidDir(Path.Combine(basePath, "UserResource", "image")))
+                 if (IOHelper.DirectoryExists(Path.Combine(basePath, "UserResource", "image")))
                  {
                      string filePath = Path.Combine(basePath, "UserResource", "image");
                      string[] filesInfo = Directory.GetFiles(filePath);
                      foreach (string str in filesInfo)
                      {
                          FileInfo fiinfo = new FileInfo(str);
-                         double dou = StrHelper.Int(fiinfo.Length) / 1024.0;
+                         double dou = fiinfo.Length / 1024.0;
                          dou = Math.Round(dou, 0, MidpointRounding.AwayFromZero);
                          //图片
                          ResFilesModel resFilesModel = new ResFilesModel(strCurBookId, string.Empty, fiinfo.FullName,
@@ -204,14 +205,14 @@ namespace SELMELIO.SelvaRa.PackPorts
                      }
 
                  }
-                 if (IoHelper.IsValidDir(Path.Combine(basePath, "UserResource", "file")))
+                 if (IOHelper.DirectoryExists(Path.Combine(basePath, "UserResource", "file")))
                  {
                      string filePath = Path.Combine(basePath, "UserResource", "file");
                      string[] filesInfo = Directory.GetFiles(filePath);
                      foreach (string str in filesInfo)
                      {
                          FileInfo fiinfo = new FileInfo(str);
-                         double dou = StrHelper.Int(fiinfo.Length) / 1024.0;
+                         double dou = fiinfo.Length / 1024.0;
                          dou = Math.Round(dou, 0, MidpointRounding.AwayFromZero);
                          //文件
                          ResFilesModel resFilesModel = new ResFilesModel(strCurBookId, string.Empty, fiinfo.FullName,Paths.MedResPath + fiinfo.Name, "附件", dou,
@@ -225,9 +226,9 @@ namespace SELMELIO.SelvaRa.PackPorts
                  {
                      foreach (UserResourceModel userRes in lstUserRes)
                      {
-                         if (userRes.resDesc.Contains(Paths.BookMarkResPath))
+                         if (userRes.resDesc != null && userRes.resDesc.Contains(Paths.BookMarkResPath))
                          {
-                             userRes.resDesc = StrHelper.ToSafeStr(userRes.resDesc.Substring(Paths.BookMarkResPath.Length));
+                             userRes.resDesc = userRes.resDesc.Substring(Paths.BookMarkResPath.Length);
                          }
                      }
                  }
@@ -258,7 +259,7 @@ namespace SELMELIO.SelvaRa.PackPorts
              }
              catch(Exception ex)
              {
-                 LogHelper.Error(ex);
+                 LogHelper.Instance.Error(ex);
              }
         }
         /// <summary>
@@ -274,13 +275,10 @@ namespace SELMELIO.SelvaRa.PackPorts
                 {
                     continue;
                 }
-                int i = AnnotationHelper.Instance.SetPdfAnnotation(p);
-                if (i < 0) continue;
-                string pagepath = p.Substring(0,
-                                           p.IndexOf(".fdf") < 0
-                                               ? p.IndexOf(".xfdf")
-                                               : p.IndexOf(".fdf"));
-                AnnotationHelper.Instance.SavePDFPageAnnotation(pagepath + ".pdf");
+                //文件名 pageN.fdf: 把批注交给阅读器导入到第N页
+                int i;
+                if (!int.TryParse(new string(fileInfo.Name.Substring(fileInfo.Name.IndexOf("page") + 4).TakeWhile(char.IsDigit).ToArray()), out i)) continue;
+                this.ImportFDFCallBack?.Invoke(i, p);
             }
         }
 
@@ -293,7 +291,10 @@ namespace SELMELIO.SelvaRa.PackPorts
         private void ImportUserResourcesInfo(IEnumerable<UserResourceModel> lstUserRes, string strCurUserID,string srcPath)
         {
             mUserResDA.Add(lstUserRes);
-            this.AddUserResCallBack(lstUserRes);
+            foreach (UserResourceModel userRes in lstUserRes)
+            {
+                this.AddUserResCallBack?.Invoke(userRes, false);
+            }
             mImportUserResesOper.ImportBookMark(this.mDoWorkerArg, "本地新建");
             //导入Annotation
             mImportUserResesOper.ImportAnnotation(new DirectoryInfo(srcPath), new DirectoryInfo(Paths.UserAnnotationPath), this.mDoWorkerArg, "本地新建");
