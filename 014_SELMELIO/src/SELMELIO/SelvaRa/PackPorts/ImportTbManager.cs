@@ -374,7 +374,7 @@ namespace SELMELIO.SelvaRa.PackPorts
             }
 
             string srcTBCoverPath = mPackHelper.CoverPicPath;
-            srcPath = srcTBCoverPath.Substring(0, srcTBCoverPath.LastIndexOf("/"));
+            srcPath = Path.GetDirectoryName(srcTBCoverPath);
             if (string.IsNullOrEmpty(srcPath))
                 return false;
             string destPath = resTotalPath + "\\Textbooks\\" + mImportOper.TextBookId;
