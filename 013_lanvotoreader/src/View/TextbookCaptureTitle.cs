@@ -11,6 +11,9 @@ namespace lanvoto.reader.View
     {
         private readonly TextBox mTitleBox = new TextBox { Margin = new Thickness(10), MaxLength = 100 };
 
+        /// <summary>A note above the title box, e.g. that a copy of the resource will be made.</summary>
+        public readonly TextBlock lblInfo = new TextBlock { Margin = new Thickness(10, 10, 10, 0), TextWrapping = TextWrapping.Wrap };
+
         public string TitleName
         {
             get { return mTitleBox.Text.Trim(); }
@@ -37,6 +40,7 @@ namespace lanvoto.reader.View
             buttons.Children.Add(ok);
             buttons.Children.Add(cancel);
             var root = new StackPanel();
+            root.Children.Add(lblInfo);
             root.Children.Add(mTitleBox);
             root.Children.Add(buttons);
             Content = root;
