@@ -15,6 +15,29 @@ namespace lanvoto.reader.View.UserControls
 
         public int CurrentPage { get; set; }
 
+        /// <summary>
+        /// Total pages; setting it refreshes the page text and buttons.
+        /// </summary>
+        public int nTotalPage
+        {
+            get { return TotalPages; }
+            set { TotalPages = value; SetbuttonColor(); }
+        }
+
+        /// <summary>
+        /// Current page (1-based); setting it refreshes the page text and buttons.
+        /// </summary>
+        public int nCurPageIndex
+        {
+            get { return CurrentPage; }
+            set { CurrentPage = value; SetbuttonColor(); }
+        }
+
+        /// <summary>
+        /// Page-number strip settings; this control shows only "current/total", so MaxPageCount is only kept.
+        /// </summary>
+        public PageIndexSettings ucPageIndex { get; } = new PageIndexSettings();
+
         public DataPagingUserControl()
         {
             InitializeComponent();
@@ -50,5 +73,10 @@ namespace lanvoto.reader.View.UserControls
             SetbuttonColor();
             PageIndexChanngedCallBack?.Invoke(page);
         }
+    }
+
+    public class PageIndexSettings
+    {
+        public int MaxPageCount { get; set; }
     }
 }

@@ -14,5 +14,13 @@ namespace lanvoto.reader.View.UserControls
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// The keyword typed in the box.
+        /// </summary>
+        public string Text
+        {
+            get { return txtKeyWord.Text; }
+        }
     }
 }
