@@ -149,6 +149,7 @@ namespace lanvoto.journal.UserControls
                 this.mTBViewModel = new MyJournalsViewModel();
                 this.DataContext = this.mTBViewModel;
                 mTBViewModel.DeleteTbProgressEvent += new Action<TransferJournalModel>(DelBookFinish);
+                ucPagingControl.PageIndexChanngedCallBack = ChangePage;
                 if (mPrgBox == null)
                 {
                     this.mPrgBox = mTBViewModel.Prgdah;
