@@ -105,7 +105,7 @@ namespace lanvoto.reader.View.Textbook
             await Task.Run(() =>
             {
                 Internal_ExecuteSearch(vm , string.Empty);
-            }).ConfigureAwait(this.Dispatcher);
+            }).ConfigureAwait(true);
         }
 
         private void Internal_ExecuteSearch(TextSearchViewModel vm, string pdfPath)

@@ -231,6 +231,23 @@ namespace lanvoto.reader.View.Textbook
         }
 
         /// <summary>
+        /// 删除页上指定类型的注记
+        /// </summary>
+        /// <param name="lstAnnotType">要删除的类型</param>
+        /// <param name="nPageIndex">页索引</param>
+        /// <param name="annots">该页的注记</param>
+        private void DeleteAnnotsByType(List<string> lstAnnotType, int nPageIndex, FoxitPDFSDKProLib.PDFPageAnnots annots)
+        {
+            if (annots == null) return;
+            for (int i = annots.GetAnnotsCount() - 1; i >= 0; i--)
+            {
+                var annot = annots.GetAnnot(i);
+                if (annot != null && lstAnnotType.Contains(annot.GetSubType()))
+                    ucReader.DelAnnot(nPageIndex, annot);
+            }
+        }
+
+        /// <summary>
         /// 设置画笔
         /// </summary>
         /// <param name="paintBrushInfo">画笔信息</param>

@@ -754,12 +754,12 @@ namespace lanvoto.reader.View.Textbook
         /// </summary>
         /// <param name="strFilePath"></param>
         /// <param name="ps"></param>
-        protected virtual void OpenNotePop(string id, string strFilePath, int pageNum, bool isReagOnly = false, double x = -1, double y = -1, bool isEdit = false)
+        protected virtual void OpenNotePop(string id, string strFilePath, int pageNum, bool isReagOnly = false, double x = -1, double y = -1, bool isEdit = false, bool isNormalStyle = true, double left = -1, double top = -1, bool isClosePicView = true)
         {
             noteWin.Owner = this;
             noteWin.SaveNoteDataCallBack = SaveNote;
             noteWin.DelNoteCallback = DelNoteFromPDF;
-            noteWin.ShowNote(id, strFilePath, pageNum, isReagOnly, x, y, isEdit);
+            noteWin.ShowNote(id, strFilePath, pageNum, isReagOnly, x < 0 ? left : x, y < 0 ? top : y, isEdit);
         }
     }
 }

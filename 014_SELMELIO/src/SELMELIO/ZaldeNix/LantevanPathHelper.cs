@@ -187,6 +187,14 @@ namespace SELMELIO.ZaldeNix
             return Path.Combine(ImageDir, "FileType", (bLocalFlg ? "" : "cloud_") + (strFormat ?? "").TrimStart('.').ToLowerInvariant() + (bNQFlg ? "_nq" : "") + ".png");
         }
 
+        /// <summary>
+        /// 按命名参数取图标路径：非本地资源或不显示提示（屏幕截取）时同 bLocalFlg 为 false
+        /// </summary>
+        public static string GetImagePath(string strFormat, bool bNQFlg = false, bool isShowTooltip = true, bool localResourcePath = true)
+        {
+            return GetImagePath(strFormat, bNQFlg, isShowTooltip && localResourcePath);
+        }
+
         public static string GetTxtImagePath(int nColor)
         {
             return Path.Combine(ImageDir, "txt_" + nColor + ".png");

@@ -23,7 +23,7 @@ namespace SELMELIO.SelvaRa.Model
     /// <summary>
     /// An answer area (topic) on a textbook page; AnnotPos is "left,top,right,bottom" in page coordinates.
     /// </summary>
-    public class TopicContentModel
+    public class TopicContentModel : SELMELIO.Models.BaseModel
     {
         public string TopicId { get; set; }
         public string Tbid { get; set; }

@@ -77,6 +77,11 @@ namespace SELMELIO.SelvaRa.Common
         public Action<TransferFileModel> SingleIsFinishedCallBack { get; set; }
 
         /// <summary>
+        /// 单个文件传输失败后调用
+        /// </summary>
+        public Action<TransferFileModel> SingleFailedCallback { get; set; }
+
+        /// <summary>
         /// 在后台下载; 结束时 mTransferState 置为 eTsCompleted (mIsSuccess 为结果)
         /// </summary>
         public void DownloadFileAsync(DownloadFileInfo info)
@@ -89,7 +94,9 @@ namespace SELMELIO.SelvaRa.Common
                 info.mTransferInfo.mTransferState = TransferState.eTsCompleted;
                 try
                 {
-                    SingleIsFinishedCallBack?.Invoke(new TransferFileModel { DownFileUrl = info.mSourceFile, FileFullName = fullName, FileName = info.mFileName, TransState = info.mIsSuccess ? TransferState.Success : TransferState.Failed });
+                    TransferFileModel model = new TransferFileModel { DownFileUrl = info.mSourceFile, FileFullName = fullName, FileName = info.mFileName, TransState = info.mIsSuccess ? TransferState.Success : TransferState.Failed };
+                    SingleIsFinishedCallBack?.Invoke(model);
+                    if (!info.mIsSuccess) SingleFailedCallback?.Invoke(model);
                     if (info.mIsSuccess) info.mNotifyChange?.Invoke(fullName);
                 }
                 catch (Exception ex)

@@ -9,5 +9,7 @@ public enum ExChangeEnum
 	OutExport,
 	ExChange_YY,
 	ExChange_SE_YY,
-	PackDataSyncCloudToLocal
+	PackDataSyncCloudToLocal,
+	数据导入,
+	数据导出
 }
