@@ -11,5 +11,11 @@ namespace SELMELIO.SelvaRa.Model
 
         public string _APP_RESULT_OPT_CODE { get => _mAppResultOptCode; set => _mAppResultOptCode = value; }
         public string RESULT_URL { get => _mResultUrl; set => _mResultUrl = value; }
+
+        public string UploadUrl { get; set; }
+
+        public string OverUrl { get; set; }
+
+        public string ErrorMessage { get; set; }
     }
 }

@@ -17,7 +17,7 @@ namespace SELMELIO.SelvaRa.DataAccess
     /// <summary>
     /// 试题测试结果数据访问
     /// </summary>
-    internal class TaskResultDataAccess
+    internal partial class TaskResultDataAccess
     {
         private const string ParameterPrefix = "@";
 
