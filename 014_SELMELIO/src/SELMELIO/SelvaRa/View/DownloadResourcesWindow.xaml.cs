@@ -18,6 +18,8 @@ using SELMELIO.SelvaRa.DataAccess;
 using SELMELIO.Utilities;
 using SELMELIO.DataAnalytics;
 using SELMELIO.Models;
+using SELMELIO.Logs;
+using SELMELIO.AppFileTransfer;
 namespace SELMELIO.SelvaRa.View
 {
     /// <summary>
@@ -223,7 +225,7 @@ namespace SELMELIO.SelvaRa.View
             }
             catch (Exception ex)
             {
-                ex.AddLog();
+                LogHelper.Instance.Error(ex);
             }
         }
 
@@ -424,7 +426,7 @@ namespace SELMELIO.SelvaRa.View
                 }
                 catch (System.Exception ex)
                 {
-                    ex.AddLog();
+                    LogHelper.Instance.Error(ex);
                 }
             });
         }
@@ -630,7 +632,7 @@ namespace SELMELIO.SelvaRa.View
                 }
                 catch (Exception ex)
                 {
-                    ex.AddLog();
+                    LogHelper.Instance.Error(ex);
                 }
             });
         }
@@ -813,7 +815,7 @@ namespace SELMELIO.SelvaRa.View
         private void btnDeleteRecords_Click(object sender, RoutedEventArgs e)
         {
 
-            List<TaskResultModel> selectData = this.FinishedResourcesList.Where<TaskResultModel>(t => t.IsSelected == true).ToList<TaskResultModel>();
+            List<TaskResultModel> selectData = this.FinishedResourcesList.Where<TaskResultModel>(t => t.IsChecked == true).ToList<TaskResultModel>();
             if (selectData == null || selectData.Count == 0)
             {
                 return;
@@ -833,7 +835,7 @@ namespace SELMELIO.SelvaRa.View
         {
             foreach (TaskResultModel taskResultModel in this.FinishedResourcesList)
             {
-                taskResultModel.IsSelected = mCheckBoxAll.IsChecked.Value;
+                taskResultModel.IsChecked = mCheckBoxAll.IsChecked.Value;
             }
         }
         #endregion
@@ -864,8 +866,8 @@ namespace SELMELIO.SelvaRa.View
                     {
                         continue;
                     }
-                    var needRestartTransferFile = JskTransferFileModel.ConvertToTransferFileModel(currentTransfer);
-                    Environment.DefaultLogger.LogWriteLine("准备重新下载文件：" + needRestartTransferFile.AliasName + "文件ID：" + needRestartTransferFile.ResourceID);
+                    var needRestartTransferFile = currentTransfer;
+                    LogHelper.WriteLog("准备重新下载文件：" + needRestartTransferFile.Name + "文件ID：" + needRestartTransferFile.ResourceID);
                     FileTransferHelper.GetInstance().DownloadNotify(new TransferFileMsgNotify()
                     {
                         ChangeNotifyMode = NotifyModeEnum.Retry,
@@ -888,8 +890,8 @@ namespace SELMELIO.SelvaRa.View
                             continue;
                         if (currentTransfer.ResourceID != resId)
                             continue;
-                        var needRestartTransferFile = JskTransferFileModel.ConvertToTransferFileModel(currentTransfer);
-                        Environment.DefaultLogger.LogWriteLine("准备重新下载文件：" + needRestartTransferFile.AliasName + "文件ID：" + needRestartTransferFile.ResourceID);
+                        var needRestartTransferFile = currentTransfer;
+                        LogHelper.WriteLog("准备重新下载文件：" + needRestartTransferFile.Name + "文件ID：" + needRestartTransferFile.ResourceID);
                         FileTransferHelper.GetInstance().DownloadNotify(new TransferFileMsgNotify()
                         {
                             ChangeNotifyMode = NotifyModeEnum.Retry,
