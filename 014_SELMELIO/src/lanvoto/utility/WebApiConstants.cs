@@ -35,5 +35,8 @@ namespace lanvoto.utility
         public const string REVIEW_TEXTBOOK_INFO = "review/textbook/info.json";
         public const string GET_TEXTBOOK_SIDEBAR_AUDIT_STATE = "review/textbook/sidebarState.json";
         public const string AUDIT_TEXTBOOK_OVERVIEW = "review/textbook/overview.json";
+        public const string GET_CONSTANT_URL = "constant/list.json";
+        public const string GET_DEVICE_LIST_URL = "device/list.json";
+        public const string CLEAR_ONLINE_CONFIG_URL = "device/clearConfig.json";
     }
 }

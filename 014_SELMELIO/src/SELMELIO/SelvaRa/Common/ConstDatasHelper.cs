@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Threading.Tasks;
+using DeviceFlags = SELMELIO.SelvaRa.Common.DeviceInfo;
 
 namespace SELMELIO.SelvaRa.Common
 {

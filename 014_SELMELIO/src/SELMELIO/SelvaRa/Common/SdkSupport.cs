@@ -269,5 +269,38 @@ namespace SELMELIO.SelvaRa.Common
         {
             return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Download", Path.GetFileName(new Uri(url).AbsolutePath));
         }
+
+        /// <summary>
+        /// 用户数据目录 (%LocalAppData%\SELMELIO)
+        /// </summary>
+        public static string GetAppUserFolder()
+        {
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SELMELIO");
+        }
+
+        public static string GetAppUserCfgDir()
+        {
+            return Directory.CreateDirectory(Path.Combine(GetAppUserFolder(), "Config")).FullName;
+        }
+
+        public static string GetConstantsCascadeFile()
+        {
+            return Path.Combine(GetAppUserCfgDir(), "cascade.json");
+        }
+
+        public static string GetConstantsCascadeVertionFile()
+        {
+            return Path.Combine(GetAppUserCfgDir(), "cascade_version.json");
+        }
+
+        public static string ReadFromFile(string fileName)
+        {
+            return File.Exists(fileName) ? File.ReadAllText(fileName) : string.Empty;
+        }
+
+        public static void WriteToFile(string fileName, string head, string content)
+        {
+            File.WriteAllText(fileName, head + content);
+        }
     }
 }
