@@ -79,6 +79,18 @@ namespace lanvoto.reader.View
             }));           
         }
 
+        public TextbookSelectChapter() : this(null, null)
+        {
+        }
+
+        /// <summary>
+        /// 无初始教材时打开: selectChapterFlg 同构造参数; 章节选择信息 (TMK/学段/地址) 已由调用方写入 SelectChapterHelper
+        /// </summary>
+        public void InitData(bool selectChapterFlg, Tuple<string, string, string, string, string> tupleInfo)
+        {
+            mSelectChapterFlg = selectChapterFlg;
+        }
+
         private void Init()
         {
             mSelkectChapterVM = new TextbookSelectChapterViewModel();
