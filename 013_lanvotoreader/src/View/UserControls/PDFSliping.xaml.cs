@@ -32,6 +32,11 @@ namespace lanvoto.reader.View.UserControls
             set { this.SetValue(PageLengthProperty, value); }
         }
         /// <summary>
+        /// 导出翻页图片的阅读器
+        /// </summary>
+        public Reader PageReader { get; set; }
+
+        /// <summary>
         /// 当前内容显示页索引
         /// </summary>
         public int CurrentIndex
