@@ -43,3 +43,36 @@ namespace lanvoto.reader
         Double
     }
 }
+
+namespace lanvoto.reader.View.UserControls
+{
+    // Tag strings of TextbookOperator's menu arcs, parsed with Enum.Parse.
+    public enum MainMenusTypes
+    {
+        HighlightType,
+        PushpinType,
+        CaptureType,
+        BookMarkType,
+        SpotlightType,
+        PencilType,
+        PencilColorRed,
+        PencilColorYellow,
+        PencilColorBlue,
+        PencilColorBlack,
+        PencilLine,
+        PencilCurve,
+        PencilWidth3,
+        PencilWidth6,
+        PencilWidth10,
+        HighlightColorYellow,
+        HighlightColorGreen,
+        HighlightColorBlue,
+        HighlightColorPink,
+        EraserType,
+        ClearType,
+        PushpinListType,
+        PushpinInputType
+    }
+
+    public delegate void LogoEventHandelre();
+}
