@@ -413,6 +413,110 @@ namespace lanvoto.reader.View.UserControls
             mMouseClickCount = 0;
         }
 
+        private void ShowArcBK(string strArcName, bool isShow)
+        {
+            Arc arc = this.FindName(strArcName) as Arc;
+            if (arc != null)
+            {
+                arc.Fill = (Brush)new BrushConverter().ConvertFrom(isShow ? "#CC1E90FF" : "#CC333333");
+            }
+        }
+
+        // 清除子菜单中橡皮擦/图钉扇区的选中色
+        private void DelSubMenuFillColer(Grid arcMenu)
+        {
+            foreach (object child in arcMenu.Children)
+            {
+                Arc arc = child as Arc;
+                if (arc != null && arc.Style == null)
+                {
+                    arc.Fill = this.FindResource("threeSelectMenue") as SolidColorBrush;
+                }
+            }
+        }
+
+        private void HandleEraserMenuClicked(Arc arc)
+        {
+            DelSubMenuFillColer((Grid)arc.Parent);
+            arc.Fill = (Brush)new BrushConverter().ConvertFrom("#CC1E90FF");
+            if (this.EraserMenuClicked != null)
+            {
+                this.EraserMenuClicked((MainMenusTypes)Enum.Parse(typeof(MainMenusTypes), arc.Tag as string));
+            }
+        }
+
+        private void HandelPushpinMenuClicked(Arc arc)
+        {
+            DelSubMenuFillColer((Grid)arc.Parent);
+            arc.Fill = (Brush)new BrushConverter().ConvertFrom("#CC1E90FF");
+            if (this.PushpinMenuClicked != null)
+            {
+                this.PushpinMenuClicked((MainMenusTypes)Enum.Parse(typeof(MainMenusTypes), arc.Tag as string));
+            }
+        }
+
+        // 单击 logo 显示/隐藏菜单，500 毫秒内再次单击为双击
+        private void ShowOperator()
+        {
+            mMouseClickCount++;
+            if (mMouseClickCount > 1)
+            {
+                if (this.LogoClicked != null)
+                {
+                    this.LogoClicked();
+                }
+                return;
+            }
+
+            new Thread(ShowOperatorMouseClickAction) { IsBackground = true }.Start();
+            Visibility visibility = gridArc.Visibility == Visibility.Visible ? Visibility.Hidden : Visibility.Visible;
+            gridArc.Visibility = visibility;
+            gridImage.Visibility = visibility;
+        }
+
+        private void SwitchMainMenusEvents(MainMenusTypes swtichEnum)
+        {
+            switch (swtichEnum)
+            {
+                case MainMenusTypes.PencilType:
+                    if (this.PencilMenuClicked != null)
+                    {
+                        this.PencilMenuClicked(swtichEnum);
+                    }
+                    break;
+                case MainMenusTypes.HighlightType:
+                    if (this.HighlightMenuClicked != null)
+                    {
+                        this.HighlightMenuClicked(swtichEnum);
+                    }
+                    break;
+                case MainMenusTypes.PushpinType:
+                    if (this.PushpinMenuClicked != null)
+                    {
+                        this.PushpinMenuClicked(swtichEnum);
+                    }
+                    break;
+                case MainMenusTypes.CaptureType:
+                    if (this.CaptureMenuClicked != null)
+                    {
+                        RaiseCaptureMenuClicked();
+                    }
+                    break;
+                case MainMenusTypes.BookMarkType:
+                    if (this.BookMarkMenuClicked != null)
+                    {
+                        RaiseBookMarkMenuClicked();
+                    }
+                    break;
+                case MainMenusTypes.SpotlightType:
+                    if (this.SpotlightMenuClicked != null)
+                    {
+                        RaiseSpotlightMenuClicked();
+                    }
+                    break;
+            }
+        }
+
         private void RaiseCaptureMenuClicked()
         {
             CaptureMenuClicked();
