@@ -74,6 +74,8 @@ namespace SELMELIO.Models
         public string resId { get; set; }
         public string resPath { get; set; }
         public string folderAndResId { get; set; }
+        public SELMELIO.Enums.ResourceType resType { get; set; }
+        public SELMELIO.Enums.UserResourceSourceType sourceType { get; set; }
     }
 
     /// <summary>A resource in the user's cloud drive.</summary>

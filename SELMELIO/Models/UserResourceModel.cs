@@ -118,7 +118,20 @@ namespace SELMELIO.Models
         public int state { get { return State; } set { State = value; } }
 
         [Ignore]
-        public Dictionary<string, string> attrs { get; set; }
+        public Dictionary<string, string> attrs { get; set; } = new Dictionary<string, string>();
+
+        public SELMELIO.Enums.ResourceType resType { get; set; }
+
+        public string uiType { get; set; }
+
+        [Ignore]
+        public StandardTagModel stdTag { get; set; }
+
+        [Ignore]
+        public ResFolderModel ResFolderModel { get { return new ResFolderModel { id = folderId }; } }
+
+        [Ignore]
+        public SELMELIO.Enums.ResourceType BaseResType { get { return resType; } }
 
         private bool mIsChecked;
         /// <summary>Ticked in the "my resources" list (017 MyResourcesControl); not stored.</summary>

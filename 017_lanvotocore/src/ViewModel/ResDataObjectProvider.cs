@@ -3,12 +3,8 @@ using SELMELIO.Enums;
 using SELMELIO.Logs;
 using SELMELIO.Models;
 using SELMELIO.Utilities;
+using SELMELIO.Windows;
 using Newtonsoft.Json;
-using lanvoto.academy;
-using lanvoto.app.ClassroomLearning;
-using lanvoto.core.Save;
-using lanvoto.core.Service;
-using lanvoto.core.Windows;
 using lanvoto.models;
 using lanvoto.utility;
 using System;
@@ -165,7 +161,7 @@ namespace lanvoto.core.ViewModel
                     {
                         Trace.WriteLine(loadingWdw.Error.StackTrace);
                         Trace.WriteLine(loadingWdw.Error.Message);
-                        UserMessageBox.ShowWarningWithOk(loadingWdw.Error.Message);
+                        CustomMessageBox.Info(loadingWdw.Error.Message);
                     }
                     return null;
                 }
@@ -187,7 +183,7 @@ namespace lanvoto.core.ViewModel
             catch (Exception ex)
             {
                 Trace.TraceError(ex.StackTrace);
-                UserMessageBox.ShowWarningWithOk("程序出错");
+                CustomMessageBox.Info("程序出错");
             }
             return null;
         }
