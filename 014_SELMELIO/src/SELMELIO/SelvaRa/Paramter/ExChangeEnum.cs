@@ -11,5 +11,7 @@ public enum ExChangeEnum
 	ExChange_SE_YY,
 	PackDataSyncCloudToLocal,
 	数据导入,
-	数据导出
+	数据导出,
+	Sending,
+	Done
 }

@@ -5,6 +5,7 @@
 using SELMELIO.Data;
 using SELMELIO.Models;
 using System;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Data;
 
@@ -14,7 +15,7 @@ namespace lanvoto.utility.Converters
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var _trans = value as ObservableCollectionEx<TransferFileModel>;
+            var _trans = value as ObservableCollection<TransferFileModel>;
 
             // A null value or any other type yields an empty string rather than an array, so the
             // binding target must accept both.
