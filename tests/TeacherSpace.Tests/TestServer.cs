@@ -31,16 +31,23 @@ namespace TeacherSpace.Tests
         public TestServer(Func<Request, string> handler)
         {
             this.handler = handler;
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-            probe.Stop();
+            Url = FreeUrl();
             listener.Prefixes.Add(Url);
             listener.Start();
             Task.Run(Serve);
         }
 
         public string Url { get; }
+
+        /// <summary>An address on 127.0.0.1 with a port nothing listens on, for tests that need their own listener.</summary>
+        public static string FreeUrl()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return $"http://127.0.0.1:{port}/";
+        }
 
         public List<Request> Requests
         {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -23,10 +22,7 @@ namespace TeacherSpace.Tests.Books
             var release = new ManualResetEventSlim();
             var requests = new List<string>();
             var listener = new HttpListener();
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-            probe.Stop();
+            string url = TestServer.FreeUrl();
             listener.Prefixes.Add(url);
             listener.Start();
             Task.Run(() =>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading.Tasks;
 using SELMELIO.LocalDB;
 using SELMELIO.Models;
@@ -26,10 +25,7 @@ namespace TeacherSpace.Tests.Utility
         {
             Directory.CreateDirectory(mDir);
             SQLiteHelper.DataDirectory = mDir;
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            mUrl = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
+            mUrl = TestServer.FreeUrl();
             mListener.Prefixes.Add(mUrl);
             mListener.Start();
             Task.Run(() => Serve());
