@@ -24,8 +24,7 @@ namespace SELMELIO.Utilities
         /// <summary>Extracts into destDir; existing files are kept unless overwrite; entries outside destDir are skipped.</summary>
         public static void Decompression(Stream zip, string destDir, bool overwrite, string pattern, string replacement)
         {
-            string root = Path.GetFullPath(destDir).TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
-            Directory.CreateDirectory(root);
+            string root = ZipHelper.ExtractRoot(destDir);
             var input = new ZipInputStream(zip) { IsStreamOwner = false };
             ZipEntry entry;
             while ((entry = input.GetNextEntry()) != null)
@@ -35,8 +34,8 @@ namespace SELMELIO.Utilities
                 {
                     name = Regex.Replace(name, pattern, replacement ?? string.Empty);
                 }
-                string target = Path.GetFullPath(Path.Combine(root, name.Replace('\\', '/').TrimStart('/')));
-                if (!target.StartsWith(root))
+                string target = ZipHelper.EntryTarget(root, name.Replace('\\', '/').TrimStart('/'));
+                if (target == null)
                 {
                     continue;
                 }

@@ -36,8 +36,7 @@ namespace SELMELIO.Utilities
         /// <summary>Extracts a zip into dirPath (created when missing); entries outside it are skipped.</summary>
         public void UnZipFile(string zipFullName, string dirPath)
         {
-            Directory.CreateDirectory(dirPath);
-            string root = Path.GetFullPath(dirPath).TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
+            string root = ExtractRoot(dirPath);
             using (var zip = new ZipFile(zipFullName))
             {
                 long total = 0, done = 0;
@@ -47,8 +46,8 @@ namespace SELMELIO.Utilities
                 }
                 foreach (ZipEntry entry in zip)
                 {
-                    string target = Path.GetFullPath(Path.Combine(root, entry.Name.Replace('\\', '/')));
-                    if (!target.StartsWith(root))
+                    string target = EntryTarget(root, entry.Name);
+                    if (target == null)
                     {
                         continue;
                     }
@@ -67,6 +66,21 @@ namespace SELMELIO.Utilities
                     UnZipProgressEvent?.Invoke(done, total);
                 }
             }
+        }
+
+        /// <summary>The extraction folder (created when missing), ending with a separator.</summary>
+        internal static string ExtractRoot(string dirPath)
+        {
+            string root = Path.GetFullPath(dirPath).TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(root);
+            return root;
+        }
+
+        /// <summary>Where an entry goes under root; null for an entry that would land outside it.</summary>
+        internal static string EntryTarget(string root, string entryName)
+        {
+            string target = Path.GetFullPath(Path.Combine(root, entryName.Replace('\\', '/')));
+            return target.StartsWith(root) ? target : null;
         }
 
         /// <summary>Names of the files in a zip, with '\' as separator.</summary>
