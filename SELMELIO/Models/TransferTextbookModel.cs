@@ -4,7 +4,9 @@ using System.Collections.ObjectModel;
 using System.Data;
 using System.IO;
 using System.Reflection;
+using System.Linq;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using SELMELIO.Data.DataModels;
 using SQLite;
 
@@ -250,14 +252,17 @@ namespace SELMELIO.Models
         [Ignore]
         public List<TransferTextbookModel> Childs { get; set; }
 
-        /// <summary>Reads a textbook state file (JSON) of an imported package; null when the file is missing or empty.</summary>
+        /// <summary>Reads a textbook state file (JSON: the exported TransferTextbook rows, or one object) of an imported
+        /// package; the first row, null when the file is missing or empty.</summary>
         public static TransferTextbookModel GetBookState(string jsonFile)
         {
             if (string.IsNullOrEmpty(jsonFile) || !File.Exists(jsonFile))
             {
                 return null;
             }
-            return JsonConvert.DeserializeObject<TransferTextbookModel>(File.ReadAllText(jsonFile));
+            JToken state = JToken.Parse(File.ReadAllText(jsonFile));
+            state = state is JArray rows ? rows.FirstOrDefault() : state;
+            return state == null || state.Type == JTokenType.Null ? null : state.ToObject<TransferTextbookModel>();
         }
 
         /// <summary>Makes a new model with the same values (used before a new download starts).</summary>

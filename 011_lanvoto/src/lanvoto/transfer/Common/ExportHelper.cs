@@ -11,7 +11,6 @@ using System.IO;
 using System.Xml;
 using SELMELIO.HttpProxy;
 using lanvoto.models;
-using lanvoto.models.Common;
 using SELMELIO.SelvaRa.BookParameter;
 using SELMELIO.Enums;
 
@@ -103,7 +102,7 @@ namespace lanvoto.transfer.Common
         /// <returns>某册教材的大小</returns>
         public long GetBookSize(TransferTextbookModel tbMdl)
         {
-            LogHandler.WriteLog("GetBookSize", "bookId:{0}", tbMdl.TextbookModel.TextbookId);
+            LogHandler.WriteLog("GetBookSize", "bookId:{0}", tbMdl.TextbookModel?.TextbookId ?? tbMdl.ID);
 
             long bookSize = 0;
             SELMELIO.DataAnalytics.DataAccess.TransferDataPackOper packOptOld = new SELMELIO.DataAnalytics.DataAccess.TransferDataPackOper();
@@ -225,23 +224,33 @@ namespace lanvoto.transfer.Common
             try
             {
                 BaseBookHelperRepository.Instance.IsCancelOnlineExportBook = false;
+                BaseBookHelperRepository.Instance.TextbookModel = bookModel;
 
                 string bookId = bookModel.TextbookId;
 
                 //导出的文件处理
                 mExportOper = new ExportTbFiles();
 
-                mPackHelper = new PackHelper();
-
                 mZipFileTempPath = Path.Combine(SELMELIO.IO.Constants.Default.BookTempFolder, bookId + Constants.Default.Suffix);
 
                 mExportTbTempPath = Path.Combine(destPath, bookId);
+
+                //包为 destPath\{bookId}.tb, 压缩的进度即导出的进度
+                Directory.CreateDirectory(mExportTbTempPath);
+                mPackHelper = new PackHelper(mExportTbTempPath);
+                mPackHelper.ZipProgressEvent += (index, count) => setProcessCallback?.Invoke(bookId, index * 100 / count);
 
                 Dictionary<int, List<string>> filesToZip = new Dictionary<int, List<string>>();
 
                 XmlNode xmlNode = XmlDataHelper.Instance.GetNodeByAttribute(
                         XmlDataHelper.Instance.OpenXmlDocument(XmlDataHelper.Instance.BookStatus_Path),
                         "TextbookId", bookId);
+                if (xmlNode == null)
+                {
+                    //没有下载完成的教材不能导出
+                    LogHandler.WriteLog("ExportBook", "bookId:{0} is not downloaded", bookId);
+                    return false;
+                }
                 bool isBackup = SystemHelper.GetBoolValue(xmlNode.Attributes["IsBackup"].Value);
 
                 if (!isBackup || SystemHighPara.HasInternet)
@@ -255,7 +264,7 @@ namespace lanvoto.transfer.Common
                     {
                         List<string> lstFiles = new List<string>();
 
-                        if (!BaseBookHelperRepository.Instance.IsCancelOnlineExportBook)
+                        if (!IsCancelExportBook(bookId))
                         {
                             DownloadTextbookHelper.Instance.GetChpaterSubResForExport(bookId, bookModel.VersionId, lstFiles);
 
@@ -267,22 +276,28 @@ namespace lanvoto.transfer.Common
                         filesToZip.Add(2, GetEmbeddedResources(bookId));
                     }
 
+                    //教材的数据 (教材状态、教材、目录、资源的 json), 导入时读回
+                    filesToZip.Add(3, GetBookFiles(bookId));
+
                     BaseBookHelperRepository.Instance.ZipFileCount =
                         filesToZip.Values.Sum(files => files == null ? 0 : files.Count);
 
                     if (setProcessCallback != null)
                     {
-                        setProcessCallback(BaseBookHelperRepository.Instance.ZipFileCount);
+                        setProcessCallback(bookId, 0);
                     }
 
                     #endregion
                 }
 
-                if (!BaseBookHelperRepository.Instance.IsCancelOnlineExportBook)
+                if (IsCancelExportBook(bookId))
                 {
-                    //打包所有的文件
-                    mPackHelper.SendPackFiles(filesToZip, tbPackExt);
+                    LogHandler.WriteLog("ExportBook", "bookId:{0} cancelled", bookId);
+                    return false;
                 }
+
+                //打包所有的文件
+                mPackHelper.SendPackFiles(filesToZip, tbPackExt);
 
                 LogHandler.WriteLog("ExportBook", "EndTime{0}", SystemHelper.CurTime);
 

@@ -203,6 +203,10 @@ namespace SELMELIO.SelvaRa.PackPorts
                 //将PackPath_Import中的文件导入到个人空间中
                 ImportBookFiles(strOutDir);
 
+                //教材放上书架: 包中的教材状态记录, 资源在导入的位置
+                transTBMdl.TbResRootPath = ImportResDirHelper.GetImportResDirPath() + "\\Lantevan\\Textbooks\\" + mImportOper.TextBookId;
+                mTransferTextBookDA.UpdateTB(transTBMdl);
+
                 progress = (double)(i + 1) / packageFullNames.Length * 100;
                 if (ShowCurrentTitleHandler != null)
                 {
@@ -264,14 +268,8 @@ namespace SELMELIO.SelvaRa.PackPorts
                 string baseUrl = httpOper.GetBaseUrl();
                 if (string.IsNullOrEmpty(baseUrl))
                 {
-                    var r1 = Application.Current.Dispatcher.Invoke(
-                        System.Windows.Threading.DispatcherPriority.Normal,
-                        new WinDelegate(() =>
-                        {
-                            var tipWin = new TipWin("操作提示", "获取点读包教材状态【${BookName}】失败：\r\n\r\n服务器端没有【${BookId1}】教材的点读包记录资源。".
-                                Replace("${BookName}", mImportOper.TbName).Replace("${BookId1}", mImportOper.TextBookId));
-                            tipWin.ShowDialog();
-                        }));
+                    new TipWin("操作提示", "获取点读包教材状态【${BookName}】失败：\r\n\r\n服务器端没有【${BookId1}】教材的点读包记录资源。".
+                        Replace("${BookName}", mImportOper.TbName).Replace("${BookId1}", mImportOper.TextBookId)).ShowDialogOnUi();
                     return false;
                 }
 
@@ -289,14 +287,8 @@ namespace SELMELIO.SelvaRa.PackPorts
                 var jsonName = Path.Combine(dirPath, packOper.BookStateJsonFileName);
                 if (HttpProxyObject.DownloadFile(tbResPath, jsonName, true) == false)
                 {
-                    var r1 = Application.Current.Dispatcher.Invoke(
-                        System.Windows.Threading.DispatcherPriority.Normal,
-                        new WinDelegate(() =>
-                        {
-                            var tipWin = new TipWin("操作提示", "获取点读包教材状态【${BookName}】失败：\r\n\r\n服务器请求数据出现异常。".
-                                Replace("${BookName}", mImportOper.TbName).Replace("${BookId1}", mImportOper.TextBookId));
-                            tipWin.ShowDialog();
-                        }));
+                    new TipWin("操作提示", "获取点读包教材状态【${BookName}】失败：\r\n\r\n服务器请求数据出现异常。".
+                        Replace("${BookName}", mImportOper.TbName).Replace("${BookId1}", mImportOper.TextBookId)).ShowDialogOnUi();
                     return false;
                 }
                 //获取教材状态资源可以存储地址

@@ -26,6 +26,14 @@ namespace SELMELIO.SelvaRa.PackPorts
         {
             CustomMessageBox.Info(mMessage);
         }
+
+        /// <summary>
+        /// 在界面线程显示 (导入在后台线程执行)
+        /// </summary>
+        public void ShowDialogOnUi()
+        {
+            System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new WinDelegate(ShowDialog));
+        }
     }
 
     /// <summary>

@@ -260,7 +260,7 @@ namespace SELMELIO.SelvaRa.PackPorts
         }
 
         /// <summary>
-        /// 打包: 各组文件 (相对包文件夹的路径) 压进 包文件夹.ext
+        /// 打包: 各组文件 (相对包文件夹的路径) 压进 包文件夹.ext; 文件夹连同其下的文件, 不在的文件略过
         /// </summary>
         public void SendPackFiles(Dictionary<int, List<string>> filesToZip, string ext)
         {
@@ -268,8 +268,10 @@ namespace SELMELIO.SelvaRa.PackPorts
             foreach (string file in filesToZip.Values.Where(files => files != null).SelectMany(files => files))
             {
                 string dest = Path.Combine(temp, file.StartsWith(mPackDir) ? file.Substring(mPackDir.Length).TrimStart('\\', '/') : Path.GetFileName(file));
-                Directory.CreateDirectory(Path.GetDirectoryName(dest));
-                File.Copy(file, dest, true);
+                if ((File.Exists(file) || Directory.Exists(file)) && !Utility.Overwrite(file, dest, true))
+                {
+                    throw new IOException("打包失败: " + file);
+                }
             }
             Directory.CreateDirectory(temp);
             ZipDirectory(temp, mPackDir.TrimEnd('\\', '/') + ext);
