@@ -126,6 +126,19 @@ namespace SELMELIO.Models
             get { return mIsUserSuspended; }
             set { mIsUserSuspended = value; RaisePropertyChanged(nameof(IsUserSuspended)); }
         }
+
+        /// <summary>The converters' name for TransferState.</summary>
+        public TransferState TransferStatus
+        {
+            get { return TransferState; }
+            set { TransferState = value; }
+        }
+
+        /// <summary>Percent (0-100) of bytesToReceive received so far; 0 while the size is unknown.</summary>
+        public int DownloadingProcess
+        {
+            get { return bytesToReceive > 0 ? (int)(BytesReceived * 100 / bytesToReceive) : 0; }
+        }
     }
 
     public class TransferFileModelList : ObservableCollection<TransferFileModel>

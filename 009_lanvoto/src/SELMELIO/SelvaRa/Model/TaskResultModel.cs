@@ -137,5 +137,39 @@ namespace SELMELIO.SelvaRa.Model {
             }
         }
 
+        // A test result as a row of T_task_Result in DataBase.db (FD_* columns, TaskResultDataAccess).
+        public int TestResultId { get; set; }
+        public string PicUrl { get; set; }
+        public string UserCode { get; set; }
+        public string TimeDate { get; set; }
+        public string TaskId { get; set; }
+        public string AnalysResult { get; set; }
+        public double Score { get; set; }
+        public int StartNum { get; set; }
+        public string Judgment { get; set; }
+        public double AnalysSxlmax { get; set; }
+        public double AnalysSxlmin { get; set; }
+        public double AnalysSxlave { get; set; }
+        public double AnalysSxllow { get; set; }
+        public double AnalysSxlhigh { get; set; }
+        public double AnalysSddmax { get; set; }
+        public double AnalysSddmin { get; set; }
+        public double AnalysSddave { get; set; }
+        public double AnalysSddlow { get; set; }
+        public double AnalysSddhigh { get; set; }
+        public double AnalysVolumemax { get; set; }
+        public double AnalysVolumemin { get; set; }
+        public double AnalysSxlsave { get; set; }
+        public double AnalysVolumehigh { get; set; }
+        public double AnalysShunhouliu { get; set; }
+        public string AnalysClass { get; set; }
+        public bool IsDiffuse { get; set; }
+        public int AnalysAngleflag { get; set; }
+        public double AnalysMinAngle1 { get; set; }
+        public double AnalysMaxAngle1 { get; set; }
+        public int AnalysOutSideFlag1 { get; set; }
+        public double AnalysMinAngle2 { get; set; }
+        public double AnalysMaxAngle2 { get; set; }
+        public int AnalysOutSideFlag2 { get; set; }
     }
 }

@@ -293,6 +293,11 @@ namespace SELMELIO.SelvaRa.Common
             return Path.Combine(GetAppUserCfgDir(), "cascade_version.json");
         }
 
+        public static bool Exists(string fileName)
+        {
+            return File.Exists(fileName);
+        }
+
         public static string ReadFromFile(string fileName)
         {
             return File.Exists(fileName) ? File.ReadAllText(fileName) : string.Empty;

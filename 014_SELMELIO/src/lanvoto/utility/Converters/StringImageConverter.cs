@@ -16,6 +16,7 @@ using System.IO;
 using System.Windows.Controls;
 using System.IO.Compression;
 using SELMELIO.Models;
+using SELMELIO.SelvaRa.Common;
 
 namespace lanvoto.utility.Converters
 {
