@@ -20,7 +20,7 @@ namespace SELMELIO.SelvaRa.Common
     public partial class ExplorerHelper
     {
         private static readonly string mPubCloudDir;
-        private static readonly string mPackFdfDir;
+        private static readonly string mPackFdfDir = "fdf";
         private static readonly string mUserPath;
         private static readonly string mIndexPath;
         private static readonly string mIndexMode;
@@ -247,6 +247,7 @@ namespace SELMELIO.SelvaRa.Common
 
         public static void DeleteDir(string dirPath)
         {
+            if (!Directory.Exists(dirPath)) return;
             var files = Directory.GetFiles(dirPath);
             foreach (var file in files)
             {

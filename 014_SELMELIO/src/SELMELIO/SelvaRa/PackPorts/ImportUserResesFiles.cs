@@ -31,7 +31,7 @@ namespace SELMELIO.SelvaRa.PackPorts
         /// </summary>
         /// <param name="bookId">教材ID</param>
         /// <param name="userId">包的用户ID</param>
-        /// <param name="basePath">包中 (版本号最高) 的资源文件夹</param>
+        /// <param name="basePath">解开的包的文件夹</param>
         /// <param name="importPath">解包的临时文件夹</param>
         public ImportUserResesFiles(string bookId, string userId, string basePath, string importPath)
         {
@@ -59,11 +59,11 @@ namespace SELMELIO.SelvaRa.PackPorts
         }
 
         /// <summary>
-        /// 导入包中 UserResource 文件夹的书签 (userBookMark.json), 记在当前教材和当前用户下
+        /// 导入包中的书签 (userBookMark.json), 记在当前教材和当前用户下
         /// </summary>
         public void ImportBookMark(DoWorkEventArgs e, string source)
         {
-            string json = Path.Combine(mBasePath, "UserResource", mPackOper.UserBookMarkJson);
+            string json = Path.Combine(mBasePath, mPackOper.UserBookMarkJson);
             BookMarkModelList marks = File.Exists(json) ? mPackOper.GetPackUserBookMarkInfo(json) : null;
             if (marks == null || (e != null && e.Cancel))
             {

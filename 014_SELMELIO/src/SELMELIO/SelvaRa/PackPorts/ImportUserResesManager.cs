@@ -128,31 +128,16 @@ namespace SELMELIO.SelvaRa.PackPorts
                         IOHelper.DeletePath(strTempregion);
                     }
                     this.mImportPath = strTempregion;
-                    this.mPackHelper.UnZipFile(packageFullName, this.mImportPath);
-                    //解析目录块 找到正确的路径 以版本号最高为准
-                    DirectoryInfo mDirectoryInfo = new DirectoryInfo(this.mImportPath);
-                    DirectoryInfo[] mDirectoryInfoArr = mDirectoryInfo.GetDirectories();
-                    if (mDirectoryInfoArr != null && mDirectoryInfoArr.Length > 0)
+                    //.dzip = ExportChapterUserResesVM 加密的 zip, 包内文件 (userresource.json 等) 在根目录
+                    string zipFile = strTempregion + ".zip";
+                    this.mPackHelper.DecryptPackage(packageFullName, zipFile);
+                    this.mPackHelper.UnZipFile(zipFile, this.mImportPath);
+                    File.Delete(zipFile);
+                    this.ImportBookUserResesFiles(this.mImportPath, currentBookID, strCurUserID);
+                    if (IOHelper.DirectoryExists(mImportPath))
                     {
-                        decimal lastVersionID = 0;
-                        DirectoryInfo lastdi = mDirectoryInfoArr[0];
-                        foreach (DirectoryInfo di in mDirectoryInfoArr)
-                        {
-                            decimal curVersionID = decimal.Parse(di.Name);
-                            if (curVersionID > lastVersionID)
-                            {
-                                lastdi = di;
-                                lastVersionID = curVersionID;
-                            }
-                        }
-
-                        this.ImportBookUserResesFiles(lastdi.FullName, currentBookID, strCurUserID);
-                        if (IOHelper.DirectoryExists(mImportPath))
-                        {
-                            IOHelper.DeletePath(mImportPath);
-                        }
+                        IOHelper.DeletePath(mImportPath);
                     }
-                    
                 }
             }
         }
@@ -174,7 +159,7 @@ namespace SELMELIO.SelvaRa.PackPorts
                  //如果当前用户包中有书签
                  List<UserResourceModel> lstUserRes = null;
                  FileInfo fi = new FileInfo(this.mPackHelper.UserResourcesJson);
-                 string userResPath = Path.Combine(basePath, "UserResource", fi.Name);
+                 string userResPath = Path.Combine(basePath, fi.Name);
                  //导入私有资源Annotations、BookMark、UnderLine信息
                  if (File.Exists(userResPath))
                  {
