@@ -244,7 +244,7 @@ namespace IxneRix
             }
         }
 
-        public CancelExportBook CancelExportBookCallback { get; set; }
+        public lanvoto.transfer.Common.CancelExportBook CancelExportBookCallback { get; set; }
         public SetProcess SetProcessCallback { get; set; }
 
         public void InitData(string userId)
@@ -314,10 +314,21 @@ namespace IxneRix
     }
     public class ExportBookModel : TransferTextbookModel
     {
+        bool isChecked = false;
         bool isCancel = false;
         Visibility progressVisibility = Visibility.Collapsed;
         int progress = 0;
         Visibility cancelVisibility = Visibility.Collapsed;
+
+        public bool IsChecked
+        {
+            get => isChecked;
+            set
+            {
+                isChecked = value;
+                OnPropertyChanged(() => IsChecked);
+            }
+        }
 
         public bool IsCancel
         {

@@ -14,10 +14,8 @@ using SELMELIO.Utilities;
 using System.Windows.Threading;
 using SELMELIO.SelvaRa.Common;
 using SELMELIO.SelvaRa.View;
-using lanvoto.context;
 using SELMELIO.SelvaRa.PackPorts;
 using SELMELIO.Windows;
-using core.ViewModel;
 using SELMELIO.Models;
 
 namespace IxneRix

@@ -1,7 +1,4 @@
 using SELMELIO.Logs;
-using SELMELIO.SelvaRa.CommonHelpers;
-using SELMELIO.SelvaRa.DataTransfer;
-using SELMELIO.SelvaRa.ViewModels;
 using SELMELIO.Windows;
 using System;
 using System.Collections.Generic;

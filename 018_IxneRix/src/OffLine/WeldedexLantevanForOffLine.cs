@@ -11,7 +11,6 @@ using Newtonsoft.Json;
 using lanvoto.core.View.TextBookReader;
 using lanvoto.reader.View.Textbook;
 using lanvoto.sdkContext;
-using lanvoto.context;
 using lanvoto.transfer.Common;
 using lanvoto.transfer;
 using lanvoto.utility;
@@ -679,7 +678,7 @@ namespace IxneRix.OffLine
          /// <summary>
          /// 取消导出电子书的回调
          /// </summary>
-         public CancelExportBook CancelExportBookCallback { get; set; }
+         public lanvoto.transfer.Common.CancelExportBook CancelExportBookCallback { get; set; }
 
          /// <summary>
          /// 导出电子书时，进度条相关的回调
