@@ -126,7 +126,7 @@ namespace IxneRix.Common
             catch (Exception ex)
             {
                 auditingStoreService.SaveAsync("", "获取教材列表失败", ex, "");
-                offLineLantevanMessage.ErrorMsg = "所有教材列表" + json;
+                offLineLantevanMessage.ErrorMsg = ex.Message;
             }
 
             return offLineLantevanMessage;
@@ -253,17 +253,18 @@ namespace IxneRix.Common
                 var localBook = RunManager.Instance.MyTextbookList.FirstOrDefault(book => book.ID == bookId);
                 if (localBook != null)
                 {
-                    ImportProgress?.Invoke(ImportBookId, 100); //当教材已存在时 调用进度事件
+                    ImportProgress?.Invoke(bookId, 100); //当教材已存在时 调用进度事件
                     return;
                 }
-                SDKContext.Instance.InportBook(bookPath, null, showQuestionCallBack, null, null, processValeCallBack);
+                // 进度按本次导入的教材ID回报（同时导入两本时不混）
+                SDKContext.Instance.InportBook(bookPath, null, showQuestionCallBack, null, null, value => processValeCallBack(bookId, value));
             }
             catch (Exception ex)
             {
                 Logger.Error(ex);
                 auditingStoreService.SaveAsync("导入教材失败", importPath + ", " + bookId, ex, "");
                 // 进度事件 -1 为错误
-                ImportProgress?.Invoke(ImportBookId, -1);
+                ImportProgress?.Invoke(bookId, -1);
             }
 
         }
@@ -273,9 +274,10 @@ namespace IxneRix.Common
             return false;
         }
 
-        void processValeCallBack(double value)
+        void processValeCallBack(string bookId, double value)
         {
-            ImportProgress?.Invoke(ImportBookId, (int)(value * 100));
+            ImportProgress?.Invoke(bookId, (int)(value * 100));
         }
+
     }
 }

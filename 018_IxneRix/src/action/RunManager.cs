@@ -616,28 +616,33 @@ namespace IxneRix.action
             string bookUrl = importCmd.BookUrl;
             OpenBookParams curParam = ReaderService.ParseParam(bookUrl);
             SetPipStream(curParam.BOOK_ID, pipStream);
-            if (IsInitialSDK == false && !string.IsNullOrWhiteSpace(bookUrl))
+            try
             {
-                //参数转换(切换用户)
-                ResetSdkParam(bookUrl); 
-                //3.1 初始化SDK 
-                InitSDK();
-                //3.2 登录
-                try
+                if (IsInitialSDK == false && !string.IsNullOrWhiteSpace(bookUrl))
                 {
+                    //参数转换(切换用户)
+                    ResetSdkParam(bookUrl); 
+                    //3.1 初始化SDK 
+                    InitSDK();
+                    //3.2 登录
                     Login();
                 }
-                catch (Exception e)
+                else
                 {
-                    ErrorInfoCmd cmd = new ErrorInfoCmd();
-                    cmd.Data = e.Message;
-                    pipStream.WriteLine(cmd.ToMsgDataStr());
-                    return;
+                    ChangeUser(curParam.CLIENT_ID, curParam.USER_ID);
                 }
             }
-            else
+            catch (Exception e)
             {
-                ChangeUser(curParam.CLIENT_ID, curParam.USER_ID);
+                // 登录失败：回复失败的导入进度（教师端只等 IMPORT_PACKPROGRESS）
+                ImportProgressCmd cmd = new ImportProgressCmd();
+                cmd.CommandID = importCmd.CommandID;
+                cmd.BookID = curParam.BOOK_ID;
+                cmd.Progress = -1;
+                cmd.Success = false;
+                cmd.Data = e.Message;
+                pipStream.WriteLine(cmd.ToMsgDataStr());
+                return;
             }
 
             Task.Factory.StartNew(() =>
@@ -655,11 +660,12 @@ namespace IxneRix.action
                 bookInfo.BookInfoObj.BookSize = 0;
                 try
                 {
-                    ResetSdkParam(bookInfo.BookUrl);
                     OpenBookParams curParam = ReaderService.ParseParam(bookInfo.BookUrl);
 
                     if (IsInitialSDK == false && !string.IsNullOrWhiteSpace(bookInfo.BookUrl))
                     {
+                        // 首次：取本请求的参数（之后由 ChangeUser 切换用户）
+                        ResetSdkParam(bookInfo.BookUrl);
                         //3.1 初始化SDK 
                         InitSDK();
                         //3.2 登录（失败时回复 Success=false 的 BOOKINFO：教师端只等 BOOKINFO）

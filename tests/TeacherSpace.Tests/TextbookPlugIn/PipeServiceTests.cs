@@ -1,8 +1,14 @@
+using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
+using System.Threading;
 using IxneRix;
 using IxneRix.action;
 using IxneRix.Common;
+using lanvoto.sdkContext;
+using SELMELIO.LocalDB;
 using Xunit;
 using Client = WELDEDEX.TeacherSpace.Application;
 
@@ -12,10 +18,57 @@ namespace TeacherSpace.Tests.TextbookPlugIn
     /// The plug-in's pipe service against the teacher client's commands (010). Message-mode named pipes do not run
     /// under Mono (PlatformNotSupportedException), so the lines go straight to RunManager.Dispatch, the method the
     /// pipe server calls for each line; replies are read back with the teacher client's classes.
+    /// One SDK server for the class: the plug-in reads its address from Config.xml once (RunManager's first use).
+    /// Its login refuses users whose id starts with "refused"; its textbook list holds book b1.
+    /// OPENBOOK opens the reader window (WPF, absent under Mono) and EXIT ends the process: only their parsing is tested.
     /// </summary>
-    public class PipeServiceTests
+    [Collection("LocalDB")]
+    public class PipeServiceTests : IDisposable
     {
         private const string BookUrl = "WELDEDEX-LANTEVAN://b1/u1/r1/0/w1/c1/12";
+        private static readonly TestServer Server = StartServer();
+        private readonly string mDir = Path.Combine(Path.GetTempPath(), "tortero-" + Guid.NewGuid().ToString("N"));
+
+        public PipeServiceTests()
+        {
+            Directory.CreateDirectory(mDir);
+            SQLiteHelper.DataDirectory = mDir;
+            // other test classes point the shared SDK facade elsewhere; the plug-in initialises it only once
+            SDKContext.Instance.Init(Server.Url + "jxw-sdk-web/saas", "c1", false, "161");
+        }
+
+        public void Dispose()
+        {
+            SDKContext.Instance.Logout();
+            SQLiteHelper.Close();
+            Directory.Delete(mDir, true);
+        }
+
+        private static TestServer StartServer()
+        {
+            var server = new TestServer(r =>
+            {
+                string user = Regex.Match(r.Body ?? "", "user_id=([^&]*)").Groups[1].Value;
+                if (r.Path.EndsWith("/auth/authorizeCode.json"))
+                    return user.StartsWith("refused") ? "{\"statusCode\":\"500100\",\"msg\":\"no\"}"
+                        : "{\"statusCode\":\"500110\",\"dataMap\":{\"authorize_code\":\"code-" + user + "\",\"user_id\":\"" + user + "\"}}";
+                if (r.Path.EndsWith("/auth/accessToken.json"))
+                    return "{\"statusCode\":\"200\",\"dataMap\":{\"access_token\":{\"access_token\":\"T-" + user + "\"}}}";
+                if (r.Path.EndsWith("/textbook/list.json"))
+                    return "{\"errno\":\"0\",\"errmsg\":\"success\",\"data\":{\"list\":[{\"id\":\"b1\",\"detail\":"
+                        + "{\"book_size\":\"1000\",\"res_size\":\"0\",\"rkxd_name\":\"小学\",\"zxxkc_name\":\"数学\",\"fascicule_name\":\"上册\",\"edition\":\"人教版\"}}]}}";
+                return null;
+            });
+            // 014's ConfigHelper reads the plug-in's settings from BaseDirectory + "Config.xml" (no separator under Mono)
+            File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + "Config.xml",
+                $"<appSettings productHost=\"{server.Url}\" testHost=\"{server.Url}\" httpMode=\"http\" httpListenerPort=\"18888\" />");
+            return server;
+        }
+
+        private static string Url(string book, string user)
+        {
+            return $"WELDEDEX-LANTEVAN://{book}/{user}/r1/0/w1/c1";
+        }
 
         [Fact]
         public void StartArgument_IsSplitIntoItsParts()
@@ -70,24 +123,92 @@ namespace TeacherSpace.Tests.TextbookPlugIn
         }
 
         [Fact]
+        public void BookInfo_OfABookOnTheServersList_RepliesItsSizeAndName()
+        {
+            var asking = new StringWriter();
+            var request = new Client.BookInfoCmd { BookUrl = Url("b1", "info-user") };
+
+            Dispatch(new LineWriter(asking), request.ToMsgDataStr());
+
+            var reply = Client.BookInfoCommand.ToCommand<Client.BookInfoCmd>(asking.ToString().Trim());
+            Assert.Equal(request.CommandID, reply.CommandID);
+            Assert.True(reply.Success);
+            Assert.Equal(1000, reply.BookInfoObj.BookSize); // no resource size: the book's size
+            Assert.Equal("小学数学上册人教版", reply.BookInfoObj.BookName);
+            Assert.Contains(Server.Requests, r => r.Path.EndsWith("/auth/accessToken.json") && r.Body.Contains("code=code-info-user"));
+        }
+
+        [Fact]
+        public void BookInfo_OfABookNotOnTheList_RepliesAFailedBookInfoWithTheReason()
+        {
+            var asking = new StringWriter();
+
+            Dispatch(new LineWriter(asking), new Client.BookInfoCmd { BookUrl = Url("b9", "info-user2") }.ToMsgDataStr());
+
+            var reply = Client.BookInfoCommand.ToCommand<Client.BookInfoCmd>(asking.ToString().Trim());
+            Assert.False(reply.Success);
+            Assert.Equal("没有获取到课本信息", reply.Data);
+        }
+
+        [Fact]
         public void BookInfo_WhenTheServerRefusesTheLogin_RepliesToTheAskingClientWithAFailedBookInfo()
         {
-            using (var server = new TestServer(r => r.Path.EndsWith("authorizeCode.json") ? "{\"State\":\"500100\",\"Message\":\"no\"}" : null))
+            var asking = new StringWriter();
+            var request = new Client.BookInfoCmd { BookUrl = Url("b1", "refused-info") };
+
+            Dispatch(new LineWriter(asking), request.ToMsgDataStr());
+
+            var reply = Client.BookInfoCommand.ToCommand<Client.BookInfoCmd>(asking.ToString().Trim());
+            Assert.Equal(request.CommandID, reply.CommandID);
+            Assert.False(reply.Success);
+            Assert.Contains("refused-info", reply.Data);
+            Assert.Contains(Server.Requests, r => r.Path.EndsWith("jxw-sdk-web/saas/auth/authorizeCode.json") && r.Body.Contains("user_id=refused-info"));
+        }
+
+        [Fact]
+        public void Export_OfABookNotDownloadedWhileNobodyIsSignedIn_RepliesAFailedPackProgress()
+        {
+            SDKContext.Instance.Logout();
+            var asking = new StringWriter();
+            var request = new Client.ExportBookCmd { BookId = "b-new", SavePath = mDir, DownloadType = 0 };
+
+            Dispatch(new LineWriter(asking), request.ToMsgDataStr());
+
+            var reply = Client.BookInfoCommand.ToCommand<Client.PackProgressCmd>(WaitForLine(asking));
+            Assert.Equal(request.CommandID, reply.CommandID);
+            Assert.Equal("b-new", reply.BookID);
+            Assert.False(reply.Success);
+        }
+
+        [Fact]
+        public void Import_WhenTheServerRefusesTheLogin_RepliesAFailedImportProgress()
+        {
+            var asking = new StringWriter();
+            var request = new Client.ImportBookCmd { BookUrl = Url("b2", "refused-import"), BookFile = "b2.tzip" };
+
+            Dispatch(new LineWriter(asking), request.ToMsgDataStr());
+
+            // the teacher client waits for IMPORT_PACKPROGRESS only (done at 100 or on failure)
+            var reply = Client.BookInfoCommand.ToCommand<Client.ImportProgressCmd>(asking.ToString().Trim());
+            Assert.Equal(request.CommandID, reply.CommandID);
+            Assert.Equal("b2", reply.BookID);
+            Assert.False(reply.Success);
+            Assert.Contains("refused-import", reply.Data);
+        }
+
+        /// <summary>The first line a client got (export answers from a worker task).</summary>
+        private static string WaitForLine(StringWriter client)
+        {
+            for (int i = 0; i < 500; i++)
             {
-                // 014's ConfigHelper reads the plug-in's settings from BaseDirectory + "Config.xml" (no separator under Mono)
-                File.WriteAllText(System.AppDomain.CurrentDomain.BaseDirectory + "Config.xml",
-                    $"<appSettings productHost=\"{server.Url}\" testHost=\"{server.Url}\" httpMode=\"http\" httpListenerPort=\"18888\" />");
-                var asking = new StringWriter();
-                var request = new Client.BookInfoCmd { BookUrl = BookUrl };
-
-                Dispatch(new LineWriter(asking), request.ToMsgDataStr());
-
-                var reply = Client.BookInfoCommand.ToCommand<Client.BookInfoCmd>(asking.ToString().Trim());
-                Assert.Equal(request.CommandID, reply.CommandID);
-                Assert.False(reply.Success);
-                Assert.False(string.IsNullOrEmpty(reply.Data));
-                Assert.Contains(server.Requests, r => r.Path.EndsWith("jxw-sdk-web/saas/auth/authorizeCode.json"));
+                lock (client)
+                {
+                    if (client.ToString().Length > 0)
+                        return client.ToString().Split('\n').First().Trim();
+                }
+                Thread.Sleep(10);
             }
+            return "";
         }
 
         /// <summary>Apart from the test, so that Mono runs RunManager's initialiser (it reads Config.xml) only once the file is written.</summary>
@@ -109,7 +230,8 @@ namespace TeacherSpace.Tests.TextbookPlugIn
 
             public override void WriteLine(string value)
             {
-                target.WriteLine(value);
+                lock (target)
+                    target.WriteLine(value);
             }
         }
     }
