@@ -75,7 +75,7 @@ namespace lanvoto.sdkContext
                 return false;
             ExportHelper.Instance.SetProcessCallback = progress;
             ExportHelper.Instance.CancelExportBookCallBack = cancel;
-            return ExportHelper.Instance.ExportBook(book.TextbookModel, destPath);
+            return ExportHelper.Instance.ExportBook(book.TextbookModel ?? book.Trans2TextBook(), destPath);
         }
 
         /// <summary>Imports textbook packages onto the shelf of the signed-in user.</summary>

@@ -244,7 +244,7 @@ namespace IxneRix
             }
         }
 
-        public lanvoto.transfer.Common.CancelExportBook CancelExportBookCallback { get; set; }
+        public CancelExportBook CancelExportBookCallback { get; set; }
         public SetProcess SetProcessCallback { get; set; }
 
         public void InitData(string userId)

@@ -24,9 +24,6 @@ namespace SELMELIO.Utilities
     /// <summary>Asks whether to retry after some resources failed to download.</summary>
     public delegate bool QuestionRetryResourceDownloadFail(int failResourceCount = 0);
 
-    /// <summary>True when the export of the textbook must stop.</summary>
-    public delegate bool CancelExportBook(string tbId);
-
     /// <summary>Export/pack progress of a textbook in percent.</summary>
     public delegate void SetProcess(string id, int progress);
 

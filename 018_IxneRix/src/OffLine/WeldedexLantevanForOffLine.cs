@@ -678,7 +678,7 @@ namespace IxneRix.OffLine
          /// <summary>
          /// 取消导出电子书的回调
          /// </summary>
-         public lanvoto.transfer.Common.CancelExportBook CancelExportBookCallback { get; set; }
+         public CancelExportBook CancelExportBookCallback { get; set; }
 
          /// <summary>
          /// 导出电子书时，进度条相关的回调
