@@ -12,7 +12,7 @@ using SELMELIO.Enums;
 
 namespace lanvoto.books.Common
 {
-    public class ActiveObject
+    public partial class ActiveObject
     {
         public int errno { get; set; }
 
