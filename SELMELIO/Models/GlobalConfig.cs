@@ -19,6 +19,9 @@ namespace SELMELIO.Models
         /// <summary>Key passed to the course pages with knowledge requests.</summary>
         public static string DataTextKey { get; set; } = "";
 
+        /// <summary>Source of book knowledge (DataText.DataTextLocal: the local database).</summary>
+        public static DataText DataText { get; } = new DataText();
+
         /// <summary>Device that file addresses resolve to by default.</summary>
         public static DeviceFlags DFlags { get; set; } = DeviceFlags.PC;
     }

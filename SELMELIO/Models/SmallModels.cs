@@ -57,6 +57,9 @@ namespace SELMELIO.Models
     {
         public string ChapterID { get; set; }
         public string ChapterName { get; set; }
+
+        /// <summary>The name as the course server writes it.</summary>
+        public string chapter_name { get { return ChapterName; } set { ChapterName = value; } }
     }
 
     /// <summary>Server answer with the chapter tree of a textbook ("110" is success).</summary>

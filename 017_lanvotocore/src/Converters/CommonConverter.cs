@@ -171,7 +171,7 @@ namespace lanvoto.core.Converters
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            int parm = (int)parameter;
+            int parm = System.Convert.ToInt32(parameter);
             decimal thisScore = (decimal)value;
             if (thisScore >= parm)
             {

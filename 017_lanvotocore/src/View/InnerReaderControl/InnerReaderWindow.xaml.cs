@@ -8,11 +8,7 @@
  * before these methods run.
  */
 using JX.CORE.LoggerTracer;
-using SELMELIO.GlobalConfig;
 using SELMELIO.Models;
-using SELMELIO.Networks;
-using SELMELIO.SelvaRa.Command;
-using SELMELIO.SelvaRa.Config;
 using SELMELIO.SelvaRa.Paramter;
 using SELMELIO.Reader;
 using SELMELIO.Windows;
@@ -22,16 +18,10 @@ using lanvoto.core.HttpModel.Response;
 using lanvoto.core.Service;
 using lanvoto.core.Service.BLL;
 using lanvoto.core.StringExtens;
-using lanvoto.core.View.InfoWindow;
-using lanvoto.core.View.LoginControl;
 using lanvoto.core.View.UserControls;
 using lanvoto.core.ViewModel;
-using lanvoto.reader.View.Models;
 using lanvoto.utility;
-using lanvoto.utility.ConstVar;
-using lanvoto.utility.StringExtens;
 using lanvoto.utility.View;
-using lanvoto.utility.View.UserControls;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -42,8 +32,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using SELMELIO.Enums;
-using lanvoto.core.View.UserControls.Cas;
-using lanvoto.core.View.UserControls.Cas.CasView;
 using LantevanLogRecords = SELMELIO.SelvaRa.Models.LantevanLogRecords;
 using LantevanLogTypes = SELMELIO.SelvaRa.Enums.LantevanLogTypes;
 using Size = System.Windows.Size;
@@ -347,8 +335,9 @@ namespace lanvoto.core.View.InnerReaderControl
 
                 }
             }
-            // Kept as the current resource set (MenuNavigateTo reads its mySourceNum).
+            // Kept as the current resource set (MenuNavigateTo reads its mySourceNum) and listed in the menu.
             DataServer.DataServer.Lit.myResource = myResource;
+            FillMyResMenu(myResource);
         }
 
         /// <summary>
