@@ -37,6 +37,11 @@ namespace SELMELIO.Logs
             LogHelper.Write("ERROR", msg);
         }
 
+        public static void Error(string msg, Exception ex)
+        {
+            LogHelper.Write("ERROR", msg + Environment.NewLine + ex);
+        }
+
         public static void Debug(string msg)
         {
             LogHelper.Write("DEBUG", msg, "dev");

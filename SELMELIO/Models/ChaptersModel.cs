@@ -107,6 +107,10 @@ namespace SELMELIO.Models
         [Ignore]
         public ChaptersModelList ChildrenChaptersList { get; set; }
 
+        /// <summary>The chapters of a textbook as the chapter-tree service returns them.</summary>
+        [Ignore]
+        public List<ChaptersModel> Chapters { get; set; }
+
         [Ignore]
         public ResourcesModelList Resources { get; set; }
 

@@ -67,6 +67,12 @@ namespace SELMELIO.Models
         public string ResID { get { return ResId; } set { ResId = value; } }
 
         [Ignore]
+        public string tbid { get { return VBOOKID; } set { VBOOKID = value; } }
+
+        [Ignore]
+        public string tbCnChapterId { get { return ChapterID; } set { ChapterID = value; } }
+
+        [Ignore]
         public bool IsSelected { get; set; }
 
         /// <summary>Size in bytes as text, shown in the download tree.</summary>

@@ -24,8 +24,16 @@ namespace SELMELIO.Models
         public string BookE { get; set; }
         /// <summary>Printed number of the first body page.</summary>
         public string PageS { get; set; }
+        /// <summary>Bytes the textbook takes on disk.</summary>
+        public long Capacity { get; set; }
+        /// <summary>Server path of the textbook file and of its cover (from the textbook service).</summary>
+        public string path { get; set; }
+        public string thumbPath { get; set; }
 
         [Ignore]
         public string Id { get { return TextbookId; } set { TextbookId = value; } }
+
+        [Ignore]
+        public string tbid { get { return TextbookId; } set { TextbookId = value; } }
     }
 }

@@ -307,6 +307,9 @@ namespace SELMELIO.Models
             TBName = textbook.Name ?? textbook.BookName;
             Name = TBName;
             CoverPath = textbook.CoverPath;
+            Path = textbook.path;
+            ThumbNail = textbook.thumbPath;
+            LatestVersion = textbook.VersionId ?? string.Empty;
         }
 
         /// <summary>The textbook behind this download.</summary>

@@ -10,14 +10,14 @@ using SELMELIO.Common;
 using SELMELIO.Common.BookMark;
 using SELMELIO.Data;
 using SELMELIO.Enums;
-using SELMELIO.Logger;
+using SELMELIO.Logs;
 using SELMELIO.Models;
 using SELMELIO.Utilities;
-using SELMELIO.Utilities.Security;
 using lanvoto.models.BooksStructure.LantevanBookChapters;
 using lanvoto.models.Helper;
 using lanvoto.models.LantevanUserInfo;
 using lanvoto.transfer;
+using lanvoto.transfer.Common;
 using lanvoto.utility.QueryCondition;
 using lanvoto.utility.Services;
 
@@ -65,6 +65,13 @@ namespace SELMELIO.SelvaRa.Transfer
 
         public TBsDownloadManager()
         {
+            mTransTBsRecords = new TransferTBRecordOperate();
+            mTransTBDAOper = new TransferTBOperate();
+            mTransChaptersDAOper = new TransferChaptersOperate();
+            mChaptersDAOper = new ChaptersOperate();
+            mResDAOper = new ResourcesOperate();
+            mOpenBookHistoryOper = new OpenBookHistoryOperate();
+            mTbFileOper = new TbFileOperate();
         }
 
         internal Tuple<bool, TransferTextbookModel, string, string> SaveTextbookInfo(string tbId)
@@ -89,7 +96,7 @@ namespace SELMELIO.SelvaRa.Transfer
                     AddMyTextBookCallBack(new TextbookItem(trantb));
                     ++AppGlobal.DownloadingTBCount;
 
-                    NotifyDownloadCountCallBack(AppGlobal.DownloadingTBCount);
+                    NotifyDownloadCountCallBack?.Invoke(AppGlobal.DownloadingTBCount);
                 }
                 serverBookPath = tbInfo.data.path;
 
@@ -313,8 +320,8 @@ namespace SELMELIO.SelvaRa.Transfer
                         if (!rstTB.Item1)
                         {
                             //下载失败,添加重试
-                            NotifyDownloadCountCallBack(_countDown.WaitingCount);
-                            QuestionRetryDownloadFailCallBack(transTb);
+                            NotifyDownloadCountCallBack?.Invoke(_countDown.WaitingCount);
+                            QuestionRetryDownloadFailCallBack?.Invoke();
                             return;
                         }
 
@@ -431,7 +438,7 @@ namespace SELMELIO.SelvaRa.Transfer
 
                         Dispatcher.Invoke(new Action(() =>
                         {
-                            NotifyDownloadCountCallBack(_countDown.WaitingCount);
+                            NotifyDownloadCountCallBack?.Invoke(_countDown.WaitingCount);
                         }));
                     }
 
@@ -544,7 +551,7 @@ namespace SELMELIO.SelvaRa.Transfer
         {
             var tbDldOper = ((TransferTBRecordOperate)mTransTBsRecords).GetTBOperate(oldTbDldOper.TransInfo.TBId);
 
-            tbDldOper.RefreshThum = RefreshThumbCallBack == null ? () => { } : RefreshThumbCallBack;
+            tbDldOper.RefreshThum = RefreshThumbCallBack == null ? (s, p) => { } : RefreshThumbCallBack;
 
             tbDldOper.AddMyTextBookToTransInfo = AddMyTextBookCallBack == null
                                                      ? s => { }
@@ -563,21 +570,21 @@ namespace SELMELIO.SelvaRa.Transfer
                                                 : NotificationMessageCallBack;
 
             tbDldOper.NotificationDownloadProgress = NotificationDownloadProgressCallBack == null
-                                                         ? (s, s1) => { }
+                                                         ? s => { }
                                                          : NotificationDownloadProgressCallBack;
 
             tbDldOper.QuestionRetryDownloadFail = QuestionRetryDownloadFailCallBack == null
-                                                      ? s => { }
+                                                      ? () => false
                                                       : QuestionRetryDownloadFailCallBack;
 
             tbDldOper.QuestionRetryResourceDownloadFail = QuestionRetryResourceDownloadFailCallBack == null
-                                                              ? s => { }
+                                                              ? s => false
                                                               : QuestionRetryResourceDownloadFailCallBack;
         }
 
         private void SetDownloadingCount()
         {
-            NotifyDownloadCountCallBack(0);
+            NotifyDownloadCountCallBack?.Invoke(0);
         }
 
         private void CheckedAllChapters(IEnumerable<ChaptersModel> treeChapters)
@@ -1157,21 +1164,22 @@ namespace SELMELIO.SelvaRa.Transfer
                         //下载完成把教材的路径存放进去
                         if (Directory.Exists(downloadingPath))
                         {
-                            DAO<TransferTextbookModel>.UpdateBy(i => i.TBId.Equals(tbId) && i.UserId.Equals(AppGlobal.CurrUserId), k => { k.Path = downloadingPath; k.State = 3; });
+                            DAO<TransferTextbookModel>.UpdateBy(i => i.TBId.Equals(tbId) && i.UserId.Equals(AppGlobal.CurrUserId), k => { k.Path = downloadingPath; k.State = (int)TransferState.Downloaded; });
                         }
                     }
                     if (QuestionRetryResourceDownloadFailCallBack != null)
                     {
-                        QuestionRetryResourceDownloadFailCallBack(textbookInfo);
+                        QuestionRetryResourceDownloadFailCallBack();
                     }
                 }
             }
         }
 
-        private void ProcessChapters(List<ChaptersModel> convertedData)
+        private void ProcessChapters(IEnumerable<ChaptersModel> convertedData)
         {
             var cfgFgr = new HandleChapters
             {
+                Source = convertedData,
                 Expression = (x, y) =>
                 {
                     var results = from c in y

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using SELMELIO.Models;
+using SELMELIO.Data;
 using SELMELIO.CalveNix;
 using SELMELIO.DataAnalytics;
 using SELMELIO.Utilities;
@@ -27,14 +28,14 @@ namespace SELMELIO.SelvaRa.Transfer
         internal List<ChaptersModel> GetChaptersInfoFromWeb(string tbId)
         {
             TextBookDownloadResult result = DeserializeTbInfos(RequestChaptersInfo(tbId));
-            return result.Chapters.ToList<ChaptersModel>();
+            return (result.ChapterInfoList ?? new List<ChaptersModel>()).ToList<ChaptersModel>();
         }
 
 
         internal List<ResourcesModel> GetResourcesInfoFromWeb(string tbId)
         {
             TextBookDownloadResult result = DeserializeTbInfos(RequestResourcesInfo(tbId));
-            return result.Resources.ToList<ResourcesModel>();
+            return (result.ResourceInfoList ?? new List<ResourcesModel>()).ToList<ResourcesModel>();
         }
 
 

@@ -131,6 +131,12 @@ namespace lanvoto.transfer.Common
             }
             return Path.Combine(LantevanPathHelper.GetDataDir(), "Lantevan", "Textbooks", bookId);
         }
+
+        /// <summary>The local folder of a textbook on the shelf.</summary>
+        public static string PhysicalPath(TransferTextbookModel book)
+        {
+            return GetNativeDataDic(book.ID ?? book.TBId);
+        }
     }
 
     internal static class FileHelper

@@ -1,0 +1,178 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using SELMELIO.Models;
+using SELMELIO.SelvaRa.Common;
+using SELMELIO.Utilities;
+using lanvoto.transfer;
+using lanvoto.utility.QueryCondition;
+
+namespace SELMELIO.SelvaRa.Transfer
+{
+    /// <summary>
+    /// The half of the download of one textbook that TBsDownloadManager drives: the textbook file, its cover and the
+    /// files of the checked chapters go to ResourceDir\&lt;user&gt;\&lt;textbook&gt;; state and progress go to the
+    /// TransferTextbook record and the callbacks.
+    /// </summary>
+    public partial class TBDownloadOperate
+    {
+        private readonly object mDlLock = new object();
+        private readonly TransFileCommonHelper mDlHelper = new TransFileCommonHelper();
+        private string mDlServerPath;
+
+        /// <summary>Set to stop the download (pause); the running file ends first.</summary>
+        internal bool StopFlag;
+
+        internal TransferTextbookModel TransInfo { get; private set; }
+
+        internal IEnumerable<ChaptersModel> Chapters { get; private set; }
+
+        internal bool IsDownloading { get; private set; }
+
+        internal RefreshThumb RefreshThum { get; set; }
+
+        internal AddMyTextBook AddMyTextBookToTransInfo { get; set; }
+
+        internal RemoveTBFromMyTextBook RemoveTBFromMyTextBook { get; set; }
+
+        internal NotifyDownloadCount NotifyDownloadCount { get; set; }
+
+        internal NotifyDownloadMessage NotificationMessage { get; set; }
+
+        internal NotifyDownloadProgress NotificationDownloadProgress { get; set; }
+
+        internal QuestionRetryDownloadFail QuestionRetryDownloadFail { get; set; }
+
+        internal QuestionRetryResourceDownloadFail QuestionRetryResourceDownloadFail { get; set; }
+
+        internal TBDownloadOperate(string tbId, TransferTextbookModel transInfo, IEnumerable<ChaptersModel> chapters)
+        {
+            Reset(transInfo, chapters);
+        }
+
+        /// <summary>Takes the textbook record and chapters of a new download of the same textbook.</summary>
+        internal TBDownloadOperate Reset(TransferTextbookModel transInfo, IEnumerable<ChaptersModel> chapters)
+        {
+            TransInfo = transInfo;
+            Chapters = chapters;
+            return this;
+        }
+
+        internal static string GetBookDir(string userId, string tbId)
+        {
+            return string.Format(@"{0}\{1}\{2}", AppClientConfig.ResourceDir, userId, tbId);
+        }
+
+        internal static IEnumerable<ChaptersModel> AllChapters(IEnumerable<ChaptersModel> chapters)
+        {
+            return (chapters ?? Enumerable.Empty<ChaptersModel>()).SelectMany(c => new[] { c }.Concat(AllChapters(c.children)));
+        }
+
+        internal static IEnumerable<ChaptersModel> CheckedChapters(IEnumerable<ChaptersModel> chapters)
+        {
+            return AllChapters(chapters).Where(c => c.IsChecked == true);
+        }
+
+        /// <summary>
+        /// Downloads the textbook file (serverPath, when it names a file), the cover and the checked chapters' files.
+        /// Returns when done or paused (StopFlag); a file that fails marks the textbook failed and throws.
+        /// </summary>
+        internal void DownloadTextbookFile(TransferTextbookModel textbook, string serverPath, bool isUpdate)
+        {
+            lock (mDlLock)
+            {
+                TransInfo = textbook ?? TransInfo;
+                mDlServerPath = serverPath;
+                var files = new List<string>();
+                if (!string.IsNullOrEmpty(serverPath) && Path.HasExtension(serverPath))
+                {
+                    files.Add(serverPath);
+                }
+                files.AddRange(CheckedChapters(Chapters).Select(c => c.DownLoadPath).Where(p => !string.IsNullOrEmpty(p)));
+                string dir = GetBookDir(TransInfo.UserID, TransInfo.TBId);
+                Directory.CreateDirectory(dir);
+                IsDownloading = true;
+                try
+                {
+                    SaveState(TransferState.Downloading, 0);
+                    if (!string.IsNullOrEmpty(TransInfo.ThumbNail) && !StopFlag && mDlHelper.DownloadFile(TransInfo.ThumbNail, dir, null))
+                    {
+                        RefreshThum?.Invoke(TransInfo.TBId, Path.Combine(dir, Path.GetFileName(TransInfo.ThumbNail)));
+                    }
+                    for (int i = 0; i < files.Count; i++)
+                    {
+                        bool ok = !StopFlag && mDlHelper.DownloadFile(files[i], dir, null);
+                        if (StopFlag)
+                        {
+                            SaveState(TransferState.Paused, TransInfo.TransProgress);
+                            return;
+                        }
+                        if (!ok)
+                        {
+                            SaveState(TransferState.Failed, TransInfo.TransProgress);
+                            throw new IOException(files[i]);
+                        }
+                        SaveState(TransferState.Downloading, (i + 1) * 100 / files.Count);
+                    }
+                    TransInfo.Path = dir;
+                    TransInfo.TbResRootPath = dir;
+                    SaveState(TransferState.Downloaded, 100);
+                }
+                finally
+                {
+                    IsDownloading = false;
+                }
+            }
+        }
+
+        /// <summary>Stores the textbook's state as it is now and reports it.</summary>
+        internal void TransInfoTBStateChanged()
+        {
+            SaveState((TransferState)TransInfo.State, TransInfo.TransProgress);
+        }
+
+        internal void SuspendDownloadTB()
+        {
+            StopFlag = true;
+            mDlHelper.Abort();
+        }
+
+        /// <summary>Starts the paused download again (after the stopped run has ended).</summary>
+        internal bool ResumeDownloadTextbook(TransferTextbookModel transTB)
+        {
+            StopFlag = false;
+            Task.Run(() =>
+            {
+                try
+                {
+                    DownloadTextbookFile(TransInfo ?? transTB, mDlServerPath, false);
+                }
+                catch (IOException ex)
+                {
+                    NotificationMessage?.Invoke(TransInfo.TBId, ProjectResources.DownTBContenFail + ":" + ex.Message, DownloadMsgEnum.Error);
+                }
+            });
+            return true;
+        }
+
+        private void SaveState(TransferState state, int progress)
+        {
+            var info = TransInfo;
+            info.State = (int)state;
+            info.OperatType = (int)state;
+            info.Progress = progress;
+            info.TransProgress = progress;
+            DAO<TransferTextbookModel>.UpdateBy(t => t.UserID == info.UserID && t.TBId == info.TBId && t.TransType == info.TransType, t =>
+            {
+                t.State = info.State;
+                t.OperatType = info.OperatType;
+                t.Progress = progress;
+                t.TransProgress = progress;
+                t.Path = info.Path;
+                t.TbResRootPath = info.TbResRootPath;
+            });
+            NotificationDownloadProgress?.Invoke(info);
+        }
+    }
+}
