@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Newtonsoft.Json;
+using lanvoto.transfer;
 using SELMELIO.Common;
 using SELMELIO.Data;
 using SELMELIO.LocalDB;
@@ -23,6 +24,7 @@ namespace TeacherSpace.Tests.Books
         private readonly ManualResetEventSlim mHeld = new ManualResetEventSlim();
         private readonly ManualResetEventSlim mRelease = new ManualResetEventSlim(true);
         private int mBookRequests;
+        private bool mInfoFails;
 
         public TextbookDownloadTests()
         {
@@ -43,6 +45,10 @@ namespace TeacherSpace.Tests.Books
             switch (r.Path)
             {
                 case "/textbook/info":
+                    if (mInfoFails)
+                    {
+                        return JsonConvert.SerializeObject(new { status = "500", msg = "no such textbook" });
+                    }
                     return JsonConvert.SerializeObject(new { status = "200", data = new { tbid = "tb1", Name = "语文", VersionId = "1.0.0", path = "books/tb1/book.pdf", thumbPath = "books/tb1/cover.jpg" } });
                 case "/textbook/resources":
                     return JsonConvert.SerializeObject(new { status = "200", data = new[] { new { ID = "r1", pkId = "r1", URL = "books/tb1/r1.mp3" } } });
@@ -102,9 +108,10 @@ namespace TeacherSpace.Tests.Books
                 manager.DownloadTextBookFiles("tb1", 0, Chapters(), ref book, true);
 
                 string dir = AppClientConfig.ResourceDir + @"\u1\tb1";
-                Assert.True(WaitFor(() => Stored()?.Path == dir && File.Exists(Path.Combine(dir, "c1", "r1.mp3"))), string.Join("; ", messages));
+                // the resources come after the book files; the book is Downloaded again once its chapters' resources are in
+                Assert.True(WaitFor(() => Stored()?.State == (int)TransferState.Downloaded && File.Exists(Path.Combine(dir, "c1", "r1.mp3"))), string.Join("; ", messages));
                 TransferTextbookModel stored = Stored();
-                Assert.Equal((int)TransferState.Downloaded, stored.State);
+                Assert.Equal(dir, stored.Path);
                 Assert.Equal(100, stored.TransProgress);
                 Assert.Equal("u1", stored.UserID);
                 Assert.Equal("语文", stored.TBName);
@@ -148,12 +155,64 @@ namespace TeacherSpace.Tests.Books
                 Assert.NotEqual(100, Stored().TransProgress);
 
                 Assert.True(manager.ResumeDownloadTextBook(Stored()));
-                Assert.True(WaitFor(() => Stored().State == (int)TransferState.Downloaded), "finished");
+                Assert.True(WaitFor(() => Stored()?.State == (int)TransferState.Downloaded), "finished");
                 Assert.Equal(100, Stored().TransProgress);
                 Assert.Equal(2, mBookRequests);
                 string dir = Stored().Path;
                 Assert.Equal("BOOK", File.ReadAllText(Path.Combine(dir, "book.pdf")));
                 Assert.True(File.Exists(Path.Combine(dir, "c1.zip")));
+            }
+        }
+    
+        [Fact]
+        public void DownloadTextBookFiles_TextbookServiceFails_ReportsErrorAndAsksForRetry_NothingOnTheShelf()
+        {
+            using (var server = new TestServer(Serve))
+            {
+                ConfigHelper.WebServerUrl = server.Url;
+                mInfoFails = true;
+                var asked = new ManualResetEventSlim();
+                var messages = new List<DownloadMsgEnum>();
+                var manager = new TBsDownloadManager
+                {
+                    NotificationMessageCallBack = (id, msg, kind) => { lock (messages) messages.Add(kind); },
+                    QuestionRetryDownloadFailCallBack = () => { asked.Set(); return false; }
+                };
+                TransferTextbookModel book = null;
+
+                manager.DownloadTextBookFiles("tb1", 0, Chapters(), ref book, true);
+
+                Assert.True(asked.Wait(20000), "retry asked");
+                lock (messages) Assert.Equal(DownloadMsgEnum.Error, Assert.Single(messages));
+                Assert.Null(Stored());
+                Assert.DoesNotContain(server.Requests, r => r.Path.StartsWith("/books/"));
+            }
+        }
+
+        [Fact]
+        public void CancelDownloadTextBookByTBId_WhileDownloading_DropsTheShelfRecord()
+        {
+            using (var server = new TestServer(Serve))
+            {
+                ConfigHelper.WebServerUrl = server.Url;
+                mRelease.Reset();
+                var stopped = new ManualResetEventSlim();
+                var manager = new TBsDownloadManager
+                {
+                    NotificationDownloadProgressCallBack = tb => { if (tb.State == (int)TransferState.Paused) stopped.Set(); }
+                };
+                TransferTextbookModel book = null;
+                manager.DownloadTextBookFiles("tb1", 0, Chapters(), ref book, true);
+                Assert.True(mHeld.Wait(20000), "book file asked for");
+
+                Assert.True(manager.CancelDownloadTextBookByTBId(Stored()));
+                Assert.Null(Stored());
+                mRelease.Set();
+                Assert.True(stopped.Wait(10000), "download stopped");
+                Thread.Sleep(500);
+                Assert.Null(Stored());
+                Assert.Equal(1, mBookRequests);
+                Assert.DoesNotContain(server.Requests, r => r.Path == "/textbook/resources");
             }
         }
     }

@@ -8,7 +8,7 @@ namespace lanvoto.utility.QueryCondition
 {
     /// <summary>
     /// Queries on one table of the local database by a condition on the model. The condition runs on the loaded
-    /// rows (it may use properties that are not columns); a change rewrites the table, as the tables have no key.
+    /// rows (it may use properties that are not columns); changes find their rows by rowid, as the tables have no key.
     /// </summary>
     public static class DAO<T> where T : new()
     {
@@ -45,13 +45,10 @@ namespace lanvoto.utility.QueryCondition
         {
             lock (mLock)
             {
-                var rows = Conn.Table<T>().ToList();
-                int count = rows.RemoveAll(r => condition(r));
-                if (count > 0)
-                {
-                    Rewrite(rows);
-                }
-                return count;
+                var conn = Conn;
+                var matched = Rows(conn).Where(r => condition(r.Item2)).ToList();
+                matched.ForEach(r => conn.Execute("DELETE FROM \"" + conn.GetMapping<T>().TableName + "\" WHERE rowid = ?", r.Item1));
+                return matched.Count;
             }
         }
 
@@ -60,12 +57,14 @@ namespace lanvoto.utility.QueryCondition
         {
             lock (mLock)
             {
-                var rows = Conn.Table<T>().ToList();
-                var matched = rows.Where(condition).ToList();
-                matched.ForEach(change);
-                if (matched.Count > 0)
+                var conn = Conn;
+                var map = conn.GetMapping<T>();
+                string sql = "UPDATE \"" + map.TableName + "\" SET " + string.Join(", ", map.Columns.Select(c => "\"" + c.Name + "\" = ?")) + " WHERE rowid = ?";
+                var matched = Rows(conn).Where(r => condition(r.Item2)).ToList();
+                foreach (var row in matched)
                 {
-                    Rewrite(rows);
+                    change(row.Item2);
+                    conn.Execute(sql, map.Columns.Select(c => c.GetValue(row.Item2)).Concat(new object[] { row.Item1 }).ToArray());
                 }
                 return matched.Count;
             }
@@ -79,14 +78,13 @@ namespace lanvoto.utility.QueryCondition
             }
         }
 
-        private static void Rewrite(List<T> rows)
+        /// <summary>The rows with their rowid (the tables have no key of their own).</summary>
+        private static List<Tuple<long, T>> Rows(SQLiteConnection conn)
         {
-            var conn = Conn;
-            conn.RunInTransaction(() =>
-            {
-                conn.DeleteAll<T>();
-                conn.InsertAll(rows, false);
-            });
+            string table = "\"" + conn.GetMapping<T>().TableName + "\"";
+            var ids = conn.QueryScalars<long>("SELECT rowid FROM " + table + " ORDER BY rowid");
+            var rows = conn.Query<T>("SELECT * FROM " + table + " ORDER BY rowid");
+            return ids.Zip(rows, Tuple.Create).ToList();
         }
     }
 }
