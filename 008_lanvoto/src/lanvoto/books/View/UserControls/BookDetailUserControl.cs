@@ -4,16 +4,12 @@ namespace lanvoto.books.View.UserControls
   using SELMELIO.Controls;
   using SELMELIO.DataAnalytics;
   using SELMELIO.Enums;
-  using SELMELIO.Enums.Common;
   using SELMELIO.HttpProxy;
-  using SELMELIO.HttpProxy.Controller;
-  using SELMELIO.HttpProxy.v1;
   using SELMELIO.LocalDB;
   using SELMELIO.Logs;
   using SELMELIO.Models;
   using SELMELIO.Threading;
   using SELMELIO.Utilities;
-  using lanvoto.books.View.Windows;
   using lanvoto.books.ViewModel;
   using lanvoto.models;
   using lanvoto.reader;
@@ -51,6 +47,9 @@ namespace lanvoto.books.View.UserControls
     public BookDetailUserControl()
     {
       this.InitializeComponent();
+      this.bookDetailViewModel = new BookDetailViewModel();
+      this.BookCenterViewModel = new BookCenterViewModel();
+      this.DataContext = this.bookDetailViewModel;
     }
 
     #region ViewModel
