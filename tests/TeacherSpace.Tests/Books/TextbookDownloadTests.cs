@@ -102,7 +102,7 @@ namespace TeacherSpace.Tests.Books
                 manager.DownloadTextBookFiles("tb1", 0, Chapters(), ref book, true);
 
                 string dir = AppClientConfig.ResourceDir + @"\u1\tb1";
-                Assert.True(WaitFor(() => Stored()?.Path == dir && File.Exists(Path.Combine(dir, "c1", "r1.mp3"))), string.Join("; ", messages));
+                Assert.True(WaitFor(() => Stored()?.Path == dir && File.Exists(Path.Combine(dir, "c1", "r1.mp3")) && Stored().State == (int)TransferState.Downloaded), string.Join("; ", messages));
                 TransferTextbookModel stored = Stored();
                 Assert.Equal((int)TransferState.Downloaded, stored.State);
                 Assert.Equal(100, stored.TransProgress);
