@@ -4,7 +4,6 @@ using SELMELIO.SelvaRa.Paramter;
 using SELMELIO.Utilities;
 using SELMELIO.Windows;
 using Newtonsoft.Json;
-using lanvoto.context;
 using lanvoto.core.View.TextBookReader;
 using lanvoto.reader.View.Textbook;
 using lanvoto.sdkContext;

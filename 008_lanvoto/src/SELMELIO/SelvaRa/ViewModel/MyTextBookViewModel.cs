@@ -1,23 +1,15 @@
-using SELMELIO.Controls.Pagination;
 using SELMELIO.Data;
 using SELMELIO.Enums;
-using SELMELIO.HttpProxy.DataRequest;
 using SELMELIO.Logs;
 using SELMELIO.Models;
 using SELMELIO.SelvaRa;
-using SELMELIO.SelvaRa.Download;
 using SELMELIO.SelvaRa.Model;
 using SELMELIO.SelvaRa.Transfer;
 using SELMELIO.Utilities;
-using SELMELIO.Validations;
 using SELMELIO.SelvaRa.View;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using lanvoto.books.View;
-using lanvoto.reader.Bookmark;
-using lanvoto.reader.Global;
-using lanvoto.reader.Library;
-using lanvoto.reader.Loger;
 using lanvoto.utility;
 using System;
 using System.Collections.Generic;
@@ -34,7 +26,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using DispatcherPriority = System.Windows.Threading.DispatcherPriority;
 using SELMELIO.SelvaRa.Common;
-using SELMELIO.Models.Books;
 using System.Collections.Concurrent;
 
 namespace SELMELIO.SelvaRa.ViewModel

@@ -2,21 +2,16 @@ using lanvoto.models;
 using lanvoto.utility;
 using SELMELIO.Utilities;
 using SELMELIO.Logs;
+using SELMELIO.Data;
 using SELMELIO.Controls;
-using SELMELIO.Controls.DragMove;
 using SELMELIO.CalveNix;
-using SELMELIO.SelvaRa.Ports;
 using SELMELIO.SelvaRa.View;
 using SELMELIO.SelvaRa.ViewModel;
 using SELMELIO.Models;
-using SELMELIO.SelvaRa.Utils;
 using lanvoto.reader.View.UserControls;
-using lanvoto.reader.View.Windows;
 using SELMELIO.Windows;
 using SELMELIO.SelvaRa.PackPorts;
 using SELMELIO.DataAnalytics.Bootstrap;
-using SELMELIO.DataAnalytics.LantevanTrackers.TrTextbook;
-using SELMELIO.SelvaRa.Plugins;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -37,7 +32,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using System.Windows.Media.Imaging;
-using SELMELIO.LocalDB.Logic;
 
 namespace lanvoto.books.View
 {
