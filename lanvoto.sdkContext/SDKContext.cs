@@ -92,6 +92,7 @@ namespace lanvoto.sdkContext
             }
             mToken = token;
             mUserId = userId;
+            SELMELIO.Common.AppGlobal.CurrUserId = userId;
             return 0;
         }
 
@@ -101,6 +102,7 @@ namespace lanvoto.sdkContext
             StopTransfers();
             mToken = null;
             mUserId = null;
+            SELMELIO.Common.AppGlobal.CurrUserId = null;
         }
 
         /// <summary>Ends the SDK: signs out and closes the local database.</summary>

@@ -6,6 +6,8 @@ using lanvoto.sdkContext;
 using Newtonsoft.Json;
 using SELMELIO.LocalDB;
 using SELMELIO.Models;
+using SELMELIO.SelvaRa.Common;
+using SELMELIO.SelvaRa.Transfer;
 using Xunit;
 
 namespace TeacherSpace.Tests.SdkContext
@@ -32,7 +34,11 @@ namespace TeacherSpace.Tests.SdkContext
             mServer = new TestServer(r => r.Path.EndsWith("/auth/accessToken.json") ? mLoginAnswer
                 : r.Path.EndsWith("/textbook/list.json") ? mListAnswer
                 : r.Path.EndsWith("/textbook/active.json") ? (r.Body.Contains("active_code=GOOD") ? "{\"errno\":\"0\",\"errmsg\":\"done\"}" : "{\"errno\":\"7\",\"errmsg\":\"wrong code\"}")
+                : r.Path == "/textbook/info" ? JsonConvert.SerializeObject(new { status = "200", data = new { tbid = "tb1", Name = "Maths", VersionId = "1", path = "books/tb1/book.pdf", thumbPath = "books/tb1/cover.jpg" } })
+                : r.Path.StartsWith("/books/") ? "FILE " + r.Path
                 : null);
+            ConfigHelper.WebServerUrl = mServer.Url;
+            AppClientConfig.ResourceDir = Path.Combine(mDir, "res");
             Assert.True(SDKContext.Instance.Init(mServer.Url + "jxw-sdk-web/saas", "c1", false, "161"));
         }
 
@@ -133,6 +139,33 @@ namespace TeacherSpace.Tests.SdkContext
 
             Assert.Equal(new[] { "tb2" }, SDKContext.Instance.GetLocalMyTextbookList().Select(b => b.ID));
             Assert.Equal(new[] { "tb1" }, deleted);
+        }
+    
+        [Fact]
+        public void DownloadTaskReportsProgress_TheBookExportsAndImportsBack()
+        {
+            var progress = new List<int>();
+            SDKContext.Instance.SetNotificationDownloadProgressCallBack(tb => { lock (progress) progress.Add(tb.TransProgress); });
+            var chapters = new ChaptersModelList { new ChaptersModel { ID = "c1", Name = "Unit 1", IsChecked = true, DownLoadPath = "books/tb1/c1.zip" } };
+            Assert.False(SDKContext.Instance.AddNewDownloadTask("tb1", 0, chapters));
+            SDKContext.Instance.Login("code", "u1");
+
+            Assert.True(SDKContext.Instance.AddNewDownloadTask("tb1", 0, chapters));
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (SDKContext.Instance.GetLocalMyTextbookList().SingleOrDefault()?.State != (int)TransferState.Downloaded && watch.Elapsed.TotalSeconds < 20)
+                System.Threading.Thread.Sleep(100);
+            lock (progress) Assert.Equal(100, progress.Last());
+            TransferTextbookModel book = SDKContext.Instance.GetLocalMyTextbookList().Single();
+
+            string export = Path.Combine(mDir, "export");
+            Assert.True(SDKContext.Instance.ExportBook(book, export, (id, p) => { }, id => false));
+            Assert.True(SDKContext.Instance.DeleteTextBook(book.ID));
+            int refreshed = 0;
+            SDKContext.Instance.InportBook(Directory.GetFiles(export, "*.tb", SearchOption.AllDirectories), new System.ComponentModel.DoWorkEventArgs(null),
+                msg => true, (s, e) => { }, tb => refreshed++, v => { });
+
+            Assert.Equal("tb1", SDKContext.Instance.GetLocalMyTextbookList().Single().ID);
+            Assert.Equal(1, refreshed);
         }
     }
 }

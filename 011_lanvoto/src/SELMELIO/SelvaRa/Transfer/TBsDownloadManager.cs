@@ -87,6 +87,7 @@ namespace SELMELIO.SelvaRa.Transfer
 
             if (tbInfo.status.Equals("200"))
             {
+                new TransTBInfos().SaveTextbook(tbInfo.data);
                 trantb = InsertTansferTextBookInfo(AppGlobal.CurrUserId, tbId,
                                                         TransferState.WaitDownload.GetHashCode(),
                                                         TransferType.Download.GetHashCode(), null);
