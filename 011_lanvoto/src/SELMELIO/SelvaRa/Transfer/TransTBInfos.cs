@@ -20,6 +20,14 @@ namespace SELMELIO.SelvaRa.Transfer
         ChaptersDataAccess mChaptersDataOperate;
         ResourcesDataAccess mResourcesDataOperate;
 
+        /// <summary>The textbook whose infos this instance handles (008's TBDownloadOperate keeps one per download).</summary>
+        internal string TbId { get; }
+
+        public TransTBInfos(string tbId)
+        {
+            TbId = tbId;
+        }
+
         internal TextBookDownloadResult GetTextbookInfoFromWeb(string tbId)
         {
             return DeserializeTbInfos(RequestTextbookInfo(tbId));
