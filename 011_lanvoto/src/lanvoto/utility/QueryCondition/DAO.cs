@@ -14,12 +14,19 @@ namespace lanvoto.utility.QueryCondition
     {
         private static readonly object mLock = new object();
 
+        /// <summary>The connection T's table was last made sure of (a new database gets its own).</summary>
+        private static SQLiteConnection mPrepared;
+
         private static SQLiteConnection Conn
         {
             get
             {
                 var conn = SQLiteHelper.SqliteConn;
-                conn.CreateTable<T>();
+                if (conn != mPrepared)
+                {
+                    conn.CreateTable<T>();
+                    mPrepared = conn;
+                }
                 return conn;
             }
         }
