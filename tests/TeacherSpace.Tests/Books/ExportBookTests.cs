@@ -16,22 +16,17 @@ namespace TeacherSpace.Tests.Books
     /// package and imported back by ImportHelper (014's ImportTbManager) onto the shelf of another database.
     /// </summary>
     [Collection("LocalDB")]
-    public class ExportBookTests : IDisposable
+    public class ExportBookTests : LocalDatabases
     {
-        private readonly string mDir = Path.Combine(Path.GetTempPath(), "lanvoto-export-" + Guid.NewGuid().ToString("N"));
+        public ExportBookTests() : base("lanvoto-export-")
+        {
+        }
 
-        public void Dispose()
+        public override void Dispose()
         {
             ExportHelper.Instance.SetProcessCallback = null;
             ExportHelper.Instance.CancelExportBookCallBack = null;
-            SQLiteHelper.Close();
-            Directory.Delete(mDir, true);
-        }
-
-        private void UseDatabase(string name)
-        {
-            SQLiteHelper.Close();
-            SQLiteHelper.DataDirectory = Path.Combine(mDir, name);
+            base.Dispose();
         }
 
         /// <summary>What a download leaves: the book's rows and its files under the shelf row's TbResRootPath.</summary>

@@ -15,11 +15,9 @@ namespace TeacherSpace.Tests.Reader
 {
     /// <summary>A chapter's user resources exported to the encrypted .dzip package and read back (ExportChapterUserReses, import of 备课数据).</summary>
     [Collection("LocalDB")]
-    public class ChapterExportTests : IDisposable
+    public class ChapterExportTests : LocalDatabases
     {
-        private readonly string mDir = Path.Combine(Path.GetTempPath(), "lanvoto-chapter-" + Guid.NewGuid().ToString("N"));
-
-        public ChapterExportTests()
+        public ChapterExportTests() : base("lanvoto-chapter-")
         {
             UseDatabase("source");
             new UserResourceDataAccess().Add(new[]
@@ -30,18 +28,6 @@ namespace TeacherSpace.Tests.Reader
                 new UserResourceModel { ID = "r4", Tbid = "tb2", Creator = "u1", OriTreeCode = "c1", Title = "other book" }
             });
             SQLiteHelper.SqliteConn.Insert(new TransferTextbookModel { ID = "tb1", UserId = "u1" });
-        }
-
-        public void Dispose()
-        {
-            SQLiteHelper.Close();
-            Directory.Delete(mDir, true);
-        }
-
-        private void UseDatabase(string name)
-        {
-            SQLiteHelper.Close();
-            SQLiteHelper.DataDirectory = Path.Combine(mDir, name);
         }
 
         /// <summary>

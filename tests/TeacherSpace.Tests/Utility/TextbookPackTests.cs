@@ -11,20 +11,10 @@ namespace TeacherSpace.Tests.Utility
 {
     /// <summary>A textbook exported to a pack folder (ExportTbFiles) and imported into another database (ImportTbFiles).</summary>
     [Collection("LocalDB")]
-    public class TextbookPackTests : IDisposable
+    public class TextbookPackTests : LocalDatabases
     {
-        private readonly string mDir = Path.Combine(Path.GetTempPath(), "lanvoto-pack-" + Guid.NewGuid().ToString("N"));
-
-        public void Dispose()
+        public TextbookPackTests() : base("lanvoto-pack-")
         {
-            SQLiteHelper.Close();
-            Directory.Delete(mDir, true);
-        }
-
-        private void UseDatabase(string name)
-        {
-            SQLiteHelper.Close();
-            SQLiteHelper.DataDirectory = Path.Combine(mDir, name);
         }
 
         [Fact]
