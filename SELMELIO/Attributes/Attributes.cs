@@ -2,7 +2,7 @@ using System;
 
 namespace SELMELIO.Attributes
 {
-    /// <summary>SQLite table name of an entity class.</summary>
+    /// <summary>实体类对应的SQLite表名</summary>
     [AttributeUsage(AttributeTargets.Class)]
     public class TableAttribute : Attribute
     {
@@ -14,7 +14,7 @@ namespace SELMELIO.Attributes
         public string Name { get; }
     }
 
-    /// <summary>SQLite column name of a property.</summary>
+    /// <summary>属性对应的SQLite列名</summary>
     [AttributeUsage(AttributeTargets.Property)]
     public class ColumnAttribute : Attribute
     {
@@ -47,7 +47,7 @@ namespace SELMELIO.Attributes
     {
     }
 
-    /// <summary>Column default value.</summary>
+    /// <summary>列的默认值</summary>
     [AttributeUsage(AttributeTargets.Property)]
     public class DefaultAttribute : Attribute
     {

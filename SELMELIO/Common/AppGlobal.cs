@@ -6,7 +6,7 @@ using SELMELIO.Models;
 
 namespace SELMELIO.Common
 {
-    /// <summary>The signed-in user and the device, as reported with downloads.</summary>
+    /// <summary>当前登录用户及设备信息，随下载一起上报</summary>
     public class CurrUserInfo
     {
         public string Id { get; set; }
@@ -28,7 +28,7 @@ namespace SELMELIO.Common
         public string OSVer { get; set; }
     }
 
-    /// <summary>Download state of one chapter the client has seen in a chapter tree.</summary>
+    /// <summary>章节树中一个章节的下载状态</summary>
     public class ChapterStateInfo
     {
         public string Id { get; set; }
@@ -36,7 +36,7 @@ namespace SELMELIO.Common
         public int tbCnChapterState { get; set; }
     }
 
-    /// <summary>Chapter states of one textbook being downloaded, by chapter id.</summary>
+    /// <summary>正在下载的一本教材的各章节状态，按章节id</summary>
     public class TbDownloadInfo
     {
         public Dictionary<string, int> States { get; } = new Dictionary<string, int>();
@@ -44,14 +44,14 @@ namespace SELMELIO.Common
 
     public static class MainView
     {
-        /// <summary>What the shelf cell of a textbook has to show again.</summary>
+        /// <summary>教材书架单元格需要重新显示的内容</summary>
         public enum TransanferCellRefresh
         {
             DownloadFail
         }
     }
 
-    /// <summary>Process-wide state of the textbook client (current user, download counters, UI context).</summary>
+    /// <summary>教材客户端的全局状态（当前用户、下载计数、界面上下文）</summary>
     public static class AppGlobal
     {
         public static string CurrUserId { get; set; }
@@ -60,21 +60,21 @@ namespace SELMELIO.Common
 
         public static string CurrPlatformName { get; set; }
 
-        /// <summary>Textbooks downloading now.</summary>
+        /// <summary>正在下载的教材数</summary>
         public static int DownloadingTBCount { get; set; }
 
-        /// <summary>Textbooks in the download queue.</summary>
+        /// <summary>下载队列中的教材数</summary>
         public static int BTSCount { get; set; }
 
-        /// <summary>UI context to post state changes to (null: run them in place).</summary>
+        /// <summary>状态变化投递到的界面上下文（为null时就地执行）</summary>
         public static SynchronizationContext SynchronizationContext { get; set; }
 
         private static readonly ConcurrentDictionary<string, ChapterStateInfo> mChaptersInfo = new ConcurrentDictionary<string, ChapterStateInfo>();
 
-        /// <summary>Chapter states of the textbooks being downloaded, by textbook id.</summary>
+        /// <summary>正在下载的教材的章节状态，按教材id</summary>
         public static ConcurrentDictionary<string, TbDownloadInfo> TbDownloads { get; } = new ConcurrentDictionary<string, TbDownloadInfo>();
 
-        /// <summary>Raised when a shelf cell has to show a textbook's transfer again.</summary>
+        /// <summary>书架单元格需要重新显示某教材的传输状态时触发</summary>
         public static event Action<MainView.TransanferCellRefresh, TransferTextbookModel> TransInfoTBChanged;
 
         public static void AddChaptersInfo(string chapterId)
@@ -82,7 +82,7 @@ namespace SELMELIO.Common
             mChaptersInfo.TryAdd(chapterId, new ChapterStateInfo { Id = chapterId });
         }
 
-        /// <summary>The chapter seen with AddChaptersInfo, or null.</summary>
+        /// <summary>用AddChaptersInfo记下的章节，没有则为null</summary>
         public static ChapterStateInfo GetChaptersInfo(string chapterId)
         {
             ChapterStateInfo info;

@@ -4,7 +4,7 @@ using SELMELIO.LocalDB;
 namespace SELMELIO.Configuration
 {
     /// <summary>
-    /// Working folders of the program's jobs, under the data folder: {data}\{app}\{key}.
+    /// 各功能在数据目录下的工作目录：{data}\{app}\{key}
     /// </summary>
     public static class BookConfigManager
     {
@@ -17,17 +17,17 @@ namespace SELMELIO.Configuration
 
 namespace SELMELIO
 {
-    /// <summary>Jobs that own a working folder (BookConfigManager).</summary>
+    /// <summary>拥有工作目录的功能（BookConfigManager）</summary>
     public enum AppType
     {
-        /// <summary>Textbook package import/export.</summary>
+        /// <summary>教材包导入/导出</summary>
         PackPort
     }
 
-    /// <summary>Working folders of a job.</summary>
+    /// <summary>功能的工作目录</summary>
     public enum PathKey
     {
-        /// <summary>Where imported packages are unpacked.</summary>
+        /// <summary>导入的教材包解压到的目录</summary>
         PackImportPath
     }
 

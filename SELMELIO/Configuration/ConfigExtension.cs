@@ -5,7 +5,7 @@ namespace SELMELIO.Configuration
 {
     public static class ConfigExtension
     {
-        /// <summary>Value of key in the app.config section (a NameValueSectionHandler section); null when absent.</summary>
+        /// <summary>app.config中某节（NameValueSectionHandler）里key的值；没有则为null</summary>
         public static object GetSection(string section, string key)
         {
             return (ConfigurationManager.GetSection(section) as NameValueCollection)?[key];

@@ -1,6 +1,6 @@
 namespace SELMELIO.Configuration
 {
-    /// <summary>Id of the signed-in account, used in log lines.</summary>
+    /// <summary>当前登录账号的id，写入日志行</summary>
     public static class LoginContext
     {
         public static string LoginId { get; set; }

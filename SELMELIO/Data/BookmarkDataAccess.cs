@@ -5,7 +5,7 @@ using SQLite;
 
 namespace SELMELIO.Data
 {
-    /// <summary>Reads and writes the bookmarks (table Bookmark).</summary>
+    /// <summary>书签的读写（Bookmark表）</summary>
     public class BookmarkDataAccess
     {
         private static SQLiteConnection Conn
@@ -13,19 +13,19 @@ namespace SELMELIO.Data
             get { return SQLiteHelper.SqliteConn; }
         }
 
-        /// <summary>All bookmarks of the user in a textbook, deleted ones included, by page.</summary>
+        /// <summary>用户在某教材中的全部书签（含已删除的），按页码排序</summary>
         public BookMarkModelList GetBookMarkByTbid(string tbId, string userId)
         {
             return new BookMarkModelList(Conn.Table<BookMarkModel>().Where(b => b.TbID == tbId && b.UsreID == userId).OrderBy(b => b.PageNum));
         }
 
-        /// <summary>The bookmarks of the user in a textbook with the given delete flag (0: not deleted).</summary>
+        /// <summary>用户在某教材中指定删除标记的书签（0：未删除）</summary>
         public BookMarkModelList GetBookMarkByTbid(string tbId, string userId, int delFlg)
         {
             return new BookMarkModelList(Conn.Table<BookMarkModel>().Where(b => b.TbID == tbId && b.UsreID == userId && b.DelFlg == delFlg).OrderBy(b => b.PageNum));
         }
 
-        /// <summary>Stores the bookmarks, replacing those of the same user with the same ID.</summary>
+        /// <summary>保存书签，替换同一用户同ID的书签</summary>
         public void InsertBookMarks(IEnumerable<BookMarkModel> bookmarks)
         {
             Conn.RunInTransaction(() =>

@@ -6,7 +6,7 @@ using SQLite;
 
 namespace SELMELIO.Data
 {
-    /// <summary>Reads and writes the chapters of the textbooks (table Chapters).</summary>
+    /// <summary>教材章节的读写（Chapters表）</summary>
     public class ChaptersDataAccess
     {
         private static SQLiteConnection Conn
@@ -14,7 +14,7 @@ namespace SELMELIO.Data
             get { return SQLiteHelper.SqliteConn; }
         }
 
-        /// <summary>The chapters of a textbook in catalogue order.</summary>
+        /// <summary>按目录顺序获取教材的章节</summary>
         public ChaptersModelList GetChaptersByTbId(string tbId)
         {
             return new ChaptersModelList(Conn.Query<ChaptersModel>(
@@ -26,7 +26,7 @@ namespace SELMELIO.Data
             return GetChaptersByTbId(bookId);
         }
 
-        /// <summary>The innermost chapter whose page range holds the page, or null.</summary>
+        /// <summary>页码范围包含该页的最内层章节，没有则为null</summary>
         public ChaptersModel GetChaptersByPageNum(string tbId, int pageNum)
         {
             return Conn.FindWithQuery<ChaptersModel>(
@@ -34,7 +34,7 @@ namespace SELMELIO.Data
                 + " ORDER BY CAST(EndIndex AS INTEGER) - CAST(StartIndex AS INTEGER) LIMIT 1", tbId, pageNum, pageNum);
         }
 
-        /// <summary>The chapters of a textbook as a table (for export).</summary>
+        /// <summary>教材的章节表（用于导出）</summary>
         public DataTable GetTbSectionList(string bookId)
         {
             return SQLiteHelper.ExecuteDataTable(Conn, "SELECT * FROM Chapters WHERE TbId = ? ORDER BY IORDER, rowid", bookId);
@@ -45,20 +45,20 @@ namespace SELMELIO.Data
             return Conn.ExecuteScalar<int>("SELECT COUNT(*) FROM Chapters WHERE ID = ? AND TbId = ?", chapterId, textbookId) > 0;
         }
 
-        /// <summary>Stores a catalogue entry of an imported package.</summary>
+        /// <summary>保存导入教材包的一条目录</summary>
         public bool Add(ChapterModel chapter)
         {
             return Conn.Insert(ToChapter(chapter)) == 1;
         }
 
-        /// <summary>Updates the stored catalogue entry from an imported package.</summary>
+        /// <summary>用导入的教材包更新已存的目录</summary>
         public void Adjust(ChapterModel chapter)
         {
             Conn.Execute("UPDATE Chapters SET Name = ?, ChapterName = ?, PId = ?, StartIndex = ?, EndIndex = ? WHERE ID = ? AND TbId = ?",
                 chapter.ChapterName, chapter.ChapterName, chapter.ParentId, chapter.StartIndex, chapter.EndIndex, chapter.ChapterId, chapter.TextbookId);
         }
 
-        /// <summary>Whether a chapter with this server key is stored.</summary>
+        /// <summary>是否已存有该服务器主键的章节</summary>
         public bool CheckChapters(string pkId)
         {
             return Conn.ExecuteScalar<int>("SELECT COUNT(*) FROM Chapters WHERE pkId = ?", pkId) > 0;
@@ -75,7 +75,7 @@ namespace SELMELIO.Data
             });
         }
 
-        /// <summary>Replaces the stored chapters that have the same server key.</summary>
+        /// <summary>替换服务器主键相同的已存章节</summary>
         public void UpdateChapters(ChaptersModelList chapters)
         {
             Conn.RunInTransaction(() =>

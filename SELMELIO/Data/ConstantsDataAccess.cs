@@ -3,12 +3,11 @@ using SELMELIO.Models;
 
 namespace SELMELIO.Data
 {
-    /// <summary>Looks entries up in the local code tables (table Constants).</summary>
+    /// <summary>在本地代码表中查找条目（Constants表）</summary>
     public class ConstantsDataAccess
     {
         /// <summary>
-        /// With byName, the code of the entry called value in table csid (under parentCode when one is given);
-        /// otherwise the name of the entry whose code is value. Empty when there is no such entry.
+        /// byName时返回csid表中名为value的条目的代码（给了parentCode时限其下级），否则返回代码为value的条目名称；没有则为空
         /// </summary>
         public string GetContentEnum(int csid, string value, string parentCode, bool byName)
         {

@@ -6,7 +6,7 @@ using SQLite;
 
 namespace SELMELIO.Data
 {
-    /// <summary>Answer data of a point-read resource (the data.json of a package answer), kept as read.</summary>
+    /// <summary>点读资源的答案数据（教材包答案的data.json），按原样保存</summary>
     public class LantevanPointReadAnswersInfoModelList
     {
         [JsonExtensionData]
@@ -16,7 +16,7 @@ namespace SELMELIO.Data
 
 namespace SELMELIO.Data.DataModels
 {
-    /// <summary>A textbook row as exported to a package (BookInfo.json).</summary>
+    /// <summary>导出到教材包的教材行（BookInfo.json）</summary>
     public class TextBook
     {
         [Column("TextbookId")]
@@ -26,7 +26,7 @@ namespace SELMELIO.Data.DataModels
         public string CoverPath { get; set; }
         public int OrderNum { get; set; }
 
-        /// <summary>Address of the cover picture shown on the shelf.</summary>
+        /// <summary>书架上显示的封面图片地址</summary>
         [Ignore]
         public string BookImage { get; set; }
 
@@ -34,12 +34,12 @@ namespace SELMELIO.Data.DataModels
         public bool IsDownloadFinished { get; set; }
     }
 
-    /// <summary>A point-read resource row of a textbook (table ResourceInfo).</summary>
+    /// <summary>教材的点读资源行（ResourceInfo表）</summary>
     public class Resources : ResourceInfoModel
     {
     }
 
-    /// <summary>A resource with the answer data that belongs to it, as exported to PageAnswerInfo.json.</summary>
+    /// <summary>资源及其答案数据，导出到PageAnswerInfo.json</summary>
     public class AnswerResources
     {
         public AnswerResources(Resources resource, TopicResourceDataAccess topicResourceDA)

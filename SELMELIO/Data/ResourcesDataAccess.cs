@@ -10,8 +10,7 @@ using SQLite;
 namespace SELMELIO.Data
 {
     /// <summary>
-    /// Reads and writes the publisher resources of the textbooks (table Resources) and the point-read
-    /// resources of imported packages (table ResourceInfo).
+    /// 教材出版社资源（Resources表）及导入教材包点读资源（ResourceInfo表）的读写
     /// </summary>
     public class ResourcesDataAccess
     {
@@ -27,7 +26,7 @@ namespace SELMELIO.Data
             return GetResourcesInfoByTbid(tbId, null);
         }
 
-        /// <summary>The resources of a textbook ordered by the named column (PageNum when it is not a known column).</summary>
+        /// <summary>按指定列排序的教材资源（不是已知列时按PageNum）</summary>
         public ResourcesModelList GetResourcesInfoByTbid(string tbId, string sort)
         {
             string column = SortColumns.FirstOrDefault(c => string.Equals(c, sort, System.StringComparison.OrdinalIgnoreCase)) ?? "PageNum";
@@ -35,7 +34,7 @@ namespace SELMELIO.Data
                 "SELECT * FROM Resources WHERE VBOOKID = ? ORDER BY " + column + ", rowid", tbId));
         }
 
-        /// <summary>The resource with the given resource id (or row id), or null.</summary>
+        /// <summary>资源id（或行id）对应的资源，没有则为null</summary>
         public ResourcesModel GetResInfoByResId(string resId)
         {
             return Conn.FindWithQuery<ResourcesModel>("SELECT * FROM Resources WHERE ResId = ? OR ID = ?", resId, resId);
@@ -51,7 +50,7 @@ namespace SELMELIO.Data
             Conn.Insert(model);
         }
 
-        /// <summary>Replaces the stored resource that has the same server key.</summary>
+        /// <summary>替换服务器主键相同的已存资源</summary>
         public void UpdateResources(ResourcesModel model)
         {
             Conn.RunInTransaction(() =>
@@ -61,13 +60,13 @@ namespace SELMELIO.Data
             });
         }
 
-        /// <summary>Stores the resource, replacing one with the same server key.</summary>
+        /// <summary>保存资源，替换服务器主键相同的资源</summary>
         public void SaveResources(ResourcesModel model)
         {
             UpdateResources(model);
         }
 
-        /// <summary>Resource id to download address for the resources of a chapter.</summary>
+        /// <summary>章节各资源的资源id到下载地址</summary>
         public Dictionary<string, string> GetResAllUrl(string chapterId)
         {
             var result = new Dictionary<string, string>();
@@ -81,7 +80,7 @@ namespace SELMELIO.Data
             return result;
         }
 
-        /// <summary>Stores the download addresses (resource id to address) of a chapter's resources.</summary>
+        /// <summary>保存章节各资源的下载地址（资源id到地址）</summary>
         public void UpdateURLsForTransferResources(string chapterId, Dictionary<string, string> urls)
         {
             Conn.RunInTransaction(() =>
@@ -93,20 +92,20 @@ namespace SELMELIO.Data
             });
         }
 
-        /// <summary>The resources of a chapter whose address or local file is the given one.</summary>
+        /// <summary>章节中地址或本地文件为给定值的资源</summary>
         public List<ResourcesModel> GetResListByChapterIdAndUrl(string chapterId, string url, string parentPath)
         {
             string filePath = string.IsNullOrEmpty(parentPath) ? url : Path.Combine(parentPath, url);
             return Conn.Query<ResourcesModel>("SELECT * FROM Resources WHERE ChapterID = ? AND (URL = ? OR FilePath = ?)", chapterId, url, filePath);
         }
 
-        /// <summary>Marks the resources of a textbook as not cached, so their local copies are made again.</summary>
+        /// <summary>把教材资源标为未缓存，以便重新生成本地副本</summary>
         public void SetreCreationBackground(string bookId)
         {
             Conn.Execute("UPDATE Resources SET DownCache = 0 WHERE VBOOKID = ?", bookId);
         }
 
-        // point-read resources of imported packages
+        // 导入教材包的点读资源
 
         public bool IsExistReourcesByResId(string resId)
         {
@@ -129,13 +128,13 @@ namespace SELMELIO.Data
             return count == 1;
         }
 
-        /// <summary>The point-read resources of a textbook that have answer data.</summary>
+        /// <summary>教材中有答案数据的点读资源</summary>
         public List<Resources> GetPageAnswerResBook(string bookId)
         {
             return Conn.Query<Resources>("SELECT * FROM ResourceInfo WHERE TextbookId = ? AND ResId IN (SELECT AnswerId FROM TopicResource)", bookId);
         }
 
-        /// <summary>The point-read resources of a textbook as a table, for export to the package folder destPath.</summary>
+        /// <summary>教材的点读资源表，用于导出到教材包目录destPath</summary>
         public DataTable GetResOfTb(string bookId, string destPath)
         {
             return SQLiteHelper.ExecuteDataTable(Conn, "SELECT * FROM ResourceInfo WHERE TextbookId = ?", bookId);

@@ -6,7 +6,7 @@ using SQLite;
 
 namespace SELMELIO.Data
 {
-    /// <summary>The textbooks the user activated (table TextBookInfo).</summary>
+    /// <summary>用户激活的教材（TextBookInfo表）</summary>
     public class TextBookInfoDataAccess
     {
         public List<TextBookInfoModel> GetAllTextBookInfo()
@@ -15,7 +15,7 @@ namespace SELMELIO.Data
         }
     }
 
-    /// <summary>Where the user left each textbook (table OpenBookHistory).</summary>
+    /// <summary>用户在每本教材中看到的位置（OpenBookHistory表）</summary>
     public class OpenBookHistoryDataAccess
     {
         public OpenBookHistoryModel GetOpenBookHistoryInfo(string tbId, string userId)
@@ -23,14 +23,14 @@ namespace SELMELIO.Data
             return SQLiteHelper.SqliteConn.Table<OpenBookHistoryModel>().Where(h => h.TbID == tbId && h.UsreID == userId).FirstOrDefault();
         }
 
-        /// <summary>The user's latest record, which carries the view settings (page layout).</summary>
+        /// <summary>用户最近的一条记录，带有阅读设置（页面布局）</summary>
         public OpenBookHistoryModel GetSettingHistoryInfo(string userId)
         {
             return SQLiteHelper.SqliteConn.Table<OpenBookHistoryModel>().Where(h => h.UsreID == userId)
                 .OrderByDescending(h => h.LastTime).FirstOrDefault();
         }
 
-        /// <summary>Stores the record, replacing the user's earlier one for the textbook.</summary>
+        /// <summary>保存记录，替换该用户此前对该教材的记录</summary>
         public void SaveOpenBookHistory(OpenBookHistoryModel model)
         {
             var conn = SQLiteHelper.SqliteConn;
@@ -42,12 +42,12 @@ namespace SELMELIO.Data
         }
     }
 
-    /// <summary>Click counts per item and user (table OperateRecords).</summary>
+    /// <summary>按条目和用户的点击次数（OperateRecords表）</summary>
     public class OperateRecordsDataAccess
     {
         public static OperateRecordsDataAccess Instance { get; } = new OperateRecordsDataAccess();
 
-        /// <summary>The records of the item and user as rows with the columns id, user_id, type and click_num.</summary>
+        /// <summary>条目和用户的记录，每行含id、user_id、type、click_num列</summary>
         public List<Dictionary<string, object>> GetRecord(string id, string userId)
         {
             return SQLiteHelper.SqliteConn.Table<OperateRecordModel>().Where(r => r.Id == id && r.UserId == userId).ToList()
@@ -81,10 +81,10 @@ namespace SELMELIO.Data
         }
     }
 
-    /// <summary>The chapter data of the "Dtp" shelf's textbooks (table Chapters).</summary>
+    /// <summary>"Dtp"书架教材的章节数据（Chapters表）</summary>
     public class TextbookDAO
     {
-        /// <summary>Stores the chapter list (JSON array) of a downloaded book in place of the old one and returns it.</summary>
+        /// <summary>保存已下载教材的章节列表（JSON数组），替换旧的并返回</summary>
         public ChaptersModelList SaveTextbookData(string type, string bookId, string json)
         {
             var chapters = Newtonsoft.Json.JsonConvert.DeserializeObject<ChaptersModelList>(json) ?? new ChaptersModelList();
@@ -107,19 +107,19 @@ namespace SELMELIO.Data
             return new ChaptersModelList(SQLiteHelper.SqliteConn.Table<ChaptersModel>().Where(c => c.TbId == bookId));
         }
 
-        /// <summary>Deletes the stored chapter data of the book.</summary>
+        /// <summary>删除该教材已存的章节数据</summary>
         public void UpdateTextbookData(string bookId)
         {
             SQLiteHelper.SqliteConn.Execute("DELETE FROM Chapters WHERE TbId = ?", bookId);
         }
     }
 
-    /// <summary>Local store of the signed-in users (kept by the login helper; no queries yet).</summary>
+    /// <summary>已登录用户的本地存储（由登录帮助类维护；暂无查询）</summary>
     public class UserDataAccess
     {
     }
 
-    /// <summary>Local store of the storage devices (kept by the login helper; no queries yet).</summary>
+    /// <summary>存储设备的本地存储（由登录帮助类维护；暂无查询）</summary>
     public class DevicesDataAccess
     {
     }

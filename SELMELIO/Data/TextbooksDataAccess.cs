@@ -6,7 +6,7 @@ using SQLite;
 
 namespace SELMELIO.Data
 {
-    /// <summary>Reads and writes the textbooks (table Textbooks).</summary>
+    /// <summary>教材的读写（Textbooks表）</summary>
     public class TextbooksDataAccess
     {
         private static SQLiteConnection Conn
@@ -19,7 +19,7 @@ namespace SELMELIO.Data
             return Conn.Find<TextbookModel>(id);
         }
 
-        /// <summary>The textbook as the export record of a package.</summary>
+        /// <summary>教材作为教材包的导出记录</summary>
         public TextBook GetModel(string bookId)
         {
             return Conn.FindWithQuery<TextBook>("SELECT * FROM Textbooks WHERE TextbookId = ?", bookId);
@@ -30,7 +30,7 @@ namespace SELMELIO.Data
             return Conn.Find<TextbookModel>(bookId) != null;
         }
 
-        /// <summary>Stores the textbook of an imported package.</summary>
+        /// <summary>保存导入教材包的教材</summary>
         public bool Add(string bookId, string coverPath, int orderNum, string bookName, string shortName)
         {
             var model = new TextbookModel
@@ -55,21 +55,21 @@ namespace SELMELIO.Data
             Conn.Update(model);
         }
 
-        /// <summary>Whether the cover picture of the textbook is stored and on disk.</summary>
+        /// <summary>教材封面图片是否已存且在磁盘上</summary>
         public bool ExistsThumbForTBook(string tbId)
         {
             var model = Conn.Find<TextbookModel>(tbId);
             return model != null && !string.IsNullOrEmpty(model.CoverPath) && File.Exists(model.CoverPath);
         }
 
-        /// <summary>Sets the transfer type and progress of the user's transfer records of a textbook.</summary>
+        /// <summary>设置用户该教材传输记录的传输类型和进度</summary>
         public int UpdateTransferBookStyleState(string tbId, int transType, int progress)
         {
             return Conn.Execute("UPDATE TransferTextbook SET TransType = ?, Progress = ? WHERE ID = ?", transType, progress, tbId);
         }
     }
 
-    /// <summary>Looks textbooks up by their id or their server key.</summary>
+    /// <summary>按教材id或服务器主键查找教材</summary>
     public class TextbookInfoAccess
     {
         public bool CheckTextbookExists(string pkId)

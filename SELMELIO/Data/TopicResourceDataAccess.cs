@@ -4,7 +4,7 @@ using SELMELIO.Models;
 
 namespace SELMELIO.Data
 {
-    /// <summary>Reads and writes the point-read answer resources (table TopicResource).</summary>
+    /// <summary>点读答案资源的读写（TopicResource表）</summary>
     public class TopicResourceDataAccess
     {
         public bool Exist(string answerId)
@@ -30,7 +30,7 @@ namespace SELMELIO.Data
             return SQLiteHelper.SqliteConn.Insert(row) == 1;
         }
 
-        /// <summary>Moves an answer to another textbook and unit.</summary>
+        /// <summary>把答案移到另一教材和单元</summary>
         public void UpdateExtendInfo(string answerId, string bookId, string unitId)
         {
             SQLiteHelper.SqliteConn.Execute("UPDATE TopicResource SET BookID = ?, UnitId = ? WHERE AnswerId = ?", bookId, unitId, answerId);

@@ -5,7 +5,7 @@ using SQLite;
 
 namespace SELMELIO.Data
 {
-    /// <summary>Reads and writes the download records of chapters (table TransferChapters).</summary>
+    /// <summary>章节下载记录的读写（TransferChapters表）</summary>
     public class TransferChaptersDataAccess
     {
         private static SQLiteConnection Conn
@@ -13,19 +13,19 @@ namespace SELMELIO.Data
             get { return SQLiteHelper.SqliteConn; }
         }
 
-        /// <summary>The chapter records the user has of a textbook.</summary>
+        /// <summary>用户在某教材中的章节记录</summary>
         public TransferChapterModelList GetTransedChapters(string userId, string tbId)
         {
             return new TransferChapterModelList(Conn.Table<TransferChapterModel>().Where(c => c.UserJn == userId && c.TbId == tbId));
         }
 
-        /// <summary>The chapter records of a textbook as a table (for export).</summary>
+        /// <summary>教材的章节记录表（用于导出）</summary>
         public DataTable GetTransferState(string bookId)
         {
             return SQLiteHelper.ExecuteDataTable(Conn, "SELECT * FROM TransferChapters WHERE TbId = ?", bookId);
         }
 
-        /// <summary>The textbook's record when it has downloaded chapters (the local tables keep no subject: SubjectID None), else null.</summary>
+        /// <summary>教材有已下载章节时返回其记录（本地表不存学科：SubjectID为None），否则为null</summary>
         public eBookRow GetEntityBook(string textBookId)
         {
             bool exists = Conn.ExecuteScalar<int>("SELECT COUNT(*) FROM TransferChapters WHERE TbId = ?", textBookId) > 0;
@@ -42,7 +42,7 @@ namespace SELMELIO.Data
             return Conn.ExecuteScalar<int>("SELECT COUNT(*) FROM TransferChapters WHERE ChapterId = ?", chapterId) > 0;
         }
 
-        /// <summary>Stores the chapter state of an imported package.</summary>
+        /// <summary>保存导入教材包的章节状态</summary>
         public bool Add(TransferChaptersFilesInfoModel info)
         {
             return Conn.Insert(ToRecord(info)) == 1;
@@ -54,7 +54,7 @@ namespace SELMELIO.Data
                 info.TextbookId, info.UserId, info.State, info.LocalPath, info.ChapterId) > 0;
         }
 
-        /// <summary>Sets the state of a chapter record; false when there is none.</summary>
+        /// <summary>设置章节记录的状态；没有记录时返回false</summary>
         public bool SaveChapterState(string chapterId, TransferState state)
         {
             return Conn.Execute("UPDATE TransferChapters SET State = ? WHERE ChapterId = ?", (int)state, chapterId) > 0;
@@ -74,7 +74,7 @@ namespace SELMELIO.Data
         }
     }
 
-    /// <summary>Checks the download of one textbook against the stored records.</summary>
+    /// <summary>按已存记录检查一本教材的下载</summary>
     public class TransferDataAccess
     {
         private readonly TransferTextbookModel mTransTB;
@@ -84,7 +84,7 @@ namespace SELMELIO.Data
             mTransTB = transTB;
         }
 
-        /// <summary>Whether the textbook has chapter records and all of them are transferred.</summary>
+        /// <summary>教材是否有章节记录且全部传输完成</summary>
         public bool IsCompleted()
         {
             var conn = SQLiteHelper.SqliteConn;
@@ -93,7 +93,7 @@ namespace SELMELIO.Data
             return total > 0 && total == done;
         }
 
-        /// <summary>Whether the textbook is stored locally with a cover picture on disk.</summary>
+        /// <summary>教材是否已存在本地且封面图片在磁盘上</summary>
         public bool CheckTBIsSuccess()
         {
             return new TextbooksDataAccess().ExistsThumbForTBook(mTransTB.ID);

@@ -11,8 +11,7 @@ using SQLite;
 namespace SELMELIO.Data
 {
     /// <summary>
-    /// Reads and writes the user's textbooks and their download state (table TransferTextbook), the
-    /// download records of the "Dtp" shelf (table DownloadRecord) and pending updates (table UpdateTextbook).
+    /// 用户教材及其下载状态（TransferTextbook表）、"Dtp"书架的下载记录（DownloadRecord表）和待更新教材（UpdateTextbook表）的读写
     /// </summary>
     public class TransferTextBookDataAccess
     {
@@ -23,15 +22,15 @@ namespace SELMELIO.Data
             get { return SQLiteHelper.SqliteConn; }
         }
 
-        // shelf
+        // 书架
 
-        /// <summary>All textbooks on the shelf, most recently added first.</summary>
+        /// <summary>书架上的全部教材，最近添加的在前</summary>
         public List<TransferTextbookModel> GetMyTextBooks()
         {
             return Conn.Table<TransferTextbookModel>().OrderByDescending(t => t.AddTime).ToList();
         }
 
-        /// <summary>The shelf filtered by school stage, subject and publisher; "全部" (all) or empty leaves a filter out.</summary>
+        /// <summary>按学段、学科、出版社筛选书架；"全部"或为空时不按该项筛选</summary>
         public List<TransferTextbookModel> GetMyTextBooks(string xd, string xk, string ly)
         {
             return GetMyTextBooks().Where(t => Matches(t.XD, xd) && Matches(t.XK, xk) && Matches(t.LYCN, ly)).ToList();
@@ -52,7 +51,7 @@ namespace SELMELIO.Data
             return Conn.Table<TransferTextbookModel>().Where(t => t.ID == tbId).FirstOrDefault();
         }
 
-        /// <summary>The user's textbooks whose download has finished.</summary>
+        /// <summary>用户已下载完成的教材</summary>
         public TransferTextbookModelList GetUserDownloadedFinishTextbooks(string userId)
         {
             return new TransferTextbookModelList(Conn.Table<TransferTextbookModel>()
@@ -60,7 +59,7 @@ namespace SELMELIO.Data
                 .Where(t => t.TransProgress >= 100 || FinishedStates.Contains(t.State)));
         }
 
-        /// <summary>The id of the user's next textbook waiting for download, or null.</summary>
+        /// <summary>用户下一本等待下载的教材id，没有则为null</summary>
         public string GetFirstTransTBId(string userId)
         {
             int waiting = (int)TransferState.Waiting;
@@ -68,14 +67,14 @@ namespace SELMELIO.Data
                 .OrderBy(t => t.DOrder).FirstOrDefault()?.ID;
         }
 
-        /// <summary>Whether the user's textbook is stored in one of the two states.</summary>
+        /// <summary>用户的教材是否以两种状态之一存在</summary>
         public bool IsExistsTransferBook(string id, string userId, TransferState state1, TransferState state2)
         {
             int s1 = (int)state1, s2 = (int)state2;
             return Conn.Table<TransferTextbookModel>().Where(t => t.ID == id && t.UserID == userId && (t.State == s1 || t.State == s2)).Count() > 0;
         }
 
-        /// <summary>Replaces the stored record of the textbook with the model.</summary>
+        /// <summary>用model替换该教材的已存记录</summary>
         public void UpdateTB(TransferTextbookModel model)
         {
             Conn.RunInTransaction(() =>
@@ -96,7 +95,7 @@ namespace SELMELIO.Data
                 openTime, userId, bookId, bookId, bookId);
         }
 
-        /// <summary>Stores the textbook behind a download (table Textbooks).</summary>
+        /// <summary>保存下载对应的教材（Textbooks表）</summary>
         public void AddTransferTextBooksInfo(TextbookModel model)
         {
             Conn.InsertOrReplace(model);
@@ -117,19 +116,19 @@ namespace SELMELIO.Data
             return Conn.Execute("UPDATE TransferTextbook SET Progress = ? WHERE ID = ? AND UserID = ?", model.Progress, model.ID, model.UserID);
         }
 
-        /// <summary>Sets the state of every downloaded chapter record of the textbook.</summary>
+        /// <summary>设置该教材所有已下载章节记录的状态</summary>
         public int UpdateChaptersInfoState(string id, int state)
         {
             return Conn.Execute("UPDATE TransferChapters SET State = ? WHERE TbId = ?", state, id);
         }
 
-        /// <summary>The transfer records of a textbook as a table (for export).</summary>
+        /// <summary>教材的传输记录表（用于导出）</summary>
         public DataTable GetBookTransferInfo(string bookId)
         {
             return SQLiteHelper.ExecuteDataTable(Conn, "SELECT * FROM TransferTextbook WHERE TBId = ? OR ID = ?", bookId, bookId);
         }
 
-        /// <summary>Creates the folder, trying up to retryCount times while it is locked; returns whether it exists.</summary>
+        /// <summary>创建目录，被占用时最多重试retryCount次；返回目录是否存在</summary>
         public bool CreateObjPath(string dirPath, int retryCount)
         {
             for (int i = 0; i < Math.Max(1, retryCount); i++)
@@ -147,7 +146,7 @@ namespace SELMELIO.Data
             return Directory.Exists(dirPath);
         }
 
-        // the "Dtp" shelf: records keyed by the book id (Id)
+        // "Dtp"书架：记录以教材id（Id）为键
 
         public DataTable GetBookInfoByBookid(string bookId)
         {
@@ -178,13 +177,13 @@ namespace SELMELIO.Data
             });
         }
 
-        /// <summary>The download record of a book (columns Id, STATE, DownloadTime, ClassCategory, DownloadType).</summary>
+        /// <summary>教材的下载记录（列Id、STATE、DownloadTime、ClassCategory、DownloadType）</summary>
         public DataTable GetDownloadRecord(string bookId)
         {
             return SQLiteHelper.ExecuteDataTable(Conn, "SELECT * FROM DownloadRecord WHERE Id = ?", bookId);
         }
 
-        /// <summary>The download record of a book, or of the latest downloaded book when bookId is empty.</summary>
+        /// <summary>教材的下载记录，bookId为空时取最近下载的教材</summary>
         public DownloadRecordTextbookModel GetMyBookRecord(string bookId)
         {
             if (string.IsNullOrEmpty(bookId))
@@ -204,13 +203,13 @@ namespace SELMELIO.Data
             return Conn.Execute("UPDATE DownloadRecord SET DownloadType = ? WHERE Id = ?", downloadType, bookId);
         }
 
-        /// <summary>After a cancelled update the record is the finished download of the old version again.</summary>
+        /// <summary>取消更新后，记录恢复为旧版本的下载完成</summary>
         public int UpdateOldDownloadRecord(string bookId, string oldVersion)
         {
             return Conn.Execute("UPDATE DownloadRecord SET STATE = ? WHERE Id = ?", ((int)TransferState.Complete).ToString(), bookId);
         }
 
-        /// <summary>After a cancelled update the shelf book has its old version again.</summary>
+        /// <summary>取消更新后，书架上的教材恢复旧版本</summary>
         public int UpdateOldTextbooks(string bookId, string oldVersion)
         {
             int version;
@@ -219,7 +218,7 @@ namespace SELMELIO.Data
         }
 
         /// <summary>
-        /// The pending update of a book (columns Id, OldVersion, DownloadVersion, Level, RelVerDate, StopDate, LastestTime).
+        /// 教材的待更新信息（列Id、OldVersion、DownloadVersion、Level、RelVerDate、StopDate、LastestTime）
         /// </summary>
         public DataTable GetUpdateTextbookInfo(string bookId)
         {

@@ -8,7 +8,7 @@ using SQLite;
 
 namespace SELMELIO.Data
 {
-    /// <summary>Reads and writes the user's resources (table UserResource).</summary>
+    /// <summary>用户资源的读写（UserResource表）</summary>
     public class UserResourceDataAccess
     {
         private static SQLiteConnection Conn
@@ -16,7 +16,7 @@ namespace SELMELIO.Data
             get { return SQLiteHelper.SqliteConn; }
         }
 
-        /// <summary>Stores the resources, replacing those with the same ID; returns how many were stored.</summary>
+        /// <summary>保存资源，替换ID相同的；返回保存的条数</summary>
         public int Add(IEnumerable<UserResourceModel> lstUserRes)
         {
             int count = 0;
@@ -35,7 +35,7 @@ namespace SELMELIO.Data
             return Conn.Insert(model);
         }
 
-        /// <summary>Inserts the resource or replaces the stored one with the same ID.</summary>
+        /// <summary>插入资源，或替换ID相同的已存资源</summary>
         public int SaveUserRes(UserResourceModel model)
         {
             return Conn.InsertOrReplace(model);
@@ -46,7 +46,7 @@ namespace SELMELIO.Data
             return Conn.Update(model);
         }
 
-        /// <summary>Writes a resource of the download/upload list (keyed by chapter when it has no ID); -1 on failure.</summary>
+        /// <summary>写入下载/上传列表中的资源（没有ID时以章节为键）；失败返回-1</summary>
         public int WriteUserResInfo(UserResourceModel model)
         {
             try
@@ -68,7 +68,7 @@ namespace SELMELIO.Data
             return Conn.Find<UserResourceModel>(id);
         }
 
-        /// <summary>How many resources the user created.</summary>
+        /// <summary>用户创建的资源数</summary>
         public int GetUserResByCreatedID(string userId)
         {
             return Conn.Table<UserResourceModel>().Count(r => r.Creator == userId);
@@ -84,14 +84,14 @@ namespace SELMELIO.Data
             return new UserResourceModelList(Conn.Table<UserResourceModel>().Where(r => r.Tbid == tbId && r.Creator == userId));
         }
 
-        /// <summary>The user's resources of a textbook of one private type ("1" are notes).</summary>
+        /// <summary>用户在某教材中某私有类型的资源（"1"为笔记）</summary>
         public UserResourceModelList GetAllNotesByTbIdAndUserID(string tbId, string userId, string pvtbizType)
         {
             return new UserResourceModelList(Conn.Table<UserResourceModel>()
                 .Where(r => r.Tbid == tbId && r.Creator == userId && r.PvtbizType == pvtbizType));
         }
 
-        /// <summary>Those of the given resources that are already stored.</summary>
+        /// <summary>给定资源中已保存的那些</summary>
         public List<UserResourceModel> GetExistUserResources(IEnumerable<UserResourceModel> lstUserRes)
         {
             return lstUserRes.Where(r => r.ID != null && Conn.Find<UserResourceModel>(r.ID) != null).ToList();
@@ -124,7 +124,7 @@ namespace SELMELIO.Data
             return Conn.Execute("UPDATE UserResource SET Title = ? WHERE ID = ?", title, id);
         }
 
-        /// <summary>Stores where the resource sits in the book (chapter, position, page).</summary>
+        /// <summary>保存资源在书中的位置（章节、位置、页码）</summary>
         public int UpdateResourcePos(UserResourceModel model, bool updateModifyTime)
         {
             string sql = "UPDATE UserResource SET OriTreeCode = ?, OriTreeName = ?, OriTreePos = ?, PageNum = ?, PosType = ?"
@@ -143,21 +143,21 @@ namespace SELMELIO.Data
             return UpdateResourcePos(model, true);
         }
 
-        /// <summary>Stores the encryption, hash, size and path of the resource's local file.</summary>
+        /// <summary>保存资源本地文件的加密方式、MD5、大小和路径</summary>
         public int UpdateResAesInfo(string id, string ecryType, string modifyTime, string fileMd5, long fileSize, string fullPath)
         {
             return Conn.Execute("UPDATE UserResource SET EcryType = ?, ModifyTime = ?, FileMd5 = ?, FileSize = ?, FullPath = ? WHERE ID = ?",
                 ecryType, modifyTime, fileMd5, fileSize, fullPath, id);
         }
 
-        /// <summary>Stores the title and file facts of a note after it was saved.</summary>
+        /// <summary>笔记保存后记下标题和文件信息</summary>
         public int UpdateResNoteInfo(string id, string title, string modifyTime, string fileMd5, long fileSize)
         {
             return Conn.Execute("UPDATE UserResource SET Title = ?, ModifyTime = ?, FileMd5 = ?, FileSize = ? WHERE ID = ?",
                 title, modifyTime, fileMd5, fileSize, id);
         }
 
-        /// <summary>Stores the publisher resources of the chapters of a downloaded textbook.</summary>
+        /// <summary>保存已下载教材各章节的出版社资源</summary>
         public bool InitSaveResources(List<ChaptersModel> chapters, TransferTextbookModel textbook)
         {
             Conn.RunInTransaction(() =>
@@ -176,15 +176,15 @@ namespace SELMELIO.Data
             return true;
         }
 
-        // the resource download/upload list
+        // 资源下载/上传列表
 
-        /// <summary>All resources of the download/upload list, newest first.</summary>
+        /// <summary>下载/上传列表中的全部资源，最新的在前</summary>
         public List<UserResourceModel> GetMyUserResources()
         {
             return Conn.Table<UserResourceModel>().Where(r => r.chapterId != null).OrderByDescending(r => r.op_time).ToList();
         }
 
-        /// <summary>The list resources of a textbook sorted by name (sortType 1) or by time (otherwise).</summary>
+        /// <summary>教材在列表中的资源，按名称（sortType为1）或按时间排序</summary>
         public List<UserResourceModel> GetMyUserResources(string bookId, int sortType, bool descending)
         {
             var query = Conn.Table<UserResourceModel>().Where(r => r.chapterId != null && r.bookId == bookId);
@@ -204,7 +204,7 @@ namespace SELMELIO.Data
             return Conn.Table<UserResourceModel>().Where(r => r.chapterId == chapterId).ToList();
         }
 
-        /// <summary>The list resources that still have to be downloaded.</summary>
+        /// <summary>列表中仍需下载的资源</summary>
         public List<UserResourceModel> CheckedResState()
         {
             return Conn.Table<UserResourceModel>().Where(r => r.chapterId != null && r.IsDown == 0).ToList();
@@ -230,7 +230,7 @@ namespace SELMELIO.Data
             return Conn.Execute("UPDATE UserResource SET IsUpLoad = ? WHERE chapterId = ?", isUpLoad, chapterId);
         }
 
-        /// <summary>Whether the chapter file and the section download (file or folder) are both on disk.</summary>
+        /// <summary>章节文件和小节下载（文件或目录）是否都在磁盘上</summary>
         public bool IsDownLoad(string chapterFilePath, string sectionPath)
         {
             return File.Exists(chapterFilePath) && (File.Exists(sectionPath) || Directory.Exists(sectionPath));

@@ -18,7 +18,7 @@ namespace SELMELIO.Common.BookMark
 
     public static class BookMarkCommon
     {
-        /// <summary>Maker, model and id of this computer (WMI) and the OS version; empty where unknown.</summary>
+        /// <summary>本机的厂商、型号、id（WMI）及系统版本；取不到的为空</summary>
         public static OperatingSystemInfo GetOperatingSystemInfo()
         {
             var info = new OperatingSystemInfo
