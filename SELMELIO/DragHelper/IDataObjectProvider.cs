@@ -1,6 +1,6 @@
 namespace SELMELIO.DragHelper
 {
-    /// <summary>Turns drag parameters into the object that is dropped.</summary>
+    /// <summary>把拖拽参数转换为放下的对象</summary>
     public interface IDataObjectProvider
     {
         object GetDataObject(object paras);

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace SELMELIO.Enums
 {
-    /// <summary>File extensions (lower case, with dot) by media kind.</summary>
+    /// <summary>按媒体类型分的文件扩展名（小写，带点）</summary>
     public static class FileFormat
     {
         public static readonly List<string> lstFormateImage = new List<string> { ".jpeg", ".gif", ".bmp", ".png", ".jpg" };
@@ -14,7 +14,7 @@ namespace SELMELIO.Enums
             ".mpeg", ".avi", ".rm", ".rmvb", ".wmv", ".asf", ".mov", ".flv", ".3gp", ".mkv", ".mp4"
         };
 
-        /// <summary>Video files are stored converted to .mp4 (ffmpeg): original extension to the stored one.</summary>
+        /// <summary>视频文件转为.mp4保存（ffmpeg）：原扩展名到保存的扩展名</summary>
         public static readonly Dictionary<string, string> ExtensionMap = new Dictionary<string, string>
         {
             { ".mpeg", ".mp4" }, { ".avi", ".mp4" }, { ".rm", ".mp4" }, { ".rmvb", ".mp4" }, { ".wmv", ".mp4" },

@@ -1,6 +1,6 @@
 namespace SELMELIO.Enums
 {
-    /// <summary>Pages of the reader's left menu; 0 (None) is the "my resources" page with six resource kinds.</summary>
+    /// <summary>阅读器左侧菜单的页面；0（None）为含六类资源的"我的资源"页</summary>
     public enum MainMenuEnums
     {
         None = 0,

@@ -1,6 +1,6 @@
 namespace SELMELIO.Enums
 {
-    /// <summary>Customer branch a build is made for (SdkConstants.PROJECT_BRANCH_TYPE); Lantevan is the default product.</summary>
+    /// <summary>构建所针对的客户分支（SdkConstants.PROJECT_BRANCH_TYPE）；Lantevan为默认产品</summary>
     public enum ProjectBranchEnum
     {
         Lantevan,

@@ -1,6 +1,6 @@
 namespace SELMELIO.Enums
 {
-    /// <summary>Entries of the reader's tool menu.</summary>
+    /// <summary>阅读器工具菜单的各项</summary>
     public enum OperatorMenueType
     {
         Logo,
@@ -17,8 +17,7 @@ namespace SELMELIO.Enums
     }
 
     /// <summary>
-    /// Kind of a resource annotation on a page (AnnotContentModel.ResType): 1 hot zone, 4 screenshot
-    /// of a hot zone, 5 user resource, 6 note.
+    /// 页面上资源标注的类型（AnnotContentModel.ResType）：1 热区，4 热区截图，5 用户资源，6 笔记
     /// </summary>
     public enum ResTypeEnums
     {
@@ -28,7 +27,7 @@ namespace SELMELIO.Enums
         NoteRes = 6
     }
 
-    /// <summary>How a hot-zone resource is shown (ResourcesModel.LinkType): picture, text or rectangle.</summary>
+    /// <summary>热区资源的显示方式（ResourcesModel.LinkType）：图片、文字或矩形</summary>
     public enum ResLinkTypeEnums
     {
         PicRes = 1,

@@ -1,18 +1,18 @@
 namespace SELMELIO.Enums
 {
-    /// <summary>Kind of a user resource (the cloud's resType number).</summary>
+    /// <summary>用户资源的类型（云端的resType编号）</summary>
     public enum ResourceType
     {
     }
 
-    /// <summary>Flags in a dragged resource's trace string (StringHelper.IsContain).</summary>
+    /// <summary>拖拽资源的轨迹字符串中的标记（StringHelper.IsContain）</summary>
     public enum ResTraceType
     {
         Define = 1,
         Course = 2
     }
 
-    /// <summary>Where a user resource comes from: this platform's library or the cloud drive.</summary>
+    /// <summary>用户资源的来源：本平台资源库或云盘</summary>
     public enum UserResourceSourceType
     {
         U_LANTEVAN,

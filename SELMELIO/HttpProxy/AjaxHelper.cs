@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 
 namespace SELMELIO.HttpProxy
 {
-    /// <summary>Query parameters of a paged request.</summary>
+    /// <summary>分页请求的查询参数</summary>
     public class AjaxParameter
     {
         public int Pagenum { get; set; } = 1;
@@ -14,8 +14,7 @@ namespace SELMELIO.HttpProxy
     }
 
     /// <summary>
-    /// GET of a JSON API under the appSettings address "SELMELIO.ApiBase" (default http://127.0.0.1/),
-    /// read into T.
+    /// GET请求appSettings地址"SELMELIO.ApiBase"（默认http://127.0.0.1/）下的JSON接口，读为T
     /// </summary>
     public class AjaxHelper<T>
     {
@@ -23,7 +22,7 @@ namespace SELMELIO.HttpProxy
 
         private static string BaseAddress => ConfigurationManager.AppSettings["SELMELIO.ApiBase"] ?? "http://127.0.0.1/";
 
-        /// <summary>The reply read as T; default(T) after calling onError when the request or the reading fails.</summary>
+        /// <summary>读为T的应答；请求或读取失败时调用onError并返回default(T)</summary>
         public T Get(string path, Action<AjaxParameter> setParameters = null, Action<Exception> onError = null)
         {
             var parameters = new AjaxParameter();

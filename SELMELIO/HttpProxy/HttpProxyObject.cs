@@ -7,15 +7,14 @@ using SELMELIO.Logs;
 namespace SELMELIO.HttpProxy
 {
     /// <summary>
-    /// Fetches the state file of a textbook package that ships without one. Its address is the appSettings key
-    /// "PackStateServer" (the code names no such address, so by default there is none and such packages are refused);
-    /// the file of book {id} is {address}/{id} (Utility.SwitchApiUrl).
+    /// 为不带状态文件的教材包获取状态文件。地址取appSettings键"PackStateServer"（代码不含默认地址，
+    /// 未配置时拒绝此类教材包）；教材{id}的文件为{address}/{id}（Utility.SwitchApiUrl）
     /// </summary>
     public class HttpProxyObject
     {
         private static readonly HttpProxyObject instance = new HttpProxyObject();
 
-        /// <summary>True when the last download failed.</summary>
+        /// <summary>上次下载失败时为true</summary>
         public static bool IsFailHtppWeb { get; private set; }
 
         public static HttpProxyObject GetInstance()
@@ -28,7 +27,7 @@ namespace SELMELIO.HttpProxy
             return ConfigurationManager.AppSettings["PackStateServer"];
         }
 
-        /// <summary>The state files need no login token here: nothing to set.</summary>
+        /// <summary>状态文件不需要登录令牌，无需设置</summary>
         public static void SetCookieToken()
         {
         }

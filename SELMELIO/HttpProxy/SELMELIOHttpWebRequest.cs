@@ -4,7 +4,7 @@ namespace SELMELIO.HttpProxy
 {
     public static class SELMELIOHttpWebRequest
     {
-        /// <summary>True when a network connection is up.</summary>
+        /// <summary>网络已连接时为true</summary>
         public static bool IsConnectedToInternet()
         {
             return NetworkInterface.GetIsNetworkAvailable();

@@ -9,12 +9,12 @@ using SELMELIO.Logs;
 
 namespace SELMELIO.LocalDB.Access
 {
-    /// <summary>SQL with named values (DBEntityRow) on the shared database (SQLiteHelper.SqliteConn).</summary>
+    /// <summary>在共享数据库（SQLiteHelper.SqliteConn）上执行带命名参数（DBEntityRow）的SQL</summary>
     public class BaseSQLiteStore
     {
         public const string DATETIMEFORMAT = "yyyy-MM-dd HH:mm:ss";
 
-        /// <summary>Counts the statements run through the store.</summary>
+        /// <summary>经此存储执行的语句计数</summary>
         public int Generation { get; private set; }
 
         public DBEntityRow NewParams
@@ -23,8 +23,7 @@ namespace SELMELIO.LocalDB.Access
         }
 
         /// <summary>
-        /// The query's rows as items of the list type T (a List of a mapped model; columns matched by name),
-        /// from row start on, count rows (0: all).
+        /// 查询结果行转为列表类型T的项（映射模型的List，按列名匹配），从第start行起取count行（0：全部）
         /// </summary>
         public T Fill<T>(string sql, int start, int count) where T : IList, new()
         {
@@ -38,7 +37,7 @@ namespace SELMELIO.LocalDB.Access
             return list;
         }
 
-        /// <summary>Runs a statement with the named values; returns the rows changed.</summary>
+        /// <summary>用命名参数执行语句；返回受影响的行数</summary>
         public int Execute(string sql, DBEntityRow parm)
         {
             Generation++;
@@ -46,7 +45,7 @@ namespace SELMELIO.LocalDB.Access
         }
     }
 
-    /// <summary>The store of the BookInfo table.</summary>
+    /// <summary>BookInfo表的存储</summary>
     public class BookInfoLocalStore : BaseSQLiteStore
     {
         public static BookInfoLocalStore Instance { get; } = new BookInfoLocalStore();
@@ -63,8 +62,7 @@ namespace SELMELIO.LocalDB.Access
     public static class PreCommitHelper
     {
         /// <summary>
-        /// Runs the target's method (found by name and parameter types) in one transaction; a failure is logged
-        /// with the store generation, commit type and table.
+        /// 在一个事务中执行目标对象的方法（按名称和参数类型查找）；失败时记录存储计数、提交类型和表名
         /// </summary>
         public static void Invoke(int generation, string type, string schema, object target, string method, Type[] types, object[] args)
         {
@@ -83,7 +81,7 @@ namespace SELMELIO.LocalDB.Access
 
 namespace SELMELIO.LocalDB.DBUtility
 {
-    /// <summary>The named values of one statement: Set("id", v) binds @id.</summary>
+    /// <summary>一条语句的命名参数：Set("id", v)绑定@id</summary>
     public class DBEntityRow
     {
         public List<SQLiteParameter> Parameters { get; } = new List<SQLiteParameter>();

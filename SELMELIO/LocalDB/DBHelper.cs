@@ -6,18 +6,17 @@ using SQLite;
 namespace SELMELIO.LocalDB
 {
     /// <summary>
-    /// ADO-style access to a database file in SQLiteHelper.DataDirectory, for the data-access classes
-    /// that write their own SQL with named parameters.
+    /// 以ADO方式访问SQLiteHelper.DataDirectory下的数据库文件，供自写带命名参数SQL的数据访问类使用
     /// </summary>
     public static class DBHelper
     {
-        /// <summary>Opens a connection on the named database file; the caller disposes it.</summary>
+        /// <summary>打开指定数据库文件的连接；由调用方释放</summary>
         public static SQLiteConnection GetDBConnect(string dbName)
         {
             return SQLiteHelper.Open(dbName);
         }
 
-        /// <summary>Runs an INSERT, UPDATE or DELETE and returns the number of rows changed.</summary>
+        /// <summary>执行INSERT、UPDATE或DELETE，返回受影响的行数</summary>
         public static int ExecuteNonQuery(SQLiteConnection conn, CommandType commandType, string sql, params SQLiteParameter[] parameters)
         {
             CheckCommandType(commandType);
@@ -29,7 +28,7 @@ namespace SELMELIO.LocalDB
             return cmd.ExecuteNonQuery();
         }
 
-        /// <summary>Runs a query and yields a reader positioned on each row in turn.</summary>
+        /// <summary>执行查询，逐行返回定位在该行的读取器</summary>
         public static IEnumerable<IDataReader> ExecuteReader(SQLiteConnection conn, CommandType commandType, string sql, params SQLiteParameter[] parameters)
         {
             CheckCommandType(commandType);
@@ -37,7 +36,7 @@ namespace SELMELIO.LocalDB
             return ReadRows(table);
         }
 
-        /// <summary>Runs a query and returns the first column of the first row as T, or default(T) when there is no row.</summary>
+        /// <summary>执行查询，返回首行首列并转为T，无行时返回default(T)</summary>
         public static T ExecuteReader<T>(SQLiteConnection conn, CommandType commandType, string sql, params SQLiteParameter[] parameters)
         {
             CheckCommandType(commandType);
@@ -49,7 +48,7 @@ namespace SELMELIO.LocalDB
             return table.Rows[0][0].ConvertTo<T>();
         }
 
-        /// <summary>Commits the transaction open on the connection, if any.</summary>
+        /// <summary>提交连接上打开的事务（如有）</summary>
         public static void CommitTransaction(SQLiteConnection conn)
         {
             if (conn.IsInTransaction)
@@ -80,7 +79,7 @@ namespace SELMELIO.LocalDB
 
     public static class DBExtensions
     {
-        /// <summary>Converts a column value to T; null and DBNull give default(T).</summary>
+        /// <summary>把列值转为T；null和DBNull返回default(T)</summary>
         public static T ConvertTo<T>(this object value)
         {
             if (value == null || value is DBNull)

@@ -8,9 +8,8 @@ using SQLite;
 namespace SELMELIO.LocalDB
 {
     /// <summary>
-    /// The local database of the reader: one SQLite file (DataBase.db in DataDirectory) holding the
-    /// textbook, chapter, resource, transfer, bookmark and user-resource tables. SqliteConn is opened
-    /// on first use and creates the tables it lacks.
+    /// 阅读器的本地数据库：一个SQLite文件（DataDirectory下的DataBase.db），含教材、章节、资源、传输、书签和用户资源表。
+    /// SqliteConn首次使用时打开，并创建缺少的表
     /// </summary>
     public static class SQLiteHelper
     {
@@ -21,7 +20,7 @@ namespace SELMELIO.LocalDB
         private static SQLiteConnection mConn;
 
         /// <summary>
-        /// Folder of the database files; defaults to %APPDATA%\SELMELIO. Setting it closes the open connection.
+        /// 数据库文件所在目录，默认为%APPDATA%\SELMELIO；设置时关闭已打开的连接
         /// </summary>
         public static string DataDirectory
         {
@@ -39,13 +38,13 @@ namespace SELMELIO.LocalDB
             }
         }
 
-        /// <summary>Full path of the shared database file.</summary>
+        /// <summary>共享数据库文件的完整路径</summary>
         public static string DbPath
         {
             get { return Path.Combine(DataDirectory, DefaultDbName); }
         }
 
-        /// <summary>The shared connection (thread-safe, serialized by SQLite).</summary>
+        /// <summary>共享连接（线程安全，由SQLite串行化）</summary>
         public static SQLiteConnection SqliteConn
         {
             get
@@ -62,7 +61,7 @@ namespace SELMELIO.LocalDB
             }
         }
 
-        /// <summary>Opens a connection on a database file in DataDirectory, creating folder and file when missing.</summary>
+        /// <summary>打开DataDirectory下数据库文件的连接，目录和文件不存在时创建</summary>
         public static SQLiteConnection Open(string dbName)
         {
             Directory.CreateDirectory(DataDirectory);
@@ -70,7 +69,7 @@ namespace SELMELIO.LocalDB
                 SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.FullMutex, true);
         }
 
-        /// <summary>Closes the shared connection; the next use of SqliteConn opens it again.</summary>
+        /// <summary>关闭共享连接；下次使用SqliteConn时重新打开</summary>
         public static void Close()
         {
             lock (mLock)
@@ -104,8 +103,7 @@ namespace SELMELIO.LocalDB
         }
 
         /// <summary>
-        /// Runs a query and returns its rows as a DataTable. Each argument is either a SQLiteParameter
-        /// (bound by name) or a plain value (bound to the next '?').
+        /// 执行查询，以DataTable返回结果行。每个参数为SQLiteParameter（按名称绑定）或普通值（依次绑定到'?'）
         /// </summary>
         public static DataTable ExecuteDataTable(SQLiteConnection conn, string sql, params object[] args)
         {

@@ -1,7 +1,7 @@
 namespace SELMELIO.LocalDB
 {
     /// <summary>
-    /// A named value for a SQL statement, e.g. new SQLiteParameter("@FD_ID", id).
+    /// SQL语句的命名参数，如new SQLiteParameter("@FD_ID", id)
     /// </summary>
     public class SQLiteParameter
     {

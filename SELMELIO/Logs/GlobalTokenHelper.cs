@@ -1,6 +1,6 @@
 namespace SELMELIO.Logs
 {
-    /// <summary>Access token sent with file transfers; set after sign-in.</summary>
+    /// <summary>文件传输时发送的访问令牌；登录后设置</summary>
     public static class GlobalTokenHelper
     {
         public static string FileAccessToken { get; set; }

@@ -20,7 +20,7 @@ namespace SELMELIO.Logs
     }
 
     /// <summary>
-    /// Plain text log: one file per day under LogFolder (default %LocalAppData%\SELMELIO\Logs).
+    /// 纯文本日志：LogFolder下每天一个文件（默认%LocalAppData%\SELMELIO\Logs）
     /// </summary>
     public class LogHelper
     {
@@ -70,7 +70,7 @@ namespace SELMELIO.Logs
             Write("ERROR", type?.FullName + ": " + msg + Environment.NewLine + ex);
         }
 
-        /// <summary>The class path used as a log prefix.</summary>
+        /// <summary>用作日志前缀的类路径</summary>
         public object GetClassPath(string fullName)
         {
             return fullName;
@@ -86,7 +86,7 @@ namespace SELMELIO.Logs
             Write(type.ToString().ToUpperInvariant(), msg);
         }
 
-        /// <summary>Appends one line to the day's file ("log" or another prefix); never throws.</summary>
+        /// <summary>向当天的文件（"log"或其他前缀）追加一行；不抛异常</summary>
         internal static void Write(string level, string msg, string prefix = "log")
         {
             try
@@ -101,12 +101,12 @@ namespace SELMELIO.Logs
             }
             catch (Exception)
             {
-                // logging must never break the caller
+                // 写日志不能影响调用方
             }
         }
     }
 
-    /// <summary>Developer log (LogHelper.mLoggerDev).</summary>
+    /// <summary>开发日志（LogHelper.mLoggerDev）</summary>
     public class LoggerDev
     {
         public void Write(LogLevel level, string msg)

@@ -2,7 +2,7 @@ using System;
 
 namespace SELMELIO.Logs
 {
-    /// <summary>One log entry built by LogInfo.Normal/Error for Logger.writeMyLogs.</summary>
+    /// <summary>由LogInfo.Normal/Error生成、供Logger.writeMyLogs写入的一条日志</summary>
     public class LogInfo
     {
         public string Level { get; set; }
@@ -22,7 +22,7 @@ namespace SELMELIO.Logs
         }
     }
 
-    /// <summary>Static logger writing through LogHelper's files.</summary>
+    /// <summary>通过LogHelper的文件写日志的静态日志类</summary>
     public class Logger
     {
         public static Logger Instance { get; } = new Logger();
@@ -75,7 +75,7 @@ namespace SELMELIO.Logs
             }
         }
 
-        /// <summary>Appends the text to the day's file with the given name prefix.</summary>
+        /// <summary>把文本追加到以给定名称为前缀的当天文件</summary>
         public static void writeLogsToFile(string msg, string fileName)
         {
             LogHelper.Write("INFO", msg, string.IsNullOrEmpty(fileName) ? "log" : fileName);

@@ -9,7 +9,7 @@ namespace JX.CORE.LoggerTracer
         Error
     }
 
-    /// <summary>Writes reader log records into the product's log (LogHelper), "[type] content".</summary>
+    /// <summary>把阅读器日志记录以"[type] content"写入产品日志（LogHelper）</summary>
     public class LoggerTracker
     {
         private static readonly LoggerTracker mLogger = new LoggerTracker();
@@ -36,7 +36,7 @@ namespace JX.CORE.LoggerTracer
 
 namespace SELMELIO.SelvaRa.Enums
 {
-    /// <summary>Part of the reader a log record comes from.</summary>
+    /// <summary>日志记录来自阅读器的哪一部分</summary>
     public enum LantevanLogTypes
     {
         LantevanInnerReader

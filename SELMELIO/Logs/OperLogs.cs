@@ -1,6 +1,6 @@
 namespace SELMELIO.Logs
 {
-    /// <summary>Operation log (OperLogs.SaveLog), written beside the main log.</summary>
+    /// <summary>操作日志（OperLogs.SaveLog），写在主日志旁</summary>
     public static class OperLogs
     {
         public enum LogLevel

@@ -2,7 +2,7 @@ using System;
 
 namespace SELMELIO.DataAnalytics.Activity
 {
-    /// <summary>One usage event: action id, the object acted on (Passive), where it came from and details.</summary>
+    /// <summary>一条使用事件：动作id、操作对象（Passive）、来源位置及详情</summary>
     public class EventActivity
     {
         public string ActionId { get; set; }

@@ -14,8 +14,7 @@ namespace SELMELIO.DataAnalytics.Bootstrap
     }
 
     /// <summary>
-    /// Keeps usage events on this machine only: OnEvent queues an event, NotifySync appends the
-    /// queue to events_yyyyMMdd.jsonl in the log folder. Nothing is sent anywhere.
+    /// 使用事件只保存在本机：OnEvent把事件放入队列，NotifySync把队列追加到日志目录下的events_yyyyMMdd.jsonl，不向外发送
     /// </summary>
     public class LocalTracker : ITracker
     {

@@ -7,13 +7,13 @@ namespace SELMELIO.DataAnalytics.Bootstrap
 {
     public static class TrackerUtils
     {
-        /// <summary>Joins the non-empty parts with '.' (e.g. "lanvoto.books.View", "MyTextBooksControl").</summary>
+        /// <summary>用'.'连接非空部分（如"lanvoto.books.View"、"MyTextBooksControl"）</summary>
         public static string GetClassOrMethodFullPath(params string[] parts)
         {
             return string.Join(".", (parts ?? new string[0]).Where(p => !string.IsNullOrEmpty(p)));
         }
 
-        /// <summary>"Namespace.Class.Method" of the caller.</summary>
+        /// <summary>调用方的"命名空间.类.方法"</summary>
         public static string GetCurrentMethodFullName()
         {
             var method = new StackFrame(1).GetMethod();

@@ -6,9 +6,8 @@ using SELMELIO.Utilities;
 namespace SELMELIO.HttpProxy.Files
 {
     /// <summary>
-    /// Read-only, seekable view of a resource file in plain form: the inner stream is read and
-    /// decrypted (EncryptorHelper format) when opened; a file that is not encrypted is passed as it is.
-    /// The inner stream is closed.
+    /// 资源文件明文的只读可定位视图：打开时读取并解密内部流（EncryptorHelper格式），未加密的文件原样传出；
+    /// 内部流会被关闭
     /// </summary>
     public class FileDecryptedStream : Stream
     {

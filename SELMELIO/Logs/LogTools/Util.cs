@@ -3,13 +3,13 @@ using System.IO;
 
 namespace SELMELIO.Logs.LogTools
 {
-    /// <summary>Download-side helpers: log lines, the data folder and the device kind.</summary>
+    /// <summary>下载端帮助类：写日志、数据目录和设备类型</summary>
     public class Util
     {
-        /// <summary>True on the PC client (the only kind this build runs on).</summary>
+        /// <summary>PC客户端时为true（本构建只运行于PC）</summary>
         public static bool bIsPC { get; set; } = true;
 
-        /// <summary>Data folder of the client, ending with a path separator.</summary>
+        /// <summary>客户端的数据目录，以路径分隔符结尾</summary>
         public static string folderPath { get; set; } = Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SELMELIO") + Path.DirectorySeparatorChar;
 
@@ -24,7 +24,7 @@ namespace SELMELIO.Logs.LogTools
         }
     }
 
-    /// <summary>Older name of the same helpers: DUtility.Util.WriteLog / bIsPC.</summary>
+    /// <summary>同一帮助类的旧名称：DUtility.Util.WriteLog / bIsPC</summary>
     public static class DUtility
     {
         public class Util : LogTools.Util
