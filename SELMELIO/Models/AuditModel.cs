@@ -6,8 +6,8 @@ using SQLite;
 namespace SELMELIO.Models
 {
     /// <summary>
-    /// A review note on a resource (ObjectType 0) or on a whole textbook (ObjectType 1), with its position
-    /// on the page and attached pictures. Stored in table AuditModel, keyed by ObjectId.
+    /// 对资源（ObjectType 0）或整本教材（ObjectType 1）的审核意见，含页面上的位置和附图。
+    /// 存于AuditModel表，以ObjectId为键
     /// </summary>
     [Table(TableName)]
     public class AuditModel : BaseModel
@@ -41,7 +41,7 @@ namespace SELMELIO.Models
         public string ResultCode { get; set; }
         public string Msg { get; set; }
 
-        /// <summary>Pictures picked on this computer (created on first use).</summary>
+        /// <summary>本机选取的图片（首次使用时创建）</summary>
         [Ignore]
         public ObservableCollection<AuditImageModel> ImageFileLocalPaths
         {
@@ -49,7 +49,7 @@ namespace SELMELIO.Models
             set { mImageFileLocalPaths = value; }
         }
 
-        /// <summary>Pictures already on the server (created on first use).</summary>
+        /// <summary>已在服务器上的图片（首次使用时创建）</summary>
         [Ignore]
         public ObservableCollection<AuditImageModel> ImagesFullUrls
         {
@@ -69,7 +69,7 @@ namespace SELMELIO.Models
         }
     }
 
-    /// <summary>A picture attached to a review note, or the "add picture" placeholder.</summary>
+    /// <summary>审核意见的附图，或"添加图片"占位项</summary>
     public class AuditImageModel : BaseModel
     {
         public string ImageFileFullUrl { get; set; }
@@ -80,7 +80,7 @@ namespace SELMELIO.Models
     }
 
     /// <summary>
-    /// What an AuditModel reviews (AuditModel.ObjectType): a book resource, the book's page, a topic, all pages, a user resource.
+    /// AuditModel审核的对象（AuditModel.ObjectType）：教材资源、教材页、题目、全部页、用户资源
     /// </summary>
     public enum AuditingObjectType
     {
@@ -92,7 +92,7 @@ namespace SELMELIO.Models
     }
 
     /// <summary>
-    /// AuditModel.State beside the review answers 0 (open), 1 (passed), 2 (sent back): kept on this machine only.
+    /// 审核结果0（待审）、1（通过）、2（退回）之外的AuditModel.State：只保存在本机
     /// </summary>
     public enum AuditState
     {

@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 namespace SELMELIO.Models
 {
     /// <summary>
-    /// Base of the models and view models: raises PropertyChanged for bound properties.
+    /// 模型和视图模型的基类：为绑定的属性触发PropertyChanged
     /// </summary>
     public class BaseModel : INotifyPropertyChanged
     {
@@ -29,7 +29,7 @@ namespace SELMELIO.Models
         }
 
         /// <summary>
-        /// Raises PropertyChanged for the property named by the expression, e.g. OnPropertyChanged(() => Title).
+        /// 为表达式指定的属性触发PropertyChanged，如OnPropertyChanged(() => Title)
         /// </summary>
         protected void OnPropertyChanged<T>(Expression<Func<T>> propertyExpression)
         {
@@ -42,7 +42,7 @@ namespace SELMELIO.Models
         }
 
         /// <summary>
-        /// Stores the value and raises PropertyChanged when it differs; returns whether it changed.
+        /// 保存值，值不同时触发PropertyChanged；返回是否改变
         /// </summary>
         protected bool SetProperty<T>(ref T storage, T value, [CallerMemberName] string propertyName = null)
         {
@@ -56,7 +56,7 @@ namespace SELMELIO.Models
         }
 
         /// <summary>
-        /// Called by view models that talk to the textbook plug-in before they use it; the base has nothing to set up.
+        /// 使用教材插件的视图模型在使用前调用；基类无需初始化
         /// </summary>
         protected void InitPluginAPI()
         {

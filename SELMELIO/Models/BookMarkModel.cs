@@ -4,7 +4,7 @@ using SQLite;
 
 namespace SELMELIO.Models
 {
-    /// <summary>A bookmark on a page of a textbook. Stored in table Bookmark; ID is TbID + FileName.</summary>
+    /// <summary>教材某页上的书签，存于Bookmark表；ID为TbID + FileName</summary>
     [Table("Bookmark")]
     public class BookMarkModel : BaseModel
     {
@@ -13,12 +13,12 @@ namespace SELMELIO.Models
         public string ID { get; set; }
         public string TbID { get; set; }
         public string UsreID { get; set; }
-        /// <summary>Page file name (the page number as text).</summary>
+        /// <summary>页面文件名（页码文本）</summary>
         public string FileName { get; set; }
         public int PageNum { get; set; }
         public int SortNum { get; set; }
         public string LastModifyTime { get; set; }
-        /// <summary>1 when the bookmark was deleted (kept until the next cloud sync).</summary>
+        /// <summary>书签已删除时为1（保留到下次云同步）</summary>
         public int DelFlg { get; set; }
 
         public string MarkName
@@ -41,7 +41,7 @@ namespace SELMELIO.Models
         {
         }
 
-        /// <summary>Textbook, name and owner of the bookmarks when they travel in a package file.</summary>
+        /// <summary>书签随教材包文件传递时的教材、名称和所有者</summary>
         public string BookID { get; set; }
         public string BookName { get; set; }
         public string UserId { get; set; }

@@ -4,7 +4,7 @@ using SQLite;
 
 namespace SELMELIO.Models
 {
-    /// <summary>Whether the sub-chapters of a chapter node have been loaded.</summary>
+    /// <summary>章节节点的子章节是否已加载</summary>
     public enum LoadState
     {
         Unload = 0,
@@ -12,8 +12,7 @@ namespace SELMELIO.Models
     }
 
     /// <summary>
-    /// A chapter (catalogue node) of a textbook. Stored in table Chapters; the tree links
-    /// (sub-chapters, parent) and the view state are not stored.
+    /// 教材的章节（目录节点），存于Chapters表；树的链接（子章节、父章节）和视图状态不保存
     /// </summary>
     [Table("Chapters")]
     public class ChaptersModel : BaseModel
@@ -23,7 +22,7 @@ namespace SELMELIO.Models
         private bool mIsSelected;
         private bool mIsEnabled = true;
 
-        // stored columns
+        // 保存的列
         public string ID { get; set; }
         public string ChapterId { get; set; }
         public string TbId { get; set; }
@@ -72,7 +71,7 @@ namespace SELMELIO.Models
         public int LEVEL { get; set; }
         public int NVALID { get; set; }
 
-        // other spellings of the identity used by some callers (not stored)
+        // 部分调用方使用的其他标识写法（不保存）
         [Ignore]
         public string Id { get { return ID; } set { ID = value; } }
 
@@ -82,7 +81,7 @@ namespace SELMELIO.Models
         [Ignore]
         public string ChapterID { get { return ChapterId; } set { ChapterId = value; } }
 
-        // tree and view state (not stored)
+        // 树和视图状态（不保存）
         [Ignore]
         public ChaptersModel ParentChapter { get; set; }
 
@@ -107,7 +106,7 @@ namespace SELMELIO.Models
         [Ignore]
         public ChaptersModelList ChildrenChaptersList { get; set; }
 
-        /// <summary>The chapters of a textbook as the chapter-tree service returns them.</summary>
+        /// <summary>章节树服务返回的教材章节</summary>
         [Ignore]
         public List<ChaptersModel> Chapters { get; set; }
 
@@ -172,7 +171,7 @@ namespace SELMELIO.Models
             set { mIsEnabled = value; RaisePropertyChanged(nameof(IsEnabled)); }
         }
 
-        /// <summary>This node and every node below it (through Child), depth first.</summary>
+        /// <summary>本节点及其下（经Child）的所有节点，深度优先</summary>
         public List<ChaptersModel> GetAllNodes()
         {
             var nodes = new List<ChaptersModel> { this };

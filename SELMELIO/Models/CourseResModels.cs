@@ -2,19 +2,19 @@ using SELMELIO.Enums;
 
 namespace SELMELIO.Models
 {
-    /// <summary>Keys of UserResourceModel.attrs.</summary>
+    /// <summary>UserResourceModel.attrs的键</summary>
     public static class UserResAttrDefine
     {
         public const string resUrl = "resUrl";
     }
 
-    /// <summary>The folder a user resource sits in.</summary>
+    /// <summary>用户资源所在的文件夹</summary>
     public class ResFolderModel
     {
         public string id { get; set; }
     }
 
-    /// <summary>Standard tags of a resource (grade, publisher, year, subject, theme).</summary>
+    /// <summary>资源的标准标签（年级、出版社、年份、学科、主题）</summary>
     public class StandardTagModel
     {
         public string Grades { get; set; }
@@ -24,7 +24,7 @@ namespace SELMELIO.Models
         public string ThemeIds { get; set; }
     }
 
-    /// <summary>A resource dropped into a course (ResDataObjectProvider builds it).</summary>
+    /// <summary>拖入课程的资源（由ResDataObjectProvider生成）</summary>
     public class CourseResModel
     {
         public string ResID { get; set; }

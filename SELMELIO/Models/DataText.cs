@@ -4,15 +4,14 @@ using SELMELIO.LocalDB;
 
 namespace SELMELIO.Models
 {
-    /// <summary>Book knowledge (the book a chapter belongs to) read from a data source; only the local database is known.</summary>
+    /// <summary>从数据源读取的教材知识（章节所属教材）；目前只支持本地数据库</summary>
     public class DataText
     {
-        /// <summary>The local database (SQLiteHelper) as source.</summary>
+        /// <summary>以本地数据库（SQLiteHelper）为数据源</summary>
         public const string DataTextLocal = "local";
 
         /// <summary>
-        /// The book of the chapter, preferring the user's own chapter row; data stays null when the source is not
-        /// local or the chapter or its book is not stored.
+        /// 章节所属的教材，优先取用户自己的章节行；数据源不是本地、或章节或其教材未保存时data为null
         /// </summary>
         public SELMELIO.SDKParamter.DataText.GetBookKnowLedge GetGetBookKnowLedge(string source, string userId, string chapterId)
         {

@@ -1,8 +1,7 @@
 namespace SELMELIO.Models
 {
     /// <summary>
-    /// Whether a resource of the chapter tree can be downloaded; 3 (NoVersion): the licence (DRM data) holds no version of it,
-    /// so it cannot be downloaded.
+    /// 章节树中的资源能否下载；3（NoVersion）：授权（DRM数据）中没有它的版本，不能下载
     /// </summary>
     public enum DownloadState
     {

@@ -5,7 +5,7 @@ using System.Windows.Threading;
 
 namespace SELMELIO.Models
 {
-    /// <summary>A magazine (journal) record kept by the journal library.</summary>
+    /// <summary>杂志库保存的杂志记录</summary>
     public class JournalModel : BaseModel
     {
         public string ID { get; set; }
@@ -26,7 +26,7 @@ namespace SELMELIO.Models
         }
     }
 
-    /// <summary>A magazine on the user's shelf with its download state.</summary>
+    /// <summary>用户书架上的杂志及其下载状态</summary>
     public class TransferJournalModel : BaseModel
     {
         private bool mIsNewBook;
@@ -73,11 +73,11 @@ namespace SELMELIO.Models
         public string TBBookUrl { get; set; }
         public string TBBookLocalPath { get; set; }
 
-        /// <summary>Download data of the journal while it is on the shelf (not stored).</summary>
+        /// <summary>杂志在书架上时的下载数据（不保存）</summary>
         [SQLite.Ignore, System.Xml.Serialization.XmlIgnore]
         public TransferJournalData Data { get; set; }
 
-        /// <summary>The object that carries out the journal's transfer (not stored).</summary>
+        /// <summary>执行杂志传输的对象（不保存）</summary>
         [SQLite.Ignore, System.Xml.Serialization.XmlIgnore]
         public object TransObject { get; set; }
 
@@ -87,7 +87,7 @@ namespace SELMELIO.Models
             set { mIsNewBook = value; RaisePropertyChanged(nameof(IsNewBook)); }
         }
 
-        /// <summary>Cover picture bytes.</summary>
+        /// <summary>封面图片数据</summary>
         public byte[] Thumbnail
         {
             get { return mThumbnail; }
@@ -95,8 +95,7 @@ namespace SELMELIO.Models
         }
 
         /// <summary>
-        /// Runs the action with the parameter on the UI thread (directly when there is no WPF application),
-        /// waiting for it unless isAsync is true.
+        /// 在界面线程上以参数执行action（没有WPF应用时直接执行），isAsync为false时等待执行完
         /// </summary>
         public void DispatcherInvoke(Action<object> action, object parameter, bool isAsync)
         {
@@ -116,21 +115,21 @@ namespace SELMELIO.Models
         }
     }
 
-    /// <summary>Where a journal on the shelf is read from.</summary>
+    /// <summary>书架上杂志的阅读来源</summary>
     public enum JournalState
     {
         Online,
         PlayByLocal
     }
 
-    /// <summary>Flags of a journal's download type.</summary>
+    /// <summary>杂志下载类型的标记</summary>
     public enum TransferJournalType
     {
         Download = 1,
         Pause = 4
     }
 
-    /// <summary>Download data of a journal: its state, download type and model.</summary>
+    /// <summary>杂志的下载数据：状态、下载类型和模型</summary>
     public class TransferJournalData : IDisposable
     {
         public JournalState _JournalState { get; set; }
@@ -138,7 +137,7 @@ namespace SELMELIO.Models
         public bool IsCompleted { get; set; }
         public TransferJournalModel Model { get; set; }
 
-        /// <summary>Drops the link to the model; the data is not used afterwards.</summary>
+        /// <summary>断开与模型的关联；之后不再使用该数据</summary>
         public void Dispose()
         {
             Model = null;

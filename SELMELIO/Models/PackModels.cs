@@ -3,9 +3,9 @@ using SQLite;
 
 namespace SELMELIO.Models
 {
-    // Records of a textbook package (the JSON files inside an exported/imported book package).
+    // 教材包的记录（导出/导入的教材包中的JSON文件）
 
-    /// <summary>The state file of a package: the book, its units and (in newer packages) its resources.</summary>
+    /// <summary>教材包的状态文件：教材、单元及（新版教材包中的）资源</summary>
     public class BookStateModel
     {
         public string BookID { get; set; }
@@ -14,7 +14,7 @@ namespace SELMELIO.Models
         public List<ResourceStateModel> Resource { get; set; }
     }
 
-    /// <summary>A unit (chapter) of the package with its resources.</summary>
+    /// <summary>教材包的单元（章节）及其资源</summary>
     public class UnitStateModel
     {
         public string BookId { get; set; }
@@ -22,7 +22,7 @@ namespace SELMELIO.Models
         public ResourceStateModel[] Data { get; set; }
     }
 
-    /// <summary>A resource of a package unit.</summary>
+    /// <summary>教材包单元中的资源</summary>
     public class ResourceStateModel
     {
         public string ResId { get; set; }
@@ -39,7 +39,7 @@ namespace SELMELIO.Models
         public string TypeThead { get; set; }
     }
 
-    /// <summary>A resource as it is stored locally after import (table ResourceInfo).</summary>
+    /// <summary>导入后保存在本地的资源（ResourceInfo表）</summary>
     [Table("ResourceInfo")]
     public class ResourceInfoModel
     {
@@ -62,7 +62,7 @@ namespace SELMELIO.Models
         public string TypeThead { get; set; }
     }
 
-    /// <summary>A catalogue entry of a package.</summary>
+    /// <summary>教材包的一条目录</summary>
     public class ChapterModel
     {
         public string ChapterId { get; set; }
@@ -73,7 +73,7 @@ namespace SELMELIO.Models
         public string EndIndex { get; set; }
     }
 
-    /// <summary>Download state of one chapter in a package.</summary>
+    /// <summary>教材包中一个章节的下载状态</summary>
     public class TransferChaptersFilesInfoModel
     {
         public string ChapterId { get; set; }
@@ -88,7 +88,7 @@ namespace SELMELIO.Models
         public TransferChaptersFilesInfoModel[] Data { get; set; }
     }
 
-    /// <summary>A key/difficult point (answer) of a package.</summary>
+    /// <summary>教材包的重难点（答案）</summary>
     public class BookAnswerModel
     {
         public string AnswerId { get; set; }
@@ -101,7 +101,7 @@ namespace SELMELIO.Models
         public BookAnswerModel[] Data { get; set; }
     }
 
-    /// <summary>A point-read answer resource as stored locally.</summary>
+    /// <summary>保存在本地的点读答案资源</summary>
     public class LantevanPointReadResourcesInfoModel
     {
         public string AnswerId { get; set; }

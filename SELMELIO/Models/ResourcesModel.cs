@@ -5,7 +5,7 @@ using SQLite;
 namespace SELMELIO.Models
 {
     /// <summary>
-    /// A publisher resource of a textbook (hot zone, media, answer) placed on a page. Stored in table Resources.
+    /// 教材的出版社资源（热区、媒体、答案），放在某页上，存于Resources表
     /// </summary>
     [Table("Resources")]
     public class ResourcesModel : BaseModel
@@ -59,7 +59,7 @@ namespace SELMELIO.Models
         public string ResourceId { get; set; }
         public string availablestate { get; set; }
 
-        /// <summary>Download state shown in the chapter tree.</summary>
+        /// <summary>章节树中显示的下载状态</summary>
         [Ignore]
         public DownloadState? State { get; set; }
 
@@ -75,11 +75,11 @@ namespace SELMELIO.Models
         [Ignore]
         public bool IsSelected { get; set; }
 
-        /// <summary>Size in bytes as text, shown in the download tree.</summary>
+        /// <summary>以文本表示的大小（字节），显示在下载树中</summary>
         [Ignore]
         public string Size { get; set; }
 
-        /// <summary>"on" when the resource is ticked for download.</summary>
+        /// <summary>资源被勾选下载时为"on"</summary>
         [Ignore]
         public string IsCheck { get; set; }
     }

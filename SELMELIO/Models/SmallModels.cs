@@ -8,16 +8,16 @@ using SQLite;
 
 namespace SELMELIO.Models
 {
-    /// <summary>The signed-in user.</summary>
+    /// <summary>当前登录用户</summary>
     public class UserModel : BaseModel
     {
     }
 
-    /// <summary>A storage server (device) and its object-storage accounts.</summary>
+    /// <summary>存储服务器（设备）及其对象存储账号</summary>
     public class DeviceModel
     {
         public string DeviceIdentifier { get; set; }
-        /// <summary>0: Aliyun OSS, 1: Tianyi cloud.</summary>
+        /// <summary>0：阿里云OSS，1：天翼云</summary>
         public int DevStorageType { get; set; }
         public string AliOssAccessKeyId { get; set; }
         public string AliOssSecretAccessKey { get; set; }
@@ -32,7 +32,7 @@ namespace SELMELIO.Models
         }
     }
 
-    /// <summary>Aliyun OSS account of a device.</summary>
+    /// <summary>设备的阿里云OSS账号</summary>
     public class AliyunOssModel
     {
         public string AccessKeyID { get; set; }
@@ -40,36 +40,36 @@ namespace SELMELIO.Models
         public string BucketName { get; set; }
     }
 
-    /// <summary>An application of the app centre and its version text.</summary>
+    /// <summary>应用中心的应用及其版本说明</summary>
     public class AppCenterModel
     {
         public string AppName { get; set; }
         public string VersionInfo { get; set; }
     }
 
-    /// <summary>A downloaded book as listed by the server.</summary>
+    /// <summary>服务器列出的已下载教材</summary>
     public class DownloadedBookModel
     {
     }
 
-    /// <summary>Id and name of a chapter.</summary>
+    /// <summary>章节的id和名称</summary>
     public class ChapterInfoModel
     {
         public string ChapterID { get; set; }
         public string ChapterName { get; set; }
 
-        /// <summary>The name as the course server writes it.</summary>
+        /// <summary>课程服务器写法的名称</summary>
         public string chapter_name { get { return ChapterName; } set { ChapterName = value; } }
     }
 
-    /// <summary>Server answer with the chapter tree of a textbook ("110" is success).</summary>
+    /// <summary>服务器返回的教材章节树（"110"为成功）</summary>
     public class ChaptersResultModel
     {
         public string Result { get; set; }
         public ChaptersModelList Chapterlist { get; set; }
     }
 
-    /// <summary>Server answer with the user resources ("110" is success).</summary>
+    /// <summary>服务器返回的用户资源（"110"为成功）</summary>
     public class UserResourceJsonModel
     {
         public string Result { get; set; }
@@ -81,7 +81,7 @@ namespace SELMELIO.Models
         public SELMELIO.Enums.UserResourceSourceType sourceType { get; set; }
     }
 
-    /// <summary>A resource in the user's cloud drive.</summary>
+    /// <summary>用户云盘中的资源</summary>
     public class RJCloudResourceModel
     {
         public string id { get; set; }
@@ -92,7 +92,7 @@ namespace SELMELIO.Models
         public int resType { get; set; }
     }
 
-    /// <summary>A picture of a book's detail page.</summary>
+    /// <summary>教材详情页的图片</summary>
     public class ImageShowModel
     {
         public int? Index { get; set; }
@@ -101,7 +101,7 @@ namespace SELMELIO.Models
         public string PCBigUrl { get; set; }
     }
 
-    /// <summary>Whether a newer version of a textbook (or magazine) exists.</summary>
+    /// <summary>教材（或杂志）是否有新版本</summary>
     public class TBIsUpdateModel
     {
         public string Tbid { get; set; }
@@ -113,14 +113,14 @@ namespace SELMELIO.Models
         public long LastCheckUpdateTime { get; set; }
     }
 
-    /// <summary>Server answer to an update check ("110" is success).</summary>
+    /// <summary>服务器对更新检查的应答（"110"为成功）</summary>
     public class TBIsUpdateResultModel
     {
         public string Result { get; set; }
         public List<TBIsUpdateModel> LstTbUpdate { get; set; }
     }
 
-    /// <summary>Versions of a downloaded textbook sent to the update check.</summary>
+    /// <summary>更新检查时提交的已下载教材版本</summary>
     public class TBVersionParameterModel
     {
         public string Tbid { get; set; }
@@ -129,20 +129,20 @@ namespace SELMELIO.Models
         public int ResVersion { get; set; }
     }
 
-    /// <summary>Generic server answer carrying data of type T.</summary>
+    /// <summary>带T类型数据的通用服务器应答</summary>
     public class ResultModel<T>
     {
         public T Data { get; set; }
     }
 
-    /// <summary>Counters of a transfer session (bytes, time, files).</summary>
+    /// <summary>一次传输的计数（字节、时间、文件）</summary>
     public class TransportInfo
     {
         public long TransferBytesSize { get; set; }
         public long TransferDownTimeMilSec { get; set; }
         public int TransferFileCount { get; set; }
         public int TransferFinishCount { get; set; }
-        /// <summary>Status line of the last response.</summary>
+        /// <summary>最近一次应答的状态行</summary>
         public string LastResponse { get; private set; }
 
         public void LogResponse(WebResponse response)
@@ -153,8 +153,8 @@ namespace SELMELIO.Models
     }
 
     /// <summary>
-    /// A constant of the local code tables: CSID names the table (e.g. "1016", or "CR001" for the cascade
-    /// table), Code/Name/ParentCode an entry; Prop holds the cascade data as JSON. Stored in table Constants.
+    /// 本地代码表的常量：CSID指定表（如"1016"，级联表为"CR001"），Code/Name/ParentCode指定条目；
+    /// Prop以JSON保存级联数据。存于Constants表
     /// </summary>
     [Table("Constants")]
     public class ConstantsModel
@@ -165,7 +165,7 @@ namespace SELMELIO.Models
         public string ParentCode { get; set; }
         public string Prop { get; set; }
 
-        /// <summary>Prop as nested Hashtables (objects) and values; null when Prop is empty.</summary>
+        /// <summary>Prop转为嵌套的Hashtable（对象）和值；Prop为空时为null</summary>
         public Hashtable GetProp()
         {
             if (string.IsNullOrWhiteSpace(Prop))
@@ -200,7 +200,7 @@ namespace SELMELIO.Models
         public string ResMessage { get; set; }
     }
 
-    /// <summary>A textbook the user activated (table TextBookInfo).</summary>
+    /// <summary>用户激活的教材（TextBookInfo表）</summary>
     [Table("TextBookInfo")]
     public class TextBookInfoModel : BaseModel
     {
@@ -223,7 +223,7 @@ namespace SELMELIO.Models
         }
     }
 
-    /// <summary>Where the user left a textbook and how it was shown (table OpenBookHistory).</summary>
+    /// <summary>用户在教材中看到的位置及显示方式（OpenBookHistory表）</summary>
     [Table("OpenBookHistory")]
     public class OpenBookHistoryModel
     {
@@ -231,13 +231,13 @@ namespace SELMELIO.Models
         public string UsreID { get; set; }
         public int PageNum { get; set; }
         public string FileName { get; set; }
-        /// <summary>"1" single page, "2" double page.</summary>
+        /// <summary>"1"单页，"2"双页</summary>
         public string SheetLayout { get; set; }
         public bool ResSwitch { get; set; }
         public string LastTime { get; set; }
     }
 
-    /// <summary>Download record of a textbook in the "Dtp" shelf (table DownloadRecord).</summary>
+    /// <summary>"Dtp"书架中教材的下载记录（DownloadRecord表）</summary>
     [Table("DownloadRecord")]
     public class DownloadRecordTextbookModel
     {
@@ -248,7 +248,7 @@ namespace SELMELIO.Models
         public int DownloadType { get; set; }
     }
 
-    /// <summary>A point-read answer resource stored locally (table TopicResource).</summary>
+    /// <summary>保存在本地的点读答案资源（TopicResource表）</summary>
     [Table("TopicResource")]
     public class TopicResourceModel
     {
@@ -256,11 +256,11 @@ namespace SELMELIO.Models
         public string BookID { get; set; }
         public string UnitId { get; set; }
         public string MID { get; set; }
-        /// <summary>JSON of the answer data.</summary>
+        /// <summary>答案数据的JSON</summary>
         public string Data { get; set; }
     }
 
-    /// <summary>How often a user clicked an item (table OperateRecords).</summary>
+    /// <summary>用户点击某条目的次数（OperateRecords表）</summary>
     [Table("OperateRecords")]
     public class OperateRecordModel
     {

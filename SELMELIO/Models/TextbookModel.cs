@@ -3,7 +3,7 @@ using SQLite;
 namespace SELMELIO.Models
 {
     /// <summary>
-    /// A textbook (title, cover, page range). Stored in table Textbooks, keyed by TextbookId.
+    /// 教材（标题、封面、页码范围），存于Textbooks表，以TextbookId为键
     /// </summary>
     [Table("Textbooks")]
     public class TextbookModel : BaseModel
@@ -18,15 +18,15 @@ namespace SELMELIO.Models
         public string ListPic { get; set; }
         public int OrderNum { get; set; }
         public string VersionId { get; set; }
-        /// <summary>Index of the first page of the book body in the PDF.</summary>
+        /// <summary>正文首页在PDF中的序号</summary>
         public string BookS { get; set; }
-        /// <summary>Index of the last page of the book body in the PDF.</summary>
+        /// <summary>正文末页在PDF中的序号</summary>
         public string BookE { get; set; }
-        /// <summary>Printed number of the first body page.</summary>
+        /// <summary>正文首页的印刷页码</summary>
         public string PageS { get; set; }
-        /// <summary>Bytes the textbook takes on disk.</summary>
+        /// <summary>教材占用的磁盘字节数</summary>
         public long Capacity { get; set; }
-        /// <summary>Server path of the textbook file and of its cover (from the textbook service).</summary>
+        /// <summary>教材文件及其封面在服务器上的路径（来自教材服务）</summary>
         public string path { get; set; }
         public string thumbPath { get; set; }
 

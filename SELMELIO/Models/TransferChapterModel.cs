@@ -4,8 +4,7 @@ using SQLite;
 namespace SELMELIO.Models
 {
     /// <summary>
-    /// Download record of one chapter (or the book file or thumbnail) of a textbook for a user.
-    /// Stored in table TransferChapters.
+    /// 用户某教材一个章节（或教材文件、缩略图）的下载记录，存于TransferChapters表
     /// </summary>
     [Table("TransferChapters")]
     public class TransferChapterModel : BaseModel

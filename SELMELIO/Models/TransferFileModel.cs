@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 namespace SELMELIO.Models
 {
     /// <summary>
-    /// One file in an upload or download queue: where it comes from, where it goes and how far it got.
+    /// 上传或下载队列中的一个文件：来源、去向及进度
     /// </summary>
     public class TransferFileModel : BaseModel
     {
@@ -17,7 +17,7 @@ namespace SELMELIO.Models
         {
         }
 
-        /// <summary>A download of a textbook resource into the textbook's resource folder.</summary>
+        /// <summary>把教材资源下载到教材的资源目录</summary>
         public TransferFileModel(ResourcesModel resource, TransferTextbookModel textbook)
         {
             var urls = (resource.URLs ?? resource.URL ?? string.Empty)
@@ -58,7 +58,7 @@ namespace SELMELIO.Models
         public UserResourceModel UserRm { get; set; }
         public UserResourceModel model { get; set; }
 
-        // source and destination
+        // 来源和目标
         public string SrcFullName { get; set; }
         public string SrcFilePath { get; set; }
         public string DestPath { get; set; }
@@ -79,7 +79,7 @@ namespace SELMELIO.Models
         public bool IsOverride { get; set; } = true;
         public int Permission { get; set; }
 
-        // object storage accounts
+        // 对象存储账号
         public string DestENDPOINT { get; set; }
         public string DestACCESSID { get; set; }
         public string DestACCESSKEY { get; set; }
@@ -92,7 +92,7 @@ namespace SELMELIO.Models
         public string Create { get; set; }
         public string FilePutType { get; set; }
 
-        // sizes and progress
+        // 大小和进度
         public long Size { get; set; }
         public long FileSize { get; set; }
         public long FileLength { get; set; }
@@ -127,14 +127,14 @@ namespace SELMELIO.Models
             set { mIsUserSuspended = value; RaisePropertyChanged(nameof(IsUserSuspended)); }
         }
 
-        /// <summary>The converters' name for TransferState.</summary>
+        /// <summary>转换器使用的TransferState名称</summary>
         public TransferState TransferStatus
         {
             get { return TransferState; }
             set { TransferState = value; }
         }
 
-        /// <summary>Percent (0-100) of bytesToReceive received so far; 0 while the size is unknown.</summary>
+        /// <summary>已接收bytesToReceive的百分比（0-100）；大小未知时为0</summary>
         public int DownloadingProcess
         {
             get { return bytesToReceive > 0 ? (int)(BytesReceived * 100 / bytesToReceive) : 0; }

@@ -1,8 +1,7 @@
 namespace SELMELIO.Models
 {
     /// <summary>
-    /// State of a transfer (a textbook, a chapter or a file). The parts grew their own names for the same
-    /// states; they all live here as one set. Values are stored as int in the local database.
+    /// 传输（教材、章节或文件）的状态。各部分对同一状态各有叫法，这里合为一组；本地数据库中以int保存
     /// </summary>
     public enum TransferState
     {
@@ -69,7 +68,7 @@ namespace SELMELIO.Models
     }
 
     /// <summary>
-    /// Direction of a transfer.
+    /// 传输方向
     /// </summary>
     public enum TransferType
     {
@@ -81,7 +80,7 @@ namespace SELMELIO.Models
     }
 
     /// <summary>
-    /// Which server or storage a file address belongs to.
+    /// 文件地址所属的服务器或存储
     /// </summary>
     public enum DeviceFlags
     {

@@ -4,8 +4,7 @@ using SQLite;
 namespace SELMELIO.Models
 {
     /// <summary>
-    /// A resource the user made or collected (file, note, link) and where it sits in a textbook.
-    /// Stored in table UserResource, keyed by ID.
+    /// 用户制作或收藏的资源（文件、笔记、链接）及其在教材中的位置，存于UserResource表，以ID为键
     /// </summary>
     [Table("UserResource")]
     public class UserResourceModel : BaseModel
@@ -62,7 +61,7 @@ namespace SELMELIO.Models
         public int Year { get; set; }
         public string resDesc { get; set; }
 
-        // fields of the resource download/upload list
+        // 资源下载/上传列表的字段
         public string bookId { get; set; }
         public string chapterId { get; set; }
         public string chapterName { get; set; }
@@ -99,12 +98,12 @@ namespace SELMELIO.Models
         public bool forceDownload { get; set; }
         public string relativePath { get; set; }
         public string relativeFolderPath { get; set; }
-        /// <summary>1 once the list resource was downloaded.</summary>
+        /// <summary>列表资源已下载时为1</summary>
         public int IsDown { get; set; }
-        /// <summary>1 once the list resource was uploaded.</summary>
+        /// <summary>列表资源已上传时为1</summary>
         public int IsUpLoad { get; set; }
 
-        // other spellings used by some callers (not stored twice)
+        // 部分调用方使用的其他写法（不重复保存）
         [Ignore]
         public string id { get { return ID; } set { ID = value; } }
 
@@ -134,7 +133,7 @@ namespace SELMELIO.Models
         public SELMELIO.Enums.ResourceType BaseResType { get { return resType; } }
 
         private bool mIsChecked;
-        /// <summary>Ticked in the "my resources" list (017 MyResourcesControl); not stored.</summary>
+        /// <summary>在"我的资源"列表（017 MyResourcesControl）中勾选；不保存</summary>
         [Ignore]
         public bool IsChecked
         {
