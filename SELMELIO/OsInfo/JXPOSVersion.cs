@@ -2,14 +2,14 @@ using System;
 
 namespace SELMELIO.OsInfo
 {
-    /// <summary>Windows property key (PROPERTYKEY: format id and property id).</summary>
+    /// <summary>Windows属性键（PROPERTYKEY：格式id和属性id）</summary>
     public struct PropertyKey
     {
         public Guid FormatId;
         public int PropertyId;
     }
 
-    /// <summary>Which Windows the program runs on, read once.</summary>
+    /// <summary>程序运行的Windows版本，只读取一次</summary>
     public static class JXPOSVersion
     {
         public static bool HasGetVersion { get; private set; }

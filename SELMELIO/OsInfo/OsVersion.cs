@@ -2,7 +2,7 @@ using System;
 
 namespace SELMELIO.OsInfo
 {
-    /// <summary>Windows versions the code compares against (Environment.OSVersion.Version).</summary>
+    /// <summary>代码用来比较的Windows版本（Environment.OSVersion.Version）</summary>
     public static class OsVersion
     {
         public static readonly Version Windows10 = new Version(10, 0);

@@ -5,7 +5,7 @@ namespace SELMELIO.Threading
 {
     public static class ThreadEx
     {
-        /// <summary>Starts the work on a new background thread and returns it.</summary>
+        /// <summary>在新的后台线程上启动工作并返回该线程</summary>
         public static Thread Run(ThreadStart start)
         {
             var thread = new Thread(start) { IsBackground = true };

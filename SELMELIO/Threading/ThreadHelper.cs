@@ -5,7 +5,7 @@ namespace SELMELIO.Threading
 {
     public static class ThreadHelper
     {
-        /// <summary>Runs the action on the UI thread and waits for it.</summary>
+        /// <summary>在界面线程上执行action并等待完成</summary>
         public static void Invoke(Action action)
         {
             var dispatcher = Application.Current?.Dispatcher;
@@ -19,7 +19,7 @@ namespace SELMELIO.Threading
             }
         }
 
-        /// <summary>Waits while the work is paused; throws OperationCanceledException once it is stopped.</summary>
+        /// <summary>工作暂停时等待；停止后抛出OperationCanceledException</summary>
         public static void CheckPauseAndStop(ThreadProcInfo info)
         {
             if (info == null)

@@ -1,6 +1,6 @@
 namespace SELMELIO.Threading
 {
-    /// <summary>Pause/stop flags that a long worker checks between steps.</summary>
+    /// <summary>长时间工作在各步之间检查的暂停/停止标记</summary>
     public class ThreadProcInfo
     {
         public volatile bool IsPause;
@@ -8,7 +8,7 @@ namespace SELMELIO.Threading
         public volatile bool IsStop;
     }
 
-    /// <summary>State of the update/import work (ThreadProcUpdateInfo is checked by the import loops).</summary>
+    /// <summary>更新/导入工作的状态（导入循环检查ThreadProcUpdateInfo）</summary>
     public static class UpdateWin
     {
         public static ThreadProcInfo ThreadProcUpdateInfo { get; } = new ThreadProcInfo();

@@ -1,47 +1,47 @@
 namespace SELMELIO.Utilities
 {
-    /// <summary>Event with a sender and one value (SELMELIO.Utilities.EventHandler&lt;T&gt;).</summary>
+    /// <summary>带发送者和一个值的事件（SELMELIO.Utilities.EventHandler&lt;T&gt;）</summary>
     public delegate void EventHandler<T>(object sender, T e);
 
-    /// <summary>Zip progress: files done of all files.</summary>
+    /// <summary>压缩进度：已完成文件数/文件总数</summary>
     public delegate void ZipProgressHandle(int currentIndex, int sumCount);
 
-    /// <summary>Unzip progress: bytes done of all bytes.</summary>
+    /// <summary>解压进度：已完成字节数/总字节数</summary>
     public delegate void UnZipProgressHandle(long currentByte, long sumCountByte);
 
-    /// <summary>Upload/download state change of a user resource ("notify flag").</summary>
+    /// <summary>用户资源上传/下载状态变化（通知标记）</summary>
     public delegate void NotifyInfo(string notifyFlg);
 
-    /// <summary>The user's photo was downloaded to the given path.</summary>
+    /// <summary>用户头像已下载到给定路径</summary>
     public delegate void SetUserPhoto(string photoPath);
 
-    /// <summary>Number of textbooks downloading/waiting changed (callers may pass nothing).</summary>
+    /// <summary>正在下载/等待的教材数变化（调用方可不传参数）</summary>
     public delegate void NotifyDownloadCount(int count = 0);
 
-    /// <summary>Asks whether to retry a failed textbook download.</summary>
+    /// <summary>询问是否重试下载失败的教材</summary>
     public delegate bool QuestionRetryDownloadFail();
 
-    /// <summary>Asks whether to retry after some resources failed to download.</summary>
+    /// <summary>部分资源下载失败后询问是否重试</summary>
     public delegate bool QuestionRetryResourceDownloadFail(int failResourceCount = 0);
 
-    /// <summary>Export/pack progress of a textbook in percent.</summary>
+    /// <summary>教材导出/打包进度（百分比）</summary>
     public delegate void SetProcess(string id, int progress);
 
-    /// <summary>Import progress in percent.</summary>
+    /// <summary>导入进度（百分比）</summary>
     public delegate void SetProcessValue(double value);
 
-    /// <summary>Asks the user a yes/no question.</summary>
+    /// <summary>向用户询问是/否</summary>
     public delegate bool ShowQuestionMessgae(string message);
 
-    /// <summary>A textbook's thumbnail file is ready.</summary>
+    /// <summary>教材的缩略图文件已就绪</summary>
     public delegate void RefreshThumb(string tbId, string filePath);
 
-    /// <summary>Removes a textbook (whose download failed) from "my textbooks".</summary>
+    /// <summary>把下载失败的教材从"我的教材"中移除</summary>
     public delegate void RemoveTBFromMyTextBook(string tbId);
 
-    /// <summary>Imports the FDF annotations of one page.</summary>
+    /// <summary>导入一页的FDF批注</summary>
     public delegate bool ImportFDF(int pageIndex, string filePath);
 
-    /// <summary>Every queued transfer has finished.</summary>
+    /// <summary>队列中的传输全部完成</summary>
     public delegate void AllIsFinished();
 }

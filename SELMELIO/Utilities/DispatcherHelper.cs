@@ -6,10 +6,10 @@ namespace SELMELIO.Utilities
 {
     public static class DispatcherHelper
     {
-        /// <summary>The application's UI dispatcher (the current thread's when there is no Application).</summary>
+        /// <summary>应用的界面调度器（没有Application时为当前线程的）</summary>
         public static Dispatcher UIDispatcher => Application.Current?.Dispatcher ?? Dispatcher.CurrentDispatcher;
 
-        /// <summary>Runs the action now on the UI thread, or queues it there from another thread.</summary>
+        /// <summary>在界面线程上直接执行action，在其他线程上则排队到界面线程</summary>
         public static void CheckBeginInvokeOnUI(Action action)
         {
             if (action == null)

@@ -4,7 +4,7 @@ using ICSharpCode.SharpZipLib.Zip;
 
 namespace SELMELIO.Utilities
 {
-    /// <summary>Extracts zips read from a file or a stream (e.g. a FileDecryptedStream).</summary>
+    /// <summary>解压从文件或流（如FileDecryptedStream）读取的zip</summary>
     public static class DotZipHelper
     {
         public static void Decompression(string zipFile, string destDir)
@@ -15,13 +15,13 @@ namespace SELMELIO.Utilities
             }
         }
 
-        /// <summary>Extracts, renaming entries: the part of the name matching pattern is replaced.</summary>
+        /// <summary>解压并重命名条目：名称中匹配pattern的部分被替换</summary>
         public static void Decompression(Stream zip, string destDir, string pattern, string replacement)
         {
             Decompression(zip, destDir, true, pattern, replacement);
         }
 
-        /// <summary>Extracts into destDir; existing files are kept unless overwrite; entries outside destDir are skipped.</summary>
+        /// <summary>解压到destDir；overwrite为false时保留已有文件；跳过destDir之外的条目</summary>
         public static void Decompression(Stream zip, string destDir, bool overwrite, string pattern, string replacement)
         {
             string root = ZipHelper.ExtractRoot(destDir);

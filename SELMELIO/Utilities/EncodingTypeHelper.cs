@@ -3,12 +3,11 @@ using System.Text;
 
 namespace SELMELIO.Utilities
 {
-    /// <summary>Finds the encoding of a text file, so that it can be rewritten in the same encoding.</summary>
+    /// <summary>获取文本文件的编码，以便按同一编码重写</summary>
     public static class EncodingTypeHelper
     {
         /// <summary>
-        /// By the byte-order mark (UTF-8, UTF-16 LE/BE); without one, UTF-8 (no mark) when the bytes are valid UTF-8,
-        /// else the system's ANSI code page.
+        /// 按字节顺序标记判断（UTF-8、UTF-16 LE/BE）；没有标记时，是有效UTF-8则为UTF-8（无标记），否则为系统ANSI代码页
         /// </summary>
         public static Encoding GetType(string path)
         {

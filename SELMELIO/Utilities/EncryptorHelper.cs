@@ -7,9 +7,8 @@ using System.Text;
 namespace SELMELIO.Utilities
 {
     /// <summary>
-    /// File and text encryption of textbooks, resources and packages: AES-256-CBC with a random
-    /// IV written before the cipher text. The key is SHA-256 of the appSettings value
-    /// "SELMELIO.EncryptKey" (default "SELMELIO"), so packages move between installs that share it.
+    /// 教材、资源和教材包的文件及文本加密：AES-256-CBC，随机IV写在密文前。
+    /// 密钥为appSettings值"SELMELIO.EncryptKey"（默认"SELMELIO"）的SHA-256，密钥相同的安装之间可互换教材包
     /// </summary>
     public class EncryptorHelper
     {
@@ -21,13 +20,13 @@ namespace SELMELIO.Utilities
 
         private static string Passphrase => ConfigurationManager.AppSettings["SELMELIO.EncryptKey"] ?? "SELMELIO";
 
-        /// <summary>Password of a textbook PDF: MD5 of the book id and the appSettings value "SELMELIO.TextBookPwdSalt".</summary>
+        /// <summary>教材PDF的密码：教材id加appSettings值"SELMELIO.TextBookPwdSalt"的MD5</summary>
         public string GetTextBookPwd(string bookId)
         {
             return new Md5Helper().GetStringMd5Value((bookId ?? string.Empty) + ConfigurationManager.AppSettings["SELMELIO.TextBookPwdSalt"]);
         }
 
-        /// <summary>Base64 cipher text back to text.</summary>
+        /// <summary>把Base64密文解密为文本</summary>
         public string Decryptor(string cipherBase64)
         {
             if (string.IsNullOrEmpty(cipherBase64))
@@ -42,7 +41,7 @@ namespace SELMELIO.Utilities
             }
         }
 
-        /// <summary>Decrypts a file into memory.</summary>
+        /// <summary>把文件解密到内存</summary>
         public byte[] FileDecrypt(string srcFile)
         {
             using (var src = File.OpenRead(srcFile))
@@ -89,7 +88,7 @@ namespace SELMELIO.Utilities
             }
         }
 
-        /// <summary>Decrypts bytes in this format (used by FileDecryptedStream).</summary>
+        /// <summary>解密此格式的字节（供FileDecryptedStream使用）</summary>
         internal static byte[] DecryptBytes(byte[] data)
         {
             using (var src = new MemoryStream(data))

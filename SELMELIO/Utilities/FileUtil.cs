@@ -5,7 +5,7 @@ namespace SELMELIO.Utilities
 {
     public static class FileUtil
     {
-        /// <summary>Size in bytes of a file, or of all files in a folder; 0 when the path does not exist.</summary>
+        /// <summary>文件或目录下全部文件的字节数；路径不存在时为0</summary>
         public static long GetFileSize(string path)
         {
             if (File.Exists(path))

@@ -9,7 +9,7 @@ namespace SELMELIO.Utilities
             return !string.IsNullOrEmpty(path) && Directory.Exists(path);
         }
 
-        /// <summary>Deletes a file or a folder with everything in it; a missing path is ignored.</summary>
+        /// <summary>删除文件，或删除目录及其全部内容；路径不存在时忽略</summary>
         public static void DeletePath(string path)
         {
             if (string.IsNullOrEmpty(path))
@@ -27,7 +27,7 @@ namespace SELMELIO.Utilities
             }
         }
 
-        /// <summary>Deletes a folder and its contents, clearing read-only flags first.</summary>
+        /// <summary>删除目录及其内容，先清除只读标记</summary>
         public static void DeleteDirectoryAndSubContents(string path)
         {
             if (!DirectoryExists(path))

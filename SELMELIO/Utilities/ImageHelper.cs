@@ -5,7 +5,7 @@ using DrawingImageFormat = System.Drawing.Imaging.ImageFormat;
 
 namespace SELMELIO.Utilities
 {
-    /// <summary>Pixel size of an image.</summary>
+    /// <summary>图片的像素尺寸</summary>
     public class BitmapInfo
     {
         public int PixelWidth { get; set; }
@@ -15,7 +15,7 @@ namespace SELMELIO.Utilities
 
     public static class ImageHelper
     {
-        /// <summary>Loads an image file fully into memory (the file is not kept open).</summary>
+        /// <summary>把图片文件整个读入内存（不占用文件）</summary>
         public static BitmapImage CreateBitmapImage(string imagePath)
         {
             if (string.IsNullOrEmpty(imagePath) || !File.Exists(imagePath))
@@ -28,7 +28,7 @@ namespace SELMELIO.Utilities
             }
         }
 
-        /// <summary>Decodes an image from the start of a stream at the given size (0 keeps the natural size).</summary>
+        /// <summary>从流的开头按给定尺寸解码图片（0保持原尺寸）</summary>
         public static BitmapImage CreateBitmapImage(Stream stream, int width, int height)
         {
             if (stream == null)
@@ -56,7 +56,7 @@ namespace SELMELIO.Utilities
             return image;
         }
 
-        /// <summary>Reads the pixel size without decoding the whole image; the stream is rewound.</summary>
+        /// <summary>不解码整张图片读取像素尺寸；流会回到原位置</summary>
         public static BitmapInfo GetBitmapInfo(Stream stream)
         {
             long start = stream.CanSeek ? stream.Position : 0;
@@ -69,7 +69,7 @@ namespace SELMELIO.Utilities
             return info;
         }
 
-        /// <summary>Saves a bitmap as Jpeg, Png, Bmp, Gif or Tiff; false on failure.</summary>
+        /// <summary>把位图保存为Jpeg、Png、Bmp、Gif或Tiff；失败返回false</summary>
         public static bool SaveBitmapToFile(BitmapSource bitmap, string filePath, DrawingImageFormat format)
         {
             if (bitmap == null || string.IsNullOrEmpty(filePath))

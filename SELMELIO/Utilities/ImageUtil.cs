@@ -4,7 +4,7 @@ namespace SELMELIO.Utilities
 {
     public static class ImageUtil
     {
-        /// <summary>Saves the downloaded cover as a full-size JPEG at destPath; false when it cannot be read.</summary>
+        /// <summary>把下载的封面按原尺寸保存为destPath处的JPEG；读不出时返回false</summary>
         public static bool CreateBigCoverImage(string srcPath, string destPath)
         {
             try

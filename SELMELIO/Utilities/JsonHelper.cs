@@ -6,16 +6,16 @@ using Newtonsoft.Json;
 namespace SELMELIO.Utilities
 {
     /// <summary>
-    /// JSON through Newtonsoft.Json. Instances are cheap; Instance is a shared one.
+    /// 基于Newtonsoft.Json的JSON帮助类。创建实例开销很小；Instance为共享实例
     /// </summary>
     public class JsonHelper
     {
         public static JsonHelper Instance { get; } = new JsonHelper();
 
-        /// <summary>The "data" member of a server envelope read into a JsonHelper.</summary>
+        /// <summary>读入JsonHelper的服务器应答中的"data"成员</summary>
         public object data { get; set; }
 
-        /// <summary>Folder of the flag file written by SaveDownloadCommonResSuccess.</summary>
+        /// <summary>SaveDownloadCommonResSuccess写入的标记文件所在目录</summary>
         internal static string FlagFolder { get; set; } = Path.Combine(
             System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "SELMELIO");
 
@@ -89,13 +89,13 @@ namespace SELMELIO.Utilities
             return JsonConvert.SerializeObject(model);
         }
 
-        /// <summary>A table as an array of objects, one per row, keyed by column name.</summary>
+        /// <summary>把表转为对象数组，每行一个对象，以列名为键</summary>
         public string TableToJSON(DataTable table)
         {
             return table == null ? "[]" : JsonConvert.SerializeObject(table);
         }
 
-        /// <summary>True once SaveDownloadCommonResSuccess has been called on this machine.</summary>
+        /// <summary>本机调用过SaveDownloadCommonResSuccess后为true</summary>
         public bool CheckDownloadCommonResIsSuccess()
         {
             return File.Exists(CommonResFlagFile);

@@ -4,7 +4,7 @@ using System.Text;
 
 namespace SELMELIO.Utilities
 {
-    /// <summary>MD5 as lower-case hex.</summary>
+    /// <summary>MD5，小写十六进制</summary>
     public class Md5Helper
     {
         public string GetMd5(string text)
@@ -20,7 +20,7 @@ namespace SELMELIO.Utilities
             }
         }
 
-        /// <summary>MD5 of a file's bytes; empty string when the file does not exist.</summary>
+        /// <summary>文件内容的MD5；文件不存在时为空字符串</summary>
         public string GetFileMd5Value(string filePath)
         {
             if (string.IsNullOrEmpty(filePath) || !File.Exists(filePath))

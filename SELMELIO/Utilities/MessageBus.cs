@@ -5,8 +5,7 @@ using System.Linq;
 namespace SELMELIO.Utilities
 {
     /// <summary>
-    /// In-process messenger: Send delivers a message synchronously to every recipient registered
-    /// for its type and token (null token = the default channel).
+    /// 进程内消息传递：Send把消息同步发给按其类型和token注册的每个接收者（token为null即默认通道）
     /// </summary>
     public class MessageBus
     {
@@ -54,7 +53,7 @@ namespace SELMELIO.Utilities
             }
         }
 
-        /// <summary>Removes every registration of the recipient for messages of type T.</summary>
+        /// <summary>移除接收者对T类型消息的全部注册</summary>
         public void Unregister<T>(object recipient)
         {
             lock (mRegistrations)

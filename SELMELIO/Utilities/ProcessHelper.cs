@@ -5,8 +5,7 @@ namespace SELMELIO.Utilities
     public static class ProcessHelper
     {
         /// <summary>
-        /// Starts a program without a console window (e.g. ffmpeg); an empty workingDirectory keeps the current one,
-        /// a verb (e.g. "runas") starts it through the shell.
+        /// 不显示控制台窗口启动程序（如ffmpeg）；workingDirectory为空时沿用当前目录，给了verb（如"runas"）时经shell启动
         /// </summary>
         public static Process StartWithoutWindow(string fileName, string arguments, string workingDirectory, string verb)
         {

@@ -5,8 +5,7 @@ namespace SELMELIO.Utilities
     public static class StringHelper
     {
         /// <summary>
-        /// True when a flag text holds the value: a number is read as bit flags, anything else as a
-        /// list separated by ',', ';' or '|'.
+        /// 标记文本含有该值时为true：数字按位标记判断，其他按','、';'或'|'分隔的列表判断
         /// </summary>
         public static bool IsContain(string flags, int value)
         {

@@ -5,7 +5,7 @@ namespace SELMELIO.Utilities
 {
     public static class StringUtil
     {
-        /// <summary>The value converted to T, or defaultValue when it is null or does not convert.</summary>
+        /// <summary>把值转为T；值为null或无法转换时返回defaultValue</summary>
         public static T To<T>(object value, T defaultValue)
         {
             if (value == null || value is DBNull)

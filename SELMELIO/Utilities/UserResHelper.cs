@@ -4,7 +4,7 @@ using SELMELIO.Models;
 
 namespace SELMELIO.Utilities
 {
-    /// <summary>Finds user resources: those cached in memory (cloud ones) first, then the local table.</summary>
+    /// <summary>查找用户资源：先找内存中缓存的（云端资源），再找本地表</summary>
     public static class UserResHelper
     {
         private static readonly Dictionary<string, UserResourceModel> mCache = new Dictionary<string, UserResourceModel>();
@@ -35,10 +35,10 @@ namespace SELMELIO.Utilities
         }
     }
 
-    /// <summary>Cloud drive requests of user resources.</summary>
+    /// <summary>用户资源的云盘请求</summary>
     public static class UserResService
     {
-        /// <summary>The cloud resource with this id; null when the request fails.</summary>
+        /// <summary>该id的云端资源；请求失败时为null</summary>
         public static RJCloudResourceModel GetResModel(string resId)
         {
             return new HttpProxy.AjaxHelper<RJCloudResourceModel>().Get("userres/getres?id=" + System.Uri.EscapeDataString(resId));

@@ -7,7 +7,7 @@ namespace SELMELIO.Utilities
 {
     public static class VisualHelper
     {
-        /// <summary>Releases a mouse capture left over (e.g. after a dialog closed) so clicks reach the element again.</summary>
+        /// <summary>释放残留的鼠标捕获（如对话框关闭后），使点击重新到达该元素</summary>
         public static void CorrectMouseCapture(IInputElement element)
         {
             if (Mouse.Captured != null && Mouse.LeftButton == MouseButtonState.Released)
@@ -20,21 +20,21 @@ namespace SELMELIO.Utilities
             }
         }
 
-        /// <summary>Device pixels to WPF units (identity when the visual has no window yet).</summary>
+        /// <summary>设备像素到WPF单位（元素尚无窗口时为单位矩阵）</summary>
         public static Matrix GetTransformFromDevice(Visual visual)
         {
             var source = visual == null ? null : PresentationSource.FromVisual(visual);
             return source?.CompositionTarget?.TransformFromDevice ?? Matrix.Identity;
         }
 
-        /// <summary>WPF units to device pixels (identity when the visual has no window yet).</summary>
+        /// <summary>WPF单位到设备像素（元素尚无窗口时为单位矩阵）</summary>
         public static Matrix GetTransformToDevice(Visual visual)
         {
             var source = visual == null ? null : PresentationSource.FromVisual(visual);
             return source?.CompositionTarget?.TransformToDevice ?? Matrix.Identity;
         }
 
-        /// <summary>The element itself or its nearest visual ancestor of type T.</summary>
+        /// <summary>元素本身或其最近的T类型可视祖先</summary>
         public static T VisualUpwardSearch<T>(DependencyObject source) where T : DependencyObject
         {
             while (source != null && !(source is T))
@@ -46,7 +46,7 @@ namespace SELMELIO.Utilities
             return source as T;
         }
 
-        /// <summary>First descendant of type T (with the given Name when one is passed), depth first.</summary>
+        /// <summary>第一个T类型的后代（传了name时须同名），深度优先</summary>
         public static T FindFirstVisualChild<T>(DependencyObject parent, string name = null) where T : DependencyObject
         {
             if (parent == null)
@@ -70,7 +70,7 @@ namespace SELMELIO.Utilities
             return null;
         }
 
-        /// <summary>All descendants of type T, depth first.</summary>
+        /// <summary>全部T类型的后代，深度优先</summary>
         public static List<T> GetChildObjects<T>(DependencyObject parent) where T : DependencyObject
         {
             var list = new List<T>();

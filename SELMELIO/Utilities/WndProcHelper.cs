@@ -3,7 +3,7 @@ using System.Windows.Interop;
 
 namespace SELMELIO.Utilities
 {
-    /// <summary>A window message; read as Msg/LParam or converted to System.Windows.Interop.MSG.</summary>
+    /// <summary>窗口消息；可读取Msg/LParam，或转换为System.Windows.Interop.MSG</summary>
     public struct WndMessage
     {
         public IntPtr HWnd;
@@ -28,9 +28,8 @@ namespace SELMELIO.Utilities
     }
 
     /// <summary>
-    /// Hidden window "SELMELIO.WndProcHelper" that other windows and processes send messages to
-    /// (e.g. WM_COPYDATA); every message it gets is raised as OnMessageReceived on the UI thread.
-    /// Created on first use of Instance, which must happen on the UI thread.
+    /// 隐藏窗口"SELMELIO.WndProcHelper"，供其他窗口和进程发送消息（如WM_COPYDATA）；收到的每条消息在界面线程上以OnMessageReceived触发。
+    /// 首次使用Instance时创建，须在界面线程上
     /// </summary>
     public class WndProcHelper
     {

@@ -4,14 +4,14 @@ using ICSharpCode.SharpZipLib.Zip;
 
 namespace SELMELIO.Utilities
 {
-    /// <summary>Zip and unzip through SharpZipLib, with progress events.</summary>
+    /// <summary>基于SharpZipLib的压缩和解压，带进度事件</summary>
     public class ZipHelper
     {
         public event ZipProgressHandle ZipProgressEvent;
 
         public event UnZipProgressHandle UnZipProgressEvent;
 
-        /// <summary>Zips every file under dirPath (paths relative to it).</summary>
+        /// <summary>压缩dirPath下的全部文件（路径相对于它）</summary>
         public void ZipDirectory(string dirPath, string zipFullName)
         {
             string[] files = Directory.GetFiles(dirPath, "*", SearchOption.AllDirectories);
@@ -33,7 +33,7 @@ namespace SELMELIO.Utilities
             }
         }
 
-        /// <summary>Extracts a zip into dirPath (created when missing); entries outside it are skipped.</summary>
+        /// <summary>把zip解压到dirPath（不存在时创建）；跳过其外的条目</summary>
         public void UnZipFile(string zipFullName, string dirPath)
         {
             string root = ExtractRoot(dirPath);
@@ -68,7 +68,7 @@ namespace SELMELIO.Utilities
             }
         }
 
-        /// <summary>The extraction folder (created when missing), ending with a separator.</summary>
+        /// <summary>解压目录（不存在时创建），以分隔符结尾</summary>
         internal static string ExtractRoot(string dirPath)
         {
             string root = Path.GetFullPath(dirPath).TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
@@ -76,14 +76,14 @@ namespace SELMELIO.Utilities
             return root;
         }
 
-        /// <summary>Where an entry goes under root; null for an entry that would land outside it.</summary>
+        /// <summary>条目在root下的目标路径；会落到root之外的条目为null</summary>
         internal static string EntryTarget(string root, string entryName)
         {
             string target = Path.GetFullPath(Path.Combine(root, entryName.Replace('\\', '/')));
             return target.StartsWith(root) ? target : null;
         }
 
-        /// <summary>Names of the files in a zip, with '\' as separator.</summary>
+        /// <summary>zip中的文件名，以'\'为分隔符</summary>
         public List<string> GetZipFiles(string zipFullName)
         {
             var names = new List<string>();

@@ -5,7 +5,7 @@ namespace SELMELIO.WinAPI
 {
     public static class WinApi
     {
-        /// <summary>COPYDATASTRUCT of WM_COPYDATA with a string payload.</summary>
+        /// <summary>WM_COPYDATA的COPYDATASTRUCT，内容为字符串</summary>
         [StructLayout(LayoutKind.Sequential)]
         public struct CopyDataStruct
         {

@@ -9,8 +9,8 @@ using System.Windows.Media;
 namespace SELMELIO.WmTouchDevice
 {
     /// <summary>
-    /// Promotes WM_TOUCH messages of a window (registered with RegisterTouchWindow) to WPF touch
-    /// events: one touch device per finger, reported down / move / up at the finger's position.
+    /// 把窗口（经RegisterTouchWindow注册）的WM_TOUCH消息转为WPF触摸事件：每个手指一个触摸设备，
+    /// 在手指位置上报按下/移动/抬起
     /// </summary>
     public class MessageTouchDevice : TouchDevice
     {
@@ -71,7 +71,7 @@ namespace SELMELIO.WmTouchDevice
             var source = PresentationSource.FromVisual(window);
             foreach (var input in inputs)
             {
-                // TOUCHINPUT coordinates are hundredths of a screen pixel
+                // TOUCHINPUT坐标单位为百分之一屏幕像素
                 var screen = new Point(input.x / 100.0, input.y / 100.0);
                 Point position = window.PointFromScreen(screen);
                 mDevices.TryGetValue(input.dwID, out MessageTouchDevice device);

@@ -5,7 +5,7 @@ namespace SELMELIO.WpfConverters
 {
     public static class MathConverter
     {
-        /// <summary>Reads a number (invariant culture first, then the current one); false when it is not one.</summary>
+        /// <summary>读取数字（先按固定区域性，再按当前区域性）；不是数字时返回false</summary>
         public static bool TryObjectToFloat(object value, out float result)
         {
             result = 0f;

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace SELMELIO.Utilities.Helper
 {
-    /// <summary>Runs queued work one item after another on the thread pool.</summary>
+    /// <summary>在线程池上依次执行排队的工作</summary>
     public static class TaskProxy
     {
         private static readonly object mLock = new object();

@@ -5,7 +5,7 @@ namespace SELMELIO.Utilities.Network
 {
     public static class CustomUri
     {
-        /// <summary>file:/// URI of a local path (relative paths are taken from the app folder); the text back when it already is a URI.</summary>
+        /// <summary>本地路径的file:/// URI（相对路径以程序目录为准）；已是URI时原样返回</summary>
         public static string MakeLocalUri(string path)
         {
             if (string.IsNullOrEmpty(path))
