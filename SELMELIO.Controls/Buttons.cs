@@ -2,12 +2,12 @@ using System.Windows.Controls;
 
 namespace SELMELIO.Controls
 {
-    /// <summary>Button shown as an image (its look comes from the caller's style).</summary>
+    /// <summary>图片按钮（外观由调用方样式决定）</summary>
     public class ImageButton : Button
     {
     }
 
-    /// <summary>Button shown as an icon-font glyph (its Content).</summary>
+    /// <summary>字体图标按钮（图标为其 Content）</summary>
     public class IconButton : Button
     {
     }

@@ -6,12 +6,12 @@ using System.Windows.Media.Imaging;
 
 namespace SELMELIO.Controls
 {
-    /// <summary>Image that plays an animated GIF given as a GDI+ bitmap.</summary>
+    /// <summary>播放 GDI+ 位图形式的 GIF 动画的图片控件</summary>
     public class GifImage : System.Windows.Controls.Image
     {
         private Bitmap mBitmap;
 
-        /// <summary>Setting a bitmap starts its animation.</summary>
+        /// <summary>设置位图即开始播放动画</summary>
         public Bitmap AnimatedBitmap
         {
             get { return mBitmap; }

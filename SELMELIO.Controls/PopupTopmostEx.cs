@@ -2,7 +2,7 @@ using System.Windows.Controls.Primitives;
 
 namespace SELMELIO.Controls
 {
-    /// <summary>Popup used for panels opened over the reader window.</summary>
+    /// <summary>在阅读器窗口上方打开面板用的弹出层</summary>
     public class PopupTopmostEx : Popup
     {
     }

@@ -2,7 +2,7 @@ using System.Windows.Controls;
 
 namespace SELMELIO.Controls
 {
-    /// <summary>"Please wait" indicator: a running progress bar.</summary>
+    /// <summary>“请稍候”提示：滚动的进度条</summary>
     public class WaitingControls : UserControl
     {
         public WaitingControls()

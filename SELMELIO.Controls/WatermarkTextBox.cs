@@ -2,7 +2,7 @@ using System.Windows.Controls;
 
 namespace SELMELIO.Controls
 {
-    /// <summary>Text box of the suite's input fields.</summary>
+    /// <summary>套件输入框用的文本框</summary>
     public class WatermarkTextBox : TextBox
     {
     }

@@ -4,7 +4,7 @@ using System.Windows.Media.Animation;
 
 namespace SELMELIO.Controls.Animations
 {
-    /// <summary>Animates a GridLength (e.g. RowDefinition.Height) from From to To.</summary>
+    /// <summary>GridLength 动画（如 RowDefinition.Height），从 From 变到 To</summary>
     public class GridLengthAnimation : AnimationTimeline
     {
         public static readonly DependencyProperty FromProperty =

@@ -1,13 +1,13 @@
 namespace SELMELIO.Controls.Enums
 {
-    /// <summary>Pen of the drawing tool.</summary>
+    /// <summary>画笔类型</summary>
     public enum PaintBrushType
     {
         画笔,
         荧光笔
     }
 
-    /// <summary>What the drawing tool does: draw (None), line, wavy line, highlight, erase or clear.</summary>
+    /// <summary>画笔操作：绘制（None）、直线、波浪线、高亮、擦除或清空</summary>
     public enum SelectType
     {
         None,
@@ -18,7 +18,7 @@ namespace SELMELIO.Controls.Enums
         清空
     }
 
-    /// <summary>Stroke thickness.</summary>
+    /// <summary>笔迹粗细</summary>
     public enum BrushesType
     {
         细,
@@ -35,7 +35,7 @@ namespace SELMELIO.Controls.Enums
         黄色
     }
 
-    /// <summary>Settings chosen in the drawing tool menu.</summary>
+    /// <summary>画笔菜单中选定的设置</summary>
     public class PaintBrushInfo
     {
         public PaintBrushType PaintBrushType { get; set; }
@@ -48,7 +48,7 @@ namespace SELMELIO.Controls.Enums
 
         public StrokeColorType HighlightColorType { get; set; }
 
-        /// <summary>True when the menu closes editing without choosing a tool.</summary>
+        /// <summary>菜单未选工具而退出编辑时为 true</summary>
         public bool ExitEdite { get; set; }
     }
 }

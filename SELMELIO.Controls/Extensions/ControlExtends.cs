@@ -5,7 +5,7 @@ using SELMELIO.Windows;
 
 namespace SELMELIO.Controls.Extensions
 {
-    /// <summary>Toasts and message boxes shown from a view; callable from any thread.</summary>
+    /// <summary>从视图弹出的提示和消息框，可在任意线程调用</summary>
     public static class ControlExtends
     {
         public static void ShowToastInfo(this FrameworkElement element, ToastInfo info)
@@ -23,7 +23,7 @@ namespace SELMELIO.Controls.Extensions
             ShowToastInfo(element, new ToastInfo(message));
         }
 
-        /// <summary>Message with an OK button; the caption is shown above the message.</summary>
+        /// <summary>带确定按钮的消息框，标题显示在消息上方</summary>
         public static void TxtShowMsgBox(this FrameworkElement element, string message, string caption = null)
         {
             Button okButton;
@@ -35,7 +35,7 @@ namespace SELMELIO.Controls.Extensions
             Show(element, message, caption, "", out okButton);
         }
 
-        /// <summary>Confirmation box; the callback gets whether OK was pressed and the given state.</summary>
+        /// <summary>确认框，回调参数为是否点了确定及传入的 state</summary>
         public static void TxtShowMsgBox(this FrameworkElement element, string message, string caption, Action<bool, object> callBack, object state)
         {
             Button okButton;
@@ -43,7 +43,7 @@ namespace SELMELIO.Controls.Extensions
             callBack?.Invoke(ok, state);
         }
 
-        /// <summary>Question box; true when OK was pressed.</summary>
+        /// <summary>询问框，点确定时返回 true</summary>
         public static bool ShowQuestionMessage(this FrameworkElement element, string message, string caption, out Button okButton)
         {
             return Show(element, message, caption, "取消", out okButton);

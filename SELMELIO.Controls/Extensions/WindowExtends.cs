@@ -10,7 +10,7 @@ namespace SELMELIO.Controls.Extensions
 
     public static class WindowExtends
     {
-        /// <summary>Shows the window; at MousePosition its top left corner is the mouse position moved by offset.</summary>
+        /// <summary>显示窗口；MousePosition 时左上角位于鼠标位置加 offset 处</summary>
         public static void Show(Window window, Point offset, RadWindowStartupLocation location)
         {
             if (location == RadWindowStartupLocation.MousePosition)

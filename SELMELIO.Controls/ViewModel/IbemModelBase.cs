@@ -2,7 +2,7 @@ using System;
 
 namespace SELMELIO.Controls.ViewModel
 {
-    /// <summary>Paging data handed to a paging control: the page count and the page-change callback.</summary>
+    /// <summary>交给分页控件的分页数据：总页数和翻页回调</summary>
     public class IbemModelBase
     {
         public int PageCount { get; set; }

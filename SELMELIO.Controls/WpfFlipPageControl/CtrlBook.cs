@@ -7,7 +7,7 @@ using System.Windows.Media.Animation;
 
 namespace SELMELIO.Controls.WpfFlipPageControl
 {
-    /// <summary>Corner a page turn starts from.</summary>
+    /// <summary>翻页起始的角</summary>
     public enum CornerOrigin
     {
         TopLeft,
@@ -16,7 +16,7 @@ namespace SELMELIO.Controls.WpfFlipPageControl
         MouseDown
     }
 
-    /// <summary>Owner of the PageTurned event, raised when the user has turned a page of a CtrlBook.</summary>
+    /// <summary>PageTurned 事件的所有者，用户翻过 CtrlBook 的一页时触发</summary>
     public static class CtrlBookPage
     {
         public static readonly RoutedEvent PageTurnedEvent =
@@ -34,8 +34,8 @@ namespace SELMELIO.Controls.WpfFlipPageControl
     }
 
     /// <summary>
-    /// Book of page controls (its Items): shows the current sheet (one page, or two side by side) and turns
-    /// to the next or previous sheet with a fade. A click on the right half turns forward, on the left half back.
+    /// 翻书控件（页面为其 Items）：显示当前一版（单页或左右两页），以淡入淡出翻到下一版或上一版。
+    /// 点击右半边向后翻，左半边向前翻
     /// </summary>
     public class CtrlBook : ItemsControl
     {
@@ -54,16 +54,16 @@ namespace SELMELIO.Controls.WpfFlipPageControl
             ItemsPanel = new ItemsPanelTemplate(panel);
         }
 
-        /// <summary>Index of the first page shown.</summary>
+        /// <summary>当前显示的第一页的索引</summary>
         public int CurrentSheetIndex { get; set; }
 
-        /// <summary>Number of items that hold pages.</summary>
+        /// <summary>存放页面的项数</summary>
         public int UsedCount { get; set; }
 
-        /// <summary>One page per sheet instead of two.</summary>
+        /// <summary>每版单页而非两页</summary>
         public bool IsSingleModel { get; set; }
 
-        /// <summary>Shows the pages of the current sheet and hides the others (the corner of the turn does not change that).</summary>
+        /// <summary>显示当前一版的页面并隐藏其余页面（翻页的角不影响）</summary>
         public void RefreshSheetsContent(CornerOrigin corner)
         {
             int shown = IsSingleModel ? 1 : 2;
@@ -78,13 +78,13 @@ namespace SELMELIO.Controls.WpfFlipPageControl
             }
         }
 
-        /// <summary>Turns to the next sheet in duration ms (fade, from either corner row), then raises OnRightPageTurnedHandler.</summary>
+        /// <summary>在 duration 毫秒内翻到下一版（淡入淡出，任一行的角均可），然后触发 OnRightPageTurnedHandler</summary>
         public void AnimateToNextPage(bool fromTop, int duration)
         {
             Turn(true, duration, false);
         }
 
-        /// <summary>Turns to the previous sheet in duration ms, then raises OnLeftPageTurnedHandler.</summary>
+        /// <summary>在 duration 毫秒内翻到上一版，然后触发 OnLeftPageTurnedHandler</summary>
         public void AnimateToPreviousPage(bool fromTop, int duration)
         {
             Turn(false, duration, false);
