@@ -5,14 +5,14 @@ using System.Drawing;
 namespace SELMELIO.Reader
 {
     /// <summary>
-    /// Pages, single/double sheet paging, zoom and page &lt;-&gt; client coordinates of the Reader control.
-    /// Page coordinates are PDF points with y growing upwards; client coordinates are pixels of the view, y downwards.
-    /// In double sheet the left page of a spread has an even index: (0,1), (2,3), …
+    /// Reader 控件的页面列表、单/双页分版、缩放及页面与客户区坐标的换算。
+    /// 页面坐标为 PDF 点、y 向上；客户区坐标为视图像素、y 向下。
+    /// 双页时一版的左页索引为偶数：(0,1)、(2,3)、…
     /// </summary>
     public class PageLayout
     {
         /// <summary>
-        /// A4 in points: the size of a page whose size the document does not give.
+        /// 文档未给出页面尺寸时所用的大小：A4（单位：点）
         /// </summary>
         public static readonly SizeF DefaultPageSize = new SizeF(595f, 842f);
 
@@ -46,7 +46,7 @@ namespace SELMELIO.Reader
         }
 
         /// <summary>
-        /// Inserts a blank page before <paramref name="index"/> (index == PageCount appends it).
+        /// 在 <paramref name="index"/> 前插入空白页（index == PageCount 时追加到末尾）
         /// </summary>
         public bool InsertBlankPage(int index, float width, float height)
         {
@@ -60,7 +60,7 @@ namespace SELMELIO.Reader
         }
 
         /// <summary>
-        /// The page's index in the opened document, -1 for an inserted blank page or an index out of range.
+        /// 该页在所打开文档中的索引，插入的空白页或索引越界时为 -1
         /// </summary>
         public int SourcePage(int index) => index >= 0 && index < PageCount ? sourcePages[index] : -1;
 
@@ -89,7 +89,7 @@ namespace SELMELIO.Reader
         public bool IsShown(int index) => index >= 0 && index < PageCount && (index == CurLeftPage || (IsDouble && index == CurLeftPage + 1));
 
         /// <summary>
-        /// The zoom at which the current sheet (one or two pages) fits the view.
+        /// 当前一版（单页或两页）恰好适应视图的缩放比例
         /// </summary>
         public int FitZoom()
         {
@@ -103,7 +103,7 @@ namespace SELMELIO.Reader
         }
 
         /// <summary>
-        /// Client position of a page's top-left corner: the sheet is centred across the view and drawn from the top.
+        /// 页面左上角的客户区位置：整版在视图中水平居中、从顶部开始绘制
         /// </summary>
         public PointF PageOrigin(int index)
         {
@@ -130,7 +130,7 @@ namespace SELMELIO.Reader
         }
 
         /// <summary>
-        /// Finds the shown page under a client point and the point in its coordinates.
+        /// 查找客户区点下显示的页面及该点在页面坐标中的位置
         /// </summary>
         public bool HitPage(PointF client, out int index, out PointF page)
         {

@@ -3,8 +3,8 @@ using System.Drawing;
 namespace SELMELIO.Reader.Wrapper
 {
     /// <summary>
-    /// A mouse action on the reader: the page under it, the point on that page (PDF points) and on the screen.
-    /// A handler sets IsHandled to keep the reader's own handling (selection, dragging) from running.
+    /// 阅读器上的鼠标操作：其下的页面、该页上的点（PDF 点）和屏幕上的点。
+    /// 处理程序设置 IsHandled 可阻止阅读器自身的处理（选择、拖动）
     /// </summary>
     public class FoxitMouseEventArgs : System.EventArgs
     {
@@ -20,7 +20,7 @@ namespace SELMELIO.Reader.Wrapper
     }
 
     /// <summary>
-    /// A touch (or pen) action on the reader; TouchCount is the number of fingers down, PageWidth the width of the touched page.
+    /// 阅读器上的触摸（或笔）操作；TouchCount 为按下的手指数，PageWidth 为所触页面的宽度
     /// </summary>
     public class FoxitTouchEventArgs : FoxitMouseEventArgs
     {
@@ -30,7 +30,7 @@ namespace SELMELIO.Reader.Wrapper
     }
 
     /// <summary>
-    /// The part of the left page that is in view after a redraw (PDF points, y upwards) and that page's size.
+    /// 重绘后左页在视图中的可见部分（PDF 点，y 向上）及该页的尺寸
     /// </summary>
     public class FoxitDrawEventArgs : System.EventArgs
     {

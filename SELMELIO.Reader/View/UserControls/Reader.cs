@@ -15,8 +15,8 @@ using Forms = System.Windows.Forms;
 namespace SELMELIO.Reader.View.UserControls
 {
     /// <summary>
-    /// The textbook reader: a WPF control hosting the Foxit PDF SDK control. It keeps the page list (with inserted blank
-    /// pages), single/double sheet paging and zoom (PageLayout), the annotation tools, and raises the reader events.
+    /// 教材阅读器：承载 Foxit PDF SDK 控件的 WPF 控件。维护页面列表（含插入的空白页）、单/双页分版和缩放（PageLayout）、
+    /// 批注工具，并触发阅读器事件
     /// </summary>
     public class Reader : UserControl
     {
@@ -51,7 +51,7 @@ namespace SELMELIO.Reader.View.UserControls
         public event EventHandler<FoxitMouseEventArgs> OnReaderMouseDown;
         public event EventHandler<FoxitMouseEventArgs> OnReaderMouseMove;
         public event EventHandler<FoxitDrawEventArgs> OnReaderDraw;
-#pragma warning disable CS0067 // touch input comes as WM_TOUCH, which the hosted stand-in control does not register for
+#pragma warning disable CS0067 // 触摸输入以 WM_TOUCH 传来，承载的替身控件未注册接收
         public event EventHandler<FoxitTouchEventArgs> OnReaderTouchDown;
         public event EventHandler<FoxitTouchEventArgs> OnReaderTouchMove;
         public event EventHandler<FoxitTouchEventArgs> OnReaderTouchUp;
@@ -72,7 +72,7 @@ namespace SELMELIO.Reader.View.UserControls
         public int SinglePageHeight => (int)layout.PageSize(layout.CurLeftPage).Height;
 
         /// <summary>
-        /// Closes the document and drops the SDK control; InitPdfSDK makes a new one.
+        /// 关闭文档并释放 SDK 控件，InitPdfSDK 会新建一个
         /// </summary>
         public void ResetPdfSDK()
         {
@@ -83,7 +83,7 @@ namespace SELMELIO.Reader.View.UserControls
             curTool = HandTool;
         }
 
-        /// <param name="readOnly">true: only the hand tool, annotations cannot be drawn.</param>
+        /// <param name="readOnly">true：只有手形工具，不能绘制批注</param>
         public void InitPdfSDK(bool readOnly)
         {
             this.readOnly = readOnly;
@@ -112,7 +112,7 @@ namespace SELMELIO.Reader.View.UserControls
 
         public string GetFilePath() => filePath;
 
-        // The stand-in writes no document: no password can be set and nothing is saved.
+        // 替身不写文档：不能设置密码，也不保存
         public bool SetUserPassword(string password) => false;
 
         public bool Save() => false;
@@ -124,7 +124,7 @@ namespace SELMELIO.Reader.View.UserControls
         public float GetPageHeight(int pageIndex) => layout.PageSize(pageIndex).Height;
 
         /// <summary>
-        /// The page box in page coordinates (origin bottom-left); the crop box equals the media box here.
+        /// 页面框（页面坐标，原点在左下角）；此处裁剪框等于媒体框
         /// </summary>
         public RectangleF GetPageRectangle(int pageIndex) => new RectangleF(PointF.Empty, layout.PageSize(pageIndex));
 
@@ -154,7 +154,7 @@ namespace SELMELIO.Reader.View.UserControls
 
         public bool GoToPrevPage() => Show(layout.Prev());
 
-        // The view is not scrolled: the page is shown from its top.
+        // 视图不滚动：页面从顶部显示
         public bool GoToPagePos(int pageIndex, float x, float y) => GoToPage(pageIndex);
 
         public int GetZoomLevel() => layout.Zoom;
@@ -191,7 +191,7 @@ namespace SELMELIO.Reader.View.UserControls
         public Point PointToScreen(Point clientPoint) => sdk.PointToScreen(clientPoint);
 
         /// <summary>
-        /// A client point of the SDK control on the screen, in WPF units.
+        /// SDK 控件客户区点在屏幕上的位置（WPF 单位）
         /// </summary>
         public System.Windows.Point PointToScreenEx(Point clientPoint)
         {
@@ -243,7 +243,7 @@ namespace SELMELIO.Reader.View.UserControls
         public void SetSquigglyTool() => SetCurTool("Squiggly Tool");
 
         /// <summary>
-        /// Properties of annotations drawn next ("Type=Ink,Thickness=…,Color=…,Opacity=…").
+        /// 之后绘制的批注属性（"Type=Ink,Thickness=…,Color=…,Opacity=…"）
         /// </summary>
         public string AnnotDefaultProperties { get; private set; }
 
@@ -258,7 +258,7 @@ namespace SELMELIO.Reader.View.UserControls
         }
 
         /// <summary>
-        /// Whether annotations are drawn; false while the page is rendered for a picture.
+        /// 是否绘制批注；渲染页面图片时为 false
         /// </summary>
         public bool DrawAnnots { get; private set; } = true;
 
@@ -344,7 +344,7 @@ namespace SELMELIO.Reader.View.UserControls
         }
 
         /// <summary>
-        /// Deletes the image annotations of a page whose contents hold the resource id.
+        /// 删除页面中内容含该资源 id 的图片批注
         /// </summary>
         public bool DelImageAnnotByID(int pageIndex, string id)
         {
@@ -368,7 +368,7 @@ namespace SELMELIO.Reader.View.UserControls
         public int GetFocusedAnnotIndex() => focusedAnnot == null ? -1 : GetPageAnnots(focusedAnnotPage)?.GetAnnotIndex(focusedAnnot) ?? -1;
 
         /// <summary>
-        /// Ends moving an annotation: it takes the rectangle (page coordinates, Y is its bottom).
+        /// 结束移动批注：取得矩形（页面坐标，Y 为其底边）
         /// </summary>
         public void DoAnnotActionPointerEnd(int pageIndex, int annotIndex, RectangleF rect)
         {
@@ -382,7 +382,7 @@ namespace SELMELIO.Reader.View.UserControls
         }
 
         /// <summary>
-        /// Keeps the resources under review; SetResourceLocker then locks the annotations of the shown pages.
+        /// 保存审核中的资源；随后 SetResourceLocker 锁定所显示页面的批注
         /// </summary>
         public void SetResourcePropertyEx(IList resources) => auditResources = resources;
 
@@ -405,7 +405,7 @@ namespace SELMELIO.Reader.View.UserControls
 
         public bool ExportAnnotsToFDFFile(string path) => sdk.ExportAnnotsToFDFFile(path);
 
-        // An FDF file names the page of each annotation, so a page's file is read like the whole document's.
+        // FDF 文件写明了每个批注所在页，所以单页的文件按整个文档的方式读取
         public bool ImportAnnotsFromFDFFileEx(int pageIndex, string path) => layout.SourcePage(pageIndex) >= 0 && sdk.ImportAnnotsFromFDFFile(path);
 
         public bool ExportAnnotsToFDFFileEx(int pageIndex, string path) => layout.SourcePage(pageIndex) >= 0 && sdk.ExportAnnotsToFDFFile(path);
@@ -458,7 +458,7 @@ namespace SELMELIO.Reader.View.UserControls
             return false;
         }
 
-        // Found text is not highlighted by the stand-in, so there is nothing to clear.
+        // 替身不高亮查找到的文本，无需清除
         public void ClearDisplayPdfSearchResult()
         {
         }
@@ -468,7 +468,7 @@ namespace SELMELIO.Reader.View.UserControls
         #region pictures
 
         /// <summary>
-        /// Writes a picture of a page (the stand-in renders no content: a white page of the page's size).
+        /// 写出页面图片（替身不渲染内容：为页面大小的白页）
         /// </summary>
         public string ExportPdfToPng(int pageIndex, string folder) => ExportPdfToFlipPng(pageIndex, folder, 1f);
 
@@ -506,7 +506,7 @@ namespace SELMELIO.Reader.View.UserControls
         #region SDK events
 
         /// <summary>
-        /// Raises OnReaderDraw with the part of the left page in view.
+        /// 以视图中左页的可见部分触发 OnReaderDraw
         /// </summary>
         public void PerfReaderDraw()
         {
@@ -569,8 +569,8 @@ namespace SELMELIO.Reader.View.UserControls
         }
 
         /// <summary>
-        /// A press goes to OnReaderMouseDown first; unless handled there, a left press on an annotation focuses it
-        /// and raises OnAnnotLButtonDown, a right press OnAnnotRButtonDown.
+        /// 按下先交给 OnReaderMouseDown；未处理时，左键按在批注上则使其获得焦点并触发 OnAnnotLButtonDown，
+        /// 右键则触发 OnAnnotRButtonDown
         /// </summary>
         private void Sdk_MouseDown(object sender, Forms.MouseEventArgs e)
         {
