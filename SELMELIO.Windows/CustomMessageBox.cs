@@ -5,19 +5,19 @@ using System.Windows.Controls;
 namespace SELMELIO.Windows
 {
     /// <summary>
-    /// Modal message box: the text, an OK button and, when its text is given, a cancel button.
-    /// May be called from any thread; the box is shown on the application's UI thread.
+    /// 模态消息框：文本、确定按钮，给出取消文本时另有取消按钮。
+    /// 可在任意线程调用，消息框显示在应用的 UI 线程上
     /// </summary>
     public static class CustomMessageBox
     {
-        /// <summary>Shows a message; an empty cancelText shows the OK button only.</summary>
+        /// <summary>显示消息；cancelText 为空时只显示确定按钮</summary>
         public static void Info(string message, string okText = "确定", string cancelText = "", Window owner = null,
             WindowStartupLocation location = WindowStartupLocation.CenterOwner)
         {
             MessageWindow.ShowModal(message, null, okText, cancelText, owner, location);
         }
 
-        /// <summary>Asks a question; true when the yes button was pressed.</summary>
+        /// <summary>询问；点了“是”按钮时返回 true</summary>
         public static bool Question(string message, string yesText, string noText, Window owner = null,
             WindowStartupLocation location = WindowStartupLocation.CenterOwner)
         {
@@ -25,7 +25,7 @@ namespace SELMELIO.Windows
         }
     }
 
-    /// <summary>Message box with a highlighted headline (the "watermark") above the message.</summary>
+    /// <summary>消息上方带醒目标题（“水印”）的消息框</summary>
     public static class WatermarkMessageBox
     {
         public static void Info(string message, string watermark, string okText, string cancelText, Window owner)
@@ -34,7 +34,7 @@ namespace SELMELIO.Windows
         }
     }
 
-    /// <summary>Builds and shows the message box window shared by the message box classes.</summary>
+    /// <summary>创建并显示各消息框类共用的消息框窗口</summary>
     internal static class MessageWindow
     {
         internal static bool ShowModal(string message, string headline, string okText, string cancelText, Window owner,
@@ -47,7 +47,7 @@ namespace SELMELIO.Windows
             });
         }
 
-        /// <summary>The window closes with DialogResult true when OK is pressed, false on cancel.</summary>
+        /// <summary>点确定时窗口以 DialogResult true 关闭，取消时为 false</summary>
         internal static Window Create(string message, string headline, string okText, string cancelText, Window owner,
             WindowStartupLocation location, out Button okButton)
         {

@@ -4,7 +4,7 @@ using System.Windows;
 
 namespace SELMELIO.Windows
 {
-    /// <summary>Modal "loading" window: runs the work in the background, closes with DialogResult true (ResultVal) or false (Error).</summary>
+    /// <summary>模态“加载中”窗口：在后台执行任务，成功时以 DialogResult true 关闭（ResultVal），失败时为 false（Error）</summary>
     public class LoadingWindow : Window
     {
         private Func<object> mWork;

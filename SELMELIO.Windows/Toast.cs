@@ -22,14 +22,14 @@ namespace SELMELIO.Windows
         correct = Correct
     }
 
-    /// <summary>Kind of a toast built with a title (SDK windows).</summary>
+    /// <summary>带标题的提示的类型（SDK 窗口）</summary>
     public enum ToastType
     {
         INFO,
         WARN
     }
 
-    /// <summary>A short message shown by a toaster for a few seconds.</summary>
+    /// <summary>提示器显示几秒钟的短消息</summary>
     public class ToastInfo
     {
         public ToastInfo()
@@ -52,7 +52,7 @@ namespace SELMELIO.Windows
 
         public string Content { get; set; }
 
-        /// <summary>The message text (same as Content).</summary>
+        /// <summary>消息文本（同 Content）</summary>
         public string Info
         {
             get { return Content; }
@@ -60,20 +60,20 @@ namespace SELMELIO.Windows
 
         public ToastMessageIconType IconType { get; set; }
 
-        /// <summary>Request id of the SDK message the toast answers.</summary>
+        /// <summary>该提示所答复的 SDK 消息的请求 id</summary>
         public string Token { get; set; }
 
-        /// <summary>Action the toast reports (receivers may react to it, e.g. a purchase).</summary>
+        /// <summary>提示所报告的操作（接收方可据此处理，如购买）</summary>
         public string Action { get; set; }
     }
 
-    /// <summary>Process-wide toast callback that views subscribe to.</summary>
+    /// <summary>进程内的提示回调，供各视图订阅</summary>
     public static class ToastHanlder
     {
         public static Action<ToastInfo> toastHandler;
     }
 
-    /// <summary>Toaster of one element: shows a toast over it and hides it after three seconds.</summary>
+    /// <summary>单个元素的提示器：在其上方显示提示，三秒后隐藏</summary>
     public class ToastWin : Popup
     {
         private static readonly ConditionalWeakTable<FrameworkElement, ToastWin> sToasters = new ConditionalWeakTable<FrameworkElement, ToastWin>();
@@ -96,7 +96,7 @@ namespace SELMELIO.Windows
             };
         }
 
-        /// <summary>The toaster of the target (made on first use); center places toasts in its middle, else at its top left.</summary>
+        /// <summary>目标元素的提示器（首次使用时创建）；center 时提示显示在其中间，否则在其左上角</summary>
         public static ToastWin GetToaster(FrameworkElement target, bool center)
         {
             return sToasters.GetValue(target, t => new ToastWin(t, center));

@@ -5,8 +5,8 @@ using System.Windows.Media;
 namespace SELMELIO.Windows
 {
     /// <summary>
-    /// Borderless transparent window that lies over an element of another window (its PlacementTarget),
-    /// e.g. controls over the PDF reader: it follows the element's size and the main window's moves and state.
+    /// 覆盖在另一窗口中某元素（其 PlacementTarget）上的无边框透明窗口，
+    /// 如 PDF 阅读器上的控件：跟随该元素的大小及主窗口的移动和状态
     /// </summary>
     public class WindowOverlay : Window
     {
@@ -23,7 +23,7 @@ namespace SELMELIO.Windows
             Loaded += (s, e) => RefreshPosition();
         }
 
-        /// <summary>The element the overlay covers; null detaches it.</summary>
+        /// <summary>覆盖的元素；为 null 时解除</summary>
         public FrameworkElement PlacementTarget
         {
             get { return mPlacementTarget; }
@@ -46,7 +46,7 @@ namespace SELMELIO.Windows
             }
         }
 
-        /// <summary>Puts the overlay over the target (screen position in device-independent units).</summary>
+        /// <summary>将覆盖窗口放到目标上（屏幕位置，设备无关单位）</summary>
         protected virtual void RefreshPosition()
         {
             FrameworkElement target = mPlacementTarget;
@@ -62,7 +62,7 @@ namespace SELMELIO.Windows
             Height = target.ActualHeight;
         }
 
-        /// <summary>Called when the main window (the target's window) is minimized, maximized or restored.</summary>
+        /// <summary>主窗口（目标所在窗口）最小化、最大化或还原时调用</summary>
         protected virtual void MainWindow_StateChanged(object sender, EventArgs e)
         {
             RefreshPosition();

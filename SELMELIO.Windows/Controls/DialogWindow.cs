@@ -1,6 +1,6 @@
 namespace SELMELIO.Windows.Controls
 {
-    /// <summary>Plain message dialog.</summary>
+    /// <summary>普通消息对话框</summary>
     public static class DialogWindow
     {
         public static void Show(string message)

@@ -1,6 +1,6 @@
 namespace SELMELIO.Windows.Media
 {
-    /// <summary>One rectangle of found text on a PDF page (a text search result item).</summary>
+    /// <summary>PDF 页面上查找到的文本的一个矩形（文本搜索结果项）</summary>
     public class TextRectItem
     {
     }

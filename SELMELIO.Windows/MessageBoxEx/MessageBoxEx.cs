@@ -16,7 +16,7 @@ namespace SELMELIO.Windows.MessageBoxEx
         No
     }
 
-    /// <summary>Message box with a choice of buttons; may be called from any thread.</summary>
+    /// <summary>可选按钮的消息框，可在任意线程调用</summary>
     public static class MessageBoxEx
     {
         public static MessageBoxExResult Show(string message, Window owner, MsgBoxDisplayButton buttons, string caption)
@@ -33,7 +33,7 @@ namespace SELMELIO.Windows.MessageBoxEx
 
     public static class WindowUtil
     {
-        /// <summary>The application's active window (else its main window); null without an application.</summary>
+        /// <summary>应用的活动窗口（否则为主窗口）；没有应用时为 null</summary>
         public static Window GetActiveWindow()
         {
             Application app = Application.Current;

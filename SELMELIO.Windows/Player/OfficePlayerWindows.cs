@@ -1,14 +1,14 @@
 namespace SELMELIO.Player
 {
-    /// <summary>The resource an office player shows; lets a caller find the player already open for it.</summary>
+    /// <summary>Office 播放器所显示的资源，供调用方查找已为其打开的播放器</summary>
     public class PlayerResDataModel
     {
         public string ResId { get; set; }
     }
 
     /// <summary>
-    /// Player of an office document converted for the web: a browser window on the document's index page, opened
-    /// at the given page (handed to the page as "#page=N"; 0 or less: the first page).
+    /// 转换为网页的 Office 文档播放器：打开文档首页的浏览器窗口，定位到指定页
+    /// （以 "#page=N" 传给页面；小于等于 0 为第一页）
     /// </summary>
     public class OfficePlayerWindow : WebResPreviewWin
     {
@@ -39,7 +39,7 @@ namespace SELMELIO.Player
 
     public class PPTPlayerWindow : OfficePlayerWindow
     {
-        /// <summary>An empty title keeps the window's default one.</summary>
+        /// <summary>title 为空时保留窗口默认标题</summary>
         public PPTPlayerWindow(string indexUrl, int pageNum, string title) : base(indexUrl, pageNum)
         {
             if (!string.IsNullOrEmpty(title))

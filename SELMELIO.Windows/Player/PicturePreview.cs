@@ -11,8 +11,8 @@ using SELMELIO.HttpProxy.Files;
 namespace SELMELIO.Player
 {
     /// <summary>
-    /// Picture window of a resource: shows one picture of a list at a time; the arrow keys or the
-    /// side buttons page through several, Esc or the close button closes it.
+    /// 资源图片窗口：一次显示列表中的一张图片；方向键或两侧按钮翻看多张，
+    /// Esc 或关闭按钮关闭窗口
     /// </summary>
     public class PicturePreview : Window
     {
@@ -42,19 +42,18 @@ namespace SELMELIO.Player
             Closing += (s, e) => NotifyClosingCallBack?.Invoke(ResId);
         }
 
-        /// <summary>The resource shown; handed to NotifyClosingCallBack.</summary>
+        /// <summary>所显示的资源，传给 NotifyClosingCallBack</summary>
         public string ResId { get; set; }
 
-        /// <summary>Called with ResId when the window closes.</summary>
+        /// <summary>窗口关闭时以 ResId 调用</summary>
         public Action<string> NotifyClosingCallBack { get; set; }
 
-        /// <summary>Screen point (device pixels) where the window opens; none: the startup location applies.</summary>
+        /// <summary>窗口打开的屏幕位置（设备像素）；为空时按启动位置</summary>
         public System.Drawing.Point? StartPoint { get; set; }
 
         /// <summary>
-        /// Loads the pictures (encrypted files are decrypted in memory). showTitle: a window frame with its
-        /// title bar, else a bare picture; fitScreen: the window fills the working area, else it takes the
-        /// first picture's size (at most the working area). False when no picture could be read.
+        /// 加载图片（加密文件在内存中解密）。showTitle：带标题栏的窗口边框，否则只有图片；
+        /// fitScreen：窗口充满工作区，否则取第一张图片的大小（不超过工作区）。没有读到图片时返回 false
         /// </summary>
         public bool InitData(List<string> lstFilePath, bool encryptorFlg, bool showTitle, bool fitScreen)
         {
@@ -79,7 +78,7 @@ namespace SELMELIO.Player
                 }
                 catch (Exception)
                 {
-                    // not a picture: skipped
+                    // 不是图片：跳过
                 }
             }
             if (mImages.Count == 0)

@@ -5,7 +5,7 @@ using Xilium.CefGlue.WindowsForms;
 
 namespace SELMELIO.Player
 {
-    /// <summary>Window that plays an online resource: a browser opened on the given address; Esc closes it.</summary>
+    /// <summary>播放在线资源的窗口：在给定地址打开的浏览器，Esc 关闭</summary>
     public class WebResPreviewWin : Window
     {
         public CefWebBrowser cefBrowser;
@@ -27,7 +27,7 @@ namespace SELMELIO.Player
             Closed += (s, e) => cefBrowser.Dispose();
         }
 
-        /// <summary>The browser control (disposed when the window closes).</summary>
+        /// <summary>浏览器控件（窗口关闭时释放）</summary>
         public CefWebBrowser CefBrowser
         {
             get { return cefBrowser; }
