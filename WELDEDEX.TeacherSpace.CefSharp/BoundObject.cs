@@ -3,16 +3,16 @@ using Prism.Events;
 namespace WELDEDEX.TeacherSpace.CefSharp
 {
     /// <summary>
-    /// Base of the objects a page reaches through the JS binding (CefSharpView.RegisterObj).
+    /// 页面经 JS 绑定（CefSharpView.RegisterObj）访问的对象的基类
     /// </summary>
     public class BoundObject
     {
-        /// <summary>The app's event aggregator; CefSharpView sets it when the container makes one.</summary>
+        /// <summary>应用的事件聚合器，容器创建时由 CefSharpView 设置</summary>
         public static IEventAggregator _ea;
     }
 
     /// <summary>
-    /// What a page asks of the window around it.
+    /// 页面对其所在窗口的请求
     /// </summary>
     public enum JsRequest
     {

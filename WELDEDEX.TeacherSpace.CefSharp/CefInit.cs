@@ -9,8 +9,8 @@ namespace WELDEDEX.TeacherSpace.CefSharp
         private const string TempHostName = "weldedex-temp";
 
         /// <summary>
-        /// Starts CEF once, before the first browser (the app start calls it): cache in LocalData\CefCache,
-        /// http://weldedex-webdata/ served from the webdata folder and http://weldedex-temp/ from the temp folder.
+        /// 在第一个浏览器之前初始化 CEF（只一次，由应用启动调用）：缓存在 LocalData\CefCache，
+        /// http://weldedex-webdata/ 由 webdata 文件夹提供，http://weldedex-temp/ 由 temp 文件夹提供
         /// </summary>
         public static void Initialize()
         {

@@ -5,7 +5,7 @@ namespace WELDEDEX.TeacherSpace.CefSharp
 {
     public partial class ExtChromiumBrowser
     {
-        /// <summary>The WeChat QR login came back (LoginRequestHandler): the user, or null and the server's message.</summary>
+        /// <summary>微信扫码登录返回（LoginRequestHandler）：用户，或 null 及服务器的消息</summary>
         public event Action<UserInfo, string> WxLoginEvent;
 
         internal void OnWxLogin(UserInfo userInfo, string message)

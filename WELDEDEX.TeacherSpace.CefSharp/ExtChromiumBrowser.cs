@@ -5,8 +5,8 @@ using CefSharp.Wpf;
 namespace WELDEDEX.TeacherSpace.CefSharp
 {
     /// <summary>
-    /// The browser of the suite: a page's pop-up is not opened but handed on as StartNewWindow (the shell opens a tab),
-    /// a download is saved where the user chooses and reported by StartDownload/DownloadFinish, on the UI thread.
+    /// 套件的浏览器：页面弹出的窗口不直接打开，而以 StartNewWindow 交出（由外壳打开标签页）；
+    /// 下载保存到用户选择的位置，并在 UI 线程上以 StartDownload/DownloadFinish 报告
     /// </summary>
     public partial class ExtChromiumBrowser : ChromiumWebBrowser, ILifeSpanHandler, IDownloadHandler
     {

@@ -9,9 +9,8 @@ using WELDEDEX.TeacherSpace.Interface;
 namespace WELDEDEX.TeacherSpace.CefSharp
 {
     /// <summary>
-    /// Watches the WeChat QR page: when WeChat sends the browser on to the portal's toWxLogin address with the
-    /// scan's code, the navigation is stopped and the code is traded for the user (toWxPadLogin gives a one-time
-    /// code, wxLogin the user), which the browser reports by WxLoginEvent.
+    /// 监视微信扫码页：微信带扫码 code 跳转到门户的 toWxLogin 地址时停止导航，用 code 换取用户
+    /// （toWxPadLogin 给出一次性 code，wxLogin 给出用户），浏览器以 WxLoginEvent 报告
     /// </summary>
     public class LoginRequestHandler : global::CefSharp.Handler.RequestHandler
     {
@@ -37,7 +36,7 @@ namespace WELDEDEX.TeacherSpace.CefSharp
             return true;
         }
 
-        // LoginService logs and reports its own failures in message.
+        // LoginService 自行记录失败日志，并在 message 中返回
         private UserInfo Login(string appId, string code, out string message)
         {
             message = "";

@@ -6,8 +6,8 @@ using CefSharp;
 namespace WELDEDEX.TeacherSpace.CefSharp.RequestHandler
 {
     /// <summary>
-    /// Answers http://&lt;domain&gt;/&lt;path&gt; with the file &lt;folder&gt;\&lt;path&gt; (CefInit registers one per domain);
-    /// a missing file is left to the browser (not found).
+    /// 以文件 &lt;folder&gt;\&lt;path&gt; 应答 http://&lt;domain&gt;/&lt;path&gt;（CefInit 为每个域名注册一个）；
+    /// 文件不存在时交给浏览器处理（未找到）
     /// </summary>
     public class LocalFolderSchemeHandlerFactory : ISchemeHandlerFactory
     {

@@ -4,8 +4,8 @@ using Prism.Events;
 namespace WELDEDEX.TeacherSpace.CefSharp.Tools
 {
     /// <summary>
-    /// Bound to the local registration page (webdata\exam\index.html): the page reads the server, the school and the
-    /// registration code chosen in the client, and says when it is done, which closes the window around it.
+    /// 绑定到本地注册页（webdata\exam\index.html）：页面读取客户端中选定的服务器、学校和注册码，
+    /// 完成时通知，随即关闭其所在窗口
     /// </summary>
     public class RegisterBoundObject : BoundObject
     {

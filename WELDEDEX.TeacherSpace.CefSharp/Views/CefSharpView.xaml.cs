@@ -8,9 +8,8 @@ using WELDEDEX.TeacherSpace.CefSharp.ViewModels;
 namespace WELDEDEX.TeacherSpace.CefSharp.Views
 {
     /// <summary>
-    /// A browser view (DataContext CefSharpViewModel). StartLoad watches the page until EndLoad (called by the page's
-    /// bound object or at the end of loading); a page still loading after LoadTimeout is reloaded. StopCheck turns the
-    /// watch off (local pages).
+    /// 浏览器视图（DataContext 为 CefSharpViewModel）。StartLoad 监视页面直到 EndLoad（由页面的绑定对象或加载结束时调用）；
+    /// 超过 LoadTimeout 仍在加载的页面会重新加载。StopCheck 关闭监视（本地页面）
     /// </summary>
     public partial class CefSharpView : UserControl, IDisposable
     {
