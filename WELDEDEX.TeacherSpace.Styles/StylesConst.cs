@@ -5,7 +5,7 @@ namespace WELDEDEX.TeacherSpace.Styles
         public const string ImageFolder = "/WELDEDEX.TeacherSpace.Styles;component/Images/";
 
         /// <summary>
-        /// Pack path of an image of this assembly, e.g. "ppt.png" or "leftSide/menu_home.svg"; "" for no image.
+        /// 本程序集中图片的 pack 路径，如 "ppt.png" 或 "leftSide/menu_home.svg"；无图片时为 ""
         /// </summary>
         public static string GetImage(string name)
         {

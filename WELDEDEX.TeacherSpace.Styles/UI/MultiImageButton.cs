@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace WELDEDEX.TeacherSpace.Styles.UI
 {
     /// <summary>
-    /// Button of the window title bars (minimise, close).
+    /// 窗口标题栏按钮（最小化、关闭）
     /// </summary>
     public class MultiImageButton : Button
     {
