@@ -1,6 +1,5 @@
 /*
- * Prism module entry point for the common board UI: it ties the image tool window to its view model,
- * whose namespace the naming convention does not find; its initialization step does no work.
+ * 白板公共界面的 Prism 模块入口：为图片工具窗口指定视图模型（命名约定找不到其命名空间），初始化无操作
  */
 using Prism.Ioc;
 using Prism.Modularity;

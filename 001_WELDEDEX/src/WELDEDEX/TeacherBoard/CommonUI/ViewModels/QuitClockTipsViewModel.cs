@@ -26,7 +26,7 @@ namespace WELDEDEX.TeacherBoard.CommonUI.ViewModels
         void ExecuteEndTimeCommand()
         {
             _ea.GetEvent<QuitClockEvent>().Publish();
-            // DialogResult true closes the dialog and lets BeginCountDownWindowViewModel (ShowDialog() == true) stop the count-down.
+            // DialogResult 为 true 时关闭对话框，BeginCountDownWindowViewModel（ShowDialog() == true）随即停止倒计时
             var tips = Application.Current.Windows.OfType<QuitClockTips>().FirstOrDefault();
             if (tips != null)
             {

@@ -1,7 +1,6 @@
 /*
- * Code-behind for the countdown window: on load it hands itself to its view model's LoadedCommand;
- * pressing the left mouse button anywhere on it starts a system drag, so the window follows the
- * pointer until release.
+ * 倒计时窗口：加载时把自身交给视图模型的 LoadedCommand；
+ * 在窗口任意处按下鼠标左键即开始拖动，窗口随指针移动直到松开
  */
 using System.Windows;
 using System.Windows.Input;
