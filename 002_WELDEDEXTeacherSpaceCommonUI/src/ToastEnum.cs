@@ -9,7 +9,7 @@ namespace WELDEDEX.TeacherSpace.CommonUI
             Loading,
             EventMsg,
             Error,
-            // names used by the shell and the course part for the same icons
+            // 外壳和课程部分对相同图标使用的名称
             正确 = Success,
             错误 = Error,
             Fail = Error,

@@ -6,8 +6,8 @@ namespace WELDEDEX.TeacherSpace.CommonUI.Common
     public static class ScreenHelper
     {
         /// <summary>
-        /// Device pixels per WPF unit (1 at 96 dpi, 1.5 at 144 dpi), the factor between WPF sizes and window sizes.
-        /// The app is system-DPI aware, so the screen's scaling is the same at every point.
+        /// 每 WPF 单位的设备像素数（96 dpi 为 1，144 dpi 为 1.5），即 WPF 尺寸与窗口尺寸之比。
+        /// 应用为系统 DPI 感知，屏幕各处缩放相同
         /// </summary>
         public static double GetScalingForPoint(Point point)
         {

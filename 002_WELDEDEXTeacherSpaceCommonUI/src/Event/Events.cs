@@ -3,35 +3,35 @@ using Prism.Events;
 namespace WELDEDEX.TeacherSpace.CommonUI.Event
 {
     /// <summary>
-    /// Previous animation step of the slide show.
+    /// 幻灯片放映上一个动画
     /// </summary>
     public class PreAniEvent : PubSubEvent
     {
     }
 
     /// <summary>
-    /// Next animation step of the slide show.
+    /// 幻灯片放映下一个动画
     /// </summary>
     public class NextAniEvent : PubSubEvent
     {
     }
 
     /// <summary>
-    /// Zoom level of the web pages.
+    /// 网页缩放级别
     /// </summary>
     public class ZoomSetEvent : PubSubEvent<double>
     {
     }
 
     /// <summary>
-    /// Path of a course file to open.
+    /// 要打开的课件文件路径
     /// </summary>
     public class OpenCourseFileEvent : PubSubEvent<string>
     {
     }
 
     /// <summary>
-    /// Opens a page in a new tab of the main window.
+    /// 在主窗口新标签页中打开页面
     /// </summary>
     public class OpenWindowEvent : PubSubEvent<OpenWindowEventArgs>
     {
@@ -49,7 +49,7 @@ namespace WELDEDEX.TeacherSpace.CommonUI.Event
 
         public bool IsSelfTitle { get; set; }
 
-        /// <summary>A ready view for the tab; null opens the address in Tag in a browser.</summary>
+        /// <summary>标签页中现成的视图；为 null 时在浏览器中打开 Tag 中的地址</summary>
         public System.Windows.UIElement ChildView { get; set; }
     }
 }

@@ -3,7 +3,7 @@ using System;
 namespace WELDEDEX.TeacherSpace.CommonUI.Event
 {
     /// <summary>
-    /// Result of opening a document in its own program: the window to embed, or why it failed.
+    /// 用其程序打开文档的结果：要嵌入的窗口，或失败原因
     /// </summary>
     public class FileEventArgs : EventArgs
     {

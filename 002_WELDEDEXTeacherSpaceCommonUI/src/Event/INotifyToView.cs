@@ -3,7 +3,7 @@ using System;
 namespace WELDEDEX.TeacherSpace.CommonUI.Event
 {
     /// <summary>
-    /// A view model that reports to its view (NotifyHandler) and is told by its owner to close its document (Notify).
+    /// 向视图报告（NotifyHandler）、并由其所有者通知关闭文档（Notify）的视图模型
     /// </summary>
     public interface INotifyToView
     {

@@ -224,7 +224,7 @@ namespace WELDEDEX.TeacherSpace.CommonUI.ViewModels
 
         public virtual void ExecuteYesCommand()
         {
-            // The caller may refuse to close, e.g. when a name is taken (it then sets Status).
+            // 调用方可拒绝关闭，如名称已被占用（此时由其设置 Status）
             if (CanCloseCallBack != null && !CanCloseCallBack(this))
             {
                 return;

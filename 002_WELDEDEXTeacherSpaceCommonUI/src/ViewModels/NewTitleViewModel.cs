@@ -4,7 +4,7 @@ using WELDEDEX.TeacherSpace.Common;
 namespace WELDEDEX.TeacherSpace.CommonUI.ViewModels
 {
     /// <summary>
-    /// Asks for a name (e.g. of a new courseware); the caller's instance travels as the "ViewModel" dialog parameter.
+    /// 输入名称（如新课件的名称）；调用方的实例以对话框参数 "ViewModel" 传入
     /// </summary>
     public class NewTitleViewModel : LayoutWindowViewModel
     {

@@ -11,9 +11,8 @@ using PowerPoint = Microsoft.Office.Interop.PowerPoint;
 namespace WELDEDEX.TeacherSpace.CommonUI.ViewModels
 {
     /// <summary>
-    /// Runs a presentation as a windowed slide show in PowerPoint (COM) and hands the show window to the view through
-    /// NotifyHandler. The PowerPoint add-ins are switched off while the show runs (ResetComAddIn switches them on again).
-    /// SelIndex is the 1-based slide shown; SlideChanged tells of every change.
+    /// 在 PowerPoint（COM）中以窗口方式放映演示文稿，并通过 NotifyHandler 把放映窗口交给视图。
+    /// 放映期间关闭 PowerPoint 加载项（ResetComAddIn 重新启用）。SelIndex 为当前幻灯片（从 1 开始），SlideChanged 通知每次切换
     /// </summary>
     public class PPTViewModel : BindableBase, INotifyToView
     {
@@ -31,7 +30,7 @@ namespace WELDEDEX.TeacherSpace.CommonUI.ViewModels
         public string FileName { get => fileName; set => SetProperty(ref fileName, value); }
 
         /// <summary>
-        /// Slide size (points), for the aspect ratio of the view.
+        /// 幻灯片尺寸（点），用于视图的宽高比
         /// </summary>
         public double Width { get; private set; } = 4;
 
@@ -45,7 +44,7 @@ namespace WELDEDEX.TeacherSpace.CommonUI.ViewModels
         public List<string> SlideNames { get; private set; } = new List<string>();
 
         /// <summary>
-        /// False once opening has failed.
+        /// 打开失败后为 false
         /// </summary>
         public bool IsSuccess { get; private set; } = true;
 
@@ -83,7 +82,7 @@ namespace WELDEDEX.TeacherSpace.CommonUI.ViewModels
             }
             if (timedOut)
             {
-                // SetTimeOutFailed has already reported the failure.
+                // SetTimeOutFailed 已报告失败
                 Close();
                 return;
             }
@@ -92,7 +91,7 @@ namespace WELDEDEX.TeacherSpace.CommonUI.ViewModels
         }
 
         /// <summary>
-        /// The progress window gave up waiting: report the failure and drop the show if it still comes.
+        /// 进度窗口等待超时：报告失败，放映若之后才启动则丢弃
         /// </summary>
         public void SetTimeOutFailed()
         {
@@ -118,7 +117,7 @@ namespace WELDEDEX.TeacherSpace.CommonUI.ViewModels
             }
             catch (Exception)
             {
-                // the show was ended in PowerPoint
+                // 放映已在 PowerPoint 中结束
             }
         }
 
@@ -158,7 +157,7 @@ namespace WELDEDEX.TeacherSpace.CommonUI.ViewModels
         }
 
         /// <summary>
-        /// Called after the view has moved or resized the show window: gives the show the keyboard again.
+        /// 视图移动或调整放映窗口大小后调用：把键盘焦点还给放映
         /// </summary>
         public void UpdatePPTView()
         {
@@ -204,7 +203,7 @@ namespace WELDEDEX.TeacherSpace.CommonUI.ViewModels
         }
 
         /// <summary>
-        /// Closes the show and PowerPoint and returns this instance; the argument is ignored.
+        /// 关闭放映和 PowerPoint 并返回本实例，忽略参数
         /// </summary>
         public object Notify(object value)
         {

@@ -6,9 +6,8 @@ using WELDEDEX.TeacherSpace.Core;
 namespace WELDEDEX.TeacherSpace.CommonUI.ViewModels
 {
     /// <summary>
-    /// Asks for a verification code before another teacher's course is taught. The code is checked by the caller's
-    /// CanCloseCallBack; without one nothing passes. After MaxErrorCount wrong codes the dialog is locked, and a
-    /// course whose last lock (ErrorTime) is from today opens locked.
+    /// 讲授其他教师的课程前输入验证码。验证码由调用方的 CanCloseCallBack 校验，未提供时一律不通过。
+    /// 错误达 MaxErrorCount 次后锁定对话框；最后锁定时间（ErrorTime）为当天的课程打开时即为锁定状态
     /// </summary>
     public class VerifyViewModel : LayoutWindowViewModel
     {
@@ -45,7 +44,7 @@ namespace WELDEDEX.TeacherSpace.CommonUI.ViewModels
         public int ErrorCount { get; set; }
 
         /// <summary>
-        /// True when verifying is locked, so that the caller records the failure.
+        /// 验证已锁定时为 true，以便调用方记录失败
         /// </summary>
         public bool IsInValidate()
         {

@@ -6,8 +6,8 @@ using Word = Microsoft.Office.Interop.Word;
 namespace WELDEDEX.TeacherSpace.CommonUI.ViewModels
 {
     /// <summary>
-    /// Opens a Word document read-only in Word (COM) and hands the document window to the view through NotifyHandler;
-    /// Notify closes the document and Word.
+    /// 在 Word（COM）中以只读方式打开文档，并通过 NotifyHandler 把文档窗口交给视图；
+    /// Notify 关闭文档和 Word
     /// </summary>
     public class WordViewModel : BindableBase, INotifyToView
     {
@@ -63,7 +63,7 @@ namespace WELDEDEX.TeacherSpace.CommonUI.ViewModels
         }
 
         /// <summary>
-        /// Closes the document and Word and returns this instance; the argument is ignored.
+        /// 关闭文档和 Word 并返回本实例，忽略参数
         /// </summary>
         public object Notify(object value)
         {

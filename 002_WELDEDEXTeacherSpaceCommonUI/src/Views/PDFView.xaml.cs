@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace WELDEDEX.TeacherSpace.CommonUI.Views
 {
     /// <summary>
-    /// Shows the PDF file of its PDFViewModel in the system's web browser control.
+    /// 在系统网页浏览器控件中显示其 PDFViewModel 的 PDF 文件
     /// </summary>
     public partial class PDFView : UserControl
     {
