@@ -22,7 +22,7 @@ using WELDEDEX.TeacherSpace.Views;
 
 namespace WELDEDEX.TeacherSpace
 {
-    /// <summary>The teacher client's start: container, modules, server address, app data, then the main window.</summary>
+    /// <summary>教师客户端启动：容器、模块、服务器地址、应用数据，然后是主窗口</summary>
     public partial class App : System.Windows.Application
     {
         private static Mutex instanceMutex;
@@ -34,12 +34,12 @@ namespace WELDEDEX.TeacherSpace
             instanceMutex = new Mutex(true, "WELDEDEX.TeacherSpace.F2B6C1A4", out bool firstInstance);
             if (!firstInstance)
             {
-                // A second start (e.g. a double-clicked .nbc) hands its file to the running client.
+                // 再次启动（如双击 .nbc 文件）时把文件交给已运行的客户端
                 SendFileToRunningClient(e.Args.FirstOrDefault());
                 Shutdown(0);
                 return;
             }
-            // The server address first: the services fix their base address when first touched.
+            // 先设服务器地址：各服务在首次使用时确定基地址
             AppVersion.SetLoginUrl(ConfigurationManager.AppSettings["webAddress"] ?? "http://127.0.0.1/");
             CefInit.Initialize();
             DataManager.Instance.Init();
@@ -83,7 +83,7 @@ namespace WELDEDEX.TeacherSpace
             {
                 return;
             }
-            // The main window keeps its title (MainWindowViewModel.Title) while hidden in the tray.
+            // 主窗口隐藏到托盘时仍保留标题（MainWindowViewModel.Title）
             var mainWindow = global::Win32.User32.FindWindow(null, "星光智慧教学平台");
             if (mainWindow == IntPtr.Zero)
             {

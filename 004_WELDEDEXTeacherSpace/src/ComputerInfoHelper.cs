@@ -18,7 +18,7 @@ namespace WELDEDEX.TeacherSpace
 
     public static class ComputerInfoHelper
     {
-        /// <summary>The machine's facts; the caller adds the screen size and scale.</summary>
+        /// <summary>本机信息；屏幕尺寸和缩放由调用方补充</summary>
         public static ComputerInfo GetComputerInfo()
         {
             return new ComputerInfo

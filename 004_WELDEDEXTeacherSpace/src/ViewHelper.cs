@@ -6,8 +6,8 @@ namespace WELDEDEX.TeacherSpace
     public static class ViewHelper
     {
         /// <summary>
-        /// Shows the dialog view registered under <paramref name="name"/> modally and hands its result to the
-        /// callback. The suite registers one dialog window (LayoutWindow), so <paramref name="windowName"/> names it.
+        /// 以模态方式显示以 <paramref name="name"/> 注册的对话框视图，并把结果交给回调。
+        /// 套件只注册了一个对话框窗口（LayoutWindow），由 <paramref name="windowName"/> 指定
         /// </summary>
         public static void ShowDialog(IDialogService dialogService, string name, DialogParameters parameters,
             Action<IDialogResult> callback, string windowName = null)

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace WELDEDEX.TeacherSpace
 {
     /// <summary>
-    /// The WM_COPYDATA message by which a second start of the client hands a course file to the running one.
+    /// 客户端再次启动时把课程文件交给已运行客户端所用的 WM_COPYDATA 消息
     /// </summary>
     public static class Win32
     {

@@ -3,7 +3,7 @@ using System.Windows.Ink;
 namespace WELDEDEX.TeacherSpace.Model
 {
     /// <summary>
-    /// The whiteboard ink kept for one page of the course on show, restored when the teacher comes back to it.
+    /// 所放映课程中一页的白板笔迹，教师回到该页时恢复
     /// </summary>
     public class BoardInkData
     {

@@ -6,7 +6,7 @@ using Prism.Mvvm;
 namespace WELDEDEX.TeacherSpace.Model
 {
     /// <summary>
-    /// One tab of the main window: the home page or a page the web opened in a new window.
+    /// 主窗口的一个标签页：首页或网页在新窗口中打开的页面
     /// </summary>
     public class PageItemData : BindableBase
     {
@@ -17,22 +17,22 @@ namespace WELDEDEX.TeacherSpace.Model
         private DelegateCommand closeCommand;
         private object childView;
 
-        /// <summary>Key of the tab (the page address); a page already open is selected instead of opened again.</summary>
+        /// <summary>标签页的键（页面地址）；已打开的页面直接选中，不再重复打开</summary>
         public string Id { get; set; }
 
         public object Tag { get; set; }
 
-        /// <summary>The page's view (kept as object, so the tab bookkeeping loads where WPF does not).</summary>
+        /// <summary>页面视图（以 object 保存，使标签页管理在没有 WPF 的环境也能加载）</summary>
         public UIElement ChildView
         {
             get => (UIElement)childView;
             set => childView = value;
         }
 
-        /// <summary>The home tab: fixed width, never closed.</summary>
+        /// <summary>首页标签：宽度固定，不能关闭</summary>
         public bool IsHomeStyle { get; set; }
 
-        /// <summary>The title is set by the shell and not taken from the page's title.</summary>
+        /// <summary>标题由外壳设置，不取页面标题</summary>
         public bool IsSelfTitle { get; set; }
 
         public string Title
@@ -41,7 +41,7 @@ namespace WELDEDEX.TeacherSpace.Model
             set => SetProperty(ref title, value);
         }
 
-        /// <summary>Separator line after the tab (hidden beside the selected tab).</summary>
+        /// <summary>标签页后的分隔线（选中标签页旁隐藏）</summary>
         public bool ShowLine
         {
             get => showLine;
@@ -60,7 +60,7 @@ namespace WELDEDEX.TeacherSpace.Model
             set => SetProperty(ref tabTextMarginWidth, value);
         }
 
-        /// <summary>Close button of the tab; the home tab has none.</summary>
+        /// <summary>标签页的关闭按钮；首页没有</summary>
         public DelegateCommand CloseCommand => closeCommand ?? (closeCommand = new DelegateCommand(() =>
         {
             if (!IsHomeStyle)

@@ -5,7 +5,7 @@ using System.Windows;
 namespace WELDEDEX.TeacherSpace.Player
 {
     /// <summary>
-    /// Plays the phone camera's live stream (rtsp://…/StreamPhone) and turns it with the phone.
+    /// 播放手机摄像头的实时流（rtsp://…/StreamPhone），并随手机旋转
     /// </summary>
     public partial class PlayerWindow : Window
     {
@@ -14,7 +14,7 @@ namespace WELDEDEX.TeacherSpace.Player
             InitializeComponent();
         }
 
-        /// <summary>Orientation reported by the phone: 1 upright, each step a quarter turn.</summary>
+        /// <summary>手机报告的方向：1 为竖直，每加一为旋转四分之一圈</summary>
         public int Orient { get; set; } = 1;
 
         public Size LocalScreen { get; set; }

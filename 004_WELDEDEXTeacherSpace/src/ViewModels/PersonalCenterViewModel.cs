@@ -3,7 +3,7 @@ using Prism.Mvvm;
 namespace WELDEDEX.TeacherSpace.ViewModels
 {
     /// <summary>
-    /// The personal-centre panel of the main window (MainWindowViewModel.PersonalCenter); it holds nothing yet.
+    /// 主窗口的个人中心面板（MainWindowViewModel.PersonalCenter），暂无内容
     /// </summary>
     public class PersonalCenterViewModel : BindableBase
     {

@@ -4,7 +4,7 @@ using WELDEDEX.TeacherSpace.ViewModels;
 namespace WELDEDEX.TeacherSpace.Views
 {
     /// <summary>
-    /// The settings window (ConfigViewModel): close behaviour, GPU, page zoom, version and update.
+    /// 设置窗口（ConfigViewModel）：关闭方式、GPU、页面缩放、版本与更新
     /// </summary>
     public partial class Config : Window
     {

@@ -5,7 +5,7 @@ using WELDEDEX.TeacherSpace.ViewModels;
 namespace WELDEDEX.TeacherSpace.Views
 {
     /// <summary>
-    /// The home tab: left menu and the browser with the web portal (HomeViewModel).
+    /// 首页标签：左侧菜单和显示门户网站的浏览器（HomeViewModel）
     /// </summary>
     public partial class HomeView : UserControl
     {

@@ -4,7 +4,7 @@ using CefSharp.Wpf;
 namespace WELDEDEX.TeacherSpace.Views
 {
     /// <summary>
-    /// A browser window for a textbook address that no reader plug-in opens.
+    /// 打开没有阅读器插件处理的教材地址的浏览器窗口
     /// </summary>
     public partial class ProtocolView : Window
     {

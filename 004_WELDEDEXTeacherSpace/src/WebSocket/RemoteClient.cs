@@ -3,7 +3,7 @@ using SuperSocket.WebSocket;
 namespace WELDEDEX.TeacherSpace.WebSocket
 {
     /// <summary>
-    /// The phone connected as remote control, with its screen size for mapping its pen strokes.
+    /// 作为遥控器连接的手机，及其屏幕尺寸（用于换算其笔迹）
     /// </summary>
     public class RemoteClient
     {
