@@ -5,8 +5,7 @@ using System.Windows.Media;
 namespace ZenlaNix
 {
     /// <summary>
-    /// Dims its whole area except the selection region that its IndicatorObject reports, so the
-    /// selected part of the screen stays lit.
+    /// 把整个区域调暗，只留出其 IndicatorObject 报告的选区，使所选屏幕部分保持明亮
     /// </summary>
     public class MaskCanvas : Canvas
     {

@@ -13,8 +13,8 @@ using Rectangle = System.Drawing.Rectangle;
 namespace SELMELIO.CaptureLib
 {
     /// <summary>
-    /// Screenshot window: covers the screen, the user drags a rectangle with the left button,
-    /// the part of the screen inside it goes to GetCaptureImageCallBack. Esc or the right button cancels.
+    /// 截屏窗口：覆盖全屏，用户按左键拖出矩形，矩形内的屏幕图像交给 GetCaptureImageCallBack。
+    /// Esc 或右键取消
     /// </summary>
     public class CaptureImageTool : Window
     {
@@ -31,10 +31,10 @@ namespace SELMELIO.CaptureLib
         };
         private Point? mStart;
 
-        /// <param name="captureMode">The reader always passes 0: a free rectangle on the whole screen.</param>
+        /// <param name="captureMode">阅读器总是传 0：在整个屏幕上自由框选</param>
         public CaptureImageTool(int captureMode)
         {
-            // The picture is taken before this window shows, so it holds the screen as the user saw it.
+            // 在本窗口显示之前截图，以保留用户所见的屏幕
             mSnapshot = HelperMethods.GetScreenSnapshot();
             WindowStyle = WindowStyle.None;
             ResizeMode = ResizeMode.NoResize;
@@ -76,7 +76,7 @@ namespace SELMELIO.CaptureLib
             base.OnMouseLeftButtonUp(e);
             if (mStart == null) return;
             ReleaseMouseCapture();
-            // Screen coordinates are device pixels, and the snapshot's pixels lie at their screen coordinates.
+            // 屏幕坐标为设备像素，截图的像素与其屏幕坐标一一对应
             Point start = PointToScreen(mStart.Value);
             Point end = PointToScreen(e.GetPosition(mCanvas));
             mStart = null;

@@ -1,4 +1,4 @@
 using System.Windows;
 
-// The custom controls' default styles are in this assembly's Themes/Generic.xaml.
+// 自定义控件的默认样式在本程序集的 Themes/Generic.xaml 中
 [assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]

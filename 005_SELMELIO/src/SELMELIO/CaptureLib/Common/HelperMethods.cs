@@ -6,8 +6,8 @@ namespace SELMELIO.CaptureLib.Common
     public static class HelperMethods
     {
         /// <summary>
-        /// A picture of the screen from the origin (0,0) to the right and bottom edge of the virtual
-        /// screen, so each pixel lies at its screen coordinates; null when the screen cannot be copied.
+        /// 从原点 (0,0) 到虚拟屏幕右下边缘的屏幕截图，使每个像素位于其屏幕坐标处；
+        /// 无法复制屏幕时为 null
         /// </summary>
         public static Bitmap GetScreenSnapshot()
         {
@@ -29,7 +29,7 @@ namespace SELMELIO.CaptureLib.Common
         }
 
         /// <summary>
-        /// The WPF rectangle as a GDI+ one, rounding each edge to the nearest pixel.
+        /// 把 WPF 矩形转为 GDI+ 矩形，各边取整到最近的像素
         /// </summary>
         public static Rectangle ToRectangle(this System.Windows.Rect rect)
         {

@@ -6,10 +6,9 @@ using System.Windows.Interactivity;
 namespace SELMELIO.SpotLightLib.SpotLight.Behaviors
 {
     /// <summary>
-    /// Drags a resize handle: a left press captures the mouse, each move with the button held is
-    /// passed to PointControl.WhenPointControlMovedHandler with the handle as sender (the canvas
-    /// moves the region's corner and the handles), and the release frees the mouse. The release is
-    /// left unhandled, so it bubbles on to the canvas, which then takes the new capture.
+    /// 拖动调整大小的手柄：左键按下时捕获鼠标，按住移动时每次以手柄为 sender 交给
+    /// PointControl.WhenPointControlMovedHandler（画布移动区域的角和各手柄），松开时释放鼠标。
+    /// 松开事件不标记为已处理，继续冒泡到画布，由画布重新捕获
     /// </summary>
     public class ControlDragBehavior : Behavior<UIElement>
     {
