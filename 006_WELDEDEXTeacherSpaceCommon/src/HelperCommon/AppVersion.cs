@@ -1,6 +1,7 @@
 /*
  * Keeps the app version strings and, as static state, the server address taken from the login
- * address (SetLoginUrl, called by the app start). Until then GetLoginUrl works from BaseAddress.
+ * address (SetLoginUrl, called by the app start).
+ * 设置之前 GetLoginUrl 以 BaseAddress 为准
  */
 using System;
 
