@@ -26,8 +26,8 @@ namespace EVDEVAN.TeacherSpace.Application
         private static RestClient _restClient;
         /// <summary>
         /// Shared RestClient used by every download and GET helper except DownloadFileLocationUrl;
-        /// UpdateToken manages its default token header. It follows RequestUrl.BaseAddress, which
-        /// AppVersion.SetLoginUrl may change after this class was first used.
+        /// UpdateToken manages its default token header.
+        /// 随 RequestUrl.BaseAddress 变化（AppVersion.SetLoginUrl 可能在本类首次使用后修改该地址）
         /// </summary>
         public static RestClient restClient
         {
@@ -40,8 +40,7 @@ namespace EVDEVAN.TeacherSpace.Application
             }
         }
         /// <summary>
-        /// Used by DownloadFileLocationUrl and MediaService's upload, both with full URLs; it keeps
-        /// its own copy of the token header.
+        /// 供 DownloadFileLocationUrl 和 MediaService 的上传使用（均为完整 URL），自带一份令牌请求头
         /// </summary>
         public static HttpClient httpClient;
 

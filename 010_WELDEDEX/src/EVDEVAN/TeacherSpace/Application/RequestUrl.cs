@@ -221,8 +221,7 @@ namespace EVDEVAN.TeacherSpace.Application
         /// <returns></returns>
         public static string BaseAddress()
         {
-            // Single source of the server root for all the path constants; RequestService's
-            // RestClient follows it on every use.
+            // 所有路径常量共用的服务器根地址；RequestService 的 RestClient 每次使用时都以它为准
             return WELDEDEX.TeacherSpace.Common.HelperCommon.AppVersion.BaseAddress;
         }
 
