@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace WELDEDEX.TeacherSpace.Login.Views
 {
     /// <summary>
-    /// New password twice (ImportNewPwdViewModel), then success or the server's message.
+    /// 两次输入新密码（ImportNewPwdViewModel），然后显示成功或服务器的消息
     /// </summary>
     public partial class ImportNewPwdView : UserControl
     {

@@ -6,8 +6,8 @@ using WELDEDEX.TeacherSpace.Login.ViewModels;
 namespace WELDEDEX.TeacherSpace.Login.Views
 {
     /// <summary>
-    /// Login: account, phone + code, regional platform and WeChat tabs (LoginWindowViewModel); forgotten password
-    /// and registration links (ForgetPwdOrRegisterViewModel). A successful login sets DialogResult.
+    /// 登录：账号、手机号+验证码、区域平台和微信标签页（LoginWindowViewModel），忘记密码和注册链接
+    /// （ForgetPwdOrRegisterViewModel）。登录成功时设置 DialogResult
     /// </summary>
     public partial class LoginWindow : Window
     {

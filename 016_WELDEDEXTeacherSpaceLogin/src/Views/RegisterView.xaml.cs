@@ -6,7 +6,7 @@ using WELDEDEX.TeacherSpace.CefSharp.Tools;
 namespace WELDEDEX.TeacherSpace.Login.Views
 {
     /// <summary>
-    /// Hosts the registration page (a CefSharpView with RegisterBoundObject); closes when the page says it is done.
+    /// 承载注册页（带 RegisterBoundObject 的 CefSharpView），页面通知完成时关闭
     /// </summary>
     public partial class RegisterView : Window
     {
@@ -19,7 +19,7 @@ namespace WELDEDEX.TeacherSpace.Login.Views
             _ea.GetEvent<RegisterCloseEvent>().Subscribe(OnRegisterClose);
         }
 
-        // The page calls from the browser's thread.
+        // 页面从浏览器线程调用
         private void OnRegisterClose()
         {
             Dispatcher.BeginInvoke(new Action(Close));

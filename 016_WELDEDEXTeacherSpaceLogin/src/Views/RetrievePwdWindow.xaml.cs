@@ -7,11 +7,11 @@ using WELDEDEX.TeacherSpace.Login.ViewModels;
 namespace WELDEDEX.TeacherSpace.Login.Views
 {
     /// <summary>
-    /// Forgotten password by phone or e-mail code (RetrievePwdWindowModel), then the new password (ImportNewPwdView).
+    /// 通过手机或邮箱验证码找回密码（RetrievePwdWindowModel），然后设置新密码（ImportNewPwdView）
     /// </summary>
     public partial class RetrievePwdWindow : Window
     {
-        // The locator's convention would look for RetrievePwdWindowViewModel.
+        // 按定位器的命名约定会去找 RetrievePwdWindowViewModel
         static RetrievePwdWindow()
         {
             ViewModelLocationProvider.Register<RetrievePwdWindow, RetrievePwdWindowModel>();
@@ -20,7 +20,7 @@ namespace WELDEDEX.TeacherSpace.Login.Views
         public RetrievePwdWindow()
         {
             InitializeComponent();
-            // The key "telNumType" tells the view model that the phone tab asks.
+            // 键 "telNumType" 告诉视图模型这是手机标签页的请求
             btnTelNext.CommandParameter = new Dictionary<string, TextBox> { { "telNumType", telNumber }, { telNumber.Name, telNumber }, { telCode.Name, telCode } };
             btnEmailNext.CommandParameter = new Dictionary<string, TextBox> { { emailNumber.Name, emailNumber }, { emailCode.Name, emailCode } };
         }

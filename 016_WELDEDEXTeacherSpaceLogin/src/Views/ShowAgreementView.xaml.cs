@@ -4,7 +4,7 @@ using System.Windows;
 namespace WELDEDEX.TeacherSpace.Login.Views
 {
     /// <summary>
-    /// A user or privacy agreement page of the portal (the caller sets Browser.Address).
+    /// 门户的用户协议或隐私协议页面（由调用方设置 Browser.Address）
     /// </summary>
     public partial class ShowAgreementView : Window
     {
