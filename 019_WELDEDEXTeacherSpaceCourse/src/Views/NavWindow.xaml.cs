@@ -4,7 +4,7 @@ namespace WELDEDEX.TeacherSpace.CommonUI.Views
 {
     /// <summary>
     /// 上课时PPT的翻页工具窗体（左右各一个，共用 NavWindowViewModel）。
-    /// In the namespace of NavWindowViewModel and NavPageWindow, where GoCourseOnlineViewModel looks for it.
+    /// 放在 NavWindowViewModel 和 NavPageWindow 的命名空间中，GoCourseOnlineViewModel 在此查找它
     /// </summary>
     public partial class NavWindow : Window
     {
