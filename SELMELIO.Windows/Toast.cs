@@ -8,7 +8,7 @@ using System.Windows.Threading;
 
 namespace SELMELIO.Windows
 {
-    /// <summary>Icon (colour) of a toast. 成功, 错误 and correct are other names the callers use.</summary>
+    /// <summary>提示的图标（颜色）。成功、错误和 correct 是调用方使用的别名</summary>
     public enum ToastMessageIconType
     {
         Info,

@@ -3,7 +3,7 @@ using System;
 namespace WELDEDEX.TeacherSpace
 {
     /// <summary>
-    /// The machine facts sent with the first-start ("安装") audit record.
+    /// 首次启动（“安装”）审计记录中上报的本机信息
     /// </summary>
     public class ComputerInfo
     {
