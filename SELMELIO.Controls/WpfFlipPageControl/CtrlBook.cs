@@ -78,7 +78,7 @@ namespace SELMELIO.Controls.WpfFlipPageControl
             }
         }
 
-        /// <summary>在 duration 毫秒内翻到下一版（淡入淡出，任一行的角均可），然后触发 OnRightPageTurnedHandler</summary>
+        /// <summary>在 duration 毫秒内翻到下一版（淡入淡出，从上角或下角翻均可），然后触发 OnRightPageTurnedHandler</summary>
         public void AnimateToNextPage(bool fromTop, int duration)
         {
             Turn(true, duration, false);
