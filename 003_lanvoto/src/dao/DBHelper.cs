@@ -1,7 +1,6 @@
 /*
- * The journal library's access to the local database: the SQLite file of SELMELIO.LocalDB.SQLiteHelper
- * through sqlite-net. Connection is the shared connection (Table/Query); GetConnection opens a new one
- * for a using block. Both know the journal tables, keyed by their ID column.
+ * 期刊库的本地数据库访问：经sqlite-net打开SELMELIO.LocalDB.SQLiteHelper的SQLite文件。
+ * Connection为共享连接(Table/Query)，GetConnection为using块另开连接；两者都建好期刊表(以ID列为键)。
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -18,10 +17,10 @@ namespace lanvoto.dao
 
     internal class DBConnection
     {
-        /// <summary>Opens a new connection on the database file; the caller disposes it.</summary>
+        /// <summary>在数据库文件上打开新连接，由调用方释放</summary>
         public SQLiteConnection GetConnection()
         {
-            // the shared connection creates the database's tables first
+            // 先由共享连接建好数据库的表
             Prepare(SQLiteHelper.SqliteConn);
             return Prepare(SQLiteHelper.Open(SQLiteHelper.DefaultDbName));
         }
@@ -38,7 +37,7 @@ namespace lanvoto.dao
 
         private static SQLiteConnection Prepare(SQLiteConnection conn)
         {
-            // The transfer code writes text values in double quotes (tbId="…"): let this SQLite build take them.
+            // 传输代码用双引号写文本值(tbId="…")，让此SQLite版本接受
             int dqs;
             SQLitePCL.raw.sqlite3_db_config(conn.Handle, SQLitePCL.raw.SQLITE_DBCONFIG_DQS_DML, 1, out dqs);
             conn.CreateTable<JournalModel>(CreateFlags.ImplicitPK);

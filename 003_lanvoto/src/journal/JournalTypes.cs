@@ -1,5 +1,5 @@
 /*
- * Callbacks and small helpers of the journal shelf.
+ * 期刊书架的回调与小辅助
  */
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 /*
- * Storage places and file writing of the journal library.
+ * 期刊库的存储位置与文件写入
  */
 using System.IO;
 using System.Text;
@@ -7,7 +7,7 @@ using SELMELIO.Data.Config;
 
 namespace lanvoto.journal.Common
 {
-    /// <summary>Category of a book; journal rows are kept for text books.</summary>
+    /// <summary>书的类别；期刊记录按课本保存</summary>
     public enum eBookCategory
     {
         BookCat_Text
@@ -16,8 +16,7 @@ namespace lanvoto.journal.Common
     internal static class ResourceManager
     {
         /// <summary>
-        /// Folder of a journal's files under the library folder: mode\id\ (temp\id\ for a temporary copy),
-        /// ending with a separator.
+        /// 库文件夹下期刊文件的文件夹：mode\id\（临时副本为temp\id\），以分隔符结尾
         /// </summary>
         public static string GetJournalStorageDirPath(string id, bool isTemp, string mode)
         {
@@ -25,7 +24,7 @@ namespace lanvoto.journal.Common
         }
     }
 
-    /// <summary>A file written as UTF-8 text; its folder is created when missing.</summary>
+    /// <summary>以UTF-8文本写文件，文件夹不存在时创建</summary>
     internal class FileHandle
     {
         private readonly string mPath;

@@ -1,6 +1,5 @@
 /*
- * Trace helpers of the journal shelf: the class path of a type and operation log lines, written through
- * SELMELIO's LogHelper.
+ * 期刊书架的跟踪辅助：类型的类路径与操作日志行，经SELMELIO的LogHelper写出
  */
 using SELMELIO.Logs;
 
@@ -29,7 +28,7 @@ namespace SELMELIO.Common.Utils
 
     internal static class TraceEntity
     {
-        /// <summary>" @ classPath.method:line", appended to a log line.</summary>
+        /// <summary>附加到日志行的" @ classPath.method:line"</summary>
         public static string MethodOn(object classPath, string method, int line)
         {
             return string.Format(" @ {0}.{1}:{2}", classPath, method, line);

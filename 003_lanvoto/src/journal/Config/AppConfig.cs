@@ -1,5 +1,5 @@
 /*
- * Settings of the journal library and the reload of a journal's transfer state.
+ * 期刊库的设置，以及期刊传输状态的重新读取
  */
 using System.IO;
 using lanvoto.journal.DAO;
@@ -12,10 +12,10 @@ namespace SELMELIO.Data.Config
     {
         public static AppConfig Instance { get; } = new AppConfig();
 
-        /// <summary>True in a test set-up: no update check is sent to the server.</summary>
+        /// <summary>测试环境时为true：不向服务器发送更新检查</summary>
         public bool isTest { get; set; }
 
-        /// <summary>Folder of the journal files; defaults to journals\ beside the local database.</summary>
+        /// <summary>期刊文件的文件夹，默认为本地数据库旁的journals\</summary>
         public string LibDataFolder { get; set; } = Path.Combine(SQLiteHelper.DataDirectory, "journals");
     }
 
@@ -23,7 +23,7 @@ namespace SELMELIO.Data.Config
     {
         public static ConfigurationManager Instance { get; } = new ConfigurationManager();
 
-        /// <summary>Takes the state of the journal's stored transfer record, when there is one.</summary>
+        /// <summary>有保存的传输记录时，取其状态</summary>
         public void ReloadTransTBSates(TransferJournalModel book)
         {
             TransferJournalModel record = new TransTBRecordDao().GetRecord(book.TbId);

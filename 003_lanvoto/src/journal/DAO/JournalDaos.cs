@@ -1,8 +1,7 @@
 /*
- * Local database records of the journal transfer code (sqlite-net through lanvoto.dao.DBHelper):
- * transfer rows of journals (table TransferJournalModel), their file rows (TransferChapters), chapters,
- * textbooks, resources, user resources and bookmarks. Every call answers with a GlobalResult whose Code
- * is ErrCode.SUCCESS or the error (Desc holds the message, Data the rows read).
+ * 期刊传输代码的本地数据库记录(sqlite-net，经lanvoto.dao.DBHelper)：期刊传输行(表TransferJournalModel)、
+ * 其文件行(TransferChapters)、章节、教材、资源、用户资源与书签。
+ * 每次调用返回GlobalResult：Code为ErrCode.SUCCESS或错误码(Desc为消息，Data为读出的行)。
  */
 using System;
 using System.Collections.Generic;
@@ -20,7 +19,7 @@ namespace lanvoto.journal.DAO
         public string Desc { get; set; }
         public object Data { get; set; }
 
-        /// <summary>Runs the database work; an exception becomes a failed result.</summary>
+        /// <summary>执行数据库操作，异常时返回失败结果</summary>
         internal static GlobalResult Run(Func<SQLiteConnection, object> work)
         {
             try
@@ -37,19 +36,19 @@ namespace lanvoto.journal.DAO
         }
     }
 
-    /// <summary>WHERE conditions of the DAOs (one '?' each).</summary>
+    /// <summary>DAO的WHERE条件(各含一个'?')</summary>
     internal static class SqlCondition
     {
         public const string USER_ID = "UserId = ?";
         public const string USER_JN = "UserJn = ?";
         public const string TB_ID = "TbId = ?";
-        /// <summary>TbId of the placeholder row of an account that downloads nothing.</summary>
+        /// <summary>不下载任何内容的账号的占位行TbId</summary>
         public const string STR_NO_TB = "-1";
     }
 
     internal class TransTBRecordDao
     {
-        /// <summary>Stores the transfer row of a textbook, replacing the one of the same textbook and direction.</summary>
+        /// <summary>保存教材的传输行，替换同一教材同一方向的行</summary>
         public GlobalResult AddRecord(TransferJournalModel record)
         {
             return GlobalResult.Run(conn =>
@@ -74,7 +73,7 @@ namespace lanvoto.journal.DAO
             return GlobalResult.Run(conn => conn.Execute("DELETE FROM TransferJournalModel WHERE TbId = ? AND TransType = ?", tbId, transType));
         }
 
-        /// <summary>Adds the rows that match the condition (a WHERE clause when bWhere, else a whole query) to the list.</summary>
+        /// <summary>将符合条件的行加入列表(bWhere时条件为WHERE子句，否则为整条查询)</summary>
         public GlobalResult SelectBySql(string sql, bool bWhere, List<TransferJournalModel> records)
         {
             return GlobalResult.Run(conn =>
@@ -84,7 +83,7 @@ namespace lanvoto.journal.DAO
             });
         }
 
-        /// <summary>The rows that match the condition with its '?' values; Data is the list.</summary>
+        /// <summary>按条件及其'?'值查询的行，Data为列表</summary>
         public GlobalResult SelectBySql(string sql, string[] args, bool bWhere)
         {
             return SelectBySql2(bWhere ? "SELECT * FROM TransferJournalModel WHERE " + sql : sql, args);
@@ -95,7 +94,7 @@ namespace lanvoto.journal.DAO
             return GlobalResult.Run(conn => conn.Query<TransferJournalModel>(sql, args));
         }
 
-        /// <summary>The transfer row of a textbook, or null.</summary>
+        /// <summary>教材的传输行，无则为null</summary>
         public TransferJournalModel GetRecord(string tbId)
         {
             var rows = SelectBySql(SqlCondition.TB_ID, new[] { tbId }, true).Data as List<TransferJournalModel>;
@@ -105,7 +104,7 @@ namespace lanvoto.journal.DAO
 
     internal class TransChaptersRecordsDao
     {
-        /// <summary>Stores the file rows; a row without Id gets a new one.</summary>
+        /// <summary>保存文件行，无Id的行取新Id</summary>
         public GlobalResult InsertChapterDatas(List<TransferChapterModel> chapters)
         {
             chapters.ForEach(c => c.Id = c.Id ?? Guid.NewGuid().ToString("N"));
@@ -131,7 +130,7 @@ namespace lanvoto.journal.DAO
             return GlobalResult.Run(conn => conn.Execute("UPDATE TransferChapters SET State = ? WHERE ResId = ?", (int)state, resId));
         }
 
-        /// <summary>Deletes the file rows of a textbook in one direction (bAll: whatever their state).</summary>
+        /// <summary>删除教材某一方向的文件行(bAll：不论状态)</summary>
         public GlobalResult DeleteByTbID(string tbId, int transType, bool bAll = false)
         {
             return GlobalResult.Run(conn => conn.Execute("DELETE FROM TransferChapters WHERE TbId = ? AND TransType = ?"
@@ -146,7 +145,7 @@ namespace lanvoto.journal.DAO
 
     internal class ChapterDao
     {
-        /// <summary>Stores the chapters of a server reply (a JSON list); bReplace first removes the textbook's chapters.</summary>
+        /// <summary>保存服务器返回的章节(JSON列表)，bReplace时先删除该教材的章节</summary>
         public GlobalResult AddChapterMdls(string json, bool bReplace)
         {
             return GlobalResult.Run(conn =>
@@ -160,14 +159,14 @@ namespace lanvoto.journal.DAO
             });
         }
 
-        /// <summary>The stored transfer row of the textbook (TSS_FILE_BOOK_EMPTY when it is not stored).</summary>
+        /// <summary>教材保存的传输行(未保存时为TSS_FILE_BOOK_EMPTY)</summary>
         public GlobalResult GetBookChapters(string tbId, out TransferJournalModel textbookInfo)
         {
             textbookInfo = new TransTBRecordDao().GetRecord(tbId);
             return new GlobalResult { Code = textbookInfo == null ? ErrCode.TSS_FILE_BOOK_EMPTY : ErrCode.SUCCESS };
         }
 
-        /// <summary>Gives the textbook's chapters the new title and marks them unread.</summary>
+        /// <summary>给教材的章节设新标题并标为未读</summary>
         public GlobalResult UpdateReadFlgAndCphtTitle(string tbId, string chptrIds, string chapterTitle)
         {
             return GlobalResult.Run(conn => conn.Execute("UPDATE Chapters SET ChapterTitle = ?, Status = NULL WHERE TbId = ? AND ChptrIds = ?", chapterTitle, tbId, chptrIds));
@@ -179,7 +178,7 @@ namespace lanvoto.journal.DAO
             return GlobalResult.Run(conn => conn.InsertAll(chapters));
         }
 
-        /// <summary>Data is the textbook's ChaptersModelList.</summary>
+        /// <summary>Data为教材的ChaptersModelList</summary>
         public GlobalResult SelectByTbId(string tbId)
         {
             return GlobalResult.Run(conn => new ChaptersModelList(conn.Query<ChaptersModel>("SELECT * FROM Chapters WHERE TbId = ?", tbId)));
@@ -193,7 +192,7 @@ namespace lanvoto.journal.DAO
 
     internal class TextBooksDao
     {
-        /// <summary>Resource version of the stored transfer row of the textbook ("" when none).</summary>
+        /// <summary>教材保存的传输行的资源版本(无则为"")</summary>
         public string GetResVersionByTbId(string tbId)
         {
             return new TransTBRecordDao().GetRecord(tbId)?.TBResVer ?? string.Empty;
@@ -213,7 +212,7 @@ namespace lanvoto.journal.DAO
         }
     }
 
-    /// <summary>A user's resources to delete (by user).</summary>
+    /// <summary>用户要删除的资源(按用户)</summary>
     internal class UserResoures
     {
         public string UserId { get; set; }
@@ -242,7 +241,7 @@ namespace lanvoto.journal.DAO
 
 namespace lanvoto.journal.DAO.ODBC
 {
-    /// <summary>Result codes of the DAOs and the download queue; TSS_SQL_ERROR is the text code of a database failure.</summary>
+    /// <summary>DAO与下载队列的结果码；TSS_SQL_ERROR为数据库失败的文本码</summary>
     internal static class ErrCode
     {
         public const int SUCCESS = 0;
@@ -250,9 +249,9 @@ namespace lanvoto.journal.DAO.ODBC
         public const int TSS_SQL_FAILED = 100;
         public const int TSS_SQL_ITEM_NOT_FOUND = 101;
         public const int TSS_FILE_BOOK_EMPTY = 102;
-        /// <summary>The queue holds no item of the book (nothing runs); one more is "running".</summary>
+        /// <summary>队列中没有该书的项(没有在运行)；再多一项即"运行中"</summary>
         public const int TSS_1STHALF_CODE_NO_TASKITEM = 0;
-        /// <summary>The item was taken out of the waiting queue while it runs (suspended in place).</summary>
+        /// <summary>该项运行中被移出等待队列(原地暂停)</summary>
         public const int TSS_FROMTASKER_TASKITEM_RUNNING = 1;
         public const int TSS_QUEUE_ITEM_NOT_REMOVED = 1;
         public const int TSS_1STHALF_CODE_SUS_NOT_PROPER = 1;

@@ -1,8 +1,7 @@
 /*
- * The journal downloads of the shelf, by GUID, carried out by the part's transfer code: TBsDownloadManager
- * writes the transfer record and the file rows (cover and book) and queues them on DownloadQueueOper,
- * whose TransFileList downloads the files. A journal's records are filed under its GUID (TbId = ResId =
- * GUID). When the last file of a journal is in, its record and data are marked finished (read locally).
+ * 书架的期刊下载(按GUID)，由本部分的传输代码完成：TBsDownloadManager写传输记录与文件行(封面与书)，
+ * 放入DownloadQueueOper的队列，由其TransFileList下载文件。期刊的记录以GUID归档(TbId = ResId = GUID)。
+ * 期刊最后一个文件下载完后，其记录与数据标为完成(本地阅读)。
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -34,7 +33,7 @@ namespace SELMELIO.Download
             get { return Singleton.Get<DownloadQueueOper>(); }
         }
 
-        /// <summary>Queues the cover (ImageUrl) and the book (BookUrl) of the shelf journal with this GUID.</summary>
+        /// <summary>将此GUID的书架期刊的封面(ImageUrl)与书(BookUrl)加入队列</summary>
         public void Add(string guid, string localPath, string updateFlg, bool isDownloadRes)
         {
             TransferJournalModel model = DataService.Instance[guid]?.Model;
@@ -74,7 +73,7 @@ namespace SELMELIO.Download
             }
         }
 
-        /// <summary>Makes sure nothing of the journal waits in the queue and stores it as paused.</summary>
+        /// <summary>确保期刊没有项在队列中等待，并保存为暂停</summary>
         public void VerificatePauseState(string guid)
         {
             TransferJournalModel record = Record(guid);
@@ -85,7 +84,7 @@ namespace SELMELIO.Download
             }
         }
 
-        /// <summary>Takes the journal out of the queue (its record stays).</summary>
+        /// <summary>将期刊移出队列(记录保留)</summary>
         public void Remove(string guid)
         {
             TransferJournalModel record = Record(guid);
@@ -95,7 +94,7 @@ namespace SELMELIO.Download
             }
         }
 
-        /// <summary>Takes the journal (GUID or ReportID) out of the queue and drops its transfer records.</summary>
+        /// <summary>将期刊(GUID或ReportID)移出队列并删除其传输记录</summary>
         public void Cancel(string id)
         {
             TransferJournalData data = DataService.Instance.AllData.FirstOrDefault(d => d.Model != null && (d.Model.GUID == id || d.Model.ReportID == id));
@@ -107,7 +106,7 @@ namespace SELMELIO.Download
             }
         }
 
-        /// <summary>The stored transfer record of the journal with its transfer object, or null.</summary>
+        /// <summary>期刊保存的传输记录及其传输对象，无则为null</summary>
         private TransferJournalModel Record(string guid)
         {
             TransferJournalModel model = DataService.Instance[guid]?.Model;

@@ -1,6 +1,6 @@
 /*
- * What the journal transfer code (TBsDownloadManager) works with: shared instances, the logon user and
- * storage folders, name encryption, the chapter tree files, the server calls, bookmark files and logging.
+ * 期刊传输代码(TBsDownloadManager)所用的：共享实例、登录用户与存储文件夹、名称加密、
+ * 章节树文件、服务器调用、书签文件与日志
  */
 using System;
 using System.Collections.Concurrent;
@@ -20,7 +20,7 @@ using SELMELIO.Utilities;
 
 namespace lanvoto.journal.MyTextbook
 {
-    /// <summary>One shared instance per type.</summary>
+    /// <summary>每个类型一个共享实例</summary>
     internal static class Singleton
     {
         private static readonly ConcurrentDictionary<Type, object> mInstances = new ConcurrentDictionary<Type, object>();
@@ -31,7 +31,7 @@ namespace lanvoto.journal.MyTextbook
         }
     }
 
-    /// <summary>Log lines of the transfer code, written through SELMELIO's LogHelper.</summary>
+    /// <summary>传输代码的日志，经SELMELIO的LogHelper写出</summary>
     internal class logger
     {
         private static readonly logger mInstance = new logger();
@@ -62,12 +62,12 @@ namespace lanvoto.journal.MyTextbook
         }
     }
 
-    /// <summary>Manager of the shelf items while they download (shared).</summary>
+    /// <summary>下载中书架项的管理对象(共享)</summary>
     internal class TBsInfoManager
     {
     }
 
-    /// <summary>The transfer records in work; mDownloadingLock keeps resume and removal of a running book apart.</summary>
+    /// <summary>处理中的传输记录；mDownloadingLock使运行中书的恢复与移除互斥</summary>
     internal class TransTBsRecords
     {
         public object mDownloadingLock = new object();
@@ -76,9 +76,9 @@ namespace lanvoto.journal.MyTextbook
     internal static class GlobalConst
     {
         public const string CONTENT_FREE = "free";
-        /// <summary>Extension of a stored (encrypted) content file.</summary>
+        /// <summary>保存的(加密)内容文件的扩展名</summary>
         public const string FILE_CONTENT_SDF_PLUS = ".sdfp";
-        /// <summary>Separator before the content file name in a server book address.</summary>
+        /// <summary>服务器书地址中内容文件名前的分隔符</summary>
         public const string FILE_CONTENT_SDF_SPLIT = "/";
         public const string FILE_CONTENT_STYLE_JS = ".js";
         public const int MODE_TEACH = 1;
@@ -94,7 +94,7 @@ namespace lanvoto.journal.MyTextbook
         public const string SDFRES = "SDFRES";
     }
 
-    /// <summary>Makes a name unreadable but stable: the hex MD5 of the text.</summary>
+    /// <summary>使名称不可读但固定：文本的十六进制MD5</summary>
     internal class AESLocal
     {
         public string EncryptNAME(string name)
@@ -108,7 +108,7 @@ namespace lanvoto.journal.MyTextbook
         }
     }
 
-    /// <summary>The textbook open in the reader (none in this library).</summary>
+    /// <summary>阅读器中打开的教材(本库中无)</summary>
     internal class SDEBook
     {
         public static SDEBook CurrentTextBook { get; set; }
@@ -116,7 +116,7 @@ namespace lanvoto.journal.MyTextbook
         public string TextBookId { get; set; }
     }
 
-    /// <summary>Ids of the download tasks.</summary>
+    /// <summary>下载任务的Id</summary>
     internal class TasksManager
     {
         private int mLastId;
@@ -136,7 +136,7 @@ namespace lanvoto.journal.MyTextbook
         }
     }
 
-    /// <summary>The chapter tree of a textbook, kept as treemain.json in its resource folder.</summary>
+    /// <summary>教材的章节树，保存为资源文件夹中的treemain.json</summary>
     internal class TBFilesOper
     {
         private static string TreeFile(string tbId)
@@ -150,7 +150,7 @@ namespace lanvoto.journal.MyTextbook
             return File.Exists(file) ? JsonConvert.DeserializeObject<ChaptersModelList>(File.ReadAllText(file)) : new ChaptersModelList();
         }
 
-        /// <summary>Stores the tree with the chapters' states.</summary>
+        /// <summary>保存带章节状态的树</summary>
         public void SetDataState(IEnumerable<ChaptersModel> chapters, string tbId)
         {
             string file = TreeFile(tbId);
@@ -158,13 +158,13 @@ namespace lanvoto.journal.MyTextbook
             File.WriteAllText(file, JsonConvert.SerializeObject(chapters));
         }
 
-        /// <summary>Names of the content files of the chapters in the textbook's book folder.</summary>
+        /// <summary>教材书文件夹中各章节内容文件的名称</summary>
         public List<string> GetChapterFiles(ChaptersModelList chapters, string tbId)
         {
             return chapters.Where(c => !string.IsNullOrEmpty(c.ChptrAs)).Select(c => c.ChptrAs + GlobalConst.FILE_CONTENT_SDF_PLUS).ToList();
         }
 
-        /// <summary>Deletes the textbook's resource folder.</summary>
+        /// <summary>删除教材的资源文件夹</summary>
         public void DelTBResFiles(string tbId, IEnumerable<ChaptersModel> chapters)
         {
             string dir = Singleton.Get<GlobalParamMgr>().ResPath + tbId;
@@ -188,7 +188,7 @@ namespace lanvoto.journal.MyTextbook
         }
     }
 
-    /// <summary>Server reply with the chapters of a textbook.</summary>
+    /// <summary>服务器返回的教材章节</summary>
     internal class ResultOfGetChaptersInfo
     {
         public ResultCode Result { get; set; } = new ResultCode();
@@ -201,7 +201,7 @@ namespace lanvoto.journal.MyTextbook
         }
     }
 
-    /// <summary>A change record of a chapter's script for a user.</summary>
+    /// <summary>用户某章节脚本的变更记录</summary>
     internal class TbJsChgRecMdl
     {
         public string user_jn { get; set; }
@@ -209,7 +209,7 @@ namespace lanvoto.journal.MyTextbook
         public string chg_rec { get; set; }
     }
 
-    /// <summary>Calls to the reader server at GlobalConfig.ApiPath (journal/…).</summary>
+    /// <summary>调用GlobalConfig.ApiPath的阅读器服务器(journal/…)</summary>
     internal class ReaderSvrProcess
     {
         private static string Get(string path, string tbId)
@@ -220,19 +220,19 @@ namespace lanvoto.journal.MyTextbook
             }
         }
 
-        /// <summary>The textbook's chapters (a JSON list).</summary>
+        /// <summary>教材的章节(JSON列表)</summary>
         public string GetServerTextbookChapter2(string tbId)
         {
             return Get("chapters", tbId);
         }
 
-        /// <summary>The textbook's chapters down to the resources ({Result:{Code}, ResData:[…]}).</summary>
+        /// <summary>教材的章节直至资源({Result:{Code}, ResData:[…]})</summary>
         public string GetServerTextbookChapterInfoUnderres(string tbId)
         {
             return Get("chaptersUnderRes", tbId);
         }
 
-        /// <summary>The script change records of the textbook to apply and to take back.</summary>
+        /// <summary>教材要应用与撤回的脚本变更记录</summary>
         public void GetAllJsChgRecordByTbId(string userId, string tbId, out IList<TbJsChgRecMdl> counter, out IList<TbJsChgRecMdl> deleter)
         {
             var reply = JsonConvert.DeserializeObject<Dictionary<string, List<TbJsChgRecMdl>>>(Get("jsChgRecords", tbId) ) ?? new Dictionary<string, List<TbJsChgRecMdl>>();
@@ -240,7 +240,7 @@ namespace lanvoto.journal.MyTextbook
             deleter = reply.ContainsKey("deleter") ? reply["deleter"] : null;
         }
 
-        /// <summary>Tells the server that the download of the textbook is cancelled.</summary>
+        /// <summary>通知服务器教材的下载已取消</summary>
         public GlobalResult DeleteCancledDownload(string tbId, string contentType)
         {
             try
@@ -260,7 +260,7 @@ namespace lanvoto.journal.MyTextbook
         public string Id { get; set; }
     }
 
-    /// <summary>Bookmark files of a user's textbook: the files in ResUserForIsolate\user\tbId.</summary>
+    /// <summary>用户教材的书签文件：ResUserForIsolate\user\tbId中的文件</summary>
     internal class TextBookInfoBll
     {
         private static string Dir(string userId, string tbId)
@@ -291,10 +291,10 @@ namespace lanvoto.journal.MyTextbook
 
 namespace lanvoto.journal.operation
 {
-    /// <summary>The reading history of the textbooks.</summary>
+    /// <summary>教材的阅读历史</summary>
     internal class GetBookHistoryTasker
     {
-        /// <summary>Deletes the user's history entries of the chapters (keys as stored in FileName).</summary>
+        /// <summary>删除用户对这些章节的历史记录(键同FileName中保存的)</summary>
         public bool DeleteOpenBookHistory(string userId, string[] chapterKeys)
         {
             return chapterKeys.All(key => GlobalResult.Run(conn => conn.Execute("DELETE FROM OpenBookHistory WHERE UsreID = ? AND FileName = ?", userId, key)).Code == ErrCode.SUCCESS);
@@ -306,7 +306,7 @@ namespace acs.sdk
 {
     internal class FilePackage
     {
-        /// <summary>True when the file is missing (or, with bCheckSize, empty).</summary>
+        /// <summary>文件不存在(bCheckSize时或为空)时为true</summary>
         public bool IsFileNeedsDownload(string path, bool bCheckSize)
         {
             return !File.Exists(path) || (bCheckSize && new FileInfo(path).Length == 0);
@@ -321,14 +321,14 @@ namespace SELMELIO.Models
         public string UserId { get; set; } = string.Empty;
     }
 
-    /// <summary>The logon user, mode and server state, and the storage folders (ending with a separator) under AppConfig.LibDataFolder.</summary>
+    /// <summary>登录用户、模式、服务器状态，以及AppConfig.LibDataFolder下的存储文件夹(以分隔符结尾)</summary>
     internal class GlobalParamMgr
     {
         public LogonUserModel LogonUser { get; set; } = new LogonUserModel();
 
         public int LogonMode { get; set; }
 
-        /// <summary>0 while the server is reachable.</summary>
+        /// <summary>服务器可连接时为0</summary>
         public int ServerStatus { get; set; } = 1;
 
         public string ResPath => Folder("res");
@@ -353,7 +353,7 @@ namespace lanvoto.utility
         }
     }
 
-    /// <summary>Applies (ShareFiles) or takes back (UnShareFiles) a chapter's script change record in a folder.</summary>
+    /// <summary>在文件夹中应用(ShareFiles)或撤回(UnShareFiles)章节的脚本变更记录</summary>
     internal static class Utility
     {
         public static void ShareFiles(string dir, string chptrResId, string chgRec, string userJn)

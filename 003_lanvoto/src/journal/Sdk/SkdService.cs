@@ -1,6 +1,6 @@
 /*
- * The journal shelf's link to the program that hosts it: window messages, the open reader and the opening
- * of a downloaded journal, the library settings, the shelf's transfer data and its workers and logs.
+ * 期刊书架与宿主程序的连接：窗口消息、打开的阅读器与已下载期刊的打开、
+ * 库设置、书架的传输数据及其后台任务与日志
  */
 using System;
 using System.Collections.Generic;
@@ -17,7 +17,7 @@ namespace lanvoto.journal
     internal static class SdkConst
     {
         public const string PathsSplitter = ".";
-        /// <summary>Part of a window message telling that journal content changed.</summary>
+        /// <summary>表示期刊内容已变化的窗口消息的一部分</summary>
         public const string JournalContentMessage = "JournalContent";
     }
 
@@ -26,7 +26,7 @@ namespace lanvoto.journal
         Magic
     }
 
-    /// <summary>A text message from the host window.</summary>
+    /// <summary>宿主窗口的文本消息</summary>
     internal class WinMessageArgs : EventArgs
     {
         public string Message { get; set; }
@@ -38,16 +38,16 @@ namespace lanvoto.journal
 
         public event System.EventHandler<WinMessageArgs> OnMessageReceived;
 
-        /// <summary>The journal file open in the reader (null while none is open).</summary>
+        /// <summary>阅读器中打开的期刊文件(未打开时为null)</summary>
         public string Reader { get; private set; }
 
-        /// <summary>Passes a text message of the host window on to the shelf.</summary>
+        /// <summary>将宿主窗口的文本消息转给书架</summary>
         public void ReceiveMessage(string message)
         {
             OnMessageReceived?.Invoke(this, new WinMessageArgs { Message = message });
         }
 
-        /// <summary>Opens the downloaded book of the journal (ID or GUID) with the program the system gives its file.</summary>
+        /// <summary>用系统为其文件指定的程序打开期刊(ID或GUID)已下载的书</summary>
         public static void Open(string id, bool isLocal, ViewMode mode)
         {
             TransferJournalModel journal = DataService.Instance.AllData.Select(d => d.Model)
@@ -72,15 +72,15 @@ namespace lanvoto.journal
 
         internal class LibConfiger
         {
-            /// <summary>True while the user is logged on through the OWT platform.</summary>
+            /// <summary>用户经OWT平台登录时为true</summary>
             public bool IsOwtLogin { get; set; }
 
-            /// <summary>File name of a journal's cover in its resource folder.</summary>
+            /// <summary>期刊封面在其资源文件夹中的文件名</summary>
             public string TextBookCoverName { get; set; } = "cover.png";
         }
     }
 
-    /// <summary>The transfer data of the shelf's journals.</summary>
+    /// <summary>书架期刊的传输数据</summary>
     internal class TestTransferJournalBiz
     {
         private static readonly TestTransferJournalBiz mCurrent = new TestTransferJournalBiz();
@@ -90,7 +90,7 @@ namespace lanvoto.journal
             return mCurrent;
         }
 
-        /// <summary>Gives the stored journals of the publishers (all when none is named) their transfer data.</summary>
+        /// <summary>给出版社(未指定时为全部)保存的期刊设传输数据</summary>
         public void GenerateTransferJournals(List<string> publishers)
         {
             foreach (TransferJournalModel journal in DataService.Instance.ReportHelper.GetReportListAll()
@@ -101,7 +101,7 @@ namespace lanvoto.journal
             }
         }
 
-        /// <summary>Reads the download state of every journal with transfer data again from its record.</summary>
+        /// <summary>从记录重新读取每个有传输数据的期刊的下载状态</summary>
         public void GenerateTransferJournalDownStatus()
         {
             foreach (TransferJournalData data in DataService.Instance.AllData.Where(d => d.Model != null).ToList())
@@ -123,11 +123,11 @@ namespace lanvoto.journal
             return mInstance;
         }
 
-        /// <summary>Settings of the process kept while the shelf is shown.</summary>
+        /// <summary>书架显示期间保留的进程设置</summary>
         public object MProConfiger { get; set; }
     }
 
-    /// <summary>Background workers of the shelf.</summary>
+    /// <summary>书架的后台任务</summary>
     internal static class MyBackGroundWorker
     {
         public static WorkerManager MWorkerManager { get; } = new WorkerManager();

@@ -1,7 +1,6 @@
 /*
- * The download queue side of TBsDownloadManager: the last DAO result, the tasker state and RunNext,
- * which queues the file rows of the textbooks to download (TransferChapters rows not finished) on the
- * shared DownloadQueueOper, whose TransFileList moves the files.
+ * TBsDownloadManager的下载队列部分：上次DAO结果、任务状态与RunNext；RunNext将要下载的教材的
+ * 文件行(未完成的TransferChapters行)放入共享的DownloadQueueOper，由其TransFileList传输文件。
  */
 using System.Collections.Generic;
 using System.IO;
@@ -17,18 +16,18 @@ namespace lanvoto.journal.Transfer
     {
         private const int TASKER_KIND = 1;
 
-        /// <summary>Result of the last database call.</summary>
+        /// <summary>上次数据库调用的结果</summary>
         private GlobalResult mResultOfAccessDB = new GlobalResult();
         private object mReaderSvrProcess = new ReaderSvrProcess();
-        /// <summary>True once a tasker has queued files.</summary>
+        /// <summary>任务已放入文件后为true</summary>
         internal bool mbHaveTasker;
         private int miTaskItemId;
         private int itaskResult;
         private int iResponse;
-        /// <summary>A suspend turns rows in STATE_DOWNLOADING into STATE_DOWNLOADING_PAUSE.</summary>
+        /// <summary>暂停时将STATE_DOWNLOADING的行改为STATE_DOWNLOADING_PAUSE</summary>
         private bool mChapterStateSus = true;
 
-        /// <summary>Marks the next textbook as downloading and queues every file row not yet finished nor queued.</summary>
+        /// <summary>将下一本教材标为下载中，并将未完成且未入队的文件行放入队列</summary>
         internal void RunNext()
         {
             this.SetDownloadingCount();
@@ -39,14 +38,14 @@ namespace lanvoto.journal.Transfer
             this.mbHaveTasker = this.mbHaveTasker || rows.Count > 0;
         }
 
-        /// <summary>Answer of the tasker for the task miTaskItemId: it runs again, the queue goes on.</summary>
+        /// <summary>任务miTaskItemId的应答：重新运行，队列继续</summary>
         private void DTaskCallBack(int taskResult, int response)
         {
             this.mbHaveTasker = true;
             this.RunNext();
         }
 
-        /// <summary>File name of a cover picture: the last part of its address, without the query.</summary>
+        /// <summary>封面图片的文件名：地址的最后一段，不含查询部分</summary>
         private static string WebPicPathToSave(string imgUrl)
         {
             return Path.GetFileName((imgUrl ?? string.Empty).Split('?')[0]);
@@ -57,8 +56,8 @@ namespace lanvoto.journal.Transfer
 namespace lanvoto.journal.Transfer.DownloadOper
 {
     /// <summary>
-    /// The queue of files to download: a TransFileList. A file is a TransferChapters row (Id, ResUrl to
-    /// LocalPath); ResourceID holds the row's TbId and ResExtendObjectID its ResId.
+    /// 要下载的文件队列(TransFileList)。每个文件为一行TransferChapters(Id，ResUrl到LocalPath)；
+    /// ResourceID存行的TbId，ResExtendObjectID存其ResId
     /// </summary>
     internal class DownloadQueueOper
     {
@@ -69,7 +68,7 @@ namespace lanvoto.journal.Transfer.DownloadOper
             return this.Files.LstTransFiles.Where(f => f.ResourceID == tbId).ToList();
         }
 
-        /// <summary>Queues the rows that are not queued yet.</summary>
+        /// <summary>将尚未入队的行放入队列</summary>
         public void DEnqueue(IEnumerable<TransferChapterModel> rows)
         {
             foreach (TransferChapterModel row in rows)
@@ -93,13 +92,13 @@ namespace lanvoto.journal.Transfer.DownloadOper
             }
         }
 
-        /// <summary>The book's queued files, for its transfer object.</summary>
+        /// <summary>书已入队的文件，供其传输对象使用</summary>
         public mytextbook.lantevan.cn.fileDownload.DataModel.BookInfoContainer GetContainer(string tbId)
         {
             return new mytextbook.lantevan.cn.fileDownload.DataModel.BookInfoContainer(this.BookFiles(tbId));
         }
 
-        /// <summary>Suspends the waiting files of the book that holds the file with this ResId.</summary>
+        /// <summary>暂停含此ResId文件的书的等待中文件</summary>
         public int DSuspendFromQueue(string resId)
         {
             TransferFileModel file = this.Files.LstTransFiles.FirstOrDefault(f => f.ResExtendObjectID == resId);
@@ -111,7 +110,7 @@ namespace lanvoto.journal.Transfer.DownloadOper
             return DAO.ODBC.ErrCode.TSS_FROMTASKER_TASKITEM_RUNNING;
         }
 
-        /// <summary>Puts the book's suspended files back in the queue.</summary>
+        /// <summary>将书已暂停的文件放回队列</summary>
         public void DResume(string tbId)
         {
             foreach (TransferFileModel file in this.BookFiles(tbId).Where(f => f.State == TransferState.Paused))
@@ -120,7 +119,7 @@ namespace lanvoto.journal.Transfer.DownloadOper
             }
         }
 
-        /// <summary>Takes the book's files out of the queue; a file in transfer goes on until it ends.</summary>
+        /// <summary>将书的文件移出队列；传输中的文件继续到结束</summary>
         public int DRemoveFromQueueByBookId(string tbId)
         {
             bool running = false;
@@ -140,7 +139,7 @@ namespace lanvoto.journal.Transfer.DownloadOper
 
 namespace mytextbook.lantevan.cn.fileDownload.DataModel
 {
-    /// <summary>The queued files of one book.</summary>
+    /// <summary>一本书已入队的文件</summary>
     internal class BookInfoContainer
     {
         private readonly List<TransferFileModel> mFiles;
@@ -150,7 +149,7 @@ namespace mytextbook.lantevan.cn.fileDownload.DataModel
             mFiles = files.ToList();
         }
 
-        /// <summary>Suspends the files that wait for their transfer.</summary>
+        /// <summary>暂停等待传输的文件</summary>
         public void StopDownload()
         {
             foreach (TransferFileModel file in mFiles.Where(f => f.State == TransferState.Pending))

@@ -1,7 +1,7 @@
 /*
- * Moves one file of a TransFileList over HTTP: a download from DownFileUrl to SavePath (through a .tmp
- * file) or an upload of SrcFullName to DestPath, of a file still Pending. Its State goes Transing, then Finished or Failed,
- * and OnFinished/OnFailed are raised. Helpers are kept by Id, so the workers of one list share theirs.
+ * 以HTTP传输TransFileList中的一个Pending文件：从DownFileUrl下载到SavePath(经.tmp文件)，
+ * 或将SrcFullName上传到DestPath。State先为Transing，再为Finished或Failed，并触发OnFinished/OnFailed。
+ * 辅助对象按Id保存，同一列表的工作线程共用。
  */
 using System;
 using System.Collections.Concurrent;
@@ -25,7 +25,7 @@ namespace lanvoto.journal.Transfer
 
         internal string Id { get; private set; }
 
-        /// <summary>The helper with this Id (made on first use).</summary>
+        /// <summary>此Id的辅助对象(首次使用时创建)</summary>
         internal static TransferHelper Create(string id)
         {
             return mHelpers.GetOrAdd(id, key => new TransferHelper(key));
@@ -51,7 +51,7 @@ namespace lanvoto.journal.Transfer
 
         private void Run(TransferFileModel file, Action<WebClient> work)
         {
-            // Workers of one list may reach the same waiting file: the first one takes it.
+            // 同一列表的多个工作线程可能取到同一个等待文件：由先到者处理
             lock (file)
             {
                 if (file.State != TransferState.Pending)

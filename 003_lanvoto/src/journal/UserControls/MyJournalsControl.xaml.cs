@@ -283,7 +283,7 @@ namespace lanvoto.journal.UserControls
         #region 开始暂停下载
         private void btnStartPauseDownload_Click(object sender, RoutedEventArgs e)
         {
-            // A journal without download data starts; one with data is paused or resumed.
+            // 无下载数据的期刊开始下载；有数据的暂停或继续
             TransferJournalModel tbModel = (TransferJournalModel)(sender as Button).DataContext;
             if (tbModel.Data == null) this.mTBViewModel.AddNewDownloadTB(tbModel.ReportID, (int)TransferJournalType.Download);
             else this.mTBViewModel.StartPauseDownloadTB(tbModel.ReportID);

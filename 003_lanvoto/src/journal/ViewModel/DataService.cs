@@ -1,6 +1,6 @@
 /*
- * Data of the journal shelf: the report list (an XML file JRY2xml in the library folder), the download
- * data of each journal (by GUID), the data folders, and the server's update check.
+ * 期刊书架的数据：报告列表(库文件夹中的XML文件JRY2xml)、各期刊的下载数据(按GUID)、
+ * 数据文件夹及服务器的更新检查
  */
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -24,14 +24,14 @@ namespace SELMELIO.Data
 
         public ReportHelper ReportHelper { get; } = new ReportHelper();
 
-        /// <summary>Folder of the journal in work; the library folder when none is attached.</summary>
+        /// <summary>处理中期刊的文件夹；未关联时为库文件夹</summary>
         public string DataFolder
         {
             get { return mDataFolder ?? AppConfig.Instance.LibDataFolder; }
             set { mDataFolder = value; }
         }
 
-        /// <summary>Folder of the decrypted journal files.</summary>
+        /// <summary>解密后期刊文件的文件夹</summary>
         public string FilesFolder
         {
             get { return Path.Combine(DataFolder, "files"); }
@@ -42,7 +42,7 @@ namespace SELMELIO.Data
             mDataFolder = null;
         }
 
-        /// <summary>The download data of the journal with this GUID (null when none was made).</summary>
+        /// <summary>此GUID期刊的下载数据(未创建时为null)</summary>
         public TransferJournalData this[string guid]
         {
             get
@@ -52,15 +52,14 @@ namespace SELMELIO.Data
             }
         }
 
-        /// <summary>All download data made so far.</summary>
+        /// <summary>已创建的全部下载数据</summary>
         public IEnumerable<TransferJournalData> AllData
         {
             get { return mData.Values; }
         }
 
         /// <summary>
-        /// New download data of a journal: read locally (PlayByLocal, completed) when its transfer record is
-        /// finished, online otherwise.
+        /// 期刊的新下载数据：传输记录已完成时为本地阅读(PlayByLocal，已完成)，否则为在线
         /// </summary>
         public TransferJournalData CreateTransferJournalData(string guid, string reportId, GlobalConfig.LIB_RES_FLAG flag)
         {
@@ -76,7 +75,7 @@ namespace SELMELIO.Data
         }
     }
 
-    /// <summary>The report list of the shelf, kept as XML in the library folder (file JRY2xml).</summary>
+    /// <summary>书架的报告列表，以XML保存在库文件夹中(文件JRY2xml)</summary>
     internal class ReportHelper
     {
         private static string ListFile
@@ -86,7 +85,7 @@ namespace SELMELIO.Data
 
         private static readonly XmlSerializer mSerializer = new XmlSerializer(typeof(List<TransferJournalModel>));
 
-        /// <summary>Every stored report (none when the list file is missing).</summary>
+        /// <summary>所有保存的报告(列表文件不存在时为空)</summary>
         public List<TransferJournalModel> GetReportListAll()
         {
             if (!File.Exists(ListFile))
@@ -108,7 +107,7 @@ namespace SELMELIO.Data
             }
         }
 
-        /// <summary>Takes the report off the list and deletes its downloaded files and transfer records.</summary>
+        /// <summary>将报告移出列表，并删除其已下载文件与传输记录</summary>
         public void DeleteReportList(string guid)
         {
             SaveReportList(GetReportListAll().Where(r => r.GUID != guid).ToList());
@@ -127,14 +126,14 @@ namespace SELMELIO.Data
         }
     }
 
-    /// <summary>Calls to the journal server at GlobalConfig.ApiPath.</summary>
+    /// <summary>调用GlobalConfig.ApiPath的期刊服务器</summary>
     internal static class DA
     {
         private static readonly HttpClient mClient = new HttpClient();
 
         /// <summary>
-        /// Asks which journals (GUIDs joined by commas) have a new version; the reply is a JSON object with
-        /// one entry per GUID holding NeedUpdate and NewVersion.
+        /// 查询哪些期刊(逗号连接的GUID)有新版本；返回JSON对象，
+        /// 每个GUID一项，含NeedUpdate与NewVersion
         /// </summary>
         public static async Task<string> RetrieveTextbooksNewNameV2Async(string guids)
         {

@@ -4,7 +4,7 @@ namespace lanvoto.journal.ViewModel
 {
     internal partial class MyJournalsViewModel
     {
-        /// <summary>Progress window of the shelf's long work (deletes).</summary>
+        /// <summary>书架耗时操作(删除)的进度窗口</summary>
         public ProgressBox Prgdah { get; set; }
     }
 }

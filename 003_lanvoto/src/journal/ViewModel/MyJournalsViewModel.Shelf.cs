@@ -1,6 +1,6 @@
 /*
- * The shelf side of MyJournalsViewModel that MyJournalsControl uses: the two work queues, the pages of
- * the list (12 journals a page), the publisher choices, the delete notice and the open-time order.
+ * MyJournalsControl所用的MyJournalsViewModel书架部分：两个工作队列、列表分页(每页12本期刊)、
+ * 出版社选项、删除通知与打开时间排序
  */
 using System;
 using System.Collections.ObjectModel;
@@ -20,30 +20,30 @@ namespace lanvoto.journal.ViewModel
             this.MyJournals = new ObservableCollection<TransferJournalModel>();
             this.mStartPauseQueue = new ActionBlock<TransferJournalModel>(book => this.HandleStartPauseAction(book));
             this.mDownloadQueue = new ActionBlock<DownloadJournalPara>(para => this.ConsumeBookQueue(para));
-            // A finished delete is told to the control on the UI thread.
+            // 删除完成后在UI线程通知控件
             this.DelBookFinishCallBack = (book, result) => book.DispatcherInvoke(m => this.DeleteTbProgressEvent?.Invoke(book), null, false);
         }
 
-        /// <summary>Raised with the journal once its delete is done.</summary>
+        /// <summary>期刊删除完成时触发，参数为该期刊</summary>
         public event Action<TransferJournalModel> DeleteTbProgressEvent;
 
-        /// <summary>The journals of the current page.</summary>
+        /// <summary>当前页的期刊</summary>
         public ObservableCollection<TransferJournalModel> MyJournals { get; private set; }
 
         public int nPageCout { get; private set; }
 
         public int nCurrentPage { get; private set; }
 
-        /// <summary>Number of page buttons of the paging control.</summary>
+        /// <summary>分页控件的页码按钮数</summary>
         public int nP { get; private set; }
 
-        /// <summary>Publisher shown as the filter text.</summary>
+        /// <summary>作为筛选文字显示的出版社</summary>
         public string PubName { get; set; } = "All";
 
-        /// <summary>Publishers of the journals on the shelf, All first.</summary>
+        /// <summary>书架上期刊的出版社，All在前</summary>
         public ObservableCollection<string> PublisherGroup { get; private set; } = new ObservableCollection<string>();
 
-        /// <summary>Reloads the shelf (year SelectYear) and shows the page (first page by default).</summary>
+        /// <summary>重新加载书架(年份SelectYear)并显示该页(默认第一页)</summary>
         internal void LoadData(int nPageNum = 1)
         {
             this.Refresh(false, this.SelectYear);
@@ -60,13 +60,13 @@ namespace lanvoto.journal.ViewModel
             this.RaisePropertyChanged(nameof(PublisherGroup));
         }
 
-        /// <summary>Deletes the journal from the shelf, the disk and the database.</summary>
+        /// <summary>从书架、磁盘与数据库删除期刊</summary>
         internal void DelMyMetares(TransferJournalModel tbModel)
         {
             this.DeleteTextBook(tbModel);
         }
 
-        /// <summary>Notes when the journal (GUID or ReportID) was opened.</summary>
+        /// <summary>记录期刊(GUID或ReportID)的打开时间</summary>
         internal void UpdateJournalOpenTime(string tbId, string strOpentime)
         {
             foreach (TransferJournalModel book in this.TextbookList.Where(b => b.GUID == tbId || b.ReportID == tbId))
@@ -75,7 +75,7 @@ namespace lanvoto.journal.ViewModel
             }
         }
 
-        /// <summary>Puts the journals of the page in order of their last opening, latest first.</summary>
+        /// <summary>按最近打开时间排列本页期刊，最新的在前</summary>
         internal void SortJournalList()
         {
             this.MyJournals = new ObservableCollection<TransferJournalModel>(this.MyJournals.OrderByDescending(b => b.UpdateTime, StringComparer.Ordinal));
