@@ -1,4 +1,4 @@
 using System.Runtime.CompilerServices;
 
-// The SDK facade (SDKContext.Transfer.cs) drives the internal download manager.
+// SDK外观(SDKContext.Transfer.cs)调用内部的下载管理
 [assembly: InternalsVisibleTo("lanvoto.sdkContext")]

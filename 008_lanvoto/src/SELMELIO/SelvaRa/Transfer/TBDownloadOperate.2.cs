@@ -11,9 +11,8 @@ using lanvoto.utility.QueryCondition;
 namespace SELMELIO.SelvaRa.Transfer
 {
     /// <summary>
-    /// The half of the download of one textbook that TBsDownloadManager drives: the textbook file, its cover and the
-    /// files of the checked chapters go to ResourceDir\&lt;user&gt;\&lt;textbook&gt;; state and progress go to the
-    /// TransferTextbook record and the callbacks.
+    /// 由TBsDownloadManager驱动的单本教材下载：教材文件、封面及选中章节的文件存到ResourceDir\&lt;user&gt;\&lt;textbook&gt;，
+    /// 状态与进度写入TransferTextbook记录并回调
     /// </summary>
     public partial class TBDownloadOperate
     {
@@ -21,7 +20,7 @@ namespace SELMELIO.SelvaRa.Transfer
         private readonly TransFileCommonHelper mDlHelper = new TransFileCommonHelper();
         private string mDlServerPath;
 
-        /// <summary>Set to stop the download (pause); the running file ends first.</summary>
+        /// <summary>置位时停止下载(暂停)，正在下载的文件先完成</summary>
         internal bool StopFlag;
 
         internal TransferTextbookModel TransInfo { get; private set; }
@@ -51,7 +50,7 @@ namespace SELMELIO.SelvaRa.Transfer
             Reset(transInfo, chapters);
         }
 
-        /// <summary>Takes the textbook record and chapters of a new download of the same textbook.</summary>
+        /// <summary>取同一教材新下载的教材记录与章节</summary>
         internal TBDownloadOperate Reset(TransferTextbookModel transInfo, IEnumerable<ChaptersModel> chapters)
         {
             TransInfo = transInfo;
@@ -75,8 +74,8 @@ namespace SELMELIO.SelvaRa.Transfer
         }
 
         /// <summary>
-        /// Downloads the textbook file (serverPath, when it names a file), the cover and the checked chapters' files.
-        /// Returns when done or paused (StopFlag); a file that fails marks the textbook failed and throws.
+        /// 下载教材文件(serverPath指向文件时)、封面及选中章节的文件
+        /// 完成或暂停(StopFlag)时返回；有文件失败时将教材标为失败并抛出异常
         /// </summary>
         internal void DownloadTextbookFile(TransferTextbookModel textbook, string serverPath, bool isUpdate)
         {
@@ -126,7 +125,7 @@ namespace SELMELIO.SelvaRa.Transfer
             }
         }
 
-        /// <summary>Stores the textbook's state as it is now and reports it.</summary>
+        /// <summary>保存教材当前状态并报告</summary>
         internal void TransInfoTBStateChanged()
         {
             SaveState((TransferState)TransInfo.State, TransInfo.TransProgress);
@@ -138,7 +137,7 @@ namespace SELMELIO.SelvaRa.Transfer
             mDlHelper.Abort();
         }
 
-        /// <summary>Starts the paused download again (after the stopped run has ended).</summary>
+        /// <summary>重新开始已暂停的下载(在停止的运行结束后)</summary>
         internal bool ResumeDownloadTextbook(TransferTextbookModel transTB)
         {
             StopFlag = false;
