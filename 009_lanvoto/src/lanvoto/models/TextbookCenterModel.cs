@@ -25,7 +25,7 @@ namespace lanvoto.models
         /// </summary>
         public int AuditState { get; set; }
 
-        // the textbook centre's details of a book (sizes in bytes), as the plug-in's ReaderService fills them
+        // 教材中心中书的详情(大小以字节计)，由插件的ReaderService填写
         public long BookSize { get; set; }
         public long ResSize { get; set; }
         public string Content { get; set; }

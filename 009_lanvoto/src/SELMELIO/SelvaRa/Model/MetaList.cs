@@ -4,21 +4,21 @@ namespace SELMELIO.SelvaRa.Model
 {
     public class MetaList : ObservableCollection<MetaModel>
     {
-        /// <summary>Adds an entry shown as name whose code is value.</summary>
+        /// <summary>添加一项，显示为name，代码为value</summary>
         public void Add(string name, string value)
         {
             Add(new MetaModel { Id = value, Value = name });
         }
     }
 
-    /// <summary>An entry of a dictionary table: shown name and code.</summary>
+    /// <summary>字典表的一项：显示名称与代码</summary>
     public class MetaData
     {
         public string Name { get; set; }
         public string Value { get; set; }
     }
 
-    /// <summary>A dictionary table: its id, its entries as a JSON list of MetaData, its name.</summary>
+    /// <summary>字典表：id、各项(MetaData的JSON列表)、名称</summary>
     public class Consts
     {
         public int ConstId { get; set; }

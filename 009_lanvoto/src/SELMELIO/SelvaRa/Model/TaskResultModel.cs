@@ -137,7 +137,7 @@ namespace SELMELIO.SelvaRa.Model {
             }
         }
 
-        // A test result as a row of T_task_Result in DataBase.db (FD_* columns, TaskResultDataAccess).
+        // 测试结果，对应DataBase.db中T_task_Result的一行(FD_*列，TaskResultDataAccess)
         public int TestResultId { get; set; }
         public string PicUrl { get; set; }
         public string UserCode { get; set; }
