@@ -41,7 +41,7 @@ namespace SELMELIO.Utilities
     }
 
     /// <summary>
-    /// Walks a chapter list (Source) and hands each chapter with the list built so far (Target) to Expression.
+    /// 遍历章节列表(Source)，将每个章节连同已生成的列表(Target)交给Expression
     /// </summary>
     public class HandleChapters
     {
@@ -59,7 +59,7 @@ namespace SELMELIO.Utilities
             }
         }
 
-        /// <summary>Gives the chapter and its sub-chapters the download state their check marks ask for.</summary>
+        /// <summary>按勾选状态设置章节及其子章节的下载状态</summary>
         public static void TransChapterWithCheckState(ChaptersModel chapter)
         {
             chapter.DownloadState = chapter.IsChecked == true ? TransferState.Waiting : TransferState.NoStart;

@@ -8,7 +8,7 @@ using SQLite;
 
 namespace lanvoto.models.BooksStructure.LantevanBookChapters
 {
-    /// <summary>A chapter of a textbook download whose resources are still to fetch (OperatType not 0). Table TransferChaptersRecord.</summary>
+    /// <summary>教材下载中尚需获取资源的章节(OperatType不为0)，表TransferChaptersRecord</summary>
     [Table("TransferChaptersRecord")]
     public class TransferChaptersModel
     {
@@ -17,7 +17,7 @@ namespace lanvoto.models.BooksStructure.LantevanBookChapters
         public string tbCnChapterId { get; set; }
         public int OperatType { get; set; }
 
-        /// <summary>Marks the chapter's resources as fetched.</summary>
+        /// <summary>将章节的资源标为已获取</summary>
         public void FinishInit()
         {
             OperatType = 0;
@@ -25,7 +25,7 @@ namespace lanvoto.models.BooksStructure.LantevanBookChapters
         }
     }
 
-    /// <summary>A picture of a chapter of a textbook. Table Images.</summary>
+    /// <summary>教材章节的图片，表Images</summary>
     [Table("Images")]
     public class ImagesModel
     {
@@ -37,7 +37,7 @@ namespace lanvoto.models.BooksStructure.LantevanBookChapters
 
 namespace lanvoto.models.Helper
 {
-    /// <summary>A textbook as the shelf shows it.</summary>
+    /// <summary>书架上显示的教材</summary>
     public class TextbookItem : TransferTextbookModel
     {
         public TextbookItem(TransferTextbookModel textbook)
@@ -46,7 +46,7 @@ namespace lanvoto.models.Helper
         }
     }
 
-    /// <summary>Reports how textbooks are used (kept by the local tracker).</summary>
+    /// <summary>报告教材的使用情况(由本地跟踪器记录)</summary>
     public static class BookReporter
     {
         public static void Report(string userId, string tbId, string platform, string kind, int count)
@@ -55,7 +55,7 @@ namespace lanvoto.models.Helper
         }
     }
 
-    /// <summary>Sends a named statistics event with its values (kept by the local tracker).</summary>
+    /// <summary>发送带值的命名统计事件(由本地跟踪器记录)</summary>
     public static class DynamicCompile
     {
         public static void toCallEventDynamicInf(string eventName, params string[] values)
@@ -78,7 +78,7 @@ namespace lanvoto.models.LantevanUserInfo
     }
 
     /// <summary>
-    /// Services (limits) granted to the user, read from appSettings "NstService.&lt;name&gt;.&lt;version&gt;".
+    /// 授予用户的服务(限额)，读自appSettings "NstService.&lt;name&gt;.&lt;version&gt;"
     /// </summary>
     public class NstService
     {

@@ -11,7 +11,7 @@ using lanvoto.urlManager;
 
 namespace lanvoto.urlManager
 {
-    /// <summary>Where the textbook contents are asked for: the server address setting, or the ECS host (appSettings "EcsHostname") in the USA region.</summary>
+    /// <summary>请求教材内容的地址：服务器地址设置，美国区为ECS主机(appSettings "EcsHostname")</summary>
     public static class DownloadUrlManager
     {
         public enum Region
@@ -34,19 +34,19 @@ namespace lanvoto.urlManager
 
     public static class DownMethodUtil
     {
-        /// <summary>The session of the signed-in user (the access token).</summary>
+        /// <summary>登录用户的会话(访问令牌)</summary>
         public static string GetSessionId()
         {
             return HttpHelper.AccessToken ?? string.Empty;
         }
 
-        /// <summary>Page number of a scanned page resource (its order in the book).</summary>
+        /// <summary>扫描页资源的页码(在书中的顺序)</summary>
         public static int GetResourcesPageNumber(ResourcesModel res)
         {
             return res.IORDER;
         }
 
-        /// <summary>The number at the end of a page type such as "p12"; 0 when there is none.</summary>
+        /// <summary>页类型(如"p12")末尾的数字，没有时为0</summary>
         public static int GetResourcesPageType(string pageType)
         {
             string digits = new string((pageType ?? string.Empty).Reverse().TakeWhile(char.IsDigit).Reverse().ToArray());
@@ -60,7 +60,7 @@ namespace lanvoto.models
 {
     public static class ResourcesTypeCategory
     {
-        /// <summary>Resource type of a scanned page.</summary>
+        /// <summary>扫描页的资源类型</summary>
         public const string TRESSCAN = "TRESSCAN";
     }
 }
@@ -68,8 +68,8 @@ namespace lanvoto.models
 namespace lanvoto.transfer
 {
     /// <summary>
-    /// Asks the server for a textbook's information, chapters or resources:
-    /// GET &lt;host&gt;textbook/xml/{info|chapters|resources}?tbid=..&amp;session_id=..; the answer is XML (see TransUtils).
+    /// 向服务器请求教材的信息、章节或资源：
+    /// GET &lt;host&gt;textbook/xml/{info|chapters|resources}?tbid=..&amp;session_id=..，返回XML(见TransUtils)
     /// </summary>
     public static class RequestTBContents
     {
@@ -99,7 +99,7 @@ namespace lanvoto.transfer
 
 namespace SELMELIO.SelvaRa.Transfer
 {
-    /// <summary>Code and message of a server answer.</summary>
+    /// <summary>服务器应答的代码与消息</summary>
     public class DialogResultInfo
     {
         public string Code { get; set; }
@@ -112,8 +112,8 @@ namespace SELMELIO.SelvaRa.Transfer
         public static class DeserializeXMLBase64
         {
             /// <summary>
-            /// Reads &lt;result code=".." msg=".."&gt;Base64 of the JSON of a TextBookDownloadResult&lt;/result&gt;;
-            /// an empty result when the answer is empty or code is not 0.
+            /// 读取&lt;result code=".." msg=".."&gt;TextBookDownloadResult的JSON的Base64&lt;/result&gt;；
+            /// 应答为空或code不为0时返回空结果
             /// </summary>
             public static TextBookDownloadResult DeserializeTextbookDownloadInfoFromResult(string content, out DialogResultInfo info)
             {

@@ -8,12 +8,12 @@ namespace SELMELIO.SelvaRa.Transfer
     {
         private readonly DownloadQueue _countDown = new DownloadQueue();
 
-        /// <summary>The textbooks queued for download: each Enqueue of a textbook waits for one Dequeue.</summary>
+        /// <summary>排队下载的教材：每次Enqueue一本教材对应一次Dequeue</summary>
         private class DownloadQueue
         {
             private readonly Dictionary<string, int> mCounts = new Dictionary<string, int>();
 
-            /// <summary>How many textbooks are queued.</summary>
+            /// <summary>排队中的教材数</summary>
             internal int WaitingCount
             {
                 get { lock (mCounts) return mCounts.Count; }
@@ -29,7 +29,7 @@ namespace SELMELIO.SelvaRa.Transfer
                 }
             }
 
-            /// <summary>Takes one entry of the textbook off the queue; returns how many it still has.</summary>
+            /// <summary>从队列中取出该教材的一项，返回其剩余项数</summary>
             internal int Dequeue(string tbId)
             {
                 lock (mCounts)
@@ -46,7 +46,7 @@ namespace SELMELIO.SelvaRa.Transfer
             }
         }
 
-        /// <summary>Runs UI work on the client's UI context (AppGlobal.SynchronizationContext), in place when there is none.</summary>
+        /// <summary>在客户端UI上下文(AppGlobal.SynchronizationContext)中执行UI操作，无上下文时直接执行</summary>
         private static class Dispatcher
         {
             internal static void Invoke(Action action)

@@ -14,14 +14,14 @@ using lanvoto.utility.Services;
 
 namespace SELMELIO.SelvaRa.Transfer
 {
-    /// <summary>Folder the textbooks are downloaded to: ResourceDir\&lt;user&gt;\&lt;textbook&gt; (appSettings "ResourceDir").</summary>
+    /// <summary>教材下载的文件夹：ResourceDir\&lt;user&gt;\&lt;textbook&gt;(appSettings "ResourceDir")</summary>
     public static class AppClientConfig
     {
         public static string ResourceDir { get; set; } = ConfigurationManager.AppSettings["ResourceDir"]
             ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "SELMELIO", "Resources");
     }
 
-    /// <summary>Messages of the textbook download.</summary>
+    /// <summary>教材下载的提示消息</summary>
     internal static class ProjectResources
     {
         internal const string TransferServiceGetTextbookInfoError = "获取教材信息失败";
@@ -32,7 +32,7 @@ namespace SELMELIO.SelvaRa.Transfer
         internal const string DownTBContenFail = "下载教材内容失败";
     }
 
-    /// <summary>Chapter states kept for a textbook while it downloads (AppGlobal.TbDownloads).</summary>
+    /// <summary>教材下载期间保留的章节状态(AppGlobal.TbDownloads)</summary>
     internal static class WCSDHelper
     {
         internal static void StopSchedule(string tbId)
@@ -42,7 +42,7 @@ namespace SELMELIO.SelvaRa.Transfer
         }
     }
 
-    /// <summary>The textbooks downloading now (one TBDownloadOperate each) and the chapters whose resources are still to fetch.</summary>
+    /// <summary>正在下载的教材(各一个TBDownloadOperate)及尚需获取资源的章节</summary>
     internal class TransferTBRecordOperate
     {
         private readonly ConcurrentDictionary<string, TBDownloadOperate> mOperates = new ConcurrentDictionary<string, TBDownloadOperate>();
@@ -64,7 +64,7 @@ namespace SELMELIO.SelvaRa.Transfer
             return tbId != null && mOperates.TryGetValue(tbId, out oper) ? oper : null;
         }
 
-        /// <summary>Keeps the download of the textbook (a new one or the running one) and records its checked chapters as still to fetch.</summary>
+        /// <summary>保留教材的下载(新建或正在运行的)，并将其选中章节记为尚需获取</summary>
         internal object SaveTransInfo(string tbId, IEnumerable<ChaptersModel> chapters, TransferTextbookModel transTb)
         {
             var oper = mOperates.AddOrUpdate(tbId, id => new TBDownloadOperate(id, transTb, chapters), (id, old) => old.Reset(transTb, chapters));
@@ -102,7 +102,7 @@ namespace SELMELIO.SelvaRa.Transfer
             return mOperates.Values.Count(o => o.IsDownloading);
         }
 
-        /// <summary>Stops the download and forgets it; the stored record stays (paused).</summary>
+        /// <summary>停止并移除下载，保存的记录保留(暂停)</summary>
         internal bool SuspendDownloadTextBook(string userId, string tbId, int type, bool bSaveTransInfo)
         {
             var oper = GetTBOperate(tbId);
@@ -118,7 +118,7 @@ namespace SELMELIO.SelvaRa.Transfer
             return true;
         }
 
-        /// <summary>Stops the download and deletes its records.</summary>
+        /// <summary>停止下载并删除其记录</summary>
         internal bool CancelDownloadTextbookByTbId(string userId, string tbId, int type)
         {
             return DeleteDownloadedTextbook(userId, tbId, type, true);
@@ -148,7 +148,7 @@ namespace SELMELIO.SelvaRa.Transfer
         }
     }
 
-    /// <summary>The user's textbook transfer records (table TransferTextbook), one per textbook and kind of transfer.</summary>
+    /// <summary>用户的教材传输记录(表TransferTextbook)，每本教材每种传输一条</summary>
     internal class TransferTBOperate : TransferTextBookDataAccess
     {
         internal bool Exist(string userId, string tbId, int type)
@@ -161,7 +161,7 @@ namespace SELMELIO.SelvaRa.Transfer
             return SQLiteHelper.SqliteConn.Table<TransferTextbookModel>().Where(t => t.UserID == userId && t.TBId == tbId && t.TransType == type).FirstOrDefault();
         }
 
-        /// <summary>Stores the textbook for the user with the state and kind of transfer; returns the stored model.</summary>
+        /// <summary>按状态与传输类型为用户保存教材，返回保存的模型</summary>
         internal object AddOrEditTransferInfo(string userId, TransferTextbookModel model, int state, int type)
         {
             model.UserID = userId;
@@ -177,7 +177,7 @@ namespace SELMELIO.SelvaRa.Transfer
 
     internal class ChaptersOperate : ChaptersDataAccess
     {
-        /// <summary>Stores the chapter tree of a textbook (new chapters added, known ones replaced); 1 when done.</summary>
+        /// <summary>保存教材的章节树(新章节添加，已有的替换)，完成时返回1</summary>
         internal int AddOrUpdateChaptersInfo(string tbId, List<ChaptersModel> chapters)
         {
             var all = new ChaptersModelList(TBDownloadOperate.AllChapters(chapters));
@@ -194,7 +194,7 @@ namespace SELMELIO.SelvaRa.Transfer
 
     internal class ResourcesOperate : ResourcesDataAccess
     {
-        /// <summary>Fetches the resource list of a chapter and stores it; returns how many resources it has.</summary>
+        /// <summary>获取并保存章节的资源列表，返回资源数</summary>
         internal int DownResRecord(string tbId, string chapterId)
         {
             var result = ServiceUtil.Post<List<ResourcesModel>, PostWrap<RootWrap>>(ServiceFactory.FindResourcesUrl,
@@ -212,7 +212,7 @@ namespace SELMELIO.SelvaRa.Transfer
             return result.data.Count;
         }
 
-        /// <summary>Downloads the files of the chapter's resources into the textbook folder until stopFlag is set.</summary>
+        /// <summary>将章节资源的文件下载到教材文件夹，直到stopFlag置位</summary>
         internal void DownLoadingResources(string tbId, string chapterId, ref bool stopFlag)
         {
             var helper = new SELMELIO.SelvaRa.Common.TransFileCommonHelper();
@@ -231,7 +231,7 @@ namespace SELMELIO.SelvaRa.Transfer
             }
         }
 
-        /// <summary>Stamps the chapter's resources with the time of their download.</summary>
+        /// <summary>给章节的资源记下其下载时间</summary>
         internal void UpdDownResInfoAsDownloaded(string tbId, string chapterId)
         {
             string now = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
@@ -250,7 +250,7 @@ namespace SELMELIO.SelvaRa.Transfer
             return DAO<TransferChaptersModel>.DeleteBy(condition);
         }
 
-        /// <summary>Whether chapters of the textbook still have resources to fetch.</summary>
+        /// <summary>教材是否还有章节的资源待获取</summary>
         internal bool QueryDownLoadingChapters(string userId, string tbId)
         {
             return DAO<TransferChaptersModel>.LongCount(c => c.UserId == userId && c.TBId == tbId && c.OperatType != 0) > 0;
@@ -265,7 +265,7 @@ namespace SELMELIO.SelvaRa.Transfer
         }
     }
 
-    /// <summary>The records of a textbook's downloaded files (table TransferChapters).</summary>
+    /// <summary>教材已下载文件的记录(表TransferChapters)</summary>
     internal class TbFileOperate
     {
         internal int FileDeleteByTbID(string userId, string tbId)

@@ -132,7 +132,7 @@ namespace lanvoto.transfer.Common
             return Path.Combine(LantevanPathHelper.GetDataDir(), "Lantevan", "Textbooks", bookId);
         }
 
-        /// <summary>The local folder of a textbook on the shelf.</summary>
+        /// <summary>书架上教材的本地文件夹</summary>
         public static string PhysicalPath(TransferTextbookModel book)
         {
             return GetNativeDataDic(book.ID ?? book.TBId);

@@ -7,14 +7,14 @@ using SQLite;
 namespace lanvoto.utility.QueryCondition
 {
     /// <summary>
-    /// Queries on one table of the local database by a condition on the model. The condition runs on the loaded
-    /// rows (it may use properties that are not columns); changes find their rows by rowid, as the tables have no key.
+    /// 按模型上的条件查询本地数据库的一张表。条件在读出的行上执行(可用非列属性)；
+    /// 表没有主键，修改时按rowid找到行
     /// </summary>
     public static class DAO<T> where T : new()
     {
         private static readonly object mLock = new object();
 
-        /// <summary>The connection T's table was last made sure of (a new database gets its own).</summary>
+        /// <summary>上次确认过T表的连接(新数据库另行确认)</summary>
         private static SQLiteConnection mPrepared;
 
         private static SQLiteConnection Conn
@@ -47,7 +47,7 @@ namespace lanvoto.utility.QueryCondition
             }
         }
 
-        /// <summary>Deletes the rows the condition holds for; returns how many.</summary>
+        /// <summary>删除符合条件的行，返回行数</summary>
         public static int DeleteBy(Func<T, bool> condition)
         {
             lock (mLock)
@@ -59,7 +59,7 @@ namespace lanvoto.utility.QueryCondition
             }
         }
 
-        /// <summary>Changes the rows the condition holds for; returns how many.</summary>
+        /// <summary>修改符合条件的行，返回行数</summary>
         public static int UpdateBy(Func<T, bool> condition, Action<T> change)
         {
             lock (mLock)
@@ -85,7 +85,7 @@ namespace lanvoto.utility.QueryCondition
             }
         }
 
-        /// <summary>The rows with their rowid (the tables have no key of their own).</summary>
+        /// <summary>带rowid的行(表本身没有主键)</summary>
         private static List<Tuple<long, T>> Rows(SQLiteConnection conn)
         {
             string table = "\"" + conn.GetMapping<T>().TableName + "\"";

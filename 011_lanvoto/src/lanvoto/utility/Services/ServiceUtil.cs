@@ -6,7 +6,7 @@ using SELMELIO.SelvaRa.Common;
 
 namespace lanvoto.utility.Services
 {
-    /// <summary>Body of a request to the textbook services: {"data": ...}.</summary>
+    /// <summary>教材服务的请求体：{"data": ...}</summary>
     public class PostWrap<T>
     {
         public T data { get; set; }
@@ -17,7 +17,7 @@ namespace lanvoto.utility.Services
         public string tbid { get; set; }
     }
 
-    /// <summary>Asks for the content tree of a textbook below a node (pid), deepLevel -1 for all levels.</summary>
+    /// <summary>请求教材某节点(pid)下的内容树，deepLevel为-1时取全部层级</summary>
     public class RootWrap
     {
         public string tbid { get; set; }
@@ -26,7 +26,7 @@ namespace lanvoto.utility.Services
         public string type { get; set; }
     }
 
-    /// <summary>Answer of the textbook services: status "200" and the data, or another status and a message.</summary>
+    /// <summary>教材服务的应答：status为"200"时带数据，否则为其他状态与消息</summary>
     public class ServiceResult<T>
     {
         public string status { get; set; } = string.Empty;
@@ -39,7 +39,7 @@ namespace lanvoto.utility.Services
         }
     }
 
-    /// <summary>Addresses of the textbook services, below the server address setting (ConfigHelper.WebServerUrl).</summary>
+    /// <summary>教材服务的地址，位于服务器地址设置(ConfigHelper.WebServerUrl)之下</summary>
     public static class ServiceFactory
     {
         public static string TextbookUrl
@@ -57,14 +57,14 @@ namespace lanvoto.utility.Services
             get { return ConfigHelper.WebServerUrl + "textbook/contents"; }
         }
 
-        /// <summary>The resources of one chapter (RootWrap.pid).</summary>
+        /// <summary>一个章节(RootWrap.pid)的资源</summary>
         public static string FindResourcesUrl
         {
             get { return ConfigHelper.WebServerUrl + "textbook/resources"; }
         }
     }
 
-    /// <summary>The shared local database connection, as the services see it.</summary>
+    /// <summary>服务所见的共享本地数据库连接</summary>
     public class ServiceSqliteHelper
     {
         public void CloseConnection()
@@ -82,7 +82,7 @@ namespace lanvoto.utility.Services
 
         public static ServiceSqliteHelper SqliteHelper { get; } = new ServiceSqliteHelper();
 
-        /// <summary>Posts the body as JSON and reads the answer; a failed call or unreadable answer gives an empty status.</summary>
+        /// <summary>以JSON提交请求体并读取应答；调用失败或应答无法读取时返回空状态</summary>
         public static ServiceResult<T> Post<T, TBody>(string url, TBody body)
         {
             string answer = HttpHelper.HttpPostAsyncJsonData(url, JsonConvert.SerializeObject(body)).GetAwaiter().GetResult();
