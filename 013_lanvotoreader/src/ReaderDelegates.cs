@@ -6,7 +6,7 @@ using SELMELIO.Models;
 
 namespace lanvoto.reader
 {
-    // Callbacks and events of the reader window (BaseBookReader and its tool windows).
+    // 阅读器窗口(BaseBookReader及其工具窗口)的回调与事件
     public delegate void SortMyTextBook();
 
     public delegate void UpdateMyTextBookOpenTime(string bookId, string openTime);
@@ -46,7 +46,7 @@ namespace lanvoto.reader
 
 namespace lanvoto.reader.View.UserControls
 {
-    // Tag strings of TextbookOperator's menu arcs, parsed with Enum.Parse.
+    // TextbookOperator菜单弧的Tag字符串，用Enum.Parse解析
     public enum MainMenusTypes
     {
         HighlightType,

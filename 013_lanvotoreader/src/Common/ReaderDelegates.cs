@@ -2,7 +2,7 @@ using System;
 
 namespace lanvoto.reader
 {
-    // Callbacks of the resource, note and GGB windows (the reader window's own are in src/ReaderDelegates.cs).
+    // 资源、笔记与GGB窗口的回调(阅读器窗口自身的在src/ReaderDelegates.cs中)
     public delegate bool SaveNoteData(string resId, string noteFile, string content, string title);
     public delegate Tuple<bool, string, string> SaveGGBRes(string base64, string caption, string resId, string savePath);
     public delegate void ActivityResSetData(string toolNum, string data, string arg1, string arg2);
@@ -12,6 +12,6 @@ namespace lanvoto.reader
 
 namespace SELMELIO.SelvaRa.ViewModel
 {
-    // 008 has a SetProcess() of its own in this namespace (another assembly).
+    // 008在此命名空间中另有自己的SetProcess()(另一程序集)
     public delegate void SetProcess(int value);
 }

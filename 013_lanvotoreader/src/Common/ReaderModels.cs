@@ -1,7 +1,7 @@
 namespace lanvoto.reader
 {
     /// <summary>
-    /// The book, page and user a bookmark window works on.
+    /// 书签窗口所处理的书、页与用户
     /// </summary>
     public class BookMarkParamter
     {
@@ -12,7 +12,7 @@ namespace lanvoto.reader
     }
 
     /// <summary>
-    /// A note kept after a note sync (TransferListDataAccess.SyncNoteList); no member is read yet.
+    /// 笔记同步(TransferListDataAccess.SyncNoteList)后保存的笔记，尚无成员被读取
     /// </summary>
     public class NoteModel
     {

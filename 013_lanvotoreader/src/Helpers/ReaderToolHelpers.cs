@@ -5,8 +5,7 @@ using System.IO;
 namespace lanvoto.reader
 {
     /// <summary>
-    /// Serialises the calls that read a page's annotations from the PDF control (BaseBookReader.3.cs deletes
-    /// annotations of two pages from two threads).
+    /// 串行执行从PDF控件读取页面批注的调用(BaseBookReader.3.cs会从两个线程删除两页的批注)
     /// </summary>
     public static class LANVOTOHelper
     {
@@ -27,17 +26,17 @@ namespace lanvoto.reader
     }
 
     /// <summary>
-    /// NTFS directory junctions (the user-data folder is reached through a link folder, BaseBookReader.8.cs).
+    /// NTFS目录联接(用户数据文件夹经链接文件夹访问，BaseBookReader.8.cs)
     /// </summary>
     public static class DiskJunctionHelper
     {
-        /// <summary>Makes <paramref name="link"/> a junction to <paramref name="target"/>; an existing link is replaced when overwrite is set.</summary>
+        /// <summary>将<paramref name="link"/>设为指向<paramref name="target"/>的联接；overwrite时替换已有链接</summary>
         public static void Create(string link, string target, bool overwrite)
         {
             if (Directory.Exists(link))
             {
                 if (!overwrite) throw new IOException("The folder already exists: " + link);
-                // Removing a junction removes the link only, never the target's files.
+                // 删除联接只删除链接，不删除目标的文件
                 Directory.Delete(link, false);
             }
             var info = new ProcessStartInfo("cmd.exe", "/c mklink /J \"" + link + "\" \"" + target + "\"")
@@ -52,7 +51,7 @@ namespace lanvoto.reader
             }
         }
 
-        /// <summary>True when <paramref name="link"/> is a junction (a reparse-point folder).</summary>
+        /// <summary><paramref name="link"/>为联接(重解析点文件夹)时为true</summary>
         public static bool Exists(string link)
         {
             return Directory.Exists(link) && (File.GetAttributes(link) & FileAttributes.ReparsePoint) == FileAttributes.ReparsePoint;
@@ -61,7 +60,7 @@ namespace lanvoto.reader
 
     public static class Functions
     {
-        /// <summary>Gives a folder or file the hidden attribute.</summary>
+        /// <summary>给文件夹或文件设隐藏属性</summary>
         public static void HideFolderOrFile(string path)
         {
             if (!File.Exists(path) && !Directory.Exists(path)) return;
@@ -70,7 +69,7 @@ namespace lanvoto.reader
     }
 
     /// <summary>
-    /// Whether a tool the reader opens is being updated at the moment (the reader then asks the user to wait).
+    /// 阅读器打开的工具是否正在更新(此时阅读器提示用户等待)
     /// </summary>
     public static class ToolsUpdateHelper
     {

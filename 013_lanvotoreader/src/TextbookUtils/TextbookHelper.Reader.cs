@@ -4,7 +4,7 @@ namespace lanvoto.reader.TextbookUtils
 {
     public sealed partial class TextbookHelper
     {
-        /// <summary>The reader control of the open book (given to the constructor).</summary>
+        /// <summary>打开的书的阅读器控件(由构造函数传入)</summary>
         private Reader ucReader;
     }
 }

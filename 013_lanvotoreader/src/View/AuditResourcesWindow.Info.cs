@@ -5,8 +5,7 @@ namespace lanvoto.reader.View
     public partial class AuditResourcesWindow
     {
         /// <summary>
-        /// Shows a line about the resources reviewed on the shown pages (e.g. how many have notes);
-        /// may be called from any thread.
+        /// 显示所示页面中已审核资源的说明(如有笔记的个数)，可从任意线程调用
         /// </summary>
         public void RefreshAuditResourceInfo(string info)
         {

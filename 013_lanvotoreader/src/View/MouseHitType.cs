@@ -1,7 +1,7 @@
 namespace lanvoto.reader.View
 {
     /// <summary>
-    /// Where the mouse is on the thumbnail's selection rectangle (TextbookThumb).
+    /// 鼠标在缩略图选择框上的位置(TextbookThumb)
     /// </summary>
     public enum MouseHitType
     {

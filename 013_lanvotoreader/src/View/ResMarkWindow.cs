@@ -7,9 +7,8 @@ using SELMELIO.Utilities;
 namespace lanvoto.reader.View
 {
     /// <summary>
-    /// Clear window over the screen while a resource is dragged onto the book (BaseBookReader.4.cs):
-    /// shows cross lines at the cursor and a frame over a hot zone under it, and on the drop
-    /// raises ResourceDraged with the resource it was opened for.
+    /// 资源拖到书上时覆盖屏幕的透明窗口(BaseBookReader.4.cs)：在光标处显示十字线，
+    /// 在其下的热区上显示边框，放下时以打开时的资源触发ResourceDraged
     /// </summary>
     public class ResMarkWindow : Window
     {
@@ -36,7 +35,7 @@ namespace lanvoto.reader.View
         {
             WindowStyle = WindowStyle.None;
             AllowsTransparency = true;
-            // Nearly clear, yet not fully: a fully clear window lets drops fall through.
+            // 接近透明但不完全透明：完全透明的窗口会让拖放穿透
             Background = new SolidColorBrush(Color.FromArgb(1, 255, 255, 255));
             ShowInTaskbar = false;
             AllowDrop = true;
@@ -55,7 +54,7 @@ namespace lanvoto.reader.View
             Drop += (s, e) => ResourceDraged?.Invoke(ResId, PosType, ResType, IsMyResFlg, e.GetPosition(this), e);
         }
 
-        /// <summary>Cross lines through the screen point (x, y), in device pixels.</summary>
+        /// <summary>穿过屏幕点(x, y)的十字线，单位为设备像素</summary>
         public void SetLinePos(double x, double y)
         {
             Point point = PointFromScreen(new Point(x, y));

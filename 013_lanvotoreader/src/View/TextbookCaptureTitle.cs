@@ -11,7 +11,7 @@ namespace lanvoto.reader.View
     {
         private readonly TextBox mTitleBox = new TextBox { Margin = new Thickness(10), MaxLength = 100 };
 
-        /// <summary>A note above the title box, e.g. that a copy of the resource will be made.</summary>
+        /// <summary>标题框上方的提示，如将复制该资源</summary>
         public readonly TextBlock lblInfo = new TextBlock { Margin = new Thickness(10, 10, 10, 0), TextWrapping = TextWrapping.Wrap };
 
         public string TitleName

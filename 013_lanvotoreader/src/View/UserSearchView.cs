@@ -1,6 +1,6 @@
 /*
- * Modal search window that the journals shelf opens with the keyword typed in its search box;
- * it shows that keyword in an editable box.
+ * 期刊书架以其搜索框中输入的关键词打开的模态搜索窗口，
+ * 在可编辑框中显示该关键词
  */
 using System.Windows;
 using System.Windows.Controls;

@@ -1,8 +1,8 @@
 namespace SELMELIO.Models
 {
     /// <summary>
-    /// A user resource in the resList sent to SAVE_RESOURCE_URL when its anchor moves to another page place
-    /// (TextbookViewModel): position and the chapter it now belongs to.
+    /// 用户资源的锚点移到页面另一位置时(TextbookViewModel)发给SAVE_RESOURCE_URL的resList中的一项：
+    /// 位置及其现在所属的章节
     /// </summary>
     public class UserResourceJsonPart3Model
     {

@@ -6,8 +6,8 @@ using System.Windows.Input;
 namespace lanvoto.reader.View.UserControls
 {
     /// <summary>
-    /// Review counts of one page (DataContext: AuditNQResDetail); a click on the count of unchecked (0)
-    /// or in-review (2) resources calls ClickViewResWithState with the clicked Run and that state.
+    /// 一页的审核计数(DataContext：AuditNQResDetail)；点击未审核(0)或审核中(2)资源的计数时，
+    /// 以所点的Run及该状态调用ClickViewResWithState
     /// </summary>
     public partial class AuditDetailUserControl : UserControl
     {

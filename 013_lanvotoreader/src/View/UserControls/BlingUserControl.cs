@@ -7,7 +7,7 @@ using System.Windows.Media.Animation;
 namespace lanvoto.reader.View.UserControls
 {
     /// <summary>
-    /// A blinking frame over a resource of the page that still waits for review (TextbookOverlay).
+    /// 页面上仍待审核资源上方的闪烁边框(TextbookOverlay)
     /// </summary>
     public class BlingUserControl : UserControl
     {

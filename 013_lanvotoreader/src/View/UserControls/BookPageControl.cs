@@ -7,7 +7,7 @@ using System.Windows.Media.Imaging;
 namespace lanvoto.reader.View.UserControls
 {
     /// <summary>
-    /// One page of the page-flip book (PDFPagingControl): shows the picture at ImagePath.
+    /// 翻页书(PDFPagingControl)的一页：显示ImagePath处的图片
     /// </summary>
     public class BookPageControl : UserControl
     {
@@ -30,7 +30,7 @@ namespace lanvoto.reader.View.UserControls
                     mImage.Source = null;
                     return;
                 }
-                // Loaded at once and not kept open: the flip pictures are written again for each turn.
+                // 立即加载且不保持打开：每次翻页都会重写翻页图片
                 var bitmap = new BitmapImage();
                 bitmap.BeginInit();
                 bitmap.CacheOption = BitmapCacheOption.OnLoad;

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 namespace lanvoto.reader.View.UserControls
 {
     /// <summary>
-    /// Previous/next paging; raises PageIndexChanngedCallBack with the new page number (1-based).
+    /// 上一页/下一页分页；以新页码(从1开始)触发PageIndexChanngedCallBack
     /// </summary>
     public partial class DataPagingUserControl : UserControl
     {
@@ -16,7 +16,7 @@ namespace lanvoto.reader.View.UserControls
         public int CurrentPage { get; set; }
 
         /// <summary>
-        /// Total pages; setting it refreshes the page text and buttons.
+        /// 总页数，设置时刷新页码文字与按钮
         /// </summary>
         public int nTotalPage
         {
@@ -25,7 +25,7 @@ namespace lanvoto.reader.View.UserControls
         }
 
         /// <summary>
-        /// Current page (1-based); setting it refreshes the page text and buttons.
+        /// 当前页(从1开始)，设置时刷新页码文字与按钮
         /// </summary>
         public int nCurPageIndex
         {
@@ -34,7 +34,7 @@ namespace lanvoto.reader.View.UserControls
         }
 
         /// <summary>
-        /// Page-number strip settings; this control shows only "current/total", so MaxPageCount is only kept.
+        /// 页码条设置；本控件只显示"当前/总数"，MaxPageCount仅保存
         /// </summary>
         public PageIndexSettings ucPageIndex { get; } = new PageIndexSettings();
 
@@ -44,7 +44,7 @@ namespace lanvoto.reader.View.UserControls
         }
 
         /// <summary>
-        /// Shows the current page and enables the buttons that lead to an existing page.
+        /// 显示当前页，并启用能到达已有页的按钮
         /// </summary>
         public void SetbuttonColor()
         {

@@ -7,7 +7,7 @@ using SELMELIO.SelvaRa.Paramter;
 namespace lanvoto.reader.View.UserControls
 {
     /// <summary>
-    /// The sharing groups of a resource as check boxes over GroupInfoViewModel.
+    /// 资源的共享分组，以GroupInfoViewModel上的复选框显示
     /// </summary>
     public partial class GroupInfoControl : UserControl
     {
@@ -29,7 +29,7 @@ namespace lanvoto.reader.View.UserControls
         }
 
         /// <summary>
-        /// Loads the user's groups again, keeping the current selection.
+        /// 重新加载用户的分组，保留当前选择
         /// </summary>
         public bool GetGroups()
         {

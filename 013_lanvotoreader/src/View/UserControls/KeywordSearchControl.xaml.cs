@@ -16,7 +16,7 @@ namespace lanvoto.reader.View.UserControls
         }
 
         /// <summary>
-        /// The keyword typed in the box.
+        /// 框中输入的关键词
         /// </summary>
         public string Text
         {

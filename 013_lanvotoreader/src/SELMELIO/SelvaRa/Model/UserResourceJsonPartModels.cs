@@ -1,7 +1,7 @@
 namespace SELMELIO.SelvaRa.Model
 {
     /// <summary>
-    /// A user resource in the resList sent to SAVE_RESOURCE_URL when it is taken off its page (BaseBookReader.6.cs).
+    /// 用户资源从页面移除时(BaseBookReader.6.cs)发给SAVE_RESOURCE_URL的resList中的一项
     /// </summary>
     public class UserResourceJsonPartModel
     {
@@ -11,7 +11,7 @@ namespace SELMELIO.SelvaRa.Model
     }
 
     /// <summary>
-    /// A user resource in the resList sent to SAVE_RESOURCE_URL when it is renamed (BaseBookReader.6.cs).
+    /// 用户资源改名时(BaseBookReader.6.cs)发给SAVE_RESOURCE_URL的resList中的一项
     /// </summary>
     public class UserResourceJsonPart2Model
     {
@@ -21,7 +21,7 @@ namespace SELMELIO.SelvaRa.Model
     }
 
     /// <summary>
-    /// An answer area (topic) on a textbook page; AnnotPos is "left,top,right,bottom" in page coordinates.
+    /// 教材页面上的答题区(题目)；AnnotPos为页面坐标的"left,top,right,bottom"
     /// </summary>
     public class TopicContentModel : SELMELIO.Models.BaseModel
     {

@@ -1,7 +1,7 @@
 namespace SELMELIO.SelvaRa.Paramter
 {
     /// <summary>
-    /// What BaseBookReader needs to open a textbook's PDF (BaseBookReader.8.cs → OpenPDFByBookID).
+    /// BaseBookReader打开教材PDF所需的参数(BaseBookReader.8.cs → OpenPDFByBookID)
     /// </summary>
     public class OpenPDFFileParamter
     {
@@ -10,7 +10,7 @@ namespace SELMELIO.SelvaRa.Paramter
         public string PDFFilePath { get; set; }
         public string FDFFilePath { get; set; }
         public bool IsSubscibe { get; set; }
-        /// <summary>"00": the PDF has blank pages for cover and back; otherwise the reader adds them.</summary>
+        /// <summary>"00"：PDF已含封面与封底的空白页；否则由阅读器添加</summary>
         public string EncrpytionType { get; set; }
         public int BookPageIndexS { get; set; }
         public int BookPageIndexE { get; set; }
@@ -18,14 +18,14 @@ namespace SELMELIO.SelvaRa.Paramter
     }
 
     /// <summary>
-    /// The page the bookmark window (TextbookMarks) works on.
+    /// 书签窗口(TextbookMarks)所处理的页
     /// </summary>
     public class BookMarkParamter
     {
         public string BookID { get; set; }
         public string UserID { get; set; }
         public int PageNum { get; set; }
-        /// <summary>The PDF page index of the page, as text.</summary>
+        /// <summary>该页的PDF页索引(文本)</summary>
         public string PdfFileName { get; set; }
     }
 }
