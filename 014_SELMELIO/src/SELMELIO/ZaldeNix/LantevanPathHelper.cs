@@ -10,9 +10,9 @@ namespace SELMELIO.ZaldeNix
 {
     public class LantevanPathHelper
     {
-        /// <summary>User data: the folder of the local database (%APPDATA%\SELMELIO by default).</summary>
+        /// <summary>用户数据：本地数据库的文件夹(默认为%APPDATA%\SELMELIO)</summary>
         private static string DataRoot => SQLiteHelper.DataDirectory;
-        /// <summary>What ships with the program: its folder, its Images and Html folders.</summary>
+        /// <summary>随程序发布的内容：程序文件夹及其Images、Html文件夹</summary>
         private static string AppDir => AppDomain.CurrentDomain.BaseDirectory;
         private static string ImageDir => Path.Combine(AppDir, "Images");
         private static string HtmlDir => Path.Combine(AppDir, "Html");

@@ -1,7 +1,6 @@
 /*
- * What StringImageConverter needs to turn a file into a picture: the file's thumbnail cache path,
- * thumbnails from the Windows shell (first page of a document, a frame of a video), loading a
- * local image, and fetching a file that is not on disk from the resource server.
+ * StringImageConverter将文件转为图片所需的：文件的缩略图缓存路径、Windows外壳的缩略图
+ * (文档的首页、视频的一帧)、加载本地图片，以及从资源服务器获取不在磁盘上的文件
  */
 using System;
 using System.IO;
@@ -14,27 +13,27 @@ using SELMELIO.ZaldeNix;
 
 namespace lanvoto.utility
 {
-    /// <summary>A local file and where its thumbnail is cached.</summary>
+    /// <summary>本地文件及其缩略图的缓存位置</summary>
     public class FileInfoPoco
     {
         public FileInfoPoco(string path)
         {
             FilePath = path;
             InUsePath = path;
-            // The key holds the write time, so a changed file gets a new thumbnail.
+            // 键含写入时间，文件改动后生成新的缩略图
             string key = new Md5Helper().GetMd5(Path.GetFullPath(path).ToLower() + "|" + File.GetLastWriteTimeUtc(path).Ticks);
             ImageCache = Path.Combine(LantevanPathHelper.GetDataTempFolder(), "thumbs", key + ".png");
         }
 
         public string FilePath { get; private set; }
 
-        /// <summary>The file the thumbnail is made from.</summary>
+        /// <summary>生成缩略图的文件</summary>
         public string InUsePath { get; private set; }
 
         public string ImageCache { get; private set; }
     }
 
-    /// <summary>Thumbnails of documents and videos, written to the file's ImageCache.</summary>
+    /// <summary>文档与视频的缩略图，写到文件的ImageCache</summary>
     public static class OfficeThumberHelper
     {
         public static string OfficeThumbnailPage(string path)
@@ -52,7 +51,7 @@ namespace lanvoto.utility
             return ShellThumbnail(path);
         }
 
-        /// <summary>The shell's thumbnail (the type's icon when it has none); Setting.DefaultImage on failure.</summary>
+        /// <summary>外壳的缩略图(没有时为类型图标)；失败时为Setting.DefaultImage</summary>
         private static string ShellThumbnail(string path)
         {
             IntPtr hbitmap = IntPtr.Zero;
@@ -114,16 +113,16 @@ namespace lanvoto.utility
         }
     }
 
-    /// <summary>Fetches files that are not on disk from the resource server.</summary>
+    /// <summary>从资源服务器获取不在磁盘上的文件</summary>
     public static class FileRequestDispatcher
     {
-        /// <summary>The address of a resource path on the server of GlobalConfig.DFlags; URLs stay as they are.</summary>
+        /// <summary>资源路径在GlobalConfig.DFlags服务器上的地址；URL保持不变</summary>
         public static string MakePath(this string path)
         {
             return TransFileCommonHelper.GetResUrl(GlobalConfig.DFlags, path);
         }
 
-        /// <summary>Downloads once into the Download folder; FilePath is the local copy.</summary>
+        /// <summary>下载一次到Download文件夹，FilePath为本地副本</summary>
         public static FileInfoPoco DownloadFromWeb(string url)
         {
             string local = FileHelper.GetFileFullNameByUrlPath(url);

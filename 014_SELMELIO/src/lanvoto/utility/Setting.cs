@@ -1,5 +1,5 @@
 /*
- * Paths and image rules shared by the registry helper and the thumbnail converter.
+ * 注册表辅助与缩略图转换器共用的路径与图片规则
  */
 using System;
 using System.IO;
@@ -12,14 +12,14 @@ namespace lanvoto.utility
     {
         public static string StartupPath = AppDomain.CurrentDomain.BaseDirectory;
 
-        // The program the registered package extensions open with.
+        // 注册的包扩展名所用的打开程序
         public static string AppUIPath = (Assembly.GetEntryAssembly() ?? typeof(Setting).Assembly).Location;
 
         public static string DefaultImage = Path.Combine(StartupPath, "res", "default.png");
 
         public static string[] ImageSufix = { ".jpg", ".jpeg", ".png", ".bmp", ".gif" };
 
-        // True when the path's extension (case ignored) is one of the suffixes.
+        // 路径的扩展名(不区分大小写)为其中一个后缀时为true
         public static bool IsMathched(string path, string[] sufix)
         {
             var ext = Path.GetExtension(path ?? "");

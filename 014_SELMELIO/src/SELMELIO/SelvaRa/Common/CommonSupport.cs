@@ -285,9 +285,9 @@ namespace SELMELIO.SelvaRa.Common
     }
 
     /// <summary>
-    /// The default dictionaries were kept in the obfuscator's string table, which is not part of the product:
-    /// GuidTo16String gives an empty list, so only the local Constants table (LocalDataService) fills the lists.
-    /// Internal: it stands for System.Guid only in this namespace of this assembly (CommonHandle).
+    /// 默认字典原保存在混淆器的字符串表中，不属于本产品：GuidTo16String返回空列表，
+    /// 列表仅由本地Constants表(LocalDataService)填充。
+    /// 内部类：仅在本程序集的此命名空间中代替System.Guid(CommonHandle)
     /// </summary>
     internal static class Guid
     {

@@ -1,6 +1,6 @@
 /*
- * Registry work behind FileTypeRegister: the class entry lives under HKEY_CLASSES_ROOT\CLSID\{classId}
- * (name, DefaultIcon, InprocServer32 = dll), and the extension key's default value names the class id.
+ * FileTypeRegister背后的注册表操作：类项位于HKEY_CLASSES_ROOT\CLSID\{classId}之下
+ * (名称、DefaultIcon、InprocServer32 = dll)，扩展名键的默认值为类id
  */
 using Microsoft.Win32;
 
@@ -24,7 +24,7 @@ namespace lanvoto.utility.Common
             }
         }
 
-        // False when the class is not registered yet, so the caller registers it in full.
+        // 类尚未注册时为false，由调用方完整注册
         public static bool UpdateFileTypeRegInfo(string classId, string friendlyName, string defaultIcon, string dllPath)
         {
             using (var key = Registry.ClassesRoot.OpenSubKey(@"CLSID\" + classId, true))
@@ -38,7 +38,7 @@ namespace lanvoto.utility.Common
             }
         }
 
-        // Null when the extension is not linked to a class.
+        // 扩展名未关联到类时为null
         public static FileTypeRegInfo GetFileTypeRegInfo(string extName)
         {
             using (var extKey = Registry.ClassesRoot.OpenSubKey(extName))
@@ -62,7 +62,7 @@ namespace lanvoto.utility.Common
             }
         }
 
-        // True when the extension points at the class id and the class entry exists.
+        // 扩展名指向该类id且类项存在时为true
         public static bool RegisterFileTypeHelperExists(string extName, string classId)
         {
             using (var extKey = Registry.ClassesRoot.OpenSubKey(extName))

@@ -1,8 +1,7 @@
 /*
  * Frames a package stream with a fixed header: an ASCII marker string, a version number and a
- * creation time (DateTime.ToBinary). WriteHeader writes them in that order and TryReadHeader reads
- * them back in the same order, so both must change together and the stream must sit at the header
- * start (position 0: HeaderLength is the stream position after the header).
+ * 创建时间(DateTime.ToBinary)。WriteHeader按此顺序写入，TryReadHeader按同一顺序读回，
+ * 两者须一起修改；流须位于头部起始(位置0，HeaderLength为头部之后的流位置)
  */
 using SELMELIO.Data;
 using lanvoto.models;
