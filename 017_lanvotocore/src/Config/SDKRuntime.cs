@@ -5,8 +5,8 @@ using SELMELIO.Models;
 namespace lanvoto.core.Config
 {
     /// <summary>
-    /// State of the open reader shared by its windows: book, unit and chapter ids, the user, and the chapter
-    /// resources of the resource menu. The caller sets the ids before it opens a reader window.
+    /// 打开的阅读器各窗口共享的状态：书、单元与章节id、用户，以及资源菜单的章节资源。
+    /// 调用方在打开阅读器窗口前设置各id
     /// </summary>
     public class SDKRuntime
     {
@@ -20,26 +20,26 @@ namespace lanvoto.core.Config
 
         public string ChapterID { get; set; }
 
-        /// <summary>Id of the chapter (page) shown in the book.</summary>
+        /// <summary>书中显示的章节(页)的Id</summary>
         public string LocalChapterID { get; set; }
 
-        /// <summary>SubjectInfo.visible as text for the course pages ("" when unset).</summary>
+        /// <summary>课程页的SubjectInfo.visible文本(未设置时为"")</summary>
         public string NeedVisible { get; set; }
 
         public SubjectInfoModel SubjectInfo { get; set; } = new SubjectInfoModel();
 
         public SDKUserInfo UserInfo { get; set; } = new SDKUserInfo();
 
-        /// <summary>Resource menu of the open reader window (its notice markers).</summary>
+        /// <summary>打开的阅读器窗口的资源菜单(其提示标记)</summary>
         public MyResourcesControl myResMenu { get; set; }
 
-        /// <summary>Chapter resources by the key held in the resource menu rows' Tag.</summary>
+        /// <summary>章节资源，键为资源菜单行的Tag</summary>
         public Dictionary<string, object> myResourceDic { get; } = new Dictionary<string, object>();
     }
 
     public class SubjectInfoModel
     {
-        /// <summary>Visibility flag of the subject's course pages; null when the subject has none.</summary>
+        /// <summary>学科课程页的可见标志，学科没有课程页时为null</summary>
         public int? visible { get; set; }
     }
 
@@ -47,7 +47,7 @@ namespace lanvoto.core.Config
     {
         public string user_id { get; set; }
 
-        /// <summary>Lesson lists of the current chapter (ReLoadCurData keeps exactly one).</summary>
+        /// <summary>当前章节的课时列表(ReLoadCurData只保留一个)</summary>
         public List<List<ChapterInfoModel>> LessonMessageList { get; } = new List<List<ChapterInfoModel>>();
     }
 
@@ -55,7 +55,7 @@ namespace lanvoto.core.Config
     {
         public static class GlobalVars
         {
-            /// <summary>Book type of the textbooks this reader opens, sent with resource requests.</summary>
+            /// <summary>本阅读器打开的教材的书类型，随资源请求发送</summary>
             public static int LantevanTextBookFlag { get; set; }
         }
     }

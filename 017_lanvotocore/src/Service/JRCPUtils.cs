@@ -4,7 +4,7 @@ namespace lanvoto.core.Service
 {
     public static class JRCPUtils
     {
-        /// <summary>Clicks logged while a reader window is open; cleared when it closes.</summary>
+        /// <summary>阅读器窗口打开期间记录的点击，关闭时清空</summary>
         public static List<string> ClickLogList { get; } = new List<string>();
     }
 }

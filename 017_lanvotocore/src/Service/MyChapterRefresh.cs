@@ -4,10 +4,10 @@ using lanvoto.core.Service.BLL;
 
 namespace lanvoto.core.Service
 {
-    /// <summary>Lessons of a chapter's left menu, asked from the chapter info service by the page's method name.</summary>
+    /// <summary>章节左侧菜单的课时，按页面的方法名向章节信息服务请求</summary>
     public class MyChapterRefresh
     {
-        /// <summary>The answer of the last load; null when it failed.</summary>
+        /// <summary>上次加载的应答，失败时为null</summary>
         public ReturnChapters returnChapters;
 
         public void LoadMyChapterRefresh(string method, string chapterId, string arg1, string arg2)

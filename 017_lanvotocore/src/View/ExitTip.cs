@@ -1,8 +1,8 @@
 /*
  * Shows a modal prompt that reports unfinished textbook transfers and lets the user stay or leave.
  * Window_Loaded fills the labels from the transfer records and the online flag. The Ok button
- * runs AborTransfer, hands the decision to the ExitHandleCallBack set by the caller and closes with
- * a true DialogResult; the Cancel button makes
+ * 执行AborTransfer，将决定交给调用方设置的ExitHandleCallBack，并以DialogResult为true关闭；
+ * Cancel按钮使
  * ShowDialog return false. AborTransfer is the shutdown sequence: it flags exit, aborts the worker
  * threads, settles the states of running and waiting cached files, then records the book and
  * writes the cache list. The button captions come from two dependency properties that the window's
@@ -78,8 +78,8 @@ namespace lanvoto.core.View
         /// <param name="e"></param>
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
-            // Settles the running transfers, lets the caller decide what exiting means (when it set
-            // ExitHandleCallBack), then closes with a true DialogResult.
+            // 结束运行中的传输，由调用方决定退出的处理(已设置ExitHandleCallBack时)，
+            // 然后以DialogResult为true关闭
             AborTransfer();
             this.ExitHandleCallBack?.Invoke();
             ExitFunc();

@@ -3,10 +3,10 @@ using lanvoto.core.HttpModel.Response;
 
 namespace lanvoto.core.ViewModel
 {
-    /// <summary>A chapter's resources sorted by kind for the reader's resource menu.</summary>
+    /// <summary>章节资源按类别整理，供阅读器的资源菜单使用</summary>
     public class myResorce
     {
-        /// <summary>Number of resource kinds of the current menu page (6 on the "my resources" page, else 5).</summary>
+        /// <summary>当前菜单页的资源类别数("我的资源"页为6，否则为5)</summary>
         public int mySourceNum = 6;
 
         public string BookType;
@@ -15,7 +15,7 @@ namespace lanvoto.core.ViewModel
 
         public List<CourseResource> VideoArray = new List<CourseResource>();
 
-        /// <summary>Cover texts.</summary>
+        /// <summary>封面文字</summary>
         public List<CourseResource> AudioArray = new List<CourseResource>();
 
         public List<CourseResource> LinkArray = new List<CourseResource>();
@@ -30,7 +30,7 @@ namespace DataServer
     {
         public static DataServer Lit { get; } = new DataServer();
 
-        /// <summary>Resources of the current chapter (InnerReaderWindow.LoadMyResData).</summary>
+        /// <summary>当前章节的资源(InnerReaderWindow.LoadMyResData)</summary>
         public lanvoto.core.ViewModel.myResorce myResource { get; set; } = new lanvoto.core.ViewModel.myResorce();
     }
 }

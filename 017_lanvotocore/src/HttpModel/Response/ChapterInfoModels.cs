@@ -3,26 +3,26 @@ using SELMELIO.Models;
 
 namespace lanvoto.core.HttpModel.Response
 {
-    /// <summary>Query of a chapter's resources (V3 service).</summary>
+    /// <summary>章节资源的查询(V3服务)</summary>
     public class ChapterInfoV3Param
     {
         public string chapter_id { get; set; }
 
-        /// <summary>1: also the class resources.</summary>
+        /// <summary>1：同时取班级资源</summary>
         public int get_classs { get; set; }
 
-        /// <summary>1: also the phase resources.</summary>
+        /// <summary>1：同时取学段资源</summary>
         public int get_phase { get; set; }
     }
 
-    /// <summary>A resource of a chapter (voice, video, cover text, link or handbook item).</summary>
+    /// <summary>章节的一个资源(语音、视频、封面文字、链接或手册项)</summary>
     public class CourseResource
     {
         public string id { get; set; }
 
         public string name { get; set; }
 
-        /// <summary>Address of the resource page.</summary>
+        /// <summary>资源页面的地址</summary>
         public string url { get; set; }
     }
 
@@ -46,7 +46,7 @@ namespace lanvoto.core.HttpModel.Response
         public List<CourseResource> gene { get; set; } = new List<CourseResource>();
     }
 
-    /// <summary>Chapter tree of a book; data.book is its root node.</summary>
+    /// <summary>书的章节树，data.book为根节点</summary>
     public class ChapterInfoWithTree
     {
         public ChapterInfoTreeData data { get; set; } = new ChapterInfoTreeData();
@@ -57,7 +57,7 @@ namespace lanvoto.core.HttpModel.Response
         public ChapterInfoModel book { get; set; }
     }
 
-    /// <summary>A lesson of the chapter's left menu.</summary>
+    /// <summary>章节左侧菜单的一个课时</summary>
     public class MyChapterMsg : ChapterInfoModel
     {
     }

@@ -9,10 +9,10 @@ using SELMELIO.Logs;
 
 namespace lanvoto.core.Service.BLL
 {
-    /// <summary>Chapter info service (ViewVar.CasBaseURL): a chapter's resources and a book's chapter tree, as JSON.</summary>
+    /// <summary>章节信息服务(ViewVar.CasBaseURL)：章节的资源与书的章节树(JSON)</summary>
     public static class CasBLL
     {
-        /// <summary>The chapter's resources; lists are empty when the service cannot be reached or answers nothing.</summary>
+        /// <summary>章节的资源；服务无法连接或无应答时各列表为空</summary>
         public static ChapterInfoResourceV3 GetChapterInfoResourceV3(ChapterInfoV3Param param)
         {
             var res = Get<ChapterInfoResourceV3>("cas/getChapterInfoResourceV3?chapter_id=" + Uri.EscapeDataString(param.chapter_id ?? "")
@@ -20,14 +20,14 @@ namespace lanvoto.core.Service.BLL
             return res != null && res.data != null ? res : new ChapterInfoResourceV3();
         }
 
-        /// <summary>The chapter tree of the open book (SDKRuntime BookingID); null when the service fails.</summary>
+        /// <summary>打开的书(SDKRuntime BookingID)的章节树，服务失败时为null</summary>
         public static ChapterInfoWithTree GetChapterInfoTree()
         {
             var res = Get<ChapterInfoWithTree>("cas/getChapterInfoTree?book_id=" + Uri.EscapeDataString(SDKRuntime.Instance.BookingID ?? ""));
             return res != null && res.data != null ? res : null;
         }
 
-        /// <summary>GET of a path under ViewVar.CasBaseURL read as T; null (logged) on failure.</summary>
+        /// <summary>GET ViewVar.CasBaseURL下的路径并读为T，失败时为null(记录日志)</summary>
         public static T Get<T>(string path) where T : class
         {
             string url = ViewVar.CasBaseURL.TrimEnd('/') + "/" + path;

@@ -6,7 +6,7 @@ using Xilium.CefGlue.WindowsForms;
 
 namespace lanvoto.core.View.InnerReaderControl
 {
-    /// <summary>The reader window's browser area: hosts one CefGlueWebBrowser.</summary>
+    /// <summary>阅读器窗口的浏览器区域：承载一个CefGlueWebBrowser</summary>
     public class InnerReaderUC : CefWindowsFormsHost
     {
         public InnerReaderUC()
@@ -18,7 +18,7 @@ namespace lanvoto.core.View.InnerReaderControl
         public CefGlueWebBrowser CefGlueWebBrowser { get; }
     }
 
-    /// <summary>The course page browser: loads addresses and reports finished loads and the page's queries.</summary>
+    /// <summary>课程页浏览器：加载地址，报告加载完成及页面的查询</summary>
     public class CefGlueWebBrowser : CefWebBrowser
     {
         public CefGlueWebBrowser()
@@ -26,10 +26,10 @@ namespace lanvoto.core.View.InnerReaderControl
             LoadEnd += (s, e) => LoadFinishedHandler?.Invoke(this, EventArgs.Empty);
         }
 
-        /// <summary>A page finished loading.</summary>
+        /// <summary>页面加载完成</summary>
         public event EventHandler LoadFinishedHandler;
 
-        /// <summary>A query text sent by the page's script (never raised here: the CefGlue stand-in runs no scripts).</summary>
+        /// <summary>页面脚本发来的查询文本(此处不会触发：CefGlue替代实现不运行脚本)</summary>
         public event Action<string> QueryDispatch;
 
         public void NavigateToUrl(string url)
@@ -37,14 +37,14 @@ namespace lanvoto.core.View.InnerReaderControl
             NavigateTo(url);
         }
 
-        /// <summary>Loads the address; the headers are not sent, the CefGlue stand-in has no request API.</summary>
+        /// <summary>加载地址；不发送headers，CefGlue替代实现没有请求API</summary>
         public void NavigateToUrl(string url, Dictionary<string, string> headers)
         {
             NavigateTo(url);
         }
     }
 
-    /// <summary>Shows the toast set in ToastProperties in the middle of the element.</summary>
+    /// <summary>在元素中央显示ToastProperties中设置的提示</summary>
     public class ToastControl : FrameworkElement
     {
         private ToastInfo mToastProperties;

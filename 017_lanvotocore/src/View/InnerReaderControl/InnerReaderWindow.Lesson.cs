@@ -13,9 +13,8 @@ namespace lanvoto.core.View.InnerReaderControl
     public partial class InnerReaderWindow
     {
         /// <summary>
-        /// Loads the current lesson: its lessons and book name (ReLoadCurData) and the user's resources of the
-        /// chapter in myresregion, whose notice markers become the runtime's resource menu. SDK messages of the
-        /// base window show in the toast.
+        /// 加载当前课时：其课时与书名(ReLoadCurData)，以及用户在myresregion中的章节资源，
+        /// 其提示标记作为运行时的资源菜单；基窗口的SDK消息显示在提示中
         /// </summary>
         private void LoadCurLesson()
         {
@@ -26,7 +25,7 @@ namespace lanvoto.core.View.InnerReaderControl
             myresregion.InitData(SELMELIOHttpWebRequest.IsConnectedToInternet(), GetMyResParamter());
         }
 
-        /// <summary>Reads the book's chapter tree; when it answers, its root names the book.</summary>
+        /// <summary>读取书的章节树，有应答时以其根节点为书名</summary>
         private void LoadCatalog()
         {
             string bookName = "";
@@ -39,8 +38,7 @@ namespace lanvoto.core.View.InnerReaderControl
         }
 
         /// <summary>
-        /// After the bare left-menu page has loaded (once), opens the reading page with the book, unit, chapter
-        /// and user parameters.
+        /// 空白的左侧菜单页加载完成后(仅一次)，以书、单元、章节与用户参数打开阅读页
         /// </summary>
         private void CefGlueWebBrowser_LoadFinished(object sender, EventArgs e)
         {
@@ -49,8 +47,8 @@ namespace lanvoto.core.View.InnerReaderControl
         }
 
         /// <summary>
-        /// A query of the left-menu page: the position of the chosen item as in lsbMenu. Item 5 shows the
-        /// chapter's related resources, the others open their page (MainMenuEnums, shifted down by one after 5).
+        /// 左侧菜单页的查询：所选项在lsbMenu中的位置。第5项显示章节的相关资源，
+        /// 其他项打开各自的页面(MainMenuEnums，5之后的项减一)
         /// </summary>
         private void CefGlueWebBrowser_QueryDispatch(string query)
         {
@@ -72,7 +70,7 @@ namespace lanvoto.core.View.InnerReaderControl
             });
         }
 
-        /// <summary>Opens the resource's page in the reader's browser.</summary>
+        /// <summary>在阅读器的浏览器中打开资源的页面</summary>
         private void openMyResource(CourseResource res)
         {
             if (res == null || string.IsNullOrEmpty(res.url))
@@ -83,9 +81,9 @@ namespace lanvoto.core.View.InnerReaderControl
         }
 
         /// <summary>
-        /// Lists the resources in myresregion's menu: a 32-high row per resource in lsbMyMenu (a click opens it),
-        /// the same row with its key into SDKRuntime.myResourceDic in lsbMyResMenu, which is as high as all rows.
-        /// The notice of each kind that has resources is shown.
+        /// 在myresregion的菜单中列出资源：lsbMyMenu中每个资源一行，高32(点击打开)；
+        /// lsbMyResMenu中为同样的行，带其在SDKRuntime.myResourceDic中的键，高度为所有行之和。
+        /// 有资源的每一类显示其提示
         /// </summary>
         private void FillMyResMenu(myResorce res)
         {

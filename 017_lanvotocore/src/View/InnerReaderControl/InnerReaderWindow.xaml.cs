@@ -279,7 +279,7 @@ namespace lanvoto.core.View.InnerReaderControl
 
         /// <summary>
         /// Asks CasBLL for the chapter's V3 resource info for LocalChapterID and sorts the response
-        /// lists into a new myResorce, kept in DataServer.Lit.myResource. It expects the response, its data and each list to be
+        /// 各列表整理为新的myResorce，保存在DataServer.Lit.myResource中；要求应答、其data及各列表
         /// non-null. Empty lists are skipped.
         /// </summary>
         public void LoadMyResData()
@@ -335,7 +335,7 @@ namespace lanvoto.core.View.InnerReaderControl
 
                 }
             }
-            // Kept as the current resource set (MenuNavigateTo reads its mySourceNum) and listed in the menu.
+            // 作为当前资源集保存(MenuNavigateTo读取其mySourceNum)并列入菜单
             DataServer.DataServer.Lit.myResource = myResource;
             FillMyResMenu(myResource);
         }

@@ -6,27 +6,27 @@ using System.Windows.Media;
 namespace lanvoto.core.View.UserControls
 {
     /// <summary>
-    /// The reader window's resource menu: lsbMyMenu shows one page of rows (heightTextblockNum rows of 32),
-    /// lsbMyResMenu holds every row with its key in Tag and is as high as all rows together.
+    /// 阅读器窗口的资源菜单：lsbMyMenu显示一页行(heightTextblockNum行，每行高32)，
+    /// lsbMyResMenu含全部行(键在Tag中)，高度为所有行之和
     /// </summary>
     public partial class MyResourcesControl
     {
-        /// <summary>Rows on one page of the menu.</summary>
+        /// <summary>菜单一页的行数</summary>
         public int heightTextblockNum = 10;
 
-        /// <summary>Whole menu pages in the full list.</summary>
+        /// <summary>完整列表中的整页数</summary>
         public int midPage;
 
-        /// <summary>Pages of the full list, not truncated (0: empty list).</summary>
+        /// <summary>完整列表的页数，不截断(0：空列表)</summary>
         public double heightPage;
 
-        /// <summary>1 once the rows have been rebuilt as bordered rows.</summary>
+        /// <summary>行重建为带边框的行后为1</summary>
         public int emFlag;
 
-        /// <summary>The row text blocks as listed (their size is the size of a rebuilt row).</summary>
+        /// <summary>列出的行文本块(其大小即重建后一行的大小)</summary>
         public List<TextBlock> ListChapterNameBox = new List<TextBlock>();
 
-        /// <summary>Copies of the row texts kept while the rows are rebuilt.</summary>
+        /// <summary>重建行期间保留的行文本副本</summary>
         public List<TextBlock> ListChapterNameBoxBak = new List<TextBlock>();
 
         public void lsbMyResMenu_PreviewMouseEnter(object sender, MouseEventArgs e)

@@ -6,7 +6,7 @@ using SQLite;
 
 namespace lanvoto.dao
 {
-    /// <summary>The journals' rows in the BookInfo table of the local database (made when missing).</summary>
+    /// <summary>本地数据库BookInfo表中的期刊行(不存在时创建)</summary>
     internal partial class JournalsDataAccess
     {
         private readonly BaseSQLiteStore _DBebi = OpenStore();
@@ -22,7 +22,7 @@ namespace lanvoto.dao
             _DBebi.Execute(sql, parm);
         }
 
-        /// <summary>Stores a batch of journals (run by PreCommitHelper inside one transaction).</summary>
+        /// <summary>保存一批期刊(由PreCommitHelper在一个事务中执行)</summary>
         private void PreCommitForInsertBookInfo(JournalModelList journalModelList)
         {
             foreach (JournalModel journal in journalModelList)
@@ -32,7 +32,7 @@ namespace lanvoto.dao
         }
     }
 
-    /// <summary>A journal as a row of BookInfo.</summary>
+    /// <summary>期刊对应的BookInfo行</summary>
     [Table("BookInfo")]
     internal class JournalModel
     {
@@ -85,7 +85,7 @@ namespace lanvoto.dao
 
     internal enum BookStatusEnum
     {
-        /// <summary>Lowest state: a removed book.</summary>
+        /// <summary>最低状态：已移除的书</summary>
         Remove = -1
     }
 }
