@@ -4,8 +4,8 @@ using System.Windows.Controls;
 namespace lanvoto.reader.View
 {
     /// <summary>
-    /// Asks the title of a screenshot or resource: TitleName is shown and, on "确定", holds the typed title
-    /// (ShowDialog returns true); "取消" returns false. An empty title is not accepted.
+    /// 询问截图或资源的标题：显示TitleName，点"确定"时保存输入的标题(ShowDialog返回true)，
+    /// "取消"返回false；不接受空标题
     /// </summary>
     public class TextbookCaptureTitle : Window
     {

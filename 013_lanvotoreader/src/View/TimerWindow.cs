@@ -6,7 +6,7 @@ using System.Windows.Threading;
 namespace lanvoto.reader.View
 {
     /// <summary>
-    /// Class timer of the reader's tools: set the minutes, "开始" counts down to zero ("时间到"), "停止" stops.
+    /// 阅读器工具的课堂计时器：设置分钟数，"开始"倒计时到零("时间到")，"停止"停止
     /// </summary>
     public class TimerWindow : Window
     {

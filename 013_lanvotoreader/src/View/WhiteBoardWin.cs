@@ -8,8 +8,8 @@ using System.Windows.Media.Imaging;
 namespace lanvoto.reader.View
 {
     /// <summary>
-    /// Blackboard over the reader: a black drawing surface with a white pen; "保存" hands the
-    /// drawing as a picture to OnImageUpload, "清空" wipes it, "关闭" closes the board.
+    /// 阅读器上方的黑板：黑色画布与白色画笔；"保存"将画面作为图片交给OnImageUpload，
+    /// "清空"擦除，"关闭"关闭黑板
     /// </summary>
     public class WhiteBoardWin : Window
     {
