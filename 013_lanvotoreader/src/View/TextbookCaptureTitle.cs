@@ -4,14 +4,14 @@ using System.Windows.Controls;
 namespace lanvoto.reader.View
 {
     /// <summary>
-    /// Asks the title of a screenshot or resource: TitleName is shown and, on "确定", holds the typed title
-    /// (ShowDialog returns true); "取消" returns false. An empty title is not accepted.
+    /// 询问截图或资源的标题：显示TitleName，点"确定"时保存输入的标题(ShowDialog返回true)，
+    /// "取消"返回false；不接受空标题
     /// </summary>
     public class TextbookCaptureTitle : Window
     {
         private readonly TextBox mTitleBox = new TextBox { Margin = new Thickness(10), MaxLength = 100 };
 
-        /// <summary>A note above the title box, e.g. that a copy of the resource will be made.</summary>
+        /// <summary>标题框上方的提示，如将复制该资源</summary>
         public readonly TextBlock lblInfo = new TextBlock { Margin = new Thickness(10, 10, 10, 0), TextWrapping = TextWrapping.Wrap };
 
         public string TitleName
