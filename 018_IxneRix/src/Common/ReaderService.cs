@@ -19,7 +19,7 @@ namespace IxneRix.Common
     public class ReaderService
     {
         public static OpenBookParams LastConfig;
-        // not App.Logger: the pipe service runs without WPF (tests under Mono)
+        // 不经 App.Logger：管道服务不依赖 WPF 的 App 类
         private static readonly NLog.ILogger Logger = NLog.LogManager.GetCurrentClassLogger();
         //导出 异步回调事件
         public event Action<string, int> PackBookProgress;

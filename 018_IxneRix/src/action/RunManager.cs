@@ -39,7 +39,7 @@ namespace IxneRix.action
         /// </summary>
         public ReaderType OpType { get; set; }
 
-        // not App.Logger: the pipe service runs without WPF (tests under Mono)
+        // 不经 App.Logger：管道服务不依赖 WPF 的 App 类
         private static readonly NLog.ILogger Logger = NLog.LogManager.GetCurrentClassLogger();
         public static RunManager Instance = new RunManager();
 
