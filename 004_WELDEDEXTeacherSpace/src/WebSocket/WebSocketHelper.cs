@@ -425,8 +425,10 @@ namespace WELDEDEX.TeacherSpace.WebSocket
 
         public string GetConnectAddress()
         {
-            return PhoneAddress.Build(ConfigurationManager.AppSettings["phoneAddress"], Instance.IPAddress, Instance.Port,
-                DataManager.Instance.LoginUser?.ID, DateTime.Now);
+            string url = ConfigurationManager.AppSettings["phoneAddress"];
+            string address = $"{url}?ip={Instance.IPAddress}:{Instance.Port}";
+            address += $"&account={DataManager.Instance.LoginUser?.ID}&time={Common.DateTimeExtension.ToTicks(DateTime.Now)}";
+            return address;
         }
 
         private void UploadImage(List<string> images)
