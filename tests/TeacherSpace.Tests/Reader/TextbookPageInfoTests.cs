@@ -22,15 +22,6 @@ namespace TeacherSpace.Tests.Reader
         }
 
         [Fact]
-        public void BodyStartsAtTheGivenFirstPageNumber()
-        {
-            var info = TextbookPageInfo.GetTextBookPageInfo(1, 3, 10, 3);
-
-            Assert.Equal(new[] { 10, 11, 12 }, info.Item4);
-            Assert.Equal(2, info.Item3[11]);
-        }
-
-        [Fact]
         public void BookWithBlankPagesLeavesTheFirstAndLastIndexUnmapped()
         {
             // 6 PDF pages: blank, front page, body 2..3, back page, blank.

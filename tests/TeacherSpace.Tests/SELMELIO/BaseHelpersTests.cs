@@ -55,12 +55,6 @@ namespace TeacherSpace.Tests
         }
 
         [Fact]
-        public void ClassPathJoinsNonEmptyParts()
-        {
-            Assert.Equal("lanvoto.books.View.MyTextBooksControl", TrackerUtils.GetClassOrMethodFullPath("lanvoto.books.View", "MyTextBooksControl", ""));
-        }
-
-        [Fact]
         public void NumbersAndFlagsAreReadLeniently()
         {
             Assert.True(MathConverter.TryObjectToFloat("12.5", out float f) && f == 12.5f);

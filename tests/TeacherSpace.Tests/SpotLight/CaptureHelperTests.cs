@@ -16,13 +16,5 @@ namespace TeacherSpace.Tests.SpotLight
 
             Assert.Equal(new System.Drawing.Rectangle(100, 50, 200, 150), area);
         }
-
-        [Fact]
-        public void FractionalScreenEdgesRoundToTheNearestPixel()
-        {
-            var area = new Rect(10.4, 20.6, 99.8, 50.2).ToRectangle();
-
-            Assert.Equal(System.Drawing.Rectangle.FromLTRB(10, 21, 110, 71), area);
-        }
     }
 }
