@@ -92,12 +92,12 @@ namespace lanvoto.reader.View.UserControls
                 if (isShow)
                 {
                     strImageSource = strImageSource.Replace("normal.png", "mouse_over.png");
-                    arcMenuImage.Source = new BitmapImage(new Uri(strImageSource, UriKind.Relative));
+                    arcMenuImage.Source = new BitmapImage(new Uri(strImageSource, UriKind.RelativeOrAbsolute));
                 }
                 else
                 {
                     strImageSource = strImageSource.Replace("mouse_over.png", "normal.png");
-                    arcMenuImage.Source = new BitmapImage(new Uri(strImageSource, UriKind.Relative));
+                    arcMenuImage.Source = new BitmapImage(new Uri(strImageSource, UriKind.RelativeOrAbsolute));
                 }
             }
         }
