@@ -50,7 +50,8 @@ namespace SELMELIO.Models
     {
         public string BookmarkJsonFilePath { get; set; }
         public string UrlFloder { get; set; }
-        public bool UploadFlg { get; set; }
+        /// <summary>带有要上传的书签文件时为真</summary>
+        public bool UploadFlg => !string.IsNullOrEmpty(BookmarkJsonFilePath);
         public bool DownloadFlg { get; set; }
     }
 }

@@ -617,7 +617,7 @@ namespace lanvoto.reader.View.Textbook
 
             UpLoadHelper uploadHelp = new UpLoadHelper();
             uploadHelp.TransferList.SingleIsFinishedCallBack = FinishSyncBookmark;
-            uploadHelp.UpLoadFile(bookmarTransferInfo.BookmarkJsonFilePath, bookmarTransferInfo.UrlFloder, true);
+            uploadHelp.UpLoadFile(bookmarTransferInfo.UrlFloder, bookmarTransferInfo.BookmarkJsonFilePath, true);
 
             SELMELIO.DataAnalytics.Bootstrap.TrackerManager.Tracker.OnEvent(new EventActivity()
             {
