@@ -318,7 +318,7 @@ namespace lanvoto.reader.View.Textbook
 					}
 					else
 					{
-						SyncResourcesManager.Instance.LstUploadUserRes.UpLoadFile(fileFullPath, savePath, umodel, true, new NotifyInfo(DownloadResourcesWindow.GetInstance().NotifyChange));
+						SyncResourcesManager.Instance.LstUploadUserRes.UpLoadFile(savePath, fileFullPath, umodel, true, new NotifyInfo(DownloadResourcesWindow.GetInstance().NotifyChange));
                         SELMELIO.DataAnalytics.Bootstrap.TrackerManager.Tracker.OnEvent(new EventActivity()
                         {
                             ActionId = "jx200027",
@@ -517,8 +517,8 @@ namespace lanvoto.reader.View.Textbook
 			{
 				UpLoadHelper uploadHelp = new UpLoadHelper();
 				uploadHelp.TransferList.AllIsFinishedCallBack = UploadFDFInfoFinish;
-				uploadHelp.UpLoadFile(fdfTransferInfo.LocalFolder + "\\" + fdfTransferInfo.FDFName, fdfTransferInfo.UrlFloder, true);
-				uploadHelp.UpLoadFile(fdfTransferInfo.FDFJsonFilePath, fdfTransferInfo.UrlFloder, true);
+				uploadHelp.UpLoadFile(fdfTransferInfo.UrlFloder, fdfTransferInfo.LocalFolder + "\\" + fdfTransferInfo.FDFName, true);
+				uploadHelp.UpLoadFile(fdfTransferInfo.UrlFloder, fdfTransferInfo.FDFJsonFilePath, true);
                 actionId = "jx200031";
             }
             else
