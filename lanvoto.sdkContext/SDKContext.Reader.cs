@@ -7,15 +7,14 @@ using SELMELIO.SelvaRa.Paramter;
 
 namespace lanvoto.sdkContext
 {
-    /// <summary>Opening a textbook in the reader window (013 BaseBookReader; the plug-in sets BaseBookReader.Instance to its TextBookReader).</summary>
+    /// <summary>在阅读器窗口中打开教材（013 BaseBookReader；插件把 BaseBookReader.Instance 设为它的 TextBookReader）</summary>
     public partial class SDKContext
     {
         private NotifyOpenBookReuslt mNotifyOpenBookReusltCallBack;
         private SetOwnerVisibility mOwnerVisibilityCallBack;
 
-        /// <summary>Opens one of the signed-in user's downloaded textbooks at a page (-1: where the reader chooses).
-        /// 0: the reader opens it and reports the outcome through the open-result callback; 1: nobody is signed in;
-        /// 2: the book is not fully downloaded for the user; 3: there is no reader window.</summary>
+        /// <summary>打开当前用户已下载的教材到指定页（-1：由阅读器决定）。
+        /// 0：阅读器打开并通过打开结果回调报告；1：未登录；2：教材未下载完成；3：没有阅读器窗口</summary>
         public int OpenBook(string id, int page = -1, Window owner = null)
         {
             if (mUserId == null)

@@ -10,15 +10,15 @@ using SELMELIO.Utilities;
 namespace lanvoto.sdkContext
 {
     /// <summary>
-    /// Downloads (008/011 TBsDownloadManager), export and import of textbook packages (011 ExportHelper/ImportHelper
-    /// over 014's PackHelper/ExportTbFiles/ImportTbFiles), and the callbacks the plug-in hears them through.
+    /// 教材下载（008/011 TBsDownloadManager）、教材包导出导入（011 ExportHelper/ImportHelper，基于 014 的
+    /// PackHelper/ExportTbFiles/ImportTbFiles），以及通知插件的各回调
     /// </summary>
     public partial class SDKContext
     {
         private readonly TBsDownloadManager mDownloadManager = new TBsDownloadManager();
 
-        /// <summary>Starts downloading a textbook for the signed-in user: type 0 the whole book, 1 the chapters given;
-        /// isPart also downloads the chapters' resources. False when nobody is signed in or no chapter is chosen.</summary>
+        /// <summary>为当前用户开始下载教材：type 0 整本，1 指定章节；isPart 同时下载章节资源。
+        /// 未登录或未选章节时返回 false</summary>
         public bool AddNewDownloadTask(string tbId, int type, ChaptersModelList chapters = null, bool isPart = false)
         {
             if (mUserId == null || string.IsNullOrEmpty(tbId) || (type == 1 && (chapters == null || chapters.Count == 0)))
@@ -28,7 +28,7 @@ namespace lanvoto.sdkContext
             return true;
         }
 
-        /// <summary>Pauses a running download, or resumes a paused one.</summary>
+        /// <summary>暂停正在进行的下载，或继续已暂停的下载</summary>
         public void StartPauseDownloadTB(string id)
         {
             TransferTextbookModel book = FindLocal(id);
@@ -54,7 +54,7 @@ namespace lanvoto.sdkContext
                 mDownloadManager.CancelDownloadTextBookByTBId(book);
         }
 
-        /// <summary>Downloads the newer version of a textbook on the shelf.</summary>
+        /// <summary>下载书架上教材的新版本</summary>
         public void UpdateTextBook(string id)
         {
             TransferTextbookModel book = FindLocal(id);
@@ -62,13 +62,13 @@ namespace lanvoto.sdkContext
                 mDownloadManager.DownloadTextBookFiles(book.TBId ?? id, book.TransType, null, ref book, book.IsDownloadResource == 1, (int)TransferState.Update);
         }
 
-        /// <summary>Size in bytes of the package a downloaded textbook exports to.</summary>
+        /// <summary>已下载教材导出包的大小（字节）</summary>
         public long GetExportBookSize(TransferTextbookModel book)
         {
             return book == null ? 0 : ExportHelper.Instance.GetBookSize(book);
         }
 
-        /// <summary>Exports one of the signed-in user's fully downloaded textbooks to a package under destPath.</summary>
+        /// <summary>把当前用户已下载完成的教材导出为 destPath 下的教材包</summary>
         public bool ExportBook(TransferTextbookModel book, string destPath, SetProcess progress, lanvoto.transfer.Common.CancelExportBook cancel)
         {
             if (book == null || FindLocal(book.ID)?.TransProgress != 100)
@@ -78,7 +78,7 @@ namespace lanvoto.sdkContext
             return ExportHelper.Instance.ExportBook(book.TextbookModel ?? book.Trans2TextBook(), destPath);
         }
 
-        /// <summary>Imports textbook packages onto the shelf of the signed-in user.</summary>
+        /// <summary>把教材包导入到当前用户的书架</summary>
         public void InportBook(string[] filePaths, DoWorkEventArgs e, ShowQuestionMessgae question, System.EventHandler<StringEventArg> showFilePath,
                                AddMyTextBook addMyTextBook, SetProcessValue progress)
         {

@@ -13,13 +13,12 @@ using SELMELIO.Utilities;
 namespace lanvoto.sdkContext
 {
     /// <summary>
-    /// The textbook SDK as the plug-in sees it: one object that keeps the SDK server, the client and the signed-in
-    /// user, signs in and lists textbooks on the SDK server (014 HttpHelper), reads the user's shelf from the local
-    /// database, and hands downloads, export/import (SDKContext.Transfer.cs) and the reader (SDKContext.Reader.cs) on.
+    /// 插件使用的教材 SDK：保存 SDK 服务器、客户端和登录用户，在 SDK 服务器上登录和查询教材（014 HttpHelper），
+    /// 从本地数据库读取用户书架，并转交下载、导出导入（SDKContext.Transfer.cs）和阅读器（SDKContext.Reader.cs）
     /// </summary>
     public partial class SDKContext
     {
-        // SDK server calls, relative to the server given to Init (e.g. {host}jxw-sdk-web/saas)
+        // SDK 服务器接口，相对于 Init 传入的服务器（如 {host}jxw-sdk-web/saas）
         private const string AccessTokenApi = "auth/accessToken.json";
         private const string TextbookListApi = "textbook/list.json";
         private const string ActiveTextbookApi = "textbook/active.json";
@@ -35,11 +34,11 @@ namespace lanvoto.sdkContext
 
         public static SDKContext Instance { get; } = new SDKContext();
 
-        /// <summary>Raised when the SDK server answers that the access token is no longer valid (the user is signed out).</summary>
+        /// <summary>SDK 服务器应答访问令牌失效时触发（用户已退出登录）</summary>
         public event EventHandler WhenTokenInvalidHandler;
 
-        /// <summary>Sets the SDK server and the client; false when either is missing.</summary>
-        /// <param name="isLessThanWin10">whether the system is older than Windows 10 (the reader window checks this itself)</param>
+        /// <summary>设置 SDK 服务器和客户端；缺少任一项时返回 false</summary>
+        /// <param name="isLessThanWin10">系统是否低于 Windows 10（阅读器窗口自行判断）</param>
         public bool Init(string server, string clientId, bool isLessThanWin10, string version)
         {
             if (string.IsNullOrWhiteSpace(server) || string.IsNullOrWhiteSpace(clientId))
@@ -53,15 +52,15 @@ namespace lanvoto.sdkContext
             return true;
         }
 
-        /// <summary>Changes the client; the user signed in for the old client is signed out.</summary>
+        /// <summary>更换客户端；原客户端的登录用户退出登录</summary>
         public void ReInit(string clientId)
         {
             Logout();
             mClientId = clientId;
         }
 
-        /// <summary>Signs in with the authorisation code the client's server issued for the user: 0 on success,
-        /// -1 when Init was not called or an argument is missing, 1 when the server does not answer, 2 when it refuses.</summary>
+        /// <summary>用客户端服务器为用户签发的授权码登录：0 成功，-1 未调用 Init 或缺少参数，
+        /// 1 服务器无应答，2 服务器拒绝</summary>
         public int Login(string code, string userId)
         {
             if (mServer == null || string.IsNullOrEmpty(code) || string.IsNullOrEmpty(userId))
@@ -96,7 +95,7 @@ namespace lanvoto.sdkContext
             return 0;
         }
 
-        /// <summary>Signs the user out: transfers stop, the token is dropped.</summary>
+        /// <summary>退出登录：停止传输，丢弃令牌</summary>
         public void Logout()
         {
             StopTransfers();
@@ -105,15 +104,15 @@ namespace lanvoto.sdkContext
             SELMELIO.Common.AppGlobal.CurrUserId = null;
         }
 
-        /// <summary>Ends the SDK: signs out and closes the local database.</summary>
+        /// <summary>结束 SDK：退出登录并关闭本地数据库</summary>
         public void Dispose()
         {
             Logout();
             SELMELIO.LocalDB.SQLiteHelper.Close();
         }
 
-        /// <summary>The textbooks the server offers the user (school stage, subject, publisher, key word, page),
-        /// as the server's JSON ({errno, errmsg, data: {total, page, list}}); empty when nobody is signed in or the server fails.</summary>
+        /// <summary>服务器为用户提供的教材（学段、学科、出版社、关键字、分页），即服务器的 JSON
+        /// （{errno, errmsg, data: {total, page, list}}）；未登录或服务器出错时为空</summary>
         public string GetTextbookList(string xd, string xk, string ly, string keyword, int pageNum, int pageSize, int type, string orderBy = "")
         {
             return PostSigned(TextbookListApi, new Dictionary<string, string>
@@ -129,7 +128,7 @@ namespace lanvoto.sdkContext
             });
         }
 
-        /// <summary>The signed-in user's textbooks on this computer (downloaded or being downloaded).</summary>
+        /// <summary>当前用户在本机的教材（已下载或正在下载）</summary>
         public List<TransferTextbookModel> GetLocalMyTextbookList()
         {
             if (mUserId == null)
@@ -137,7 +136,7 @@ namespace lanvoto.sdkContext
             return mTransferTbDA.GetMyTextBooks().Where(t => t.UserID == mUserId).ToList();
         }
 
-        /// <summary>Activates a textbook for the user with an activation code; msg holds the server's answer.</summary>
+        /// <summary>用激活码为用户激活教材；msg 为服务器的应答</summary>
         public bool ActiveTextbook(string tbId, string code, out string msg)
         {
             msg = "";
@@ -165,7 +164,7 @@ namespace lanvoto.sdkContext
             }
         }
 
-        /// <summary>Removes the user's textbook from this computer (stops its download first); false when it is not there.</summary>
+        /// <summary>从本机删除用户的教材（先停止其下载）；教材不存在时返回 false</summary>
         public bool DeleteTextBook(string id)
         {
             TransferTextbookModel book = GetLocalMyTextbookList().FirstOrDefault(t => t.ID == id);
@@ -183,7 +182,7 @@ namespace lanvoto.sdkContext
             mDelBookFinishCallBack = callBack;
         }
 
-        /// <summary>Posts to the SDK server with the client, user and token; raises WhenTokenInvalidHandler when the token is refused.</summary>
+        /// <summary>带客户端、用户和令牌向 SDK 服务器发送 POST；令牌被拒时触发 WhenTokenInvalidHandler</summary>
         private string PostSigned(string api, Dictionary<string, string> parameters)
         {
             if (mServer == null || mToken == null)
@@ -214,10 +213,10 @@ namespace lanvoto.sdkContext
             }
         }
 
-        /// <summary>Stops every transfer of the user (SDKContext.Transfer.cs).</summary>
+        /// <summary>停止用户的所有传输（SDKContext.Transfer.cs）</summary>
         partial void StopTransfers();
 
-        /// <summary>Cancels the textbook's download (SDKContext.Transfer.cs).</summary>
+        /// <summary>取消教材的下载（SDKContext.Transfer.cs）</summary>
         partial void StopTransfer(TransferTextbookModel book);
     }
 }
