@@ -1,6 +1,6 @@
 namespace SELMELIO.Models
 {
-    /// <summary>What a page annotation of the reader stands for (a resource, a note, a page jump).</summary>
+    /// <summary>阅读器页面注释的内容（资源、笔记、页面跳转）</summary>
     public class AnnotContentModel : BaseModel
     {
         public string Id { get; set; }
@@ -9,13 +9,13 @@ namespace SELMELIO.Models
         public string FilePath { get; set; }
         public int PageNum { get; set; }
         public int GotoPageIndex { get; set; }
-        /// <summary>Comma-separated page numbers the annotation turns to.</summary>
+        /// <summary>注释跳转的页码，逗号分隔</summary>
         public string TurnPageInfo { get; set; }
-        /// <summary>User roles (e.g. "a07") that may see the annotation.</summary>
+        /// <summary>可见该注释的用户类型（如 "a07"）</summary>
         public string Yhlx { get; set; }
     }
 
-    /// <summary>The rectangle and title of an annotation's tooltip on a page.</summary>
+    /// <summary>页面上注释提示的矩形和标题</summary>
     public class AnnotTooltipModel
     {
         public string Id { get; set; }
@@ -27,14 +27,14 @@ namespace SELMELIO.Models
         public float Bottom { get; set; }
     }
 
-    /// <summary>An annotation file (FDF) of a textbook as listed in the cloud.</summary>
+    /// <summary>云端列出的教材注释文件（FDF）</summary>
     public class AnnotInfoModel
     {
         public string FDFName { get; set; }
         public string LastModifyTime { get; set; }
     }
 
-    /// <summary>What to do with an annotation file when syncing with the cloud.</summary>
+    /// <summary>与云端同步时注释文件的处理</summary>
     public class FDFInfoTransferModel
     {
         public string FDFName { get; set; }
@@ -45,7 +45,7 @@ namespace SELMELIO.Models
         public bool UploadFlg { get; set; }
     }
 
-    /// <summary>What to do with the bookmark file when syncing with the cloud.</summary>
+    /// <summary>与云端同步时书签文件的处理</summary>
     public class BookmarkTransferModel
     {
         public string BookmarkJsonFilePath { get; set; }
