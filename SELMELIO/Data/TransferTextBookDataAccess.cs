@@ -39,7 +39,7 @@ namespace SELMELIO.Data
 
         public TransferTextbookModel GetTBsByTbId(string tbId)
         {
-            return Conn.Table<TransferTextbookModel>().Where(t => t.TBId == tbId).FirstOrDefault();
+            return Conn.Table<TransferTextbookModel>().Where(t => t.ID == tbId).FirstOrDefault();
         }
 
         public TransferTextbookModel GetTrasnTbByID(string id, string userId)
@@ -80,20 +80,20 @@ namespace SELMELIO.Data
         {
             Conn.RunInTransaction(() =>
             {
-                Conn.Execute("DELETE FROM TransferTextbook WHERE TBId = ? AND UserID IS ?", model.TBId, model.UserID);
+                Conn.Execute("DELETE FROM TransferTextbook WHERE ID = ? AND UserID IS ?", model.ID, model.UserID);
                 Conn.Insert(model);
             });
         }
 
         public int DelTB(string tbId)
         {
-            return Conn.Execute("DELETE FROM TransferTextbook WHERE TBId = ?", tbId);
+            return Conn.Execute("DELETE FROM TransferTextbook WHERE ID = ?", tbId);
         }
 
         public int UpdateOpenTimeByID(string userId, string bookId, string openTime)
         {
-            return Conn.Execute("UPDATE TransferTextbook SET opentime = ? WHERE UserID = ? AND (ID = ? OR TBId = ? OR TextBookId = ?)",
-                openTime, userId, bookId, bookId, bookId);
+            return Conn.Execute("UPDATE TransferTextbook SET opentime = ? WHERE UserID = ? AND ID = ?",
+                openTime, userId, bookId);
         }
 
         /// <summary>Stores the textbook behind a download (table Textbooks).</summary>
@@ -126,7 +126,7 @@ namespace SELMELIO.Data
         /// <summary>The transfer records of a textbook as a table (for export).</summary>
         public DataTable GetBookTransferInfo(string bookId)
         {
-            return SQLiteHelper.ExecuteDataTable(Conn, "SELECT * FROM TransferTextbook WHERE TBId = ? OR ID = ?", bookId, bookId);
+            return SQLiteHelper.ExecuteDataTable(Conn, "SELECT * FROM TransferTextbook WHERE ID = ?", bookId);
         }
 
         /// <summary>Creates the folder, trying up to retryCount times while it is locked; returns whether it exists.</summary>
@@ -151,7 +151,7 @@ namespace SELMELIO.Data
 
         public DataTable GetBookInfoByBookid(string bookId)
         {
-            return SQLiteHelper.ExecuteDataTable(Conn, "SELECT * FROM TransferTextbook WHERE Id_ = ?", bookId);
+            return SQLiteHelper.ExecuteDataTable(Conn, "SELECT * FROM TransferTextbook WHERE ID = ?", bookId);
         }
 
         public DataTable GetDownTbInfoByID(string bookId)
@@ -161,7 +161,7 @@ namespace SELMELIO.Data
 
         public int DelDownTbInfo(string bookId)
         {
-            return Conn.Execute("DELETE FROM TransferTextbook WHERE Id_ = ?", bookId);
+            return Conn.Execute("DELETE FROM TransferTextbook WHERE ID = ?", bookId);
         }
 
         public int DelTextbook(string bookId)
@@ -215,7 +215,7 @@ namespace SELMELIO.Data
         {
             int version;
             int.TryParse(oldVersion, out version);
-            return Conn.Execute("UPDATE TransferTextbook SET Version = ? WHERE Id_ = ?", version, bookId);
+            return Conn.Execute("UPDATE TransferTextbook SET Version = ? WHERE ID = ?", version, bookId);
         }
 
         /// <summary>

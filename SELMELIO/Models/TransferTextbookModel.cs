@@ -54,30 +54,41 @@ namespace SELMELIO.Models
             }
         }
 
+        // 同一样东西的各个名字共用一个值：表与 json 只存 ID、UserID、Name，其余名字不存
+        private string mId;
+        private string mUserId;
+        private string mName;
+
         // identity
-        public string ID { get; set; }
-        [Column("Id_")]
-        public string Id { get; set; }
+        public string ID { get { return mId; } set { mId = value; } }
+        [Ignore, JsonIgnore]
+        public string Id { get { return mId; } set { mId = value; } }
         public string IDKey { get; set; }
-        public string TBId { get; set; }
-        [Column("tbid_")]
-        public string tbid { get; set; }
-        [Column("bookid_")]
-        public string bookid { get; set; }
-        public string BookId { get; set; }
-        public string TextBookId { get; set; }
+        [Ignore, JsonIgnore]
+        public string TBId { get { return mId; } set { mId = value; } }
+        [Ignore, JsonIgnore]
+        public string tbid { get { return mId; } set { mId = value; } }
+        [Ignore, JsonIgnore]
+        public string bookid { get { return mId; } set { mId = value; } }
+        [Ignore, JsonIgnore]
+        public string BookId { get { return mId; } set { mId = value; } }
+        [Ignore, JsonIgnore]
+        public string TextBookId { get { return mId; } set { mId = value; } }
         public string TransferID { get; set; }
-        public string UserID { get; set; }
-        [Column("UserId_")]
-        public string UserId { get; set; }
+        public string UserID { get { return mUserId; } set { mUserId = value; } }
+        [Ignore, JsonIgnore]
+        public string UserId { get { return mUserId; } set { mUserId = value; } }
         public string UploadUserId { get; set; }
         public string ProductID { get; set; }
 
         // description
-        public string Name { get; set; }
-        public string TBName { get; set; }
-        public string BookName { get; set; }
-        public string bookTitle { get; set; }
+        public string Name { get { return mName; } set { mName = value; } }
+        [Ignore, JsonIgnore]
+        public string TBName { get { return mName; } set { mName = value; } }
+        [Ignore, JsonIgnore]
+        public string BookName { get { return mName; } set { mName = value; } }
+        [Ignore, JsonIgnore]
+        public string bookTitle { get { return mName; } set { mName = value; } }
         public string ModelName { get; set; }
         public string ChineseName { get; set; }
         public string ChineseSingleNameClass { get; set; }

@@ -158,7 +158,7 @@ namespace SELMELIO.SelvaRa.Transfer
 
         internal TransferTextbookModel GetTBTransferInfoByTBIdAndType(string userId, string tbId, int type)
         {
-            return SQLiteHelper.SqliteConn.Table<TransferTextbookModel>().Where(t => t.UserID == userId && t.TBId == tbId && t.TransType == type).FirstOrDefault();
+            return SQLiteHelper.SqliteConn.Table<TransferTextbookModel>().Where(t => t.UserID == userId && t.ID == tbId && t.TransType == type).FirstOrDefault();
         }
 
         /// <summary>Stores the textbook for the user with the state and kind of transfer; returns the stored model.</summary>

@@ -298,7 +298,7 @@ namespace SELMELIO.SelvaRa.PackPorts
             JArray states = GetLantevanPointReadInfoByJsonFile<JArray>(BookStateJsonFile);
             list.BookID = book.BookId;
             list.BookName = book.BookName;
-            list.UserId = states == null || states.Count == 0 ? null : (string)states[0]["UserId_"];
+            list.UserId = states == null || states.Count == 0 ? null : (string)states[0]["UserID"] ?? (string)states[0]["UserId_"];
             return list;
         }
 
