@@ -11,7 +11,6 @@ namespace SELMELIO.Models
         [PrimaryKey]
         public string TextbookId { get; set; }
         public string pkId { get; set; }
-        public string Name { get; set; }
         public string BookName { get; set; }
         public string ShortName { get; set; }
         public string CoverPath { get; set; }
@@ -35,5 +34,9 @@ namespace SELMELIO.Models
 
         [Ignore]
         public string tbid { get { return TextbookId; } set { TextbookId = value; } }
+
+        // 书名与 BookName 是同一个值（服务器的教材信息给的是 Name）
+        [Ignore]
+        public string Name { get { return BookName; } set { BookName = value; } }
     }
 }

@@ -50,6 +50,8 @@ namespace TeacherSpace.Tests.Books
                         return JsonConvert.SerializeObject(new { status = "500", msg = "no such textbook" });
                     }
                     return JsonConvert.SerializeObject(new { status = "200", data = new { tbid = "tb1", Name = "语文", VersionId = "1.0.0", path = "books/tb1/book.pdf", thumbPath = "books/tb1/cover.jpg" } });
+                case "/textbook/chapters":
+                    return JsonConvert.SerializeObject(new { status = "200", data = new { Chapters = new[] { new { id = "c1", Name = "第一单元" } } } });
                 case "/textbook/resources":
                     return JsonConvert.SerializeObject(new { status = "200", data = new[] { new { ID = "r1", pkId = "r1", URL = "books/tb1/r1.mp3" } } });
                 case "/books/tb1/book.pdf":
@@ -129,6 +131,22 @@ namespace TeacherSpace.Tests.Books
                 Assert.Equal("c1", res.ChapterID);
                 Assert.False(string.IsNullOrEmpty(res.DOWNTIMESTAMP));
                 Assert.Empty(messages);
+            }
+        }
+
+        [Fact]
+        public void ChapterDownload_LeavesOnlyTheBooksRowOnTheShelf()
+        {
+            using (var server = new TestServer(Serve))
+            {
+                ConfigHelper.WebServerUrl = server.Url;
+                TransferTextbookModel book = null;
+
+                new TBsDownloadManager().DownloadTextBookFiles("tb1", 1, Chapters(), ref book, true);
+
+                string resource = Path.Combine(AppClientConfig.ResourceDir + @"\u1\tb1", "c1", "r1.mp3");
+                Assert.True(WaitFor(() => File.Exists(resource) && Stored()?.State == (int)TransferState.Downloaded));
+                Assert.Equal(new[] { "tb1" }, new TransferTextBookDataAccess().GetMyTextBooks().Select(t => t.ID));
             }
         }
 

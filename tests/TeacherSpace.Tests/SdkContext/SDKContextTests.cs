@@ -35,6 +35,7 @@ namespace TeacherSpace.Tests.SdkContext
                 : r.Path.EndsWith("/textbook/list.json") ? mListAnswer
                 : r.Path.EndsWith("/textbook/active.json") ? (r.Body.Contains("active_code=GOOD") ? "{\"errno\":\"0\",\"errmsg\":\"done\"}" : "{\"errno\":\"7\",\"errmsg\":\"wrong code\"}")
                 : r.Path == "/textbook/info" ? JsonConvert.SerializeObject(new { status = "200", data = new { tbid = "tb1", Name = "Maths", VersionId = "1", path = "books/tb1/book.pdf", thumbPath = "books/tb1/cover.jpg" } })
+                : r.Path == "/textbook/chapters" ? JsonConvert.SerializeObject(new { status = "200", data = new { Chapters = new[] { new { id = "c1", Name = "Unit 1" } } } })
                 : r.Path.StartsWith("/books/") ? "FILE " + r.Path
                 : null);
             ConfigHelper.WebServerUrl = mServer.Url;

@@ -325,6 +325,8 @@ namespace SELMELIO.SelvaRa.Transfer
                             QuestionRetryDownloadFailCallBack?.Invoke();
                             return;
                         }
+                        //保存教材目录（导出包的 chapters.json 由此而来）
+                        SaveChaptersInfo(tbId);
 
                         if (rstTB.Item2 != null)
                         {
@@ -1069,8 +1071,9 @@ namespace SELMELIO.SelvaRa.Transfer
 
             foreach (var chaps in ((TransferTBRecordOperate)mTransTBsRecords).GetDownloadingChapters(tbId))
             {
+                //记在教材自身下载记录的类型下（按章节下载时教材记录仍为整本的类型）
                 var textbookInfo = InsertTansferTextBookInfo(AppGlobal.CurrUserId, tbId,
-                                                             TransferState.Waitting.GetHashCode(), nType,
+                                                             TransferState.Waitting.GetHashCode(), tbOper.TransInfo.TransType,
                                                              new TransferTextbookModel());
                 try
                 {
