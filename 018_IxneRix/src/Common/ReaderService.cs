@@ -218,7 +218,8 @@ namespace IxneRix.Common
             {
                 //更新最新的数据
                 RunManager.Instance.ReloadMyTextBooks();
-                TransferTextbookModel book = RunManager.Instance.MyTextbookList.FirstOrDefault(p => p.ID == bookId);
+                //书架上下载完的才直接导出，没下完的先下载
+                TransferTextbookModel book = RunManager.Instance.MyTextbookList.FirstOrDefault(p => p.ID == bookId && p.TransProgress >= 100);
                 if (book != null)
                 {
                     result = ExportBook(book, savepath);

@@ -238,12 +238,20 @@ namespace IxneRix.action
             switch (OpType)
             {   
                 case ReaderType.OpenBook:
-                    WeldedexAction.currentAction.bookDownLoadFinashHandler(transmodel);
+                    OpenBookDownloadProgress(transmodel);
                     break;
                 case ReaderType.ExportBook:
                     newReader.DownloadProgressCallBack(transmodel);
                     break;
             }
+        }
+
+        /// <summary>
+        /// 打开教材时的下载进度交给阅读窗口（单列一个方法：导出的进度不依赖阅读窗口的类型）
+        /// </summary>
+        private void OpenBookDownloadProgress(TransferTextbookModel transmodel)
+        {
+            WeldedexAction.currentAction.bookDownLoadFinashHandler(transmodel);
         }
         #endregion
 

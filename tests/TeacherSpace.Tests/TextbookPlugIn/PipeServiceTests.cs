@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -8,7 +9,12 @@ using IxneRix;
 using IxneRix.action;
 using IxneRix.Common;
 using lanvoto.sdkContext;
+using Newtonsoft.Json.Linq;
+using SELMELIO.Data;
 using SELMELIO.LocalDB;
+using SELMELIO.Models;
+using SELMELIO.SelvaRa.Common;
+using SELMELIO.SelvaRa.Transfer;
 using Xunit;
 using Client = WELDEDEX.TeacherSpace.Application;
 
@@ -19,7 +25,8 @@ namespace TeacherSpace.Tests.TextbookPlugIn
     /// under Mono (PlatformNotSupportedException), so the lines go straight to RunManager.Dispatch, the method the
     /// pipe server calls for each line; replies are read back with the teacher client's classes.
     /// One SDK server for the class: the plug-in reads its address from Config.xml once (RunManager's first use).
-    /// Its login refuses users whose id starts with "refused"; its textbook list holds book b1.
+    /// Its login refuses users whose id starts with "refused"; its textbook list holds book b1. The same listener is the
+    /// textbook server (Config.xml WebServerUrl): books b1 and b2 with their files and chapters, and the update checks.
     /// OPENBOOK opens the reader window (WPF, absent under Mono) and EXIT ends the process: only their parsing is tested.
     /// </summary>
     [Collection("LocalDB")]
@@ -33,6 +40,9 @@ namespace TeacherSpace.Tests.TextbookPlugIn
         {
             Directory.CreateDirectory(mDir);
             SQLiteHelper.DataDirectory = mDir;
+            AppClientConfig.ResourceDir = Path.Combine(mDir, "res");
+            // the textbook server is the Config.xml setting (other test classes set it in code)
+            ConfigHelper.WebServerUrl = null;
             // other test classes point the shared SDK facade elsewhere; the plug-in initialises it only once
             SDKContext.Instance.Init(Server.Url + "jxw-sdk-web/saas", "c1", false, "161");
         }
@@ -54,6 +64,20 @@ namespace TeacherSpace.Tests.TextbookPlugIn
                         : "{\"statusCode\":\"500110\",\"dataMap\":{\"authorize_code\":\"code-" + user + "\",\"user_id\":\"" + user + "\"}}";
                 if (r.Path.EndsWith("/auth/accessToken.json"))
                     return "{\"statusCode\":\"200\",\"dataMap\":{\"access_token\":{\"access_token\":\"T-" + user + "\"}}}";
+                string book = Regex.Match(r.Body ?? "", "\"tbid\":\"([^\"]*)\"").Groups[1].Value;
+                if (r.Path == "/textbook/info")
+                    return Books.ContainsKey(book) ? JObject.FromObject(new { status = "200", data = new { tbid = book, Name = Books[book], VersionId = "1",
+                        path = $"books/{book}/book.pdf", thumbPath = $"books/{book}/cover.jpg" } }).ToString() : "{\"status\":\"404\"}";
+                if (r.Path == "/textbook/chapters")
+                    return JObject.FromObject(new { status = "200", data = new { Chapters = new[] { new { id = book + "-c1", Name = "第一单元" } } } }).ToString();
+                if (r.Path.StartsWith("/books/"))
+                    return "FILE " + r.Path;
+                if (r.Path.EndsWith("/check_chapter_update.json"))
+                    return "{\"errno\":0,\"results\":[{\"tbid\":\"b2\",\"lstChptUpdateInfo\":[\"b2-c1\"]}]}";
+                if (r.Path.EndsWith("/detail.json"))
+                    return "{\"errno\":0,\"results\":[{\"tbid\":\"b2\",\"bookList\":[{\"chptid\":\"b2-c1\",\"bIsUpdateOriginChap\":true}]}]}";
+                if (r.Path.EndsWith("/check_tbrenew.json"))
+                    return "{\"Result\":\"110\",\"LstTbUpdate\":[{\"Tbid\":\"b1\",\"IsUpdate\":false}]}";
                 if (r.Path.EndsWith("/textbook/list.json"))
                     return "{\"errno\":\"0\",\"errmsg\":\"success\",\"data\":{\"list\":[{\"id\":\"b1\",\"detail\":"
                         + "{\"book_size\":\"1000\",\"res_size\":\"0\",\"rkxd_name\":\"小学\",\"zxxkc_name\":\"数学\",\"fascicule_name\":\"上册\",\"edition\":\"人教版\"}}]}}";
@@ -61,8 +85,25 @@ namespace TeacherSpace.Tests.TextbookPlugIn
             });
             // 014's ConfigHelper reads the plug-in's settings from BaseDirectory + "Config.xml" (no separator under Mono)
             File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + "Config.xml",
-                $"<appSettings productHost=\"{server.Url}\" testHost=\"{server.Url}\" httpMode=\"http\" httpListenerPort=\"18888\" />");
+                $"<appSettings productHost=\"{server.Url}\" WebServerUrl=\"{server.Url}\" testHost=\"{server.Url}\" httpMode=\"http\" httpListenerPort=\"18888\" />");
             return server;
+        }
+
+        private static readonly Dictionary<string, string> Books = new Dictionary<string, string> { { "b1", "数学上册" }, { "b2", "语文下册" } };
+
+        /// <summary>Signs the user in and puts the books on the shelf as the download manager leaves them (by TBId, downloaded).</summary>
+        private static void ShelfOf(string user, params string[] books)
+        {
+            Assert.Equal(0, SDKContext.Instance.Login("code-" + user, user));
+            foreach (string book in books)
+                new TransferTextBookDataAccess().UpdateTB(new TransferTextbookModel { TBId = book, UserID = user, TBName = Books[book], TransProgress = 100 });
+        }
+
+        /// <summary>The form field of the last request to the api, decoded.</summary>
+        private static string Posted(string api, string field)
+        {
+            string body = Server.Requests.Last(r => r.Path.EndsWith(api)).Body;
+            return Uri.UnescapeDataString(Regex.Match(body, field + "=([^&]*)").Groups[1].Value.Replace('+', ' '));
         }
 
         private static string Url(string book, string user)
@@ -196,6 +237,58 @@ namespace TeacherSpace.Tests.TextbookPlugIn
             Assert.Contains("refused-import", reply.Data);
         }
 
+        [Fact]
+        public void OpenBook_LinkForABookOnTheShelf_PassesTheUpdateCheckOnItsWayToTheReader()
+        {
+            ShelfOf("open-user", "b1", "b2");
+
+            // WeldedexAction.openBook: false (no update) is the branch that calls SDKContext.OpenBook (its reader window is WPF)
+            Assert.False(BookResourceChecker.CheckTextBooksUpdateDoWorkSingle("b1"));
+
+            Assert.Equal(new[] { "b1" }, JArray.Parse(Posted("check_tbrenew.json", "tb_list")).Select(b => (string)b["Tbid"]));
+        }
+
+        [Fact]
+        public void ShelfUpdateCheck_PostsTheShelfsBooksWithTheirChangedChapters()
+        {
+            ShelfOf("check-user", "b1", "b2");
+
+            BookResourceChecker.CheckTextBooksUpdateDoWork();
+
+            Assert.Equal(new[] { "b1", "b2" }, Posted("check_chapter_update.json", "tbids").Split(',').OrderBy(b => b));
+            var books = JArray.Parse(Posted("check_tbrenew.json", "tb_list")).ToDictionary(b => (string)b["Tbid"], b => (string)b["ChapterIds"]);
+            Assert.Equal("b2-c1", books["b2"]);
+            Assert.True(books.ContainsKey("b1"));
+        }
+
+        [Fact]
+        public void Export_OfABookNotDownloaded_DownloadsAndPacksItUnderItsId_ImportAfterDeletingPutsItBack()
+        {
+            ShelfOf("export-user");
+            var asking = new StringWriter();
+            var export = new Client.ExportBookCmd { BookId = "b2", SavePath = Path.Combine(mDir, "export"), DownloadType = 0 };
+
+            Dispatch(new LineWriter(asking), export.ToMsgDataStr());
+
+            // the teacher client is done at pack progress 100 (or at a failed reply)
+            Assert.True(WaitFor(() => Lines(asking).Any(l => Client.BookInfoCommand.ToCommand<Client.PackProgressCmd>(l)?.Progress == 100)), asking.ToString());
+            var lines = Lines(asking);
+            Assert.All(lines, l => Assert.Equal("b2", (string)JObject.Parse((string)JObject.Parse(l)["Data"])["BookID"]));
+            Assert.Equal(100, lines.Select(l => Client.BookInfoCommand.ToCommand<Client.DownloadProgressCmd>(l)).Last(c => c != null).Progress);
+            string package = Path.Combine(export.SavePath, "b2.tb");
+            Assert.True(File.Exists(package));
+
+            Assert.True(SDKContext.Instance.DeleteTextBook("b2"));
+            asking.GetStringBuilder().Clear();
+            Dispatch(new LineWriter(asking), new Client.ImportBookCmd { BookUrl = Url("b2", "export-user"), BookFile = package }.ToMsgDataStr());
+
+            Assert.True(WaitFor(() => Lines(asking).Any(l => Client.BookInfoCommand.ToCommand<Client.ImportProgressCmd>(l)?.Progress >= 100)), asking.ToString());
+            TransferTextbookModel shelved = SDKContext.Instance.GetLocalMyTextbookList().Single(b => b.ID == "b2");
+            Assert.Equal("语文下册", shelved.Name);
+            Assert.Equal("语文下册", new TextbooksDataAccess().GetModel("b2")?.BookName);
+            Assert.Equal(new[] { "b2-c1" }, new ChaptersDataAccess().GetChaptersByTbId("b2").Select(c => c.ID));
+        }
+
         /// <summary>The first line a client got (export answers from a worker task).</summary>
         private static string WaitForLine(StringWriter client)
         {
@@ -209,6 +302,19 @@ namespace TeacherSpace.Tests.TextbookPlugIn
                 Thread.Sleep(10);
             }
             return "";
+        }
+
+        private static string[] Lines(StringWriter client)
+        {
+            lock (client)
+                return client.ToString().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(l => l.Trim()).ToArray();
+        }
+
+        private static bool WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 300 && !condition(); i++)
+                Thread.Sleep(100);
+            return condition();
         }
 
         /// <summary>Apart from the test, so that Mono runs RunManager's initialiser (it reads Config.xml) only once the file is written.</summary>
