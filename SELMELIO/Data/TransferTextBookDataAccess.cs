@@ -38,7 +38,7 @@ namespace SELMELIO.Data
 
         public TransferTextbookModel GetTBsByTbId(string tbId)
         {
-            return Conn.Table<TransferTextbookModel>().Where(t => t.TBId == tbId).FirstOrDefault();
+            return Conn.Table<TransferTextbookModel>().Where(t => t.ID == tbId).FirstOrDefault();
         }
 
         public TransferTextbookModel GetTrasnTbByID(string id, string userId)
@@ -79,20 +79,20 @@ namespace SELMELIO.Data
         {
             Conn.RunInTransaction(() =>
             {
-                Conn.Execute("DELETE FROM TransferTextbook WHERE TBId = ? AND UserID IS ?", model.TBId, model.UserID);
+                Conn.Execute("DELETE FROM TransferTextbook WHERE ID = ? AND UserID IS ?", model.ID, model.UserID);
                 Conn.Insert(model);
             });
         }
 
         public int DelTB(string tbId)
         {
-            return Conn.Execute("DELETE FROM TransferTextbook WHERE TBId = ?", tbId);
+            return Conn.Execute("DELETE FROM TransferTextbook WHERE ID = ?", tbId);
         }
 
         public int UpdateOpenTimeByID(string userId, string bookId, string openTime)
         {
-            return Conn.Execute("UPDATE TransferTextbook SET opentime = ? WHERE UserID = ? AND (ID = ? OR TBId = ? OR TextBookId = ?)",
-                openTime, userId, bookId, bookId, bookId);
+            return Conn.Execute("UPDATE TransferTextbook SET opentime = ? WHERE UserID = ? AND ID = ?",
+                openTime, userId, bookId);
         }
 
         /// <summary>保存下载对应的教材（Textbooks表）</summary>
@@ -125,7 +125,7 @@ namespace SELMELIO.Data
         /// <summary>教材的传输记录表（用于导出）</summary>
         public DataTable GetBookTransferInfo(string bookId)
         {
-            return SQLiteHelper.ExecuteDataTable(Conn, "SELECT * FROM TransferTextbook WHERE TBId = ? OR ID = ?", bookId, bookId);
+            return SQLiteHelper.ExecuteDataTable(Conn, "SELECT * FROM TransferTextbook WHERE ID = ?", bookId);
         }
 
         /// <summary>创建目录，被占用时最多重试retryCount次；返回目录是否存在</summary>
@@ -150,7 +150,7 @@ namespace SELMELIO.Data
 
         public DataTable GetBookInfoByBookid(string bookId)
         {
-            return SQLiteHelper.ExecuteDataTable(Conn, "SELECT * FROM TransferTextbook WHERE Id_ = ?", bookId);
+            return SQLiteHelper.ExecuteDataTable(Conn, "SELECT * FROM TransferTextbook WHERE ID = ?", bookId);
         }
 
         public DataTable GetDownTbInfoByID(string bookId)
@@ -160,7 +160,7 @@ namespace SELMELIO.Data
 
         public int DelDownTbInfo(string bookId)
         {
-            return Conn.Execute("DELETE FROM TransferTextbook WHERE Id_ = ?", bookId);
+            return Conn.Execute("DELETE FROM TransferTextbook WHERE ID = ?", bookId);
         }
 
         public int DelTextbook(string bookId)
@@ -214,7 +214,7 @@ namespace SELMELIO.Data
         {
             int version;
             int.TryParse(oldVersion, out version);
-            return Conn.Execute("UPDATE TransferTextbook SET Version = ? WHERE Id_ = ?", version, bookId);
+            return Conn.Execute("UPDATE TransferTextbook SET Version = ? WHERE ID = ?", version, bookId);
         }
 
         /// <summary>

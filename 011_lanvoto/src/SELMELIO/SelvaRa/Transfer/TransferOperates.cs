@@ -158,7 +158,7 @@ namespace SELMELIO.SelvaRa.Transfer
 
         internal TransferTextbookModel GetTBTransferInfoByTBIdAndType(string userId, string tbId, int type)
         {
-            return SQLiteHelper.SqliteConn.Table<TransferTextbookModel>().Where(t => t.UserID == userId && t.TBId == tbId && t.TransType == type).FirstOrDefault();
+            return SQLiteHelper.SqliteConn.Table<TransferTextbookModel>().Where(t => t.UserID == userId && t.ID == tbId && t.TransType == type).FirstOrDefault();
         }
 
         /// <summary>按状态与传输类型为用户保存教材，返回保存的模型</summary>
