@@ -13,8 +13,7 @@ using SQLite;
 namespace SELMELIO.Models
 {
     /// <summary>
-    /// A textbook on the user's shelf together with its download (transfer) state. Stored in table
-    /// TransferTextbook, one row per user and textbook.
+    /// 用户书架上的教材及其下载（传输）状态，存于 TransferTextbook 表，每个用户每本教材一行
     /// </summary>
     [Table("TransferTextbook")]
     public class TransferTextbookModel : BaseModel
@@ -35,7 +34,7 @@ namespace SELMELIO.Models
         {
         }
 
-        /// <summary>Fills the model from a row whose column names match property names.</summary>
+        /// <summary>按列名与属性名对应，从数据行填充模型</summary>
         public TransferTextbookModel(DataRow row)
         {
             foreach (DataColumn column in row.Table.Columns)
@@ -59,7 +58,7 @@ namespace SELMELIO.Models
         private string mUserId;
         private string mName;
 
-        // identity
+        // 标识
         public string ID { get { return mId; } set { mId = value; } }
         [Ignore, JsonIgnore]
         public string Id { get { return mId; } set { mId = value; } }
@@ -81,7 +80,7 @@ namespace SELMELIO.Models
         public string UploadUserId { get; set; }
         public string ProductID { get; set; }
 
-        // description
+        // 描述
         public string Name { get { return mName; } set { mName = value; } }
         [Ignore, JsonIgnore]
         public string TBName { get { return mName; } set { mName = value; } }
@@ -125,7 +124,7 @@ namespace SELMELIO.Models
         public bool HasChild { get; set; }
         public string AnandEncryption { get; set; }
 
-        // versions and dates
+        // 版本与日期
         public int Version { get; set; }
         public int TbVersion { get; set; }
         public int ResVersion { get; set; }
@@ -139,7 +138,7 @@ namespace SELMELIO.Models
         public int CanUpdateFlag { get; set; }
         public bool IsNew { get; set; }
 
-        // files
+        // 文件
         public string Path { get; set; }
         public string DirPath { get; set; }
         public string TempDir { get; set; }
@@ -162,7 +161,7 @@ namespace SELMELIO.Models
             set { mCoverPath = value; RaisePropertyChanged(nameof(CoverPath)); }
         }
 
-        // transfer state
+        // 传输状态
         public int State { get; set; }
         public int Progress { get; set; }
         public int TransType { get; set; }
@@ -211,7 +210,7 @@ namespace SELMELIO.Models
             set { mIsShowUpdate = value; RaisePropertyChanged(nameof(IsShowUpdate)); }
         }
 
-        // view state (not stored in the table)
+        // 界面状态（不存表）
         [Ignore]
         public bool IsMask
         {
@@ -233,7 +232,7 @@ namespace SELMELIO.Models
             set { mIsShowDownloading = value; RaisePropertyChanged(nameof(IsShowDownloading)); }
         }
 
-        /// <summary>Path of the cover picture shown on the shelf.</summary>
+        /// <summary>书架上显示的封面图片路径</summary>
         [Ignore]
         public string ImageSource
         {
@@ -241,7 +240,7 @@ namespace SELMELIO.Models
             set { mImageSource = value; RaisePropertyChanged(nameof(ImageSource)); }
         }
 
-        // related objects (not stored in the table)
+        // 关联对象（不存表）
         [Ignore]
         public TextbookModel TextbookModel { get; set; }
 
@@ -263,8 +262,8 @@ namespace SELMELIO.Models
         [Ignore]
         public List<TransferTextbookModel> Childs { get; set; }
 
-        /// <summary>Reads a textbook state file (JSON: the exported TransferTextbook rows, or one object) of an imported
-        /// package; the first row, null when the file is missing or empty.</summary>
+        /// <summary>读取导入包的教材状态文件（JSON：导出的 TransferTextbook 行或单个对象），
+        /// 返回第一行；文件不存在或为空时返回 null</summary>
         public static TransferTextbookModel GetBookState(string jsonFile)
         {
             if (string.IsNullOrEmpty(jsonFile) || !File.Exists(jsonFile))
@@ -276,7 +275,7 @@ namespace SELMELIO.Models
             return state == null || state.Type == JTokenType.Null ? null : state.ToObject<TransferTextbookModel>();
         }
 
-        /// <summary>Makes a new model with the same values (used before a new download starts).</summary>
+        /// <summary>复制出值相同的新模型（开始新下载前使用）</summary>
         public static TransferTextbookModel ModeConverter(TransferTextbookModel source)
         {
             if (source == null)
@@ -288,7 +287,7 @@ namespace SELMELIO.Models
             return model;
         }
 
-        /// <summary>Copies every value of another model into this one and refreshes the bindings.</summary>
+        /// <summary>把另一模型的所有值复制到本模型并刷新绑定</summary>
         public void RefreshModel(TransferTextbookModel source)
         {
             if (source == null)
@@ -306,7 +305,7 @@ namespace SELMELIO.Models
             RaisePropertyChanged(string.Empty);
         }
 
-        /// <summary>Takes the description of a textbook fetched from the server.</summary>
+        /// <summary>取用从服务器获取的教材描述</summary>
         public void MapFrom(TextbookModel textbook)
         {
             if (textbook == null)
@@ -323,7 +322,7 @@ namespace SELMELIO.Models
             LatestVersion = textbook.VersionId ?? string.Empty;
         }
 
-        /// <summary>The textbook behind this download.</summary>
+        /// <summary>本次下载对应的教材</summary>
         public TextbookModel Trans2TextBook()
         {
             return new TextbookModel
@@ -336,19 +335,19 @@ namespace SELMELIO.Models
             };
         }
 
-        /// <summary>Refreshes the bindings after the book was shown in the book centre.</summary>
+        /// <summary>教材在书城显示后刷新绑定</summary>
         public void IsCenterState()
         {
             RaisePropertyChanged(string.Empty);
         }
 
-        /// <summary>Refreshes the bindings after the book was shown on the shelf.</summary>
+        /// <summary>教材在书架显示后刷新绑定</summary>
         public void IsShelfState()
         {
             RaisePropertyChanged(string.Empty);
         }
 
-        /// <summary>Whether this is a point-read (PN) textbook, whose product id starts with "PN".</summary>
+        /// <summary>是否为点读（PN）教材，即产品编号以 "PN" 开头</summary>
         public bool IsPNTextbook()
         {
             return !string.IsNullOrEmpty(ProductID) && ProductID.StartsWith("PN", StringComparison.OrdinalIgnoreCase);
@@ -380,7 +379,7 @@ namespace SELMELIO.Models
             SetTransferState(TransferState.Wait);
         }
 
-        /// <summary>Clears a pause left from an earlier download before a new one begins.</summary>
+        /// <summary>新下载开始前清除上次下载留下的暂停</summary>
         public void SetStopFlagFalse()
         {
             if (mTransferState == TransferState.Pause)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -15,6 +16,7 @@ using SELMELIO.LocalDB;
 using SELMELIO.Models;
 using SELMELIO.SelvaRa.Common;
 using SELMELIO.SelvaRa.Transfer;
+using SELMELIO.Utilities;
 using Xunit;
 using Client = WELDEDEX.TeacherSpace.Application;
 
@@ -45,6 +47,9 @@ namespace TeacherSpace.Tests.TextbookPlugIn
             ConfigHelper.WebServerUrl = null;
             // other test classes point the shared SDK facade elsewhere; the plug-in initialises it only once
             SDKContext.Instance.Init(Server.Url + "jxw-sdk-web/saas", "c1", false, "161");
+            // and replace the plug-in's download-progress callback (set once by RunManager.InitConfig): put it back
+            SDKContext.Instance.SetNotificationDownloadProgressCallBack((NotifyDownloadProgress)typeof(RunManager)
+                .GetMethod("UpdateDownloadProgress", BindingFlags.NonPublic | BindingFlags.Instance).CreateDelegate(typeof(NotifyDownloadProgress), RunManager.Instance));
         }
 
         public void Dispose()
