@@ -53,41 +53,37 @@ namespace SELMELIO.Models
             }
         }
 
-        // 同一样东西的各个名字共用一个值：表与 json 只存 ID、UserID、Name，其余名字不存
-        private string mId;
-        private string mUserId;
-        private string mName;
-
         // 标识
-        public string ID { get { return mId; } set { mId = value; } }
+        // 同一样东西的各个名字共用一个值：表与 json 只存 ID、UserID、Name，其余名字不存
+        public string ID { get; set; }
         [Ignore, JsonIgnore]
-        public string Id { get { return mId; } set { mId = value; } }
+        public string Id { get { return ID; } set { ID = value; } }
         public string IDKey { get; set; }
         [Ignore, JsonIgnore]
-        public string TBId { get { return mId; } set { mId = value; } }
+        public string TBId { get { return ID; } set { ID = value; } }
         [Ignore, JsonIgnore]
-        public string tbid { get { return mId; } set { mId = value; } }
+        public string tbid { get { return ID; } set { ID = value; } }
         [Ignore, JsonIgnore]
-        public string bookid { get { return mId; } set { mId = value; } }
+        public string bookid { get { return ID; } set { ID = value; } }
         [Ignore, JsonIgnore]
-        public string BookId { get { return mId; } set { mId = value; } }
+        public string BookId { get { return ID; } set { ID = value; } }
         [Ignore, JsonIgnore]
-        public string TextBookId { get { return mId; } set { mId = value; } }
+        public string TextBookId { get { return ID; } set { ID = value; } }
         public string TransferID { get; set; }
-        public string UserID { get { return mUserId; } set { mUserId = value; } }
+        public string UserID { get; set; }
         [Ignore, JsonIgnore]
-        public string UserId { get { return mUserId; } set { mUserId = value; } }
+        public string UserId { get { return UserID; } set { UserID = value; } }
         public string UploadUserId { get; set; }
         public string ProductID { get; set; }
 
         // 描述
-        public string Name { get { return mName; } set { mName = value; } }
+        public string Name { get; set; }
         [Ignore, JsonIgnore]
-        public string TBName { get { return mName; } set { mName = value; } }
+        public string TBName { get { return Name; } set { Name = value; } }
         [Ignore, JsonIgnore]
-        public string BookName { get { return mName; } set { mName = value; } }
+        public string BookName { get { return Name; } set { Name = value; } }
         [Ignore, JsonIgnore]
-        public string bookTitle { get { return mName; } set { mName = value; } }
+        public string bookTitle { get { return Name; } set { Name = value; } }
         public string ModelName { get; set; }
         public string ChineseName { get; set; }
         public string ChineseSingleNameClass { get; set; }
