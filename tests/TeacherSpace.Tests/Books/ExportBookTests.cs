@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using lanvoto.transfer.Common;
+using SELMELIO.Common;
 using SELMELIO.Data;
 using SELMELIO.LocalDB;
 using SELMELIO.Models;
@@ -64,6 +65,7 @@ namespace TeacherSpace.Tests.Books
             Assert.Equal(100, progress.Last());
 
             UseDatabase("target");
+            AppGlobal.CurrUserId = "user7"; // the importing user, signed in
             ImportHelper.Instance.InportBook(new[] { package });
 
             TransferTextbookModel shelved = new TransferTextBookDataAccess().GetMyTextBooks().Single();

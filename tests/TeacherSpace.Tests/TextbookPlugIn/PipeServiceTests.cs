@@ -267,7 +267,7 @@ namespace TeacherSpace.Tests.TextbookPlugIn
         }
 
         [Fact]
-        public void Export_OfABookNotDownloaded_DownloadsAndPacksItUnderItsId_ImportAfterDeletingPutsItBack()
+        public void Export_OfABookNotDownloaded_DownloadsAndPacksItUnderItsId_ImportAfterDeletingPutsItBack_AnotherTeachersImportLandsOnHisShelf()
         {
             ShelfOf("export-user");
             var asking = new StringWriter();
@@ -292,6 +292,14 @@ namespace TeacherSpace.Tests.TextbookPlugIn
             Assert.Equal("语文下册", shelved.Name);
             Assert.Equal("语文下册", new TextbooksDataAccess().GetModel("b2")?.BookName);
             Assert.Equal(new[] { "b2-c1" }, new ChaptersDataAccess().GetChaptersByTbId("b2").Select(c => c.ID));
+
+            // another teacher imports the same package: it lands on his shelf, and stays on the exporter's
+            asking.GetStringBuilder().Clear();
+            Dispatch(new LineWriter(asking), new Client.ImportBookCmd { BookUrl = Url("b2", "import-user"), BookFile = package }.ToMsgDataStr());
+
+            Assert.True(WaitFor(() => Lines(asking).Any(l => Client.BookInfoCommand.ToCommand<Client.ImportProgressCmd>(l)?.Progress >= 100)), asking.ToString());
+            Assert.Equal("语文下册", SDKContext.Instance.GetLocalMyTextbookList().Single(b => b.ID == "b2").Name);
+            Assert.Equal(new[] { "export-user", "import-user" }, new TransferTextBookDataAccess().GetMyTextBooks().Select(b => b.UserID).OrderBy(u => u));
         }
 
         /// <summary>The first line a client got (export answers from a worker task).</summary>

@@ -203,7 +203,8 @@ namespace SELMELIO.SelvaRa.PackPorts
                 //将PackPath_Import中的文件导入到个人空间中
                 ImportBookFiles(strOutDir);
 
-                //教材放上书架: 包中的教材状态记录, 资源在导入的位置
+                //教材放上书架: 包中的教材状态记录, 归当前登录用户, 资源在导入的位置
+                transTBMdl.UserID = SELMELIO.Common.AppGlobal.CurrUserId;
                 transTBMdl.TbResRootPath = ImportResDirHelper.GetImportResDirPath() + "\\Lantevan\\Textbooks\\" + mImportOper.TextBookId;
                 mTransferTextBookDA.UpdateTB(transTBMdl);
 
