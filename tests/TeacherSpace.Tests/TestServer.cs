@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 
@@ -47,6 +49,21 @@ namespace TeacherSpace.Tests
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             return $"http://127.0.0.1:{port}/";
+        }
+
+        /// <summary>Waits up to 20 s for what the code under test does in the background; whether it came.</summary>
+        public static bool WaitFor(Func<bool> condition)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.Elapsed > TimeSpan.FromSeconds(20))
+                {
+                    return false;
+                }
+                Thread.Sleep(100);
+            }
+            return true;
         }
 
         public List<Request> Requests

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -76,20 +75,6 @@ namespace TeacherSpace.Tests.Books
             return new TransferTextBookDataAccess().GetTBsByTbId("tb1");
         }
 
-        private static bool WaitFor(Func<bool> condition)
-        {
-            var watch = Stopwatch.StartNew();
-            while (!condition())
-            {
-                if (watch.Elapsed > TimeSpan.FromSeconds(20))
-                {
-                    return false;
-                }
-                Thread.Sleep(100);
-            }
-            return true;
-        }
-
         [Fact]
         public void DownloadTextBookFiles_FetchesBookChaptersAndResources_ReportsProgress_BookEndsDownloaded()
         {
@@ -111,7 +96,7 @@ namespace TeacherSpace.Tests.Books
 
                 string dir = AppClientConfig.ResourceDir + @"\u1\tb1";
                 // the resources come after the book files; the book is Downloaded again once its chapters' resources are in
-                Assert.True(WaitFor(() => Stored()?.State == (int)TransferState.Downloaded && File.Exists(Path.Combine(dir, "c1", "r1.mp3"))), string.Join("; ", messages));
+                Assert.True(TestServer.WaitFor(() => Stored()?.State == (int)TransferState.Downloaded && File.Exists(Path.Combine(dir, "c1", "r1.mp3"))), string.Join("; ", messages));
                 TransferTextbookModel stored = Stored();
                 Assert.Equal(dir, stored.Path);
                 Assert.Equal(100, stored.TransProgress);
@@ -145,7 +130,7 @@ namespace TeacherSpace.Tests.Books
                 new TBsDownloadManager().DownloadTextBookFiles("tb1", 1, Chapters(), ref book, true);
 
                 string resource = Path.Combine(AppClientConfig.ResourceDir + @"\u1\tb1", "c1", "r1.mp3");
-                Assert.True(WaitFor(() => File.Exists(resource) && Stored()?.State == (int)TransferState.Downloaded));
+                Assert.True(TestServer.WaitFor(() => File.Exists(resource) && Stored()?.State == (int)TransferState.Downloaded));
                 Assert.Equal(new[] { "tb1" }, new TransferTextBookDataAccess().GetMyTextBooks().Select(t => t.ID));
             }
         }
@@ -173,7 +158,7 @@ namespace TeacherSpace.Tests.Books
                 Assert.NotEqual(100, Stored().TransProgress);
 
                 Assert.True(manager.ResumeDownloadTextBook(Stored()));
-                Assert.True(WaitFor(() => Stored()?.State == (int)TransferState.Downloaded), "finished");
+                Assert.True(TestServer.WaitFor(() => Stored()?.State == (int)TransferState.Downloaded), "finished");
                 Assert.Equal(100, Stored().TransProgress);
                 Assert.Equal(2, mBookRequests);
                 string dir = Stored().Path;

@@ -276,28 +276,30 @@ namespace TeacherSpace.Tests.TextbookPlugIn
             Dispatch(new LineWriter(asking), export.ToMsgDataStr());
 
             // the teacher client is done at pack progress 100 (or at a failed reply)
-            Assert.True(WaitFor(() => Lines(asking).Any(l => Client.BookInfoCommand.ToCommand<Client.PackProgressCmd>(l)?.Progress == 100)), asking.ToString());
+            Assert.True(TestServer.WaitFor(() => Lines(asking).Any(l => Client.BookInfoCommand.ToCommand<Client.PackProgressCmd>(l)?.Progress == 100)), asking.ToString());
             var lines = Lines(asking);
             Assert.All(lines, l => Assert.Equal("b2", (string)JObject.Parse((string)JObject.Parse(l)["Data"])["BookID"]));
             Assert.Equal(100, lines.Select(l => Client.BookInfoCommand.ToCommand<Client.DownloadProgressCmd>(l)).Last(c => c != null).Progress);
             string package = Path.Combine(export.SavePath, "b2.tb");
             Assert.True(File.Exists(package));
 
-            Assert.True(SDKContext.Instance.DeleteTextBook("b2"));
-            asking.GetStringBuilder().Clear();
-            Dispatch(new LineWriter(asking), new Client.ImportBookCmd { BookUrl = Url("b2", "export-user"), BookFile = package }.ToMsgDataStr());
+            // the teacher client waits for import progress 100 (or a failed reply)
+            void Import(string user)
+            {
+                asking.GetStringBuilder().Clear();
+                Dispatch(new LineWriter(asking), new Client.ImportBookCmd { BookUrl = Url("b2", user), BookFile = package }.ToMsgDataStr());
+                Assert.True(TestServer.WaitFor(() => Lines(asking).Any(l => Client.BookInfoCommand.ToCommand<Client.ImportProgressCmd>(l)?.Progress >= 100)), asking.ToString());
+            }
 
-            Assert.True(WaitFor(() => Lines(asking).Any(l => Client.BookInfoCommand.ToCommand<Client.ImportProgressCmd>(l)?.Progress >= 100)), asking.ToString());
+            Assert.True(SDKContext.Instance.DeleteTextBook("b2"));
+            Import("export-user");
             TransferTextbookModel shelved = SDKContext.Instance.GetLocalMyTextbookList().Single(b => b.ID == "b2");
             Assert.Equal("语文下册", shelved.Name);
             Assert.Equal("语文下册", new TextbooksDataAccess().GetModel("b2")?.BookName);
             Assert.Equal(new[] { "b2-c1" }, new ChaptersDataAccess().GetChaptersByTbId("b2").Select(c => c.ID));
 
             // another teacher imports the same package: it lands on his shelf, and stays on the exporter's
-            asking.GetStringBuilder().Clear();
-            Dispatch(new LineWriter(asking), new Client.ImportBookCmd { BookUrl = Url("b2", "import-user"), BookFile = package }.ToMsgDataStr());
-
-            Assert.True(WaitFor(() => Lines(asking).Any(l => Client.BookInfoCommand.ToCommand<Client.ImportProgressCmd>(l)?.Progress >= 100)), asking.ToString());
+            Import("import-user");
             Assert.Equal("语文下册", SDKContext.Instance.GetLocalMyTextbookList().Single(b => b.ID == "b2").Name);
             Assert.Equal(new[] { "export-user", "import-user" }, new TransferTextBookDataAccess().GetMyTextBooks().Select(b => b.UserID).OrderBy(u => u));
         }
@@ -321,13 +323,6 @@ namespace TeacherSpace.Tests.TextbookPlugIn
         {
             lock (client)
                 return client.ToString().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(l => l.Trim()).ToArray();
-        }
-
-        private static bool WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < 300 && !condition(); i++)
-                Thread.Sleep(100);
-            return condition();
         }
 
         /// <summary>Apart from the test, so that Mono runs RunManager's initialiser (it reads Config.xml) only once the file is written.</summary>
