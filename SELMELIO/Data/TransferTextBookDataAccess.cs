@@ -48,7 +48,7 @@ namespace SELMELIO.Data
 
         public TransferTextbookModel GetTransferBookIsExists(string tbId)
         {
-            return Conn.Table<TransferTextbookModel>().Where(t => t.ID == tbId).FirstOrDefault();
+            return GetTBsByTbId(tbId);
         }
 
         /// <summary>用户已下载完成的教材</summary>
@@ -150,7 +150,7 @@ namespace SELMELIO.Data
 
         public DataTable GetBookInfoByBookid(string bookId)
         {
-            return SQLiteHelper.ExecuteDataTable(Conn, "SELECT * FROM TransferTextbook WHERE ID = ?", bookId);
+            return GetBookTransferInfo(bookId);
         }
 
         public DataTable GetDownTbInfoByID(string bookId)
@@ -160,7 +160,7 @@ namespace SELMELIO.Data
 
         public int DelDownTbInfo(string bookId)
         {
-            return Conn.Execute("DELETE FROM TransferTextbook WHERE ID = ?", bookId);
+            return DelTB(bookId);
         }
 
         public int DelTextbook(string bookId)
