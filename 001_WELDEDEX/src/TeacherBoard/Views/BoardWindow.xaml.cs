@@ -147,7 +147,7 @@ namespace TeacherBoard.Views
                 //反方向排列点，并且设置pressure
                 float minPressure = 0.05f;
                 float differentPressure = (0.5f - minPressure) / (removeCount);
-                for (int i = originCount - 1; i > originCount - removeCount; i--)
+                for (int i = originCount - 1; i >= originCount - removeCount; i--)
                 {
                     var pointCopy = e.Stroke.StylusPoints[i];
                     e.Stroke.StylusPoints.RemoveAt(i);
