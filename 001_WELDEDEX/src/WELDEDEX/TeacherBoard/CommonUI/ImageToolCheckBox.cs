@@ -35,7 +35,7 @@ namespace WELDEDEX.TeacherBoard.CommonUI
 
         private static void ImageSourceChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            if (string.IsNullOrWhiteSpace(e.NewValue.ToString()) == false)
+            if (string.IsNullOrWhiteSpace(e.NewValue?.ToString()) == false)
             {
                 var stream = System.Windows.Application.GetResourceStream(new Uri(@"pack://application:,,," + e.NewValue.ToString()));
             }
