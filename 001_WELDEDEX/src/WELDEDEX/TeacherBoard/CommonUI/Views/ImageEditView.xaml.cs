@@ -192,6 +192,11 @@ public partial class ImageEditView : System.Windows.Controls.UserControl
 
     public void Rotate()
     {
+        if (CurImage == null)
+        {
+            return;
+        }
+
         if (rotateTransform.Angle + 90 > 270)
         {
             rotateTransform.Angle = 0;
@@ -260,7 +265,7 @@ public partial class ImageEditView : System.Windows.Controls.UserControl
 
     private void Scale(double value)
     {
-        if (value <= 0)
+        if (value <= 0 || CurImage == null)
         {
             return;
         }
@@ -533,8 +538,13 @@ public partial class ImageEditView : System.Windows.Controls.UserControl
                     rotateTransform = new RotateTransform(0, ScreenSize.Width / 2, ScreenSize.Height / 2);
                     tg.Children.Add(rotateTransform);
                 }
-                catch (Exception)
+                catch (Exception exception)
                 {
+                    _logger.Error(exception, "加载图片出错");
+                    FileImage = null;
+                    CurImage = null;
+                    transTransform = new TranslateTransform();
+                    rotateTransform = new RotateTransform();
                 }
             }
         }
