@@ -31,6 +31,10 @@ public partial class ImagesWnd : Window
 
     private void ImagesWnd_Closed(object sender, EventArgs e)
     {
+        if (ImageEditWnd != null && ImageEditWnd.Owner == null)
+        {
+            ImageEditWnd.Close();
+        }
         ClearImage();
         gridformImages.Children.Clear();
         for (int i = 0; i < Images.Count; i++)
@@ -123,7 +127,7 @@ public partial class ImagesWnd : Window
 
         var bound = WpfScreenHelper.Screen.PrimaryScreen.Bounds;
         var dpi = ScreenHelper.GetScalingForPoint(new System.Drawing.Point(0, 0));
-        int pHeight = (int)(bound.Height / dpi) / columns;
+        int pHeight = (int)(bound.Height / dpi) / Math.Max(columns, 1);
         foreach (var key in images)
         {
             var uniImage = new Border();
