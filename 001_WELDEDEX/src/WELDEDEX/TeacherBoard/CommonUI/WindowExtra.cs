@@ -35,7 +35,10 @@ namespace WELDEDEX.TeacherBoard.CommonUI
                 // Removing each handler before adding it keeps a single subscription however often
                 // the property changes.
                 window.Loaded -= CurWnd_Loaded;
-                window.Loaded += CurWnd_Loaded;
+                if ((bool)e.NewValue)
+                {
+                    window.Loaded += CurWnd_Loaded;
+                }
                 window.Unloaded -= CurWnd_Unloaded;
                 window.Unloaded += CurWnd_Unloaded;
             }
