@@ -114,7 +114,7 @@ namespace WELDEDEX.TeacherSpace.CommonUI
                 if (excelsheet != null)
                 {
                     // Close the workbook
-                    excelsheet.Close(true, missing, missing);
+                    excelsheet.Close(false, missing, missing);
                     excelsheet = null;
                 }
                 if (excelApplication != null)
