@@ -9,6 +9,7 @@ namespace WELDEDEX.TeacherSpace.CommonUI
             where TClosed : Window
             where TShow : Window, new()
         {
+            Show<TShow>();
             Closed<TClosed>();
         }
 
