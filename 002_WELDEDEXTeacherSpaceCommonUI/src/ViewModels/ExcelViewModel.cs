@@ -19,8 +19,8 @@ namespace WELDEDEX.TeacherSpace.CommonUI.ViewModels
     public class ExcelViewModel : BindableBase, IDialogAware, INotifyToView
     {
         /// <summary>
-        /// Window handle passed to the view and later sent the quit and close messages; Close does
-        /// not reset it.
+        /// Window handle passed to the view and later sent the quit and close messages; Close
+        /// resets it to 0.
         /// </summary>
         private nint hwndBook = (nint)0;
 
@@ -162,9 +162,9 @@ namespace WELDEDEX.TeacherSpace.CommonUI.ViewModels
 
         public void Close()
         {
-            // Returns at once when no workbook is open, so a second call from Notify or
-            // OnDialogClosed does nothing.
-            if (workBook == null) return;
+            // Returns at once when neither a workbook nor Excel is open, so a second call from
+            // Notify or OnDialogClosed does nothing.
+            if (workBook == null && excelApp == null) return;
             try
             {
                 // Marking the book saved lets Close discard changes without a save prompt.
@@ -183,9 +183,14 @@ namespace WELDEDEX.TeacherSpace.CommonUI.ViewModels
             catch (Exception ex)
             {
             }
+            this.excelApp = null;
             // Posted after Quit to the stored handle; the messages are queued, not waited on.
-            User32.PostMessage(hwndBook, (int)MsgEnums.WM_QUIT, 0, 0);
-            User32.PostMessage(hwndBook, (int)MsgEnums.WM_CLOSE, 0, 0);
+            if (hwndBook != 0)
+            {
+                User32.PostMessage(hwndBook, (int)MsgEnums.WM_QUIT, 0, 0);
+                User32.PostMessage(hwndBook, (int)MsgEnums.WM_CLOSE, 0, 0);
+            }
+            hwndBook = (nint)0;
             // Forces a collection so that dropped COM wrappers for the workbook can be finalized.
             GC.Collect();
         }
