@@ -134,7 +134,7 @@ namespace WELDEDEX.TeacherSpace.CommonUI.ViewModels
             get => checkedExportType;
             set
             {
-                UpdateFileSizeStatus(true, value);
+                UpdateFileSizeStatus(this.CanExportTextBook, value);
                 SetProperty(ref checkedExportType, value);
             }
         }
