@@ -79,6 +79,7 @@ namespace WELDEDEX.TeacherSpace.CommonUI.ViewModels
 
         public InfoViewModel(string info = "", EDialogType eDialogType = EDialogType.Info)
         {
+            this.Info = info;
             if (eDialogType == EDialogType.Info)
             {
                 this.ShowCancel = false;
@@ -92,6 +93,7 @@ namespace WELDEDEX.TeacherSpace.CommonUI.ViewModels
 
         public InfoViewModel(string info, EDialogType eDialogType, string errorCode)
         {
+            this.Info = info;
             if (eDialogType == EDialogType.Error)
             {
                 this.ShowCancel = false;
