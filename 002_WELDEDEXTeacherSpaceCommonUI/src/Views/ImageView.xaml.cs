@@ -531,6 +531,7 @@ namespace WELDEDEX.TeacherSpace.CommonUI.Views
             scaleTransform.ScaleY = 1;
             translate.X = 0;
             translate.Y = 0;
+            scaleValue = 1;
             if (IsImgStretch)
             {
                 imageControl.Stretch = Stretch.Uniform;
@@ -552,6 +553,7 @@ namespace WELDEDEX.TeacherSpace.CommonUI.Views
             scaleTransform.ScaleY = 1;
             translate.X = 0;
             translate.Y = 0;
+            scaleValue = 1;
             imageControl.Stretch = Stretch.Uniform;
         }
         #endregion
