@@ -72,6 +72,10 @@ namespace WELDEDEX.TeacherSpace.CommonUI.Views
 
         private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            if (e.OldValue is INotifyToView oldView)
+            {
+                oldView.NotifyHandler -= ViewModel_NotifyHandler;
+            }
             if (e.NewValue is INotifyToView view)
             {
                 view.NotifyHandler += ViewModel_NotifyHandler;

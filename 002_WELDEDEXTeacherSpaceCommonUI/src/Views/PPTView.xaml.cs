@@ -47,6 +47,10 @@ namespace WELDEDEX.TeacherSpace.CommonUI.Views
 
         private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            if (e.OldValue is INotifyToView oldVm)
+            {
+                oldVm.NotifyHandler -= ViewModel_NotifyHandler;
+            }
 
             if (e.NewValue is INotifyToView vm)
             {
