@@ -39,6 +39,7 @@ namespace WELDEDEX.TeacherSpace.CommonUI.Views
             }
             catch (IOException ex)
             {
+                txtBlockOutpuMessage.Text = ex.Message;
             }
         }
     }
