@@ -46,6 +46,11 @@ namespace WELDEDEX.TeacherSpace.CommonUI.Views
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             pptVM = this.DataContext as WordViewModel;
+            if (this.DataContext is INotifyToView notifyToView)
+            {
+                notifyToView.NotifyHandler -= ViewModel_NotifyHandler;
+                notifyToView.NotifyHandler += ViewModel_NotifyHandler;
+            }
             if (docHwnd == 0 && pptVM != null && !string.IsNullOrEmpty(pptVM.FileName))
             {
                 ShowProgressWindow(pptVM.FileName);
@@ -75,6 +80,10 @@ namespace WELDEDEX.TeacherSpace.CommonUI.Views
 
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
+            if (this.DataContext is INotifyToView notifyToView)
+            {
+                notifyToView.NotifyHandler -= ViewModel_NotifyHandler;
+            }
         }
         private WordViewModel pptVM;
 
@@ -115,8 +124,13 @@ namespace WELDEDEX.TeacherSpace.CommonUI.Views
 
         private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            if (e.OldValue is INotifyToView oldNotifyToView)
+            {
+                oldNotifyToView.NotifyHandler -= ViewModel_NotifyHandler;
+            }
             if (e.NewValue is INotifyToView notifyToView)
             {
+                notifyToView.NotifyHandler -= ViewModel_NotifyHandler;
                 notifyToView.NotifyHandler += ViewModel_NotifyHandler;
             }
         }
