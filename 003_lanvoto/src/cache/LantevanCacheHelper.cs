@@ -174,7 +174,7 @@ namespace lanvoto.cache
                 }
                 else
                 {
-                    imgdata = File.ReadAllText(imagePath as string);
+                    imgdata = isEncrypt ? File.ReadAllText(imagePath as string) : System.Text.Encoding.GetEncoding(28591).GetString(File.ReadAllBytes(imagePath as string));
                     flag2 = isEncrypt;
                 }
                 if (flag2)
@@ -186,14 +186,14 @@ namespace lanvoto.cache
                     LantevanCacheHelper.Add(key, imgdata, cacheDependency, seconds, isAbsulute, cacheItemPriority);
                 }
             }
-            // If width or height is zero or negative, the data is still cached but an
-            // uninitialized image is returned.
-            if (width > 0 && height > 0)
+            // If width or height is zero or negative, or there is no data, the data is still
+            // cached but an uninitialized image is returned.
+            if (width > 0 && height > 0 && !string.IsNullOrEmpty(imgdata))
             {
                 image.BeginInit();
-                // The cached text is turned back into bytes as UTF-8, so the image bytes must
-                // survive that text round trip. An empty string gives an empty stream.
-                byte[] bytes = System.Text.UTF8Encoding.UTF8.GetBytes(imgdata);
+                // Decrypted text is turned back into bytes as UTF-8; unencrypted data was stored
+                // one character per byte and is turned back the same way. An empty string gives an empty stream.
+                byte[] bytes = isEncrypt ? System.Text.UTF8Encoding.UTF8.GetBytes(imgdata) : System.Text.Encoding.GetEncoding(28591).GetBytes(imgdata);
                 if (bytes.Length == 0)
                 {
                     image.StreamSource = new System.IO.MemoryStream();
