@@ -15,6 +15,11 @@ namespace lanvoto.journal.UserControls
         private int _columnCount;
         
         private double _widthOfEach;
+
+        public AnimatedColumnUniformGrid()
+        {
+            Loaded += AnimatedColumnUniformGrid_Loaded;
+        }
         
         public int MaxColumnCount
         {
