@@ -253,6 +253,7 @@ namespace lanvoto.journal.UserControls
                 TransferJournalModel tbModel = (TransferJournalModel)img.DataContext;
                 this.OpenMyTextBook(tbModel.ID);
                 PlayAddOneActionHandler?.Invoke(this, new EventArgs());
+                mIsOnAction = false;
             }
         }
 
@@ -260,6 +261,8 @@ namespace lanvoto.journal.UserControls
         {
         }
 
+        [System.Security.SecurityCritical]
+        [HandleProcessCorruptedStateExceptions]
         private void OpenMyTextBook(string id)
         {
             // 注意：教材查看器将抛出未处理的异常，其异常信息就是：Attempted to read or write protected memory. This is often an indication that other memory is corrupt。
@@ -477,12 +480,17 @@ namespace lanvoto.journal.UserControls
                         logo = null;
 
                         // 在下面附加处理器来重新显示图片
-                        lstbMyJournals.MouseLeftButtonUp += new MouseButtonEventHandler((arg1, arg2) => (arg1 as ListBox).UpdateLayout());
+                        lstbMyJournals.MouseLeftButtonUp -= LstbMyJournals_RelayoutOnMouseUp;
+                        lstbMyJournals.MouseLeftButtonUp += LstbMyJournals_RelayoutOnMouseUp;
                     }
                 }
                 // Set for every access violation, even when no image or book was found.
                 e.Handled = true;
             }
+        }
+        private void LstbMyJournals_RelayoutOnMouseUp(object sender, MouseButtonEventArgs e)
+        {
+            (sender as ListBox)?.UpdateLayout();
         }
         #region 同步数据库中得到的教材版本和下载的版本 用于向MyJournal类里的布尔属性提示更新
         private void root_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
