@@ -714,7 +714,7 @@ namespace lanvoto.journal.ViewModel
                 // The new data folder is the library folder, then the GUID, then the ReportID.
                 DataService.Instance.DataFolder = Path.Combine(AppConfig.Instance.LibDataFolder, tbId, dirName);
 
-                this.StartDownloadTextBookById(tbId, tb.Data._DownloadType, true);
+                this.StartDownloadTextBookById(tb.ReportID, tb.Data._DownloadType, true);
 
                 tb.DispatcherInvoke(m =>
                 {
@@ -764,7 +764,7 @@ namespace lanvoto.journal.ViewModel
                 Directory.CreateDirectory(strBakFolder);
             }
 
-            Directory.Move(strFolder, Path.Combine(strBakFolder, "."));
+            Directory.Move(strFolder, Path.Combine(strBakFolder, Path.GetFileName(strFolder)));
         }
 
         /// <summary>
