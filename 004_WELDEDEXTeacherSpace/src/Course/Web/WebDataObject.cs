@@ -213,9 +213,10 @@ namespace WELDEDEX.TeacherSpace.Course.Web
                     System.IO.File.Delete(courseFileItem.LocalPath);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                _logger.Error(ex, "删除资源");
+                return false;
             }
             return true;
         }
