@@ -539,7 +539,7 @@ namespace WELDEDEX.TeacherSpace.ViewModels
                             machineInfo.ScreenScale = $"{scaling}";
                             _auditingStoreService.SaveInfoAsync("安装", machineInfo.ToJson(), ELogLevel.Install).ContinueWith(t =>
                               {
-                                  if (t.IsCompleted)
+                                  if (t.Status == TaskStatus.RanToCompletion && t.Result?.Code == 0)
                                   {
                                       DataManager.Instance.InstallInfo = new InstallInfo()
                                       {
@@ -729,7 +729,7 @@ namespace WELDEDEX.TeacherSpace.ViewModels
         {
             if (string.IsNullOrWhiteSpace(TxtSearch) == false)
             {
-                var url = $@"{AppVersion.GetPageBaseUrl()}#/teaching/ResourceSearch?value=" + TxtSearch.ToString() +
+                var url = $@"{AppVersion.GetPageBaseUrl()}#/teaching/ResourceSearch?value=" + Uri.EscapeDataString(TxtSearch.ToString()) +
                           "&globalFlag=true&hideMenubar=true";
 
                 var args = new OpenWindowEventArgs();
@@ -876,7 +876,7 @@ namespace WELDEDEX.TeacherSpace.ViewModels
                     canQuit = false;
                 }
             }
-            if(DataManager.Instance.WatcheredCourses.Count > 0)
+            if(canQuit && DataManager.Instance.WatcheredCourses.Count > 0)
             {
                 List<string> queries = new List<string>();
                 queries.AddRange(DataManager.Instance.WatcheredCourses.Keys);
@@ -891,10 +891,10 @@ namespace WELDEDEX.TeacherSpace.ViewModels
                         break;
                     }
                 }
-                var tips = "您正在编辑PPT，是否直接退出客户端？\r 直接退出可能导致数据丢失,请先关闭PPT再退出";
+                var tips = "有文件正在同步，是否直接退出客户端？\r 直接退出可能导致数据丢失";
                 if(isDownloading == true)
                 {
-                    tips = "有文件正在同步，是否直接退出客户端？\r 直接退出可能导致数据丢失";
+                    tips = "您正在编辑PPT，是否直接退出客户端？\r 直接退出可能导致数据丢失,请先关闭PPT再退出";
                 }
                 var tipsView = _container.Resolve<TipsView>();
                 tipsView.ViewModel.Info = tips;
@@ -969,6 +969,14 @@ namespace WELDEDEX.TeacherSpace.ViewModels
                 this.notifyIcon1.Text = "星光智慧教学平台";
                 this.notifyIcon1.Visible = true;
                 this.notifyIcon1.MouseClick += new System.Windows.Forms.MouseEventHandler(this.notifyIcon1_Click);
+                System.Windows.Application.Current.Exit += (s, args) =>
+                {
+                    if (this.notifyIcon1 != null)
+                    {
+                        this.notifyIcon1.Visible = false;
+                    }
+                    this.components?.Dispose();
+                };
             }
         }
 
