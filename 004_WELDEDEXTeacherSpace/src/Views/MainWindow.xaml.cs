@@ -73,8 +73,10 @@ namespace WELDEDEX.TeacherSpace.Views
             _logger = log;
             _container = container;
             _auditingStoreService = auditingStoreService;
-            var g = System.Drawing.Graphics.FromHwnd(IntPtr.Zero);
-            DIP = g.DpiX;
+            using (var g = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
+            {
+                DIP = g.DpiX;
+            }
             _loginService = loginService;
             _dataService = dataService;
             this.SourceInitialized += MainWindow_SourceInitialized;
