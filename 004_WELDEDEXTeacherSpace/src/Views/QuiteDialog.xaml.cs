@@ -48,7 +48,7 @@ namespace WELDEDEX.TeacherSpace.Views
             SetConfig setConfig = new SetConfig()
             {
                 vbnoclose = VbNoClose.IsChecked,
-                save = CbSave.IsEnabled
+                save = CbSave.IsChecked ?? false
             };
             NotifyHandler?.Invoke(this,setConfig);
         }
