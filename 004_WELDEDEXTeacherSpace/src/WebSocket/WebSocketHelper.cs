@@ -160,7 +160,11 @@ namespace WELDEDEX.TeacherSpace.WebSocket
                 if (!isAction1)
                 {
                     //根据sessionID查找，没找到直接返回
-                    var item = Clients.FirstOrDefault(p => p.SessionID == session.SessionID);
+                    RemoteClient item;
+                    lock (LockClientObj)
+                    {
+                        item = Clients.FirstOrDefault(p => p.SessionID == session.SessionID);
+                    }
                     if (item == null)
                     {
                         Logger?.Error("请先扫码连接:" + session.SessionID + ", " + value);
@@ -175,12 +179,20 @@ namespace WELDEDEX.TeacherSpace.WebSocket
                     Logger.Info("receive:" + value);
                     actCon.Platform = System.Environment.MachineName;
                     string remoteIP = session.RemoteEndPoint.Address.ToString();
-                    var client = Clients.FirstOrDefault(p => p.Session.RemoteEndPoint.Address.ToString() == remoteIP);
+                    RemoteClient client;
+                    lock (LockClientObj)
+                    {
+                        client = Clients.FirstOrDefault(p => p.Session != null && p.Session.RemoteEndPoint.Address.ToString() == remoteIP);
+                    }
                     if (client == null)
                     {
                         client = new RemoteClient();
                         //新的连接来了,应关闭其他手机的客户端
-                        var tempClients = Clients.ToList();
+                        List<RemoteClient> tempClients;
+                        lock (LockClientObj)
+                        {
+                            tempClients = Clients.ToList();
+                        }
                         foreach (var item in tempClients)
                         {
                             if (item != null && item.Session != null)
@@ -667,7 +679,11 @@ namespace WELDEDEX.TeacherSpace.WebSocket
                 action.Data = PlayAddress;
                 Eventor.GetEvent<ActionEvent>().Publish(action);
 
-                var client = Clients.FirstOrDefault(p => p.SessionID == sessionID);
+                RemoteClient client;
+                lock (LockClientObj)
+                {
+                    client = Clients.FirstOrDefault(p => p.SessionID == sessionID);
+                }
                 if (client != null)
                 {
                     if (playerWnd == null)
