@@ -88,6 +88,13 @@ namespace SELMELIO.SpotLightLib.SpotLight.Behaviors
         {
             if (this.isDragging)
             {
+                if (e.LeftButton != MouseButtonState.Pressed)
+                {
+                    this.frameworkElement = null;
+                    this.AssociatedObject.ReleaseMouseCapture();
+                    this.isDragging = false;
+                    return;
+                }
                 // Reached when the press found no InkCanvas parent: the drag flag is set but the
                 // element never moves.
                 if (this.canvas == null)
