@@ -113,13 +113,13 @@ namespace SELMELIO.SpotLightLib.SpotLight.UserControls
                 if (p != null)
                 {
                     // Arrow paths are rebuilt from their stored mouse points instead of being
-                    // resized. They toggle on each item's own IsFullScreen flag and ignore
-                    // isFullScreen, so every call flips an arrow between its region and
-                    // full-screen coordinates.
+                    // resized. They move only when their own IsFullScreen flag differs from
+                    // isFullScreen, so repeating a call does not scale an arrow twice.
                     if (p.VisualObject is Path)
                     {
                         var path = p.VisualObject as Path;
                         if (path == null) return;
+                        if (p.IsFullScreen == isFullScreen) continue;
                         // w and h are the arrow's horizontal and vertical spans, and rat is their
                         // ratio.
                         double w = Math.Abs(p.MouseStartPoint.X - p.MouseMovePoint.X);
@@ -131,17 +131,16 @@ namespace SELMELIO.SpotLightLib.SpotLight.UserControls
                         {
                             if (IsWidth)
                             {
-                                // h*Scale*(w/h)/w reduces to Scale when both spans are non-zero,
-                                // so both ends scale uniformly: start (10,20) and end (110,70) at
-                                // Scale 2 become (20,40) and (220,140).
-                                double rate = h * Scale * rat / w;
+                                // The rate is Scale, so both ends scale uniformly: start (10,20)
+                                // and end (110,70) at Scale 2 become (20,40) and (220,140).
+                                double rate = Scale;
                                 startPoint = new Point(p.MouseStartPoint.X * rate, p.MouseStartPoint.Y * Scale);
                                 endPoint = new Point(p.MouseMovePoint.X * rate, p.MouseMovePoint.Y * Scale);
                             }
                             else
                             {
-                                // w*Scale/(w/h)/h likewise reduces to Scale.
-                                double rate = w * Scale / rat / h;
+                                // The rate is likewise Scale.
+                                double rate = Scale;
                                 startPoint = new Point(p.MouseStartPoint.X * Scale, p.MouseStartPoint.Y * rate);
                                 endPoint = new Point(p.MouseMovePoint.X * Scale, p.MouseMovePoint.Y * rate);
                             }
@@ -153,15 +152,15 @@ namespace SELMELIO.SpotLightLib.SpotLight.UserControls
                         {
                             if (IsWidth)
                             {
-                                // Here the rate reduces to 1/Scale, which undoes the full-screen
+                                // Here the rate is 1/Scale, which undoes the full-screen
                                 // scaling: (20,40) at Scale 2 returns to (10,20).
-                                double rate = h / Scale * rat / w;
+                                double rate = 1 / Scale;
                                 startPoint = new Point(p.MouseStartPoint.X * rate, p.MouseStartPoint.Y / Scale);
                                 endPoint = new Point(p.MouseMovePoint.X * rate, p.MouseMovePoint.Y / Scale);
                             }
                             else
                             {
-                                double rate = w / Scale / rat / h;
+                                double rate = 1 / Scale;
                                 startPoint = new Point(p.MouseStartPoint.X / Scale, p.MouseStartPoint.Y * rate);
                                 endPoint = new Point(p.MouseMovePoint.X / Scale, p.MouseMovePoint.Y* rate);
                             }
@@ -256,12 +255,11 @@ namespace SELMELIO.SpotLightLib.SpotLight.UserControls
                         else
                         {
                             #region 转换为区域截图
-                            // An item that is not in full-screen state ends the whole UpdateUI
-                            // call, not just this item, so later items and the ink step below are
-                            // skipped.
+                            // An item that is not in full-screen state is skipped, and later items
+                            // and the ink step below still run.
                             if (!p.IsFullScreen)
                             {
-                                return;
+                                continue;
                             }
                             if (IsWidth)
                             {
@@ -504,10 +502,10 @@ namespace SELMELIO.SpotLightLib.SpotLight.UserControls
             //计算箭头的两条边线与x轴夹角
             Double angle1 = _angle - arrowAngle;
             Double angle2 = _angle + arrowAngle;
-            // A rightward arrow pulls its wings back with -1, any other arrow uses +1. With the
+            // A rightward or vertical arrow pulls its wings back with -1, any other arrow uses +1. With the
             // defaults, start (0,0) and end (100,0) give angle 0, direction -1, outer wings near
             // (80.7, ±5.2) and inner wings near (87.1, ±3.5).
-            int direction = x4 > x3 ? -1 : 1;
+            int direction = x4 >= x3 ? -1 : 1;
             //计算箭头边线端点
             Double x5 = x4 + direction * arrowLength * Math.Cos(angle1);
             Double y5 = y4 + direction * arrowLength * Math.Sin(angle1);
