@@ -94,8 +94,8 @@ namespace SELMELIO.SpotLightLib.SpotLight.UserControls
         public Point MouseMovePoint { get; set; }
         /// <summary>
         /// (-1,-1) means no button press has happened yet, and OnRender draws nothing while either
-        /// coordinate still holds -1. Once a handle drag starts, this holds the corner nearer the
-        /// canvas origin.
+        /// coordinate still holds -1. Once a handle drag starts, this holds the top-left
+        /// corner.
         /// </summary>
         public Point MouseStartMovePoint { get; set; } = new Point(-1,-1);
         public bool isStartDraw = false;
@@ -232,7 +232,6 @@ namespace SELMELIO.SpotLightLib.SpotLight.UserControls
                         bitmapImage.Freeze();
                         rectangleFill.maskRectFill.Fill = new ImageBrush(bitmapImage);
                     }
-                    bitmap?.Dispose();
                     GC.Collect();
                     // Only the first completion adds the fill to the canvas; an update reuses the
                     // child already there, because adding an element that already has a parent
@@ -312,7 +311,7 @@ namespace SELMELIO.SpotLightLib.SpotLight.UserControls
                     isUpdate = false;
                 }
             }
-            catch { }
+            catch { Opacity = 1; }
         }
         /// <summary>
         /// While a first draw is in progress, records the pointer as the moving corner and requests
@@ -488,7 +487,7 @@ namespace SELMELIO.SpotLightLib.SpotLight.UserControls
                 }
                 // The casts truncate. A scale that gives zero width or height makes the Bitmap
                 // constructor throw, and the catch then leaves the fill unchanged.
-                Bitmap sizeBitMap = new Bitmap((int)width, (int)height);
+                using (Bitmap sizeBitMap = new Bitmap((int)width, (int)height))
                 using (Graphics g = Graphics.FromImage(sizeBitMap))
                 {
                     // WhiteSmoke fills any pixels the scaled draw leaves uncovered.
@@ -586,7 +585,7 @@ namespace SELMELIO.SpotLightLib.SpotLight.UserControls
                 rectangleFill.Width = System.Math.Abs(MouseMovePoint.X - MouseStartMovePoint.X);
                 rectangleFill.Height = System.Math.Abs(MouseMovePoint.Y - MouseStartMovePoint.Y);
                 rectangleFill.SetValue(Canvas.TopProperty, maxY < 0 ? 0 : maxY);
-                rectangleFill.SetValue(Canvas.LeftProperty, maxX < 0 ? 0 : maxX);
+                rectangleFill.SetValue(Canvas.LeftProperty, left < 0 ? 0 : left);
             }
             catch { }
         }
@@ -677,6 +676,7 @@ namespace SELMELIO.SpotLightLib.SpotLight.UserControls
                     // using the method of defining both source and destination rectangle
                     graphics.DrawImage(bitmap, rectangleSize, rectangleLocation, GraphicsUnit.Pixel);
                 }
+                bitmap.Dispose();
                 return copyBitmap;
             }
             return null;
@@ -702,7 +702,7 @@ namespace SELMELIO.SpotLightLib.SpotLight.UserControls
         }
         /// <summary>
         /// Handles a drag of any resize handle. It hides the image and annotations, cuts the
-        /// strokes once, and reorders the corners so the start lies nearer the origin. It then
+        /// strokes once, and reorders the corners so the start is the top-left one. It then
         /// moves the corner that belongs to the dragged handle and asks for a render, which resizes
         /// the strips, the fill and the handles. The next button-up takes a new capture.
         /// </summary>
@@ -749,16 +749,14 @@ namespace SELMELIO.SpotLightLib.SpotLight.UserControls
 
 
 
-                    // Swaps the corners when the move point is nearer the canvas origin by squared
-                    // distance. From start (300,200), squared distance 130000, and move (100,50),
-                    // squared distance 12500, the swap makes (100,50) the start, so left-side and
-                    // top-side handles can move the start point.
-                    if (MouseMovePoint.X * MouseMovePoint.X + MouseMovePoint.Y * MouseMovePoint.Y <
-                        MouseStartMovePoint.X * MouseStartMovePoint.X + MouseStartMovePoint.Y * MouseStartMovePoint.Y)
+                    // Reorders the corners so the start is the top-left and the move point the
+                    // bottom-right. From start (300,200) and move (100,50), (100,50) becomes the
+                    // start, so left-side and top-side handles can move the start point.
+                    if (MouseMovePoint.X < MouseStartMovePoint.X || MouseMovePoint.Y < MouseStartMovePoint.Y)
                     {
                         var temPoint = MouseMovePoint;
-                        MouseMovePoint = MouseStartMovePoint;
-                        MouseStartMovePoint = temPoint;
+                        MouseMovePoint = new Point(Math.Max(temPoint.X, MouseStartMovePoint.X), Math.Max(temPoint.Y, MouseStartMovePoint.Y));
+                        MouseStartMovePoint = new Point(Math.Min(temPoint.X, MouseStartMovePoint.X), Math.Min(temPoint.Y, MouseStartMovePoint.Y));
                     }
 
 
@@ -1020,6 +1018,7 @@ namespace SELMELIO.SpotLightLib.SpotLight.UserControls
                         bitmap = null;
                         rectangleFill?.Dispose();
                         Children.Clear();
+                        PointControl.WhenPointControlMovedHandler -= UserDragMove;
                     }
                     catch (Exception ec)
                     {
