@@ -839,7 +839,7 @@ namespace SELMELIO.SpotLightLib.SpotLight.View
             try
             {
                 Dispose(true);
-                GC.SuppressFinalize(true);
+                GC.SuppressFinalize(this);
             }
             catch (Exception e)
             {
