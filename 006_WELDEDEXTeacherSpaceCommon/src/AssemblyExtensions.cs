@@ -13,7 +13,7 @@ namespace WELDEDEX.TeacherSpace.Common
         public static string GetDirectoryPathOrNull(this Assembly assembly)
         {
             var location = assembly.Location;
-            if (location == null)
+            if (string.IsNullOrEmpty(location))
             {
                 return null;
             }
