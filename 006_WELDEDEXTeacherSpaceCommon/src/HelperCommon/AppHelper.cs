@@ -44,7 +44,7 @@ namespace WELDEDEX.TeacherSpace.Common.HelperCommon
                     ProcessStartInfo runInfo = new ProcessStartInfo();
                     var fileName = Process.GetCurrentProcess().MainModule.FileName;
                     runInfo.FileName = fileName;
-                    runInfo.Arguments = string.Join(" ", args);
+                    runInfo.Arguments = string.Join(" ", Array.ConvertAll(args, QuoteArg));
                     runInfo.Verb = "runas";
                     runInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
                     Process.Start(runInfo); //以管理员身份运行
@@ -58,6 +58,22 @@ namespace WELDEDEX.TeacherSpace.Common.HelperCommon
         }
 
 
+
+        private static string QuoteArg(string arg)
+        {
+            var sb = new System.Text.StringBuilder("\"");
+            int backslashes = 0;
+            foreach (var c in arg)
+            {
+                if (c == '\\') { backslashes++; continue; }
+                if (c == '"') sb.Append('\\', backslashes * 2 + 1);
+                else sb.Append('\\', backslashes);
+                sb.Append(c);
+                backslashes = 0;
+            }
+            sb.Append('\\', backslashes * 2);
+            return sb.Append('"').ToString();
+        }
 
         public static bool IsAppRun(string mutexName)
         {
@@ -91,9 +107,14 @@ namespace WELDEDEX.TeacherSpace.Common.HelperCommon
             processStartInfo.RedirectStandardInput = true;
             processStartInfo.RedirectStandardOutput = true;
 
-            var process = new Process { StartInfo = processStartInfo };
-            process.Start();
-            return process.StandardOutput.ReadToEnd();
+            using (var process = new Process { StartInfo = processStartInfo })
+            {
+                process.Start();
+                process.BeginErrorReadLine();
+                var output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
         }
 
 
