@@ -13,7 +13,7 @@ namespace WELDEDEX.TeacherSpace.Common.HelperCommon
         /// </summary>
         public static T ReadObject<T>(string file)
         {
-            using (System.IO.FileStream sr = new System.IO.FileStream(file, System.IO.FileMode.OpenOrCreate))
+            using (System.IO.FileStream sr = new System.IO.FileStream(file, System.IO.FileMode.Open))
             {
                 BinaryFormatter bf = new BinaryFormatter();
                 var result = (T)bf.Deserialize(sr);
@@ -135,6 +135,7 @@ namespace WELDEDEX.TeacherSpace.Common.HelperCommon
                     }
                     catch (Exception)
                     {
+                        throw;
                     }
 
                 }
