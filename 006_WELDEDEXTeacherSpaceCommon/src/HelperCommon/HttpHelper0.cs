@@ -25,11 +25,15 @@ namespace WELDEDEX.TeacherSpace.Common.HelperCommon
             requestStream.Write(data, 0, length);
             requestStream.Close();
             //响应请求
-            WebResponse response = request.GetResponse();
-            Stream responseStream = response.GetResponseStream();
-            StreamReader streamReader = new StreamReader(responseStream, Encoding.GetEncoding("utf-8"));
-            string result = streamReader.ReadToEnd().ToString();
-            return result;
+            using (WebResponse response = request.GetResponse())
+            {
+                Stream responseStream = response.GetResponseStream();
+                using (StreamReader streamReader = new StreamReader(responseStream, Encoding.GetEncoding("utf-8")))
+                {
+                    string result = streamReader.ReadToEnd().ToString();
+                    return result;
+                }
+            }
         }
 
         /// <summary>  
@@ -54,11 +58,15 @@ namespace WELDEDEX.TeacherSpace.Common.HelperCommon
             requestStream.Write(data, 0, length);
             requestStream.Close();
             //响应请求
-            WebResponse response = request.GetResponse();
-            Stream responseStream = response.GetResponseStream();
-            StreamReader streamReader = new StreamReader(responseStream, Encoding.GetEncoding("utf-8"));
-            string result = streamReader.ReadToEnd().ToString();
-            return result;
+            using (WebResponse response = request.GetResponse())
+            {
+                Stream responseStream = response.GetResponseStream();
+                using (StreamReader streamReader = new StreamReader(responseStream, Encoding.GetEncoding("utf-8")))
+                {
+                    string result = streamReader.ReadToEnd().ToString();
+                    return result;
+                }
+            }
         }
 
         /// <summary>
@@ -80,7 +88,7 @@ namespace WELDEDEX.TeacherSpace.Common.HelperCommon
                 {
                     if (i > 0)
                         builder.Append("&");
-                    builder.AppendFormat("{0}={1}", item.Key, item.Value);
+                    builder.AppendFormat("{0}={1}", Uri.EscapeDataString(item.Key), Uri.EscapeDataString(item.Value ?? ""));
                     i++;
                 }
             }

@@ -94,7 +94,7 @@ namespace IxneRix.utils
             StringBuilder builder = new StringBuilder();
             builder.Append(url);
             // With an empty dictionary the URL is used unchanged. Otherwise keys and values are
-            // inserted as given, in enumeration order: url "/v" with {id=3, p=1} gives
+            // URL-escaped and inserted, in enumeration order: url "/v" with {id=3, p=1} gives
             // "/v?id=3&p=1".
             if (dic.Count > 0)
             {
@@ -106,7 +106,7 @@ namespace IxneRix.utils
                     // first.
                     if (i > 0)
                         builder.Append("&");
-                    builder.AppendFormat("{0}={1}", item.Key, item.Value);
+                    builder.AppendFormat("{0}={1}", Uri.EscapeDataString(item.Key), Uri.EscapeDataString(item.Value ?? ""));
                     i++;
                 }
             }
