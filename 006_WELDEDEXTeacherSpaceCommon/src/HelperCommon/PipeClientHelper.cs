@@ -12,6 +12,8 @@ namespace WELDEDEX.TeacherSpace.Common.HelperCommon
     {
 
         StreamWriter sender;
+        readonly object sendLock = new object();
+        Task sendTask = Task.FromResult(0);
         /// <summary>
         /// 管道名称
         /// </summary>
@@ -77,16 +79,19 @@ namespace WELDEDEX.TeacherSpace.Common.HelperCommon
             {
                 return;
             }
-            Task.Factory.StartNew(() =>
+            lock (sendLock)
             {
-                try
+                sendTask = sendTask.ContinueWith(_ =>
                 {
-                    sender.WriteLine(msgData);
-                }
-                catch (Exception)
-                {
-                }
-            });
+                    try
+                    {
+                        sender.WriteLine(msgData);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                });
+            }
         }
 
         public void Close()
