@@ -52,16 +52,19 @@ namespace WELDEDEX.TeacherSpace.Common.HelperCommon
         public List<PipeStream> AllServers { get; set; }
         public void StopServer()
         {
-            AllServers.ForEach(p =>
+            lock (AllServers)
             {
-                try
+                AllServers.ForEach(p =>
                 {
-                    p.Close();
-                }
-                catch (Exception)
-                {
-                }
-            });
+                    try
+                    {
+                        p.Close();
+                    }
+                    catch (Exception)
+                    {
+                    }
+                });
+            }
             try
             {
                 serverThread.Abort();
@@ -104,7 +107,10 @@ namespace WELDEDEX.TeacherSpace.Common.HelperCommon
                         System.IO.HandleInheritability.Inheritable);
                     IsRunning = true;
                     server.WaitForConnection();
-                    AllServers.Add(server);
+                    lock (AllServers)
+                    {
+                        AllServers.Add(server);
+                    }
 
                     Task.Factory.StartNew(() =>
                     {
@@ -128,11 +134,24 @@ namespace WELDEDEX.TeacherSpace.Common.HelperCommon
                         {
                             Console.WriteLine("server " + ex.Message);
                         }
+                        finally
+                        {
+                            server.Close();
+                            lock (AllServers)
+                            {
+                                AllServers.Remove(server);
+                            }
+                        }
                     });
                 }
             }
             catch (Exception)
             {
+                IsRunning = false;
+                if (serverThread == Thread.CurrentThread)
+                {
+                    serverThread = null;
+                }
             }
 
         }

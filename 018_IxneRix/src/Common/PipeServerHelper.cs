@@ -61,14 +61,17 @@ namespace IxneRix.Common
 
         public void StopServer()
         {
-            this.AllServers.ForEach(p =>
+            lock (this.AllServers)
             {
-                try
+                this.AllServers.ForEach(p =>
                 {
-                    p.Close();
-                }
-                catch (Exception) { }
-            });
+                    try
+                    {
+                        p.Close();
+                    }
+                    catch (Exception) { }
+                });
+            }
             try
             {
                 serverThread.Abort();
@@ -111,7 +114,10 @@ namespace IxneRix.Common
                         HandleInheritability.Inheritable);
                     IsRunning = true;
                     server.WaitForConnection();
-                    this.AllServers.Add(server);
+                    lock (this.AllServers)
+                    {
+                        this.AllServers.Add(server);
+                    }
                     Task.Factory.StartNew(() =>
                     {
                         try
@@ -134,11 +140,24 @@ namespace IxneRix.Common
                         {
                             Console.WriteLine("server " + ex.Message);
                         }
+                        finally
+                        {
+                            server.Close();
+                            lock (this.AllServers)
+                            {
+                                this.AllServers.Remove(server);
+                            }
+                        }
                     });
                 }
             }
             catch (Exception)
             {
+                IsRunning = false;
+                if (serverThread == Thread.CurrentThread)
+                {
+                    serverThread = null;
+                }
             }
         }
     }
