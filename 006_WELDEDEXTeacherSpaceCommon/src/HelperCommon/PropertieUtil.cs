@@ -41,7 +41,7 @@ namespace WELDEDEX.TeacherSpace.Common.HelperCommon
                 {
                     continue;
                 }
-                kvData = s.Split('=');
+                kvData = s.Split(new[] { '=' }, 2);
                 if (kvData.Length == 1)
                 {
                     ht[kvData[0].Trim()] = "";
