@@ -209,8 +209,16 @@ namespace WELDEDEX.TeacherSpace.Common.HelperCommon
             {
                 // VREFRESH is the vertical refresh rate, in hertz, of the display behind the
                 // desktop DC, for example 60 or 144.
-                var hDC = GetDC(GetDesktopWindow());
-                return GetDeviceCaps(hDC, (int)Win32.GetDeviceCaps.VREFRESH);
+                var hWnd = GetDesktopWindow();
+                var hDC = GetDC(hWnd);
+                try
+                {
+                    return GetDeviceCaps(hDC, (int)Win32.GetDeviceCaps.VREFRESH);
+                }
+                finally
+                {
+                    ReleaseDC(hWnd, hDC);
+                }
             }
             catch (Exception)
             {
