@@ -73,11 +73,13 @@ namespace WELDEDEX.TeacherSpace.Common
             try
             {
                 // PC可以ping百度后这样配置端口号
-                Socket ST = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.IP);
-                ST.Connect("www.baidu.com", 80);
-                lanIP = (ST.LocalEndPoint as IPEndPoint).Address.ToString();
-                // 断开连接
-                ST.Close();
+                using (Socket ST = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.IP))
+                {
+                    ST.Connect("www.baidu.com", 80);
+                    lanIP = (ST.LocalEndPoint as IPEndPoint).Address.ToString();
+                    // 断开连接
+                    ST.Close();
+                }
             }
             catch (Exception ex)
             {
