@@ -67,7 +67,7 @@ namespace WELDEDEX.TeacherSpace.Common
             foreach (PropertyInfo item in ArrayPropertyInfo)
             {
                 //判断属性是否可写
-                if (item.CanWrite)
+                if (item.CanWrite && item.GetIndexParameters().Length == 0)
                 {
                     //判断该属性是否为值类型或string类型，如果是则直接copy值
                     if (item.PropertyType.IsValueType || item.PropertyType.IsEnum || item.PropertyType.Equals(typeof(string)))
@@ -89,6 +89,13 @@ namespace WELDEDEX.TeacherSpace.Common
                         }
                     }
                 }
+            }
+            System.Collections.IList SourceList = opSource as System.Collections.IList;
+            System.Collections.IList TargetList = Result as System.Collections.IList;
+            if (SourceList != null && TargetList != null && !TargetList.IsFixedSize)
+            {
+                foreach (object element in SourceList)
+                    TargetList.Add(element == null || CanCopy(element.GetType()) ? element : CloneObject(element));
             }
             return Result;
         }
