@@ -101,7 +101,7 @@ namespace WELDEDEX.TeacherSpace.Common.VersionUpdate
                 ProcessStartInfo psi = new ProcessStartInfo(autoUpdateExePath);
                 psi.UseShellExecute = false;
                 psi.WorkingDirectory = autoUpdateExePath.Substring(0, autoUpdateExePath.LastIndexOf(Path.DirectorySeparatorChar));
-                psi.Arguments = $"update {Convert.ToBase64String(Encoding.UTF8.GetBytes(CallExeName))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(updateDir))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(mainDir))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(updateInfo.AppName))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(updateInfo.AppVersion))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(string.IsNullOrEmpty(updateInfo.Desc) ? "性能调优" : updateInfo.Desc))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(updateInfo.Title))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(updateInfo.IsForceUpdate.ToString()))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(IsSkipInstall.ToString()))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(updateInfo.AppVersionName))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(updateInfo.downFileUrl))}";
+                psi.Arguments = $"update {Convert.ToBase64String(Encoding.UTF8.GetBytes(CallExeName))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(updateDir))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(mainDir))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(updateInfo.AppName))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(updateInfo.AppVersion))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(string.IsNullOrEmpty(updateInfo.Desc) ? "性能调优" : updateInfo.Desc))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(string.IsNullOrEmpty(updateInfo.Title) ? "版本更新" : updateInfo.Title))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(updateInfo.IsForceUpdate.ToString()))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(IsSkipInstall.ToString()))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(string.IsNullOrEmpty(updateInfo.AppVersionName) ? updateInfo.AppVersion : updateInfo.AppVersionName))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(updateInfo.downFileUrl))}";
                 Process.Start(psi);
             }
         }
@@ -143,7 +143,7 @@ namespace WELDEDEX.TeacherSpace.Common.VersionUpdate
                 ProcessStartInfo psi = new ProcessStartInfo(autoUpdateExePath);
                 psi.UseShellExecute = false;
                 psi.WorkingDirectory = autoUpdateExePath.Substring(0, autoUpdateExePath.LastIndexOf(Path.DirectorySeparatorChar));
-                psi.Arguments = $"install {Convert.ToBase64String(Encoding.UTF8.GetBytes(CallExeName))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(updateDir))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(mainDir))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(updateInfo.AppName))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(updateInfo.AppVersion))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(string.IsNullOrEmpty(updateInfo.Desc) ? "性能调优" : updateInfo.Desc))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(updateInfo.Title))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(updateInfo.IsForceUpdate.ToString()))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(IsSkipInstall.ToString()))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(updateInfo.AppVersionName))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(updateInfo.downFileUrl))}";
+                psi.Arguments = $"install {Convert.ToBase64String(Encoding.UTF8.GetBytes(CallExeName))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(updateDir))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(mainDir))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(updateInfo.AppName))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(updateInfo.AppVersion))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(string.IsNullOrEmpty(updateInfo.Desc) ? "性能调优" : updateInfo.Desc))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(string.IsNullOrEmpty(updateInfo.Title) ? "版本更新" : updateInfo.Title))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(updateInfo.IsForceUpdate.ToString()))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(IsSkipInstall.ToString()))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(string.IsNullOrEmpty(updateInfo.AppVersionName) ? updateInfo.AppVersion : updateInfo.AppVersionName))} {Convert.ToBase64String(Encoding.UTF8.GetBytes(updateInfo.downFileUrl))}";
                 Process.Start(psi);
                 return true;
             }
@@ -229,12 +229,12 @@ namespace WELDEDEX.TeacherSpace.Common.VersionUpdate
                 return re;
             }
             var clientVesion = AppVersion.VERSION_CODE;
-            if (clientVesion.Split('.').Length <= 3)
+            while (clientVesion.Split('.').Length < 4)
             {
                 clientVesion += ".0";
             }
 
-            if (serverVersion.Split('.').Length <= 3)
+            while (serverVersion.Split('.').Length < 4)
             {
                 serverVersion += ".0";
             }
