@@ -68,6 +68,9 @@ namespace IxneRix
       catch (Exception ex)
       {
         LogHelper.Instance.Error("读取配置文件失败，请检查配置项中是否有host节点和httpMode节点,错误详情：" + ex.ToString());
+        int num = (int) MessageBox.Show("读取配置文件失败，请检查配置项中是否有host节点和httpMode节点");
+        Application.Current.Shutdown();
+        return;
       }
       if (string.IsNullOrEmpty(AppConstants.CLIENT_ID))
         throw new Exception("请在配置文件中填写正确的clientid");
