@@ -180,7 +180,7 @@ namespace IxneRix
             try
             {
                 string path = string.Format("textbook/clist.json?ids={0}", bookId);
-                string result = WebRequestHelper.HttpGetRequest(path, 5000, 1);
+                string result = WebRequestHelper.HttpGetRequest(path, 5000, 1, true);
                 ChaptersResultModel chapterdata = JsonHelper.Instance.JsonsDeserialize<ChaptersResultModel>(result);
                 if (chapterdata != null && chapterdata.Result == "110")
                 {
@@ -190,6 +190,7 @@ namespace IxneRix
             catch (Exception err)
             {
                 LogHelper.Instance.Error(string.Format("章节选择页面中获取章节信息失败.[Reason:{0}]", err));
+                throw;
             }
             return null;
         }
