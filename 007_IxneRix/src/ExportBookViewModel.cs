@@ -155,7 +155,11 @@ namespace IxneRix
                 var ret = SDKContext.Instance.ExportBook(bookModel, destPath, SetProcessCallback, CancelExportBookCallback);
                 return ret;
             }
-            catch (Exception) { return false; }
+            catch (Exception ex)
+            {
+                LogHelper.Instance.Error("导出书籍失败：" + ex.ToString());
+                return false;
+            }
         }
         #endregion
     }
