@@ -144,7 +144,7 @@ namespace IxneRix
                 CustomMessageBox.Info("正在导出书籍。", "确定", "", this);
                 return;
             }
-            var selectedTbs = from tb in this.mExportTextbooksVM.TextbookList where tb.IsChecked select tb;
+            var selectedTbs = (from tb in this.mExportTextbooksVM.TextbookList where tb.IsChecked select tb).ToList();
             if (selectedTbs == null || selectedTbs.Count() == 0)
             {
                 CustomMessageBox.Info("请先选择教材再导出。", "确定", "", this);
