@@ -212,9 +212,17 @@ namespace IxneRix.OffLine
                 HOST = ConfigHelper.GetConfigKeyValue("testHost");
             }
             string url = HOST + "jxw-sdk-web/saas/auth/authorizeCode.json";
-            var strRes = HttpHelper.HttpPost(url, dicParam, 300000);
+            DemoResultModel resultModel = null;
+            try
+            {
+                var strRes = HttpHelper.HttpPost(url, dicParam, 300000);
 
-            var resultModel = Newtonsoft.Json.JsonConvert.DeserializeObject<DemoResultModel>(strRes);
+                resultModel = Newtonsoft.Json.JsonConvert.DeserializeObject<DemoResultModel>(strRes);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Instance.Error("登录请求失败：" + ex.ToString());
+            }
 
             if (resultModel == null || resultModel.State != "500110")
             {
@@ -430,6 +438,7 @@ namespace IxneRix.OffLine
             }
             catch (Exception ex)
             {
+                LogHelper.Instance.Error("下载或导出书籍失败：" + ex.ToString());
                 return false;
             }
         }
@@ -595,9 +604,9 @@ namespace IxneRix.OffLine
                         if (OffLineAppConstants.PAGE_NUMBER != -1){
                             System.Threading.Thread myThread= new System.Threading.Thread(() =>
                             {
+                                System.Threading.Thread.Sleep(1000);
                                 test.Dispatcher.Invoke(new Action(() =>
                                 {
-                                    System.Threading.Thread.Sleep(1000);
                                     SDKContext.Instance.OpenBook(transmodel.TextBookId.ToString(), OffLineAppConstants.PAGE_NUMBER);
                                     
                                     SDKContext.Instance.SetNotificationDownloadProgressCallBack(null);
@@ -671,6 +680,7 @@ namespace IxneRix.OffLine
             }
             catch (Exception exc)
             {
+                LogHelper.Instance.Error("导出书籍失败：" + exc.ToString());
                 return false;
             }
         }

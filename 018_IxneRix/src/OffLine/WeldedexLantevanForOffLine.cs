@@ -205,8 +205,16 @@ namespace IxneRix.OffLine
             host = ConfigHelper.GetConfigKeyValue("testHost");//获取地址
             }
             //sdk接口
-            string loginResult = HttpHelper.HttpPost(host + "jxw-sdk-web/saas/auth/authorizeCode.json", requestParams, 300000);
-            DemoResultModel authCodeResult = JsonConvert.DeserializeObject<DemoResultModel>(loginResult);
+            DemoResultModel authCodeResult = null;
+            try
+            {
+                string loginResult = HttpHelper.HttpPost(host + "jxw-sdk-web/saas/auth/authorizeCode.json", requestParams, 300000);
+                authCodeResult = JsonConvert.DeserializeObject<DemoResultModel>(loginResult);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Instance.Error("登录请求失败：" + ex);
+            }
             if (authCodeResult != null && authCodeResult.State == "500110")
             {
                 DemoLoginModel loginMode = authCodeResult.LoginData;
