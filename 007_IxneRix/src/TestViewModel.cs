@@ -332,16 +332,19 @@ namespace IxneRix
                 return;
             }
 
-            foreach (var mItem in this.TextbookList)
+            Application.Current.Dispatcher.Invoke(new Action(() =>
             {
-                var bookID = mItem.ID;
-                var tb = tbList.Where(a => a.Tbid == bookID).FirstOrDefault();
-                if (tb != null)
+                foreach (var mItem in this.TextbookList)
                 {
-                    //设置下载状态。
-                    mItem.IsShowUpdate = tb.IsUpdate;
+                    var bookID = mItem.ID;
+                    var tb = tbList.Where(a => a.Tbid == bookID).FirstOrDefault();
+                    if (tb != null)
+                    {
+                        //设置下载状态。
+                        mItem.IsShowUpdate = tb.IsUpdate;
+                    }
                 }
-            }
+            }));
         }
 
         /// <summary>
@@ -817,9 +820,9 @@ namespace IxneRix
             if (!(countRequest < 100))
                 Interlocked.Exchange(ref countRequest, 0);
 
+            var currentItem = countRequest;
             Task.Factory.StartNew(() =>
             {
-                var currentItem = countRequest;
                 lock (locker)
                 {
                     try
@@ -842,7 +845,7 @@ namespace IxneRix
                         var queryRootobject = JsonHelper.Instance.JsonsDeserialize<QueryRootobject>(tmp);
                         if (queryRootobject != null)
                         {
-                            if (queryRootobject.ErrorMsg != "success" || queryRootobject.Data.BookList.Count() == 0)
+                            if (queryRootobject.ErrorMsg != "success" || queryRootobject.Data?.BookList == null || queryRootobject.Data.BookList.Count() == 0)
                             {
                                 CurPageNum = 1;
                                 TotlePage = 0;
@@ -897,8 +900,11 @@ namespace IxneRix
                             return;
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        CurPageNum = 1;
+                        TotlePage = 0;
+                        LogHelper.Instance.Error("获取教材列表失败：" + ex);
                     }
                     finally
                     {
