@@ -64,7 +64,7 @@ namespace IxneRix.action
                     }
                     else
                     {
-                        SDKContext.Instance.UpdateTextBook(model.Tbid);
+                        continue;
                     }
                 }
             }
