@@ -379,11 +379,11 @@ namespace IxneRix.action
 
         private void DoSm(object str)
         {
+            Thread.Sleep(1000);
             this.proc.Dispatcher.Invoke(
                    new Action(
                        delegate
                        {
-                           Thread.Sleep(1000);
                            SDKContext.Instance.OpenBook(str.ToString(), AppConstants.PAGE_NUMBER);
                        }
                    ));
@@ -457,8 +457,11 @@ namespace IxneRix.action
                     {
                         url = "http://203.0.113.20/api/course/api/v1/courseUserBook/elrazo/addUserBookStatus";
                     }
+                    if (url != null)
+                    {
+                        HttpHelper0.postJson(url, param);
+                    }
                 }
-                HttpHelper0.postJson(url, param);
             }
         }
     }

@@ -473,9 +473,9 @@ namespace IxneRix.action
 
         private void DoSm(object str)
         {
+            Thread.Sleep(1000);
             proc.Dispatcher.Invoke(new Action(() =>
             {
-                Thread.Sleep(1000);
                 SDKContext.Instance.OpenBook(str.ToString(), AppConstants.PAGE_NUMBER, null);
                 oldRequestOpenBook = str.ToString();
                 App.Logger.Info(string.Format("DoSm {0}", oldRequestOpenBook));
@@ -540,9 +540,8 @@ namespace IxneRix.action
                     if (!"-2".Equals(AppConstants.ENV))
                     {
                         headUrl = AppService.AddBookStatusUrl();
+                        HttpHelper0.postJson(headUrl, data);
                     }
-                    
-                    HttpHelper0.postJson(headUrl, data);
                 }
             }
             catch (Exception ex)
