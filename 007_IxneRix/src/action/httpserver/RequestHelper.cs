@@ -52,7 +52,10 @@ namespace IxneRix.action.httpserver {
                         }
                         else
                         {
-                            pageNumber = Convert.ToInt32(request.QueryString["pageNumber"]);
+                            if (!int.TryParse(request.QueryString["pageNumber"], out pageNumber))
+                            {
+                                pageNumber = -1;
+                            }
                         }
                     }
                     if (action == null) {
