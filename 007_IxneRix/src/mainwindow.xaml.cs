@@ -337,7 +337,7 @@ namespace IxneRix
 
                     saveFileDialog.DefaultExt = ext;
                     saveFileDialog.AddExtension = true;
-                    string Filter = ext + " files(*." + ext + ")|";
+                    string Filter = ext + " files(*." + ext + ")|*." + ext;
                     saveFileDialog.Filter = Filter;
                 }
             }
@@ -352,7 +352,10 @@ namespace IxneRix
 
             using (callback)
             {
-                callback.Continue(_FilePath, false);
+                if (!string.IsNullOrEmpty(_FilePath))
+                {
+                    callback.Continue(_FilePath, false);
+                }
             }
 
             base.OnBeforeDownload(browser, downloadItem, suggestedName, callback);
