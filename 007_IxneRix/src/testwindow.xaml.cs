@@ -41,6 +41,8 @@ namespace IxneRix
         {
             SDKContext.Instance.RemoveOwnerVisibilityCallBack(OwnerStateChange);
             SDKContext.Instance.RemoveNotifyOpenBookReusltCallBack(OpenResult);
+            ConstDatasHelper.WhenConstDataRefreshHandler -= new EventHandler(this.RefreshConstData);
+            SDKContext.Instance.WhenTokenInvalidHandler -= TokenInvalid;
         }
 
         private void TestWindow_Loaded(object sender, RoutedEventArgs e)
@@ -141,9 +143,9 @@ namespace IxneRix
                     scrollViewer1.ScrollToVerticalOffset(0);
                 }));
             }
-            catch
+            catch (Exception ex)
             {
-
+                LogHelper.Instance.Error("教材中心翻页加载失败！" + ex?.ToString());
             }
         }
 
@@ -289,6 +291,11 @@ namespace IxneRix
         /// <param name="e"></param>
         private void btn_Active_Click(object sender, RoutedEventArgs e)
         {
+            if (mTBViewModel.SelectBookInfo == null)
+            {
+                CustomMessageBox.Info("请先选中左侧教材");
+                return;
+            }
             ActiveCodeWindow activeCodeWindow = new ActiveCodeWindow();
             activeCodeWindow.TextBookId = mTBViewModel.SelectBookInfo.ID;
             var rebook = activeCodeWindow.ShowDialog();
@@ -627,6 +634,7 @@ namespace IxneRix
                 {
                     CustomMessageBox.Info("导入教材失败！");
                     LogHelper.Instance.Error("导入教材失败！[MImportBookWorker_RunWorkerCompleted +e.Error]。" + e.Error.ToString());
+                    return;
                 }
                 if (e.Cancelled)
                 {
