@@ -40,8 +40,11 @@ namespace IxneRix.ui
             {
                 lanvoto.sdkContext.SDKContext.Instance.CancelDownloadTextBookByTBId(currentDownLoadBook);
                 lanvoto.sdkContext.SDKContext.Instance.DeleteTextBook(currentDownLoadBook);
-                isDownLoadBooking = false;
-                isCancelBooking = false;
+                Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    isDownLoadBooking = false;
+                    isCancelBooking = false;
+                }));
             });
         }
 
