@@ -44,14 +44,16 @@ namespace IxneRix.utils
             requestStream.Close();
             // GetResponse throws a WebException for error status codes, so callers get failures as
             // exceptions rather than as response text.
-            var response = (HttpWebResponse)postRequest.GetResponse();
-
-            string responseText = new StreamReader(
+            using (var response = (HttpWebResponse)postRequest.GetResponse())
+            using (var reader = new StreamReader(
                 response.GetResponseStream(),
                 Encoding.GetEncoding("utf-8")
-            ).ReadToEnd();
+            ))
+            {
+                string responseText = reader.ReadToEnd();
 
-            return responseText.ToString();
+                return responseText.ToString();
+            }
         }
 
         /// <summary>
@@ -73,14 +75,16 @@ namespace IxneRix.utils
             var requestStream = postRequest.GetRequestStream();
             requestStream.Write(postBytes, 0, bl);
             requestStream.Close();
-            var response = (HttpWebResponse)postRequest.GetResponse();
-
-            string responseText = new StreamReader(
+            using (var response = (HttpWebResponse)postRequest.GetResponse())
+            using (var reader = new StreamReader(
                 response.GetResponseStream(),
                 Encoding.GetEncoding("utf-8")
-            ).ReadToEnd();
+            ))
+            {
+                string responseText = reader.ReadToEnd();
 
-            return responseText.ToString();
+                return responseText.ToString();
+            }
         }
 
         /// <summary>
