@@ -371,10 +371,28 @@ namespace SELMELIO.SelvaRa.Transfer
                         lstChapterRes.Add(resMdl);
                         if(CheckPicIsIncloudThumbAndText(resMdl))
                         {
-                            resMdl.URL = resMdl.URL.Replace(".png", ".thumb.jpg");
-                            lstChapterRes.Add(resMdl);
-                            resMdl.URL = strPreUrl.Replace(".png", ".0.t.txt");
-                            lstChapterRes.Add(resMdl);
+                            lstChapterRes.Add(new ResourcesModel()
+                            {
+                                ProdID = resMdl.ProdID,
+                                ID = resMdl.ID,
+                                ChapterID = resMdl.ChapterID,
+                                ResFormat = resMdl.ResFormat,
+                                IsSelected = resMdl.IsSelected,
+                                ResType = resMdl.ResType,
+                                URL = resMdl.URL.Replace(".png", ".thumb.jpg"),
+                                DownCache = true
+                            });
+                            lstChapterRes.Add(new ResourcesModel()
+                            {
+                                ProdID = resMdl.ProdID,
+                                ID = resMdl.ID,
+                                ChapterID = resMdl.ChapterID,
+                                ResFormat = resMdl.ResFormat,
+                                IsSelected = resMdl.IsSelected,
+                                ResType = resMdl.ResType,
+                                URL = strPreUrl.Replace(".png", ".0.t.txt"),
+                                DownCache = true
+                            });
                         }
                     }
                     continue;
@@ -607,7 +625,8 @@ namespace SELMELIO.SelvaRa.Transfer
             mBookChapters.ToList().ForEach(chapterMdl => mTBInfoMgr.GetInfoByChapterId(chapterMdl.ID).ChapInfo = chapterMdl);
             SpeedTimerOnTick(null);
 
-            this.mTransTB.Progress = (int)(((double)this.GetChaptersResourcesFinishedSize()) / this.GetChaptersResourcesTotalSize() * TransParam.GetDownLoadFinishUpperValue);
+            long lTotalSize = this.GetChaptersResourcesTotalSize();
+            this.mTransTB.Progress = lTotalSize > 0 ? (int)(((double)this.GetChaptersResourcesFinishedSize()) / lTotalSize * TransParam.GetDownLoadFinishUpperValue) : TransParam.GetDownLoadFinishUpperValue;
             BackgroundWorker bcWorker = new BackgroundWorker();
             bcWorker.WorkerReportsProgress = true;
             bcWorker.DoWork += new DoWorkEventHandler(UpdateDownloadedProgress);
@@ -644,7 +663,7 @@ namespace SELMELIO.SelvaRa.Transfer
             {
                 long lResFinishedSize = this.GetChaptersResourcesFinishedSize();
                 long lResTotalSize = this.GetChaptersResourcesTotalSize();
-                this.mTransTB.Progress = (int)(((double)lResFinishedSize) / lResTotalSize * ((double)TransParam.GetDownLoadFinishUpperValue));
+                this.mTransTB.Progress = lResTotalSize > 0 ? (int)(((double)lResFinishedSize) / lResTotalSize * ((double)TransParam.GetDownLoadFinishUpperValue)) : TransParam.GetDownLoadFinishUpperValue;
                 if(mTransTB.Progress > 0 && mTransTB.Progress != 100)
                 {
                     mTransTB.State = (int)TransferState.Transfer;
