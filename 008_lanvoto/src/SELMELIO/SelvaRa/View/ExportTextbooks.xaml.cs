@@ -89,8 +89,8 @@ namespace SELMELIO.SelvaRa.View
             }
 
             //重置主窗口位置
-            this.Left = minWndWidth / 2;
-            this.Top = minWndHeight / 2;
+            this.Left = curRect.X + (minWndWidth - curRect.X) / 2;
+            this.Top = curRect.Y + (minWndHeight - curRect.Y) / 2;
 
             mPrgBox = new ProgressBox();
             mPrgBox.Closed += MPrgBox_Closed;
@@ -244,7 +244,7 @@ namespace SELMELIO.SelvaRa.View
             {
                 var messBox = new MessageBoxX() { Message = "是否取消导出操作？" };
                 messBox.ShowBtnCancel = Visibility.Visible;
-                messBox.MessageBoxBtnCancelClick += BtnCancel_Click;
+                messBox.MessageBoxBtnCancelClick += (s, t) => messBox.Close();
 
                 //成功回调
                 Action<MessageBoxX> accessCallBack = (msgBox) =>
