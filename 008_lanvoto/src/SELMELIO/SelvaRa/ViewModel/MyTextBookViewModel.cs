@@ -576,11 +576,6 @@ namespace SELMELIO.SelvaRa.ViewModel
         /// <param name="strInitXD"></param>
         private void ReloadMyTextBooks(string strInitXD = "", string strInitXK = "", string strInitLY = "")
         {
-            if (ValidationHelper.IsOnline())
-            {
-                CheckTextBooksUpdate();
-            }
-
             var transTxtModelLst = mTextBookDA.GetMyTextBooks(strInitXD, strInitXK, strInitLY);
 
             //检查本地的教材列表
@@ -602,6 +597,10 @@ namespace SELMELIO.SelvaRa.ViewModel
                 });
             }
             this.TextbookListAll = transTxtModelLst;
+            if (ValidationHelper.IsOnline())
+            {
+                CheckTextBooksUpdate();
+            }
             this.SortMyTextBook();
         }
 
@@ -652,9 +651,10 @@ namespace SELMELIO.SelvaRa.ViewModel
             {
                 List<string> lstCheckUpdateIds = new List<string>();
 
-                lock (TextbookListAll)
+                var lstAll = TextbookListAll ?? new List<TransferTextbookModel>();
+                lock (lstAll)
                 {
-                    var ccc = TextbookListAll.Where(a => (a.CheckState == 1
+                    var ccc = lstAll.Where(a => (a.CheckState == 1
                             && a.Resources != null)).ToList();
                     lstCheckUpdateIds = ccc.Select(m => m.Resources.Book.ContentID).Distinct().ToList();
                 }
@@ -914,10 +914,12 @@ namespace SELMELIO.SelvaRa.ViewModel
                 var filteredChapter = updateChapters.Where(c => c.ChaptersPath == null || (File.Exists(c.ChaptersPath) == false && (transTB.InternetDownloadRedirectUrl + c.NewestPath) != c.DownLoadPath)).ToList();
                 mDownloadManager.UpdateChaptersInQueue(transTB.TBId, filteredChapter);
 
+                mChaptersTreeWindow.CloseFlg = true;
+
                 //下载完成后的处理，比如显示和变更最新完成的章节
                 MChaptersTreeWindow_Closed(null, null);
 
-                mChaptersTreeWindow.CloseFlg = true;
+                mChaptersTreeWindow.Closed -= new EventHandler(this.MChaptersTreeWindow_Closed);
                 mChaptersTreeWindow.Close();
             }
         }
@@ -971,7 +973,7 @@ namespace SELMELIO.SelvaRa.ViewModel
                 try
                 {
                     //不存在则添加
-                    if (this.TextbookList.Count(x => x.TBId == transTB.TBId) < 1)
+                    if (this.TextbookList.Count(x => x.TBId == transTB.TBId) < 1 && this.TextbookListAll.Count(x => x.TBId == transTB.TBId) < 1)
                     {
                         //是否有序
                         if (transTB.DOrder <= 0)
@@ -991,7 +993,7 @@ namespace SELMELIO.SelvaRa.ViewModel
                         {
                             RemoveComboxEventsHandler(null, null);
                         }
-                        this.TextbookListAll.Add(transTB);
+                        lock (this.TextbookListAll) { this.TextbookListAll.Add(transTB); }
                         if (AddComboxEventsHandler != null)
                         {
                             AddComboxEventsHandler(null, null);
@@ -1030,7 +1032,7 @@ namespace SELMELIO.SelvaRa.ViewModel
                                     transTB.DOrder = TextbookListAll[i].DOrder;
                                     transTB.RemarkText = TextbookListAll[i].RemarkText;
                                     transTB.Barcode = TextbookListAll[i].Barcode;
-                                    TextbookListAll[i] = transTB;
+                                    lock (TextbookListAll) { TextbookListAll[i] = transTB; }
                                     break;
                                 }
                             }
@@ -1038,7 +1040,7 @@ namespace SELMELIO.SelvaRa.ViewModel
                         }
                         else
                         {
-                            TextbookListAll.Add(transTB);
+                            lock (TextbookListAll) { TextbookListAll.Add(transTB); }
                         }
                     }
                 }
@@ -1060,7 +1062,7 @@ namespace SELMELIO.SelvaRa.ViewModel
 
             if (mTextBook != null)
             {
-                if (mDownloadQueue.InputCount > 0)
+                if (mStartPauseQueue.InputCount > 0)
                 {
                     //上一次的操作还在执行，不允许执行操作
                     DispatcherHelper.CheckBeginInvokeOnUI(() =>
@@ -1330,7 +1332,7 @@ namespace SELMELIO.SelvaRa.ViewModel
                                             {
                                                 mTextBookDA.DelTB(tbId);
                                                 TextbookList.Remove(tbModel);
-                                                TextbookListAll.Remove(tbModel);
+                                                lock (TextbookListAll) { TextbookListAll.Remove(tbModel); }
                                                 pluginApi.UI.ShowShortNotification(ConstStr.TEXTBOOK_ALREADY_DELETED);//已经删除了该电子教材
                                             }
                                             catch (Exception exs)
@@ -1357,7 +1359,7 @@ namespace SELMELIO.SelvaRa.ViewModel
                                     //删除缓存的数据
                                     mTextBookDA.DelTB(transTB.TBId);
                                     TextbookList.Remove(transTB);
-                                    TextbookListAll.Remove(transTB);
+                                    lock (TextbookListAll) { TextbookListAll.Remove(transTB); }
                                 }
                             });
                         });
