@@ -161,6 +161,12 @@ namespace lanvoto.books.View
 
         private void btnSelectBook_Click(object sender, RoutedEventArgs e)
         {
+            if (mSelectChapterWin == null)
+            {
+                mSelectChapterWin = new TextbookSelectChapter();
+                mSelectChapterWin.isLink = false;
+                mSelectChapterWin.nType = 2;
+            }
             mSelectChapterWin.SetTextbookId(questionViewModel.tbid);
             mSelectChapterWin.Owner = this;
             mSelectChapterWin.Show();
