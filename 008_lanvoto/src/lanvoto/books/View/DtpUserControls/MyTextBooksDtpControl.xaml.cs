@@ -211,6 +211,7 @@ namespace lanvoto.books.View.DtpUserControls
 
 
                 var instance = SELMELIO.HttpProxy.LocalProxy.Instance();
+                instance.Test_IsCompleted -= Instance_Test_IsCompleted;
                 instance.Test_IsCompleted += Instance_Test_IsCompleted;
                 instance.Test_MonitorBookState(Test_bookQueue.TryPeek(out TransferTextbookModel model) == true ? model : null);
 
@@ -318,7 +319,7 @@ namespace lanvoto.books.View.DtpUserControls
             this.Loaded += MyTextBooks_Loaded;
             this.Unloaded += MyTextBooksControl_OnUnloaded;
             this.IsVisibleChanged += root_IsVisibleChanged;
-            GlobalDataManager.Instance().Bridge.KCOnMessage = this.HandleSdkMessage;
+            GlobalDataManager.Instance().Bridge.KCOnMessage += this.HandleSdkMessage;
         }
 
         #region Methods
@@ -327,8 +328,12 @@ namespace lanvoto.books.View.DtpUserControls
         {
             Logger.writeLogsToFile("打开 图书","page_log");
 
+            GlobalDataManager.Instance().Bridge.KCOnMessage -= this.HandleSdkMessage;
+            GlobalDataManager.Instance().Bridge.KCOnMessage += this.HandleSdkMessage;
+
             LantevanConstant.TextbookPage = 0;
             ChangePage(0);
+            SetPagingData();
 
             txtKeyWord.KeyDown -= this.TxtKeyWord_KeyDown;
             txtKeyWord.KeyDown += new KeyEventHandler(TxtKeyWord_KeyDown);
@@ -550,7 +555,7 @@ namespace lanvoto.books.View.DtpUserControls
             var tbModel = e.Argument as TransferTextbookModel;
 
             var isDel = SELMELIO.HttpProxy.LocalProxy.Instance().DeleteBook(tbModel);
-            e.Result = tbModel;
+            e.Result = isDel ? tbModel : null;
         }
 
         /// <summary>
@@ -561,6 +566,10 @@ namespace lanvoto.books.View.DtpUserControls
         private void MDelBookWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             var tbModel = e.Result as TransferTextbookModel;
+            if (tbModel == null)
+            {
+                return;
+            }
 
             DelBookFinish(tbModel);
         }
@@ -719,6 +728,7 @@ namespace lanvoto.books.View.DtpUserControls
             }
             catch (Exception ex)
             {
+                Logger.writeMyLogs(LogInfo.Error(mClassPath, "OpenMyTextBook error tbID:" + id + " " + ex));
             }
 
         }
@@ -773,6 +783,7 @@ namespace lanvoto.books.View.DtpUserControls
                     var findTB = this.MTBViewModel.DBTbList.FirstOrDefault((item) => item.bookid.Equals(tbId));
                     if (findTB == null)
                     {
+                        curBtn.IsEnabled = true;
                         return;
                     }
 
@@ -984,8 +995,8 @@ namespace lanvoto.books.View.DtpUserControls
                 {
                     return -11;
                 }
-                var exportPath = strFilePaths[2] = strFilePaths[2] ?? "";
-                var exportFiles = strFilePaths[3].Split(';');
+                var exportPath = importPath;
+                var exportFiles = (strFilePaths[2] ?? "").Split(';');
                 var zlibResult = ZlibHelper.CompressDirectory(importPath, exportType, exportPath, exportFiles, bookCount);
                 try
                 {
@@ -1230,7 +1241,7 @@ namespace lanvoto.books.View.DtpUserControls
                 e.Result = false;
 
                 curWork.CancelAsync();
-                this.ShowToastInfo(-71 == Convert.ToInt32(e.Result) ? new ToastInfo(PromptDialog.IsExistNewVersion) : new ToastInfo("解压失败,处于逆写保护状态的文件不能进行删除、修改、移动等操作"));
+                this.ReceiveToastInfo(-71 == Convert.ToInt32(e.Result) ? new ToastInfo(PromptDialog.IsExistNewVersion) : new ToastInfo("解压失败,处于逆写保护状态的文件不能进行删除、修改、移动等操作"));
             }
             this.turnImportLableDisplay(false);
 
@@ -1250,7 +1261,8 @@ namespace lanvoto.books.View.DtpUserControls
         private void MImportBookWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             this.mIsOnAction = false;
-            if ((bool)e.Result)
+            PackPortCollection.CurrentFilePath -= this.ShowCurrentImportFilePath;
+            if (e.Error == null && (bool)e.Result)
             {
                 this.mPrgBox.SetProgress(-1, 0);
                 this.ShowToastInfo(new ToastInfo(PromptDialog.ImportCompleted));
