@@ -85,7 +85,7 @@ namespace lanvoto.books.View.DtpWindows
             if (treeChapters == null)
                 return;
 
-            var list = treeChapters.CatalogChapters;
+            var list = treeChapters.CatalogChapters.ToList();
             var c = treeChapters.ContentChapters;
             list.AddRange(c);
             var cc = list.Where(p => p.ParentId == "0" || p.ParentId == String.Empty).ToList();
@@ -148,9 +148,12 @@ namespace lanvoto.books.View.DtpWindows
                     if (cmmdl.Children != null && cmmdl.Children.Count > 0)
                     {
                         var cm = cmmdl.Children as ObservableCollection<ChaptersModel>;
-                        SumSelectNodesCount(cm[0]);
+                        foreach (var child in cm)
+                        {
+                            SumSelectNodesCount(child);
 
-                        SumSelectedNodesSize(cm[0]);
+                            SumSelectedNodesSize(child);
+                        }
                     }
                 }
             }
