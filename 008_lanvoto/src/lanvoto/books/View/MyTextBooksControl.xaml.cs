@@ -295,15 +295,20 @@ namespace lanvoto.books.View
             {
                 mTbDAOper = new TextbooksDataAccess();
                 mChaptersDA = new ChaptersDataAccess();
-                //SDK消息回调    
-                WinMessage.OnMessageReceived += Instance_OnMessageReceived;
-                OpentimeInfo.OnBookOpenTimeState += UpdateTbListOpentime;
-
-                ToastHanlder.toastHandler += ReceiveToastInfo;     //提示信息回调
-                plugin.Instance.ReceiveSdkMessageHandler += HandleSdkMessage;
-                PlayAddOneActionHandler += AddEve;
                 RefreshConstData(null, null);
             }
+            //SDK消息回调    
+            WinMessage.OnMessageReceived -= Instance_OnMessageReceived;
+            WinMessage.OnMessageReceived += Instance_OnMessageReceived;
+            OpentimeInfo.OnBookOpenTimeState -= UpdateTbListOpentime;
+            OpentimeInfo.OnBookOpenTimeState += UpdateTbListOpentime;
+
+            ToastHanlder.toastHandler -= ReceiveToastInfo;
+            ToastHanlder.toastHandler += ReceiveToastInfo;     //提示信息回调
+            plugin.Instance.ReceiveSdkMessageHandler -= HandleSdkMessage;
+            plugin.Instance.ReceiveSdkMessageHandler += HandleSdkMessage;
+            PlayAddOneActionHandler -= AddEve;
+            PlayAddOneActionHandler += AddEve;
 
         }
 
@@ -400,7 +405,7 @@ namespace lanvoto.books.View
                     ucPagingControl.Visibility = Visibility.Collapsed;
                 }
 
-                totalCount = localBookList.Count;
+                totalCount = localBookList != null ? localBookList.Count : 0;
                 if (totalCount < 1000 && totalCount > 0)
                 {
                     this.lblResult.Text = totalCount + " 本教材";
@@ -563,7 +568,7 @@ namespace lanvoto.books.View
                     lstbMyTextBooks.Dispatcher.Invoke(new Action(delegate
                     {
                         this.mTBViewModel.TBLstAll.Remove(tbModel);
-                        this.lstbMyTextBooks.ItemsSource = this.mTBViewModel.TBLstAll;
+                        SetPagingData();
                     }), null);
                 }
             }
@@ -862,7 +867,7 @@ namespace lanvoto.books.View
                     {
                         JsonMessageLogUtil.ErrorLog(er4);
                     }
-                    SELMELIO.SelvaRa.View.ToastMessage.ShowToast("成功更新一本教材！", "ms-appx:///Component/unit/img/errorImg0.png", 5);
+                    this.Dispatcher.BeginInvoke(new Action(() => SELMELIO.SelvaRa.View.ToastMessage.ShowToast("成功更新一本教材！", "ms-appx:///Component/unit/img/errorImg0.png", 5)));
                 }
                 else if (nOprtType == 1) { }
                 else
@@ -873,7 +878,7 @@ namespace lanvoto.books.View
             });
             try
             {
-                task_upd.Wait();
+                task_upd.ContinueWith(t => JsonMessageLogUtil.ErrorLog(t.Exception), TaskContinuationOptions.OnlyOnFaulted);
             }
             catch (Exception er6)
             {
@@ -920,6 +925,9 @@ namespace lanvoto.books.View
                 {
                     textbookDataOper.ExportTextbooks(LocalWinMessage.BookExportType, "", mPrgBox.ProgressChanged, mPrgBox.UpdateLog, mPrgBox.CompletedEvent, mPrgBox.ProgressValueChanged);
                 });
+                mImportBookWorker = new BackgroundWorker();
+                mImportBookWorker.DoWork += (s, args) => taskExportTb.Wait();
+                mImportBookWorker.RunWorkerAsync();
                 taskExportTb.ContinueWith(r =>
                 {
                     this.Dispatcher.BeginInvoke((Action)delegate
@@ -984,6 +992,9 @@ namespace lanvoto.books.View
                 {
                     textbookDataOper.ImportBook(LocalWinMessage.BookExportType, System.IO.Path.GetDirectoryName(strFilePaths[0]), false, strFilePaths, mPrgBox.ProgressChanged, mPrgBox.UpdateLog, mPrgBox.CompletedEvent, mPrgBox.ProgressValueChanged);
                 });
+                mImportBookWorker = new BackgroundWorker();
+                mImportBookWorker.DoWork += (s, args) => taskImportBooks.Wait();
+                mImportBookWorker.RunWorkerAsync();
                 taskImportBooks.ContinueWith(r =>
                 {
                     this.Dispatcher.BeginInvoke((Action)delegate
@@ -1190,7 +1201,7 @@ namespace lanvoto.books.View
                         {
                             try
                             {
-                                var timeSpan = OperationService.GetInstance().BookOpeningInfo.FirstOpenBookTime - DateTime.Now;
+                                var timeSpan = DateTime.Now - OperationService.GetInstance().BookOpeningInfo.FirstOpenBookTime;
                                 if (timeSpan.TotalSeconds > 10 || timeSpan.TotalSeconds < 0 || isBookOpened == true)//如果第一次打开书和当前时间已经超过10秒了，
                                 {
                                     isBookOpened = true;
