@@ -191,11 +191,17 @@ namespace lanvoto.books.View
         {
             if (null != TvList && TvList.Count > 0)
             {
+                int totalCount = 0;
+                double totalSize = 0;
                 foreach (var item in TvList)
                 {
                     SumSelectNodesCount(item);
+                    totalCount += SelectCount;
                     SumSelectedNodesSize(item);
+                    totalSize += double.Parse(SelectedSize);
                 }
+                SelectCount = totalCount;
+                SelectedSize = totalSize.ToString();
             }
         }
         private void btnDownload_Click(object sender, RoutedEventArgs e)
