@@ -23,6 +23,7 @@ namespace lanvoto.books.ViewModel
 			set
 			{
 				state = value;
+				StateText = value == 1 ? "未通过" : value == 2 ? "待审核" : value == 3 ? "已通过" : string.Empty;
 				OnPropertyChanged("State");
 			}
 		}
