@@ -668,6 +668,7 @@ namespace lanvoto.books.ViewModel
                 {
                     m.ScreenLocalLocationName = SELMELIO.SelvaRa.Common.TransFileCommonHelper.GetLocalDlScreenTextbookFileSavePath(m.id);
                     m.FromPenLocalLocationName = SELMELIO.SelvaRa.Common.TransFileCommonHelper.GetUsbDeviceDlAccessFilePath(m.id);
+                    if (m.Textbooks == null) return;
                     m.TextbookDownloadTaskFromLocal = SELMELIO.SelvaRa.Common.TransFileCommonHelper.AccessIsNeedToTransFile(m.Textbooks.ReviewSavePath, m.FromPenLocalLocationName);
                     m.ScreenDownloadTextbookFromLocal = SELMELIO.SelvaRa.Common.TransFileCommonHelper.AccessIsNeedToTransFile(m.Textbooks.ReviewSavePath, m.ScreenLocalLocationName);
                 });
@@ -695,9 +696,12 @@ namespace lanvoto.books.ViewModel
                                     {
                                         string localThumbfilePath = Path.Combine(Path.GetDirectoryName(thumbSavePath),
                                             Path.GetFileNameWithoutExtension(thumbSavePath) + ".jpg");
-                                        BooksAccess.ConvertToJpg(thumbSavePath, localThumbfilePath);
+                                        if (!string.Equals(thumbSavePath, localThumbfilePath, StringComparison.OrdinalIgnoreCase))
+                                        {
+                                            BooksAccess.ConvertToJpg(thumbSavePath, localThumbfilePath);
+                                            File.Delete(thumbSavePath);
+                                        }
                                         model.LocalThumb = localThumbfilePath;
-                                        File.Delete(thumbSavePath);
                                     }
                                 }
                                 #endregion
@@ -709,7 +713,7 @@ namespace lanvoto.books.ViewModel
                 #endregion
 
                 #region 4.2 根据请求url进行身份合法性的判断，过滤不同步的链接
-                string keyStr2 = System.Web.HttpContext.Current.Request["key"];
+                string keyStr2 = System.Web.HttpContext.Current?.Request["key"];
                 if (string.IsNullOrEmpty(keyStr2))//老版本的传值方式，可能会出现临界状态
                     keyStr2 = Guid.NewGuid().ToString();
 
@@ -734,7 +738,7 @@ namespace lanvoto.books.ViewModel
                     //回调更新分页页数的数据   
                     //当上一页CurPageNum处于数字加一时，并且当前页的数量大于1时显示向右加载按钮。
                     if (SetPagingControlCallBack != null) SetPagingControlCallBack(Int32.Parse(booksList.pageno), booksList.pagetotal);
-                    if (isUpdate || Int32.Parse(booksList.pageno) != CurPageNum)
+                    if (isUpdate || BookLst == null || Int32.Parse(booksList.pageno) != CurPageNum)
                     {
                         CurPageNum = Int32.Parse(booksList.pageno);
                         TotlePage = booksList.pagetotal;
@@ -946,6 +950,7 @@ namespace lanvoto.books.ViewModel
                 if (_xkLst == null || _xkLst.Count <= 0)
                 {
                     TipAccess.Instace().ShowText("无法找到学科信息");
+                    return;
                 }
                 string xkId = System.Web.HttpContext.Current.Request["subject"] ?? "";
                 var xk = XKLst.FirstOrDefault(o => o.id == xkId);
