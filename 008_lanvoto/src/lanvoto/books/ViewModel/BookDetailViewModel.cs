@@ -382,11 +382,20 @@ namespace lanvoto.books.ViewModel
 
                 Logger.WriteInformationLog<BookDetailViewModel>($"[DownloadCoverImage Finished][{ transferResult.IsCompleted}][{url}]");
 
+                if (!transferResult.IsCompleted)
+                {
+                    return;
+                }
+
                 Directory.CreateDirectory(Path.GetDirectoryName(thumbSavePath));
 
                 if (SELMELIO.Utilities.ImageUtil.CreateBigCoverImage(transferResult.FilePath, thumbSavePath))
                 {
                     ImageDownloadTempPaths.Add(transferResult.FilePath);
+                }
+                else
+                {
+                    return;
                 }
             }
             else
