@@ -581,12 +581,12 @@ namespace lanvoto.books.ViewModel
             if (book.State == TransferState.Find) return;
             if (book.State == TransferState.Wait || book.State == TransferState.Start)
             {
-                UpdateDownloadBookRecord(book.Id, TransferState.Pause.ToString());
+                UpdateDownloadBookRecord(book.Id, ((int)TransferState.Pause).ToString());
                 book.Pause();
             }
             else
             {
-                UpdateDownloadBookRecord(book.Id, TransferState.Wait.ToString());
+                UpdateDownloadBookRecord(book.Id, ((int)TransferState.Wait).ToString());
                 book.Restart();
             }
         }
@@ -644,6 +644,7 @@ namespace lanvoto.books.ViewModel
             if (tb == null) return;
             switch (tb.DownloadState)
             {
+                case string s when s == ((int)TransferState.Wait).ToString():
                 case "Wait":
                     {
                         tb.Start(book.IsDownloadResource);
@@ -778,8 +779,10 @@ namespace lanvoto.books.ViewModel
                 }
                 var bakTbId = FileHelper.GetDicLastPath(tb.Id);
                 if (mTransFileCommonHelper.GetCompleteTb(bakTbId) == null && mTransFileCommonHelper.GetCompleteTb(tb.Id) == null)
-                TextbookList.Remove(tb);
-                TextbookListAll.Remove(tb);
+                {
+                    TextbookList.Remove(tb);
+                    TextbookListAll.Remove(tb);
+                }
                 SelectLY = LYLst.Items.First();
 
                 string filePath = LantevanAppConfig.GetDefaultTxtFilePath(ConstStr.strCancelDownTextBookSource);
@@ -910,7 +913,7 @@ namespace lanvoto.books.ViewModel
                             foreach (var cd in tb.Childs)
                             {
                                 newPath = PathHelper.GetBookPath(cd.Id, cd.Level);
-                                bakPath = FileHelper.MergePaths(PathHelper.GetBookPath(cd.Id, dr.Level), "bak");
+                                bakPath = FileHelper.MergePaths(PathHelper.GetBookPath(cd.Id, cd.Level), "bak");
                                 MoveFolderData(newPath, bakPath);
                             }
 
@@ -945,12 +948,12 @@ namespace lanvoto.books.ViewModel
                                 if (!string.IsNullOrEmpty(uc))
                                 {
                                     var newPath = PathHelper.GetBookPath(cd.Id, cd.Level);
-                                    var bakPath = FileHelper.MergePaths(PathHelper.GetBookPath(cd.Id, dr.Level), "bak");
+                                    var bakPath = FileHelper.MergePaths(PathHelper.GetBookPath(cd.Id, cd.Level), "bak");
                                     MoveFolderData(bakPath, newPath);
                                 }
                                 else
                                 {
-                                    FileHelper.DeletePath(PathHelper.GetBookPath(cd.Id, dr.Level));
+                                    FileHelper.DeletePath(PathHelper.GetBookPath(cd.Id, cd.Level));
                                 }
                             }
                             ///删除本地资源库新版本文件
