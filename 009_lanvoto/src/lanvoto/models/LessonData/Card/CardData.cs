@@ -82,7 +82,10 @@ namespace lanvoto.models.LessonData.Card
         /// <returns></returns>
         public CardData DeepClone()
         {
-            return this.MemberwiseClone() as CardData;
+            CardData clone = this.MemberwiseClone() as CardData;
+            if (_front != null) clone._front = new List<EditorItem>(_front);
+            if (_back != null) clone._back = new List<EditorItem>(_back);
+            return clone;
         }
     }
 }
