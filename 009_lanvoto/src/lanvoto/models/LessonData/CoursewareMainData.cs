@@ -61,7 +61,7 @@ namespace lanvoto.models.LessonData
                 {
                     if (pageData.Type == PageType.cardPage) count++;
                 }
-                var result = count - inherit.Pages.Count;
+                var result = count - (inherit == null ? 0 : inherit.Pages.Count);
                 if (result > 0)
                     AuditedCount = result;
 
@@ -75,7 +75,7 @@ namespace lanvoto.models.LessonData
             get
             {
                 int count = 0;
-                foreach(var pageData in Pages)
+                foreach(var pageData in Pages ?? Enumerable.Empty<CoursewarePageData>())
                 {
                     if(pageData.Type == PageType.cardPage)
                     {
@@ -92,7 +92,7 @@ namespace lanvoto.models.LessonData
             get
             {
                 int count = 0;
-                foreach(var pageData in Pages)
+                foreach(var pageData in Pages ?? Enumerable.Empty<CoursewarePageData>())
                 {
                     if(pageData.Type == PageType.EmbedPage)
                     {
