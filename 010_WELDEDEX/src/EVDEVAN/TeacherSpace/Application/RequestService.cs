@@ -97,7 +97,7 @@ namespace EVDEVAN.TeacherSpace.Application
             restRequest.AddParameter("resourceName", fileName);
             // For example, fileName "a.pptx" and path "D:\res" give "D:\res\a.pptx.tmp".
             var filePath = System.IO.Path.Combine(path, fileName + ".tmp");
-            var tempStream = System.IO.File.OpenWrite(filePath);
+            var tempStream = System.IO.File.Create(filePath);
             // The writer receives the response body stream and copies it directly into the open
             // file.
             restRequest.ResponseWriter = resStream =>
@@ -191,7 +191,7 @@ namespace EVDEVAN.TeacherSpace.Application
                 progressCallBack(totalSize, 0);
             }
             var restRequest = new RestRequest(url);
-            var tempStream = System.IO.File.OpenWrite(fileName);
+            var tempStream = System.IO.File.Create(fileName);
             restRequest.AdvancedResponseWriter = (resStream, httpRes) =>
             {
                 using (resStream)

@@ -330,7 +330,7 @@ namespace WELDEDEX.TeacherSpace.Application
             }                
 
             if (isExist==false)
-                using (FileStream outFile = File.OpenWrite(fileName))
+                using (FileStream outFile = File.Create(fileName))
                 {
                     int buffersize = 8192;
                     byte[] bdata = new byte[buffersize];
