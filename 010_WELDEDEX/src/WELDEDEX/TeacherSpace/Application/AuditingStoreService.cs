@@ -109,7 +109,7 @@ namespace WELDEDEX.TeacherSpace.Application
         /// <param name="parmas">必要的参数快照（数据类型:String</param>
         /// <param name="errorCode">错误码（数据类型:String）</param>
         /// <returns></returns>
-        public async Task<ResponseResult<AuditLogInfo>> SaveAsync(string description, string stackInfo, string parmas, string errorCode, ELogLevel logLevel)
+        public Task<ResponseResult<AuditLogInfo>> SaveAsync(string description, string stackInfo, string parmas, string errorCode, ELogLevel logLevel)
         {
             var stackTrace = new StackTrace(true);
             var stackFrame = stackTrace.GetFrame(1);
@@ -117,7 +117,7 @@ namespace WELDEDEX.TeacherSpace.Application
 
             var className = methodBase.DeclaringType.FullName;
             var methodName = methodBase.Name;
-            return await SaveAsync(logLevel, className, methodName, parmas, errorCode, description, stackInfo);
+            return SaveAsync(logLevel, className, methodName, parmas, errorCode, description, stackInfo);
         }
 
         /// <summary>
