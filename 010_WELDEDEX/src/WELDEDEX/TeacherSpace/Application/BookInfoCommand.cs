@@ -110,7 +110,7 @@ namespace WELDEDEX.TeacherSpace.Application
             try
             {
                 var msg = JsonConvert.DeserializeObject<MsgData>(msgData);
-                if(msgData != null)
+                if(msg != null)
                 {
                     switch(msg.Command)
                     {
