@@ -49,7 +49,7 @@ namespace WELDEDEX.TeacherSpace.Application
             {
                 message = "登录失败，可能网络有问题";
                 _log.Error(ex, $"{nameof(AccountLogin)} {loginInfo}");
-                _auditingStoreService.SaveErrorAsync(ex, "登录失败，可能网络有问题", $"{nameof(AccountLogin)} {loginInfo.ToJson() }", "");
+                _auditingStoreService.SaveErrorAsync(ex, "登录失败，可能网络有问题", $"{nameof(AccountLogin)}", "");
             }
 
             return null;
@@ -82,7 +82,7 @@ namespace WELDEDEX.TeacherSpace.Application
             catch(Exception ex)
             {
                 message = "登录失败，可能网络有问题";
-                _auditingStoreService.SaveErrorAsync(ex, "登录失败，可能网络有问题", loginInfo.ToJson() ?? "", "");
+                _auditingStoreService.SaveErrorAsync(ex, "登录失败，可能网络有问题", $"{nameof(ShortMessageLogin)}", "");
                 _log.Error(ex, $"{nameof(ShortMessageLogin)} {loginInfo}");
             }
 
