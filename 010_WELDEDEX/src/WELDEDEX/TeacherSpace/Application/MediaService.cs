@@ -76,18 +76,19 @@ namespace WELDEDEX.TeacherSpace.Application
         /// <returns></returns>
         public async Task<bool> UploadFileToObs(string url, string filePath)
         {
+            FileStream fileStream = null;
             try
             {
                 var name = Path.GetFileName(filePath);
 
-                FileStream fileStream = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                fileStream = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 byte[] bytes = new byte[fileStream.Length];
                 fileStream.Read(bytes, 0, bytes.Length);
 
                 var content = new ByteArrayContent(bytes);
                 content.Headers.TryAddWithoutValidation("Content-Type", "text/plain");
 
-                await EVDEVAN.TeacherSpace.Application.RequestService.httpClient.PutAsync(url, content);
+                (await EVDEVAN.TeacherSpace.Application.RequestService.httpClient.PutAsync(url, content)).EnsureSuccessStatusCode();
 
                 fileStream.Close();
                 fileStream.Dispose();
@@ -96,6 +97,10 @@ namespace WELDEDEX.TeacherSpace.Application
             {
                 _log.Error(ex, $"{nameof(UploadFileToObs)}");
                 return false;
+            }
+            finally
+            {
+                fileStream?.Dispose();
             }
 
             return true;
