@@ -16,7 +16,7 @@ namespace WELDEDEX.TeacherSpace.Application.UserInfoData
         public UserInfoService(ILog log, IAuditingStoreService auditingStoreService)
         {
             _log = log;
-            _auditingStoreService = new AuditingStoreService(_log);
+            _auditingStoreService = auditingStoreService;
         }
 
         public async Task<PersonalCenterInfo> GetPersonalCenter()
