@@ -101,7 +101,7 @@ namespace WELDEDEX.TeacherSpace.Application.WebSocketData
             {
                 var data = JsonConvert.DeserializeObject<ActionData>(msgData);
 
-                if (msgData != null)
+                if (data != null)
                 {
                     if (data.Data == null) data.Data = new JObject().ToString();
 
