@@ -456,7 +456,7 @@ namespace SELMELIO.SelvaRa.Transfer
                         return;
                     default:
                         this.DownloadType = (int)TransferResDownloadType.Zip;
-                        return;
+                        break;
                 }
             }
 
@@ -924,6 +924,7 @@ namespace SELMELIO.SelvaRa.Transfer
                         var transFileModel = new TransferFileModel
                         {
                             IdRemote = resMdl.ResourcePath,
+                            IDLocal = resMdl.ResourcePath,
                             ResourceId = resMdl.ResourceId,
                             ResourceSize = int.Parse(resMdl.ResourceSize)
                         };
@@ -961,7 +962,7 @@ namespace SELMELIO.SelvaRa.Transfer
             }
 
             //更新教材资源完整性
-            if (dicPageInDownloadProc.ContainsKey(chapterModel.PageNum) && dicPageInDownloadProc[chapterModel.PageNum] != 1)
+            if (!dicPageInDownloadProc.ContainsKey(chapterModel.PageNum) || dicPageInDownloadProc[chapterModel.PageNum] != 1)
             {
                 // 更新检索到的章节的下载状态
                 this.mTransChaptersDAOper.UpdateChapterTransferStateResByPageNum(this.mTransTB.UserID, this.mTextBookID, chapterModel.PageNum);
@@ -1199,7 +1200,7 @@ namespace SELMELIO.SelvaRa.Transfer
 
             int allFinishSize;
             //总进度为目录的进度 + 资源的进度
-            allFinishSize = (int)(transCommonProgress * (double)5 / this.mTransTB.UnitSize + transResProgress * 0.95);
+            allFinishSize = (int)(transCommonProgress * 0.05 + transResProgress * 0.95);
 
             int allProgress = (int)Math.Round((double)allFinishSize, 2);
             //判断 需要 《加上资源文件的进度》，且《不为图片或视频类型的资源》
@@ -1584,7 +1585,7 @@ namespace SELMELIO.SelvaRa.Transfer
 
                     bool bRomovedFlg = false;
                     //判断下载错误做相应处理
-                    if (this.DealFailTB(ref bRomovedFlg))
+                    if (this.IsExistsFailed() && this.DealFailTB(ref bRomovedFlg))
                     {
                         if (false == bRomovedFlg)
                         {
@@ -1654,6 +1655,10 @@ namespace SELMELIO.SelvaRa.Transfer
                 JObject resultData = new JObject();
                 JObject readData = LocalFileHelper.GetJsonDataFromLocalFileByFileName("read.json",
                     this.mTransTB.UserID /*用户标识*/);
+                if (readData == null)
+                {
+                    return;
+                }
 
                 foreach (var key in jsonData.Properties().Select(q => q.Name).ToList())
                 {
