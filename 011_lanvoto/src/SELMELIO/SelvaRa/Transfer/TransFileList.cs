@@ -49,6 +49,7 @@ namespace SELMELIO.SelvaRa.Transfer
         /// raised. Nothing in this class sets it back to false.
         /// </summary>
         private bool mIsAbort = false;                     // 传输是否终止
+        private HashSet<TransferFileModel> mClaimedFiles = new HashSet<TransferFileModel>(); // 已被线程领取的文件
 
         internal TransferFileModelList LstTransFiles
         {
@@ -126,6 +127,7 @@ namespace SELMELIO.SelvaRa.Transfer
                     TransHelperFactory.CreateTransHelper(transFileModel).SuspendTrans();
                     // 传输列表状态变为暂停
                     transFileModel.State = TransferState.PAUSE;
+                    mClaimedFiles.Remove(transFileModel);
                 }
             }
         }
@@ -173,6 +175,7 @@ namespace SELMELIO.SelvaRa.Transfer
                 // sees ABORT. Later calls to SuspendTrans or ResumeTrans then find nothing to act
                 // on.
                 mLstTransFiles.ListItem.Clear();
+                mClaimedFiles.Clear();
             }
 
             // 停止接收事件
@@ -185,9 +188,12 @@ namespace SELMELIO.SelvaRa.Transfer
             TransferFileModel transFile = null;
             lock (objLock)
             {
-                // The file is chosen by state, not by identity. If two threads search before
-                // either file changes state, both can pick the same file.
-                transFile = mLstTransFiles.ListItem.FirstOrDefault(model => model.State == TransferState.WAIT || model.State == TransferState.RESUME);
+                // The file is chosen by state, skipping files another thread has already taken.
+                transFile = mLstTransFiles.ListItem.FirstOrDefault(model => (model.State == TransferState.WAIT || model.State == TransferState.RESUME) && !mClaimedFiles.Contains(model));
+                if (transFile != null)
+                {
+                    mClaimedFiles.Add(transFile);
+                }
             }
 
             if (transFile == null)
