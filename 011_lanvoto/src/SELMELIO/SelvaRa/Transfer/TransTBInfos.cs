@@ -321,6 +321,7 @@ namespace SELMELIO.SelvaRa.Transfer
         {
             ChaptersModelList lstSortList = new ChaptersModelList();
             ChaptersModel subItem;
+            int requeueCount = 0;
             foreach (ChaptersModel item in lstChapters)
             {
                 if (item.VPARENTID.Length <= 0)
@@ -337,18 +338,21 @@ namespace SELMELIO.SelvaRa.Transfer
                 if (subItem.VPARENTID != "0")
                 {
                     ChaptersModel newAddParent = GetParentChapterByPId(lstSortList, subItem.VPARENTID);
-                    if (newAddParent == null)
+                    if (newAddParent == null && requeueCount <= lstChapters.Count)
                     {
+                        requeueCount++;
                         lstChapters.Add(subItem);
                         continue;
                     }
 
-                    newAddParent.VSubChapters.Add(subItem);
+                    requeueCount = 0;
+                    if (newAddParent != null) newAddParent.VSubChapters.Add(subItem);
                     lstSortList.Add(subItem);
                     continue;
 
                 }
 
+                requeueCount = 0;
                 lstSortList.Add(subItem);
             }
 
