@@ -519,7 +519,7 @@ namespace SELMELIO.SelvaRa.ViewModel
 
                 string destFilePath = Path.GetDirectoryName(sourceFileName.Replace(appBaseData, destPath));
                 ExplorerHelper.CopyFile(sourceFileName, destFilePath, isOverWrite);
-                int iPross = iSetPross + (int)(iloop * 100d / allCount);
+                int iPross = iSetPross + (int)(iloop * (75d - iSetPross) / allCount);
                 if (iPross <= iSetPross)
                 {
                     ++iPross;
