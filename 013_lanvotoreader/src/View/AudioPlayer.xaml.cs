@@ -92,13 +92,19 @@ namespace lanvoto.reader.View
                 tmpMedia.Events.StateChanged -= Events_StateChanged;
                 tmpMedia.Events.DurationChanged += Events_DurationChanged;
                 tmpMedia.Events.StateChanged += Events_StateChanged;
+                var tmpPlayer = this.mPlayer;
                 TaskEx.Run(() =>
                 {
+                    try
                     {
-                        mPlayer.Open(tmpMedia);
+                        tmpPlayer.Open(tmpMedia);
                         tmpMedia.Parse(true);
-                        this.mPlayer.Stop();
-                        this.mPlayer.Play();
+                        tmpPlayer.Stop();
+                        tmpPlayer.Play();
+                    }
+                    catch (Exception ex)
+                    {
+                        LogHelper.Instance.Error(ex);
                     }
                 });
                
@@ -205,13 +211,13 @@ namespace lanvoto.reader.View
             {
                 Top = primaryScreenSize.Y;
             }
-            if (currentWindowsSize.Right >= primaryScreenSize.Width)
+            if (currentWindowsSize.Right >= primaryScreenSize.Right)
             {
-                Left = primaryScreenSize.Width - currentWindowsSize.Width;
+                Left = primaryScreenSize.Right - currentWindowsSize.Width;
             }
-            if (currentWindowsSize.Bottom >= primaryScreenSize.Height)
+            if (currentWindowsSize.Bottom >= primaryScreenSize.Bottom)
             {
-                Top = primaryScreenSize.Height - currentWindowsSize.Height;
+                Top = primaryScreenSize.Bottom - currentWindowsSize.Height;
             }
         }
 
