@@ -222,8 +222,9 @@ namespace lanvoto.reader.View
                             auditingResourceViewModel.CurPageNum = 1;
                             auditingResourceViewModel.RefreshResourceData();
                         }
-                        catch
+                        catch (Exception ex)
                         {
+                            SELMELIO.Logs.LogHelper.Instance.Error("审核资源刷新失败。" + ex.ToString());
                         }
                     }));
                 });
@@ -298,6 +299,9 @@ namespace lanvoto.reader.View
                 }
                 else
                 {
+                    var showAnimation = (DoubleAnimation)storyboard.Children[0];
+                    showAnimation.From = fromValue;
+                    showAnimation.To = toValue;
                     storyboard.Begin();
                 }
             }));
@@ -332,6 +336,9 @@ namespace lanvoto.reader.View
                 }
                 else
                 {
+                    var hideAnimation = (DoubleAnimation)storyboard2.Children[0];
+                    hideAnimation.From = this.Left;
+                    hideAnimation.To = totalWidth + 10;
                     storyboard2.Begin();
                 }
 
