@@ -237,6 +237,7 @@ namespace lanvoto.reader.View
             this.tb_StateInfo.Text = "正在上传图片，请稍候...";
 
             bool result = true;
+            var originalImageFileUrl = AuditingModel.ImageFileUrl;
             foreach (var imageFile in AuditingModel.ImageFileLocalPaths)
             {
                 if (string.IsNullOrEmpty(imageFile.ImageFileFullUrl))
@@ -283,6 +284,7 @@ namespace lanvoto.reader.View
                     CustomMessageBox.Info("头像上传失败，请重试。", "确定", "",
                     System.Windows.Window.GetWindow(this), WindowStartupLocation.CenterOwner);
 
+                    AuditingModel.ImageFileUrl = originalImageFileUrl;
                     result = false;
                     break;
                 }
