@@ -77,7 +77,7 @@ namespace lanvoto.reader.View
                 this.Closing += GGBToolWindow_Closing;
                 cefBrowser.LoadEnd += cefBrowser_LoadEnd;
                 this.StateChanged += GGBToolWindow_StateChanged;
-                this.SourceInitialized += GGBToolWindow_SourceInitialized;
+                GGBToolWindow_SourceInitialized(this, EventArgs.Empty);
 
                 WndProcHelper.Instance.OnMessageReceived -= Instance_OnMessageReceived;
                 WndProcHelper.Instance.OnMessageReceived += Instance_OnMessageReceived;
