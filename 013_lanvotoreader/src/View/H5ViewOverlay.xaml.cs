@@ -183,13 +183,20 @@ namespace lanvoto.reader.View
                     {
                         isSuccess = Wow64DisableWow64FsRedirection(ref ptr);
                     }
-                    processOSK = new Process();
-                    processOSK.StartInfo.FileName = OnScreenKeyboadApplication;
-                    processOSK.Start();
-                    if (Environment.Is64BitOperatingSystem)
+                    try
                     {
-                        if (isSuccess)
-                            Wow64RevertWow64FsRedirection(ptr);
+                        Process osk = new Process();
+                        osk.StartInfo.FileName = OnScreenKeyboadApplication;
+                        osk.Start();
+                        processOSK = osk;
+                    }
+                    finally
+                    {
+                        if (Environment.Is64BitOperatingSystem)
+                        {
+                            if (isSuccess)
+                                Wow64RevertWow64FsRedirection(ptr);
+                        }
                     }
                 }
                 else
