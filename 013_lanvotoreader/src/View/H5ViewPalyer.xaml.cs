@@ -421,7 +421,7 @@ namespace lanvoto.reader.View {
                     {
                         try
                         {
-                            if (this.cefBrowser == null || this.cefBrowser.Browser == null)
+                            if (this.cefBrowser == null)
                             {
                                 return;
                             }
