@@ -184,11 +184,12 @@ namespace lanvoto.reader.View
             Width = 1;
             Height = 1;
 
+            string indexPathToDelete = mCurNoteIndexPath;
             ThreadEx.Run(() =>
             {
                 try
                 {
-                    UtilityHelper.DelFile(mCurNoteIndexPath);
+                    UtilityHelper.DelFile(indexPathToDelete);
                 }
                 catch (Exception ex)
                 {
@@ -504,6 +505,7 @@ namespace lanvoto.reader.View
         private string InitNoteContent(string notefilepath)
         {
 
+            mInitContent = string.Empty;
             if (!string.IsNullOrEmpty(notefilepath) && File.Exists(notefilepath))
             {
                 using (StreamReader sr = new StreamReader(notefilepath, Encoding.UTF8))
