@@ -128,7 +128,11 @@ namespace lanvoto.reader.View
                     ucLock.LoadingStart();
                     ucReader.OpenFile(path, "");
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    LogHelper.Instance.Error("打开PDF文件失败！" + ex);
+                    SetControlsVisible();
+                }
             }));
 
         }
