@@ -646,6 +646,7 @@ namespace lanvoto.reader.View.Textbook
                         Content = "登录已过期或在其它设备登录，请重新登录。",
                         IconType = ToastMessageIconType.Caution
                     });
+                    CommonParamter.Instance.HotZoneSwitch = !CommonParamter.Instance.HotZoneSwitch;
                     return;
                 }
             }
