@@ -287,7 +287,7 @@ namespace lanvoto.reader.View.Textbook
 			catch (Exception ex)
 			{
 				LogHelper.Instance.Error("获取是否是否存在同步资源出错：" + ex.ToString());
-				return null;
+				throw;
 			}
 		}
 
@@ -412,7 +412,7 @@ namespace lanvoto.reader.View.Textbook
 				foreach (UserResourceModel umodel in lstUserResMdl)
 				{
 					Tuple<bool, string, string, DeviceFlags> info = UserResourcesManager.Instance.GetUserResInfo(umodel, CommonParamter.Instance.LoginUserId);
-					if (info.Item1 == false) { return; }
+					if (info.Item1 == false) { continue; }
 					string fromPath = info.Item2;
 					string localPath = info.Item3;
 					DeviceFlags CurDeviceFlags = info.Item4;
