@@ -374,9 +374,9 @@ namespace lanvoto.reader.View.Textbook
                     GetCaptureImageCallBack = ScreenCaputred,
                     Owner = this
                 };
+                captureImageTool.Closed += Capture_Closed;
                 captureImageTool.ShowDialog();
                 captureImageTool.GetCaptureImageCallBack = null;
-                captureImageTool.Closed += Capture_Closed;
                 VisualHelper.CorrectMouseCapture(this);
                 mTextbookOverlay.Activate();
                 Activate();

@@ -523,10 +523,10 @@ namespace lanvoto.reader.View.Textbook
                     CaptureImageTool win = new CaptureImageTool(0);
                     win.GetCaptureImageCallBack = ScreenCaputred;
                     win.Owner = this;
+                    win.Closed += Capture_Closed;
                     win.ShowDialog();
 
                     win.GetCaptureImageCallBack = null;
-                    win.Closed += Capture_Closed;
                     VisualHelper.CorrectMouseCapture(this);
                     mTextbookOverlay.Activate();
                     Activate();
