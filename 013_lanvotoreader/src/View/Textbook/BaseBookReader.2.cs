@@ -109,7 +109,13 @@ namespace lanvoto.reader.View.Textbook
             {
                 try
                 {
-                    win.DialogResult = false;
+                    try
+                    {
+                        win.DialogResult = false;
+                    }
+                    catch (InvalidOperationException)
+                    {
+                    }
                     win?.Close();
                 }
                 catch (Exception ex)
@@ -122,7 +128,13 @@ namespace lanvoto.reader.View.Textbook
             {
                 try
                 {
-                    win.DialogResult = false;
+                    try
+                    {
+                        win.DialogResult = false;
+                    }
+                    catch (InvalidOperationException)
+                    {
+                    }
                     win?.Close();
                 }
                 catch (Exception ex)
@@ -426,10 +438,9 @@ namespace lanvoto.reader.View.Textbook
                             Right = right,
                             Bottom = bottom
                         });
-
-                        pdfPageAnnot.ReleaseLTAnnot(annotTemp);
                     }
 
+                    pdfPageAnnot.ReleaseLTAnnot(annotTemp);
                 }
             }
             bool blOverlap = false;
@@ -869,6 +880,8 @@ namespace lanvoto.reader.View.Textbook
             {
                 if (!mTextbookHelper.GotoNextPage())
                 {
+                    ucReader.Visibility = Visibility.Visible;
+                    mTextbookCore.pdfPagingControl.Visibility = Visibility.Hidden;
                     return;
                 }
             }
@@ -876,6 +889,8 @@ namespace lanvoto.reader.View.Textbook
             {
                 if (!mTextbookHelper.GotoPrePage())
                 {
+                    ucReader.Visibility = Visibility.Visible;
+                    mTextbookCore.pdfPagingControl.Visibility = Visibility.Hidden;
                     return;
                 }
             }
