@@ -160,8 +160,8 @@ namespace lanvoto.reader.View.Textbook
                 {
                     userResMdl.PageNum = pageNum;
                 }
-                string oriTreePos = "a" + "," + pageNum.ToString("000") + "," + rectRight.ToString() + "," +
-                                    rectLeft.ToString() + "," + rectTop.ToString() + "," + rectButtom.ToString();
+                string oriTreePos = "a" + "," + pageNum.ToString("000") + "," + rectRight.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," +
+                                    rectLeft.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + rectTop.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + rectButtom.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 userResMdl.OriTreePos = oriTreePos;
                 switch (posType)
                 {
