@@ -676,7 +676,7 @@ namespace lanvoto.reader.View.Textbook
                     string file = LantevanPathHelper.GetPDFIndexFile();
                     string filepath = mediapath.Replace(AppDomain.CurrentDomain.BaseDirectory, "").Replace(@"\", "/");
                     file = file + "?file=/" + filepath;
-                    mBookResHelper.OpenPdfRes(file, resources.H5PageNum, annotContent.Id,ad, this, resources);
+                    mBookResHelper.OpenPdfRes(file, resources?.H5PageNum ?? 0, annotContent.Id,ad, this, resources);
                 }
                 else
                     mBookResHelper.OpenPDF(mediapath, mTextbookOverlay, resources);
@@ -689,14 +689,14 @@ namespace lanvoto.reader.View.Textbook
                     string openUrl = LantevanPathHelper.GetWordIndexFile();
                     string filepath = mediapath.Replace(AppDomain.CurrentDomain.BaseDirectory, "").Replace(@"\", "/");
                     openUrl = openUrl + "?file=/" + filepath;
-                    mBookResHelper.OpenWordRes(openUrl, resources.H5PageNum, annotContent.Id,ad, this, resources);
+                    mBookResHelper.OpenWordRes(openUrl, resources?.H5PageNum ?? 0, annotContent.Id,ad, this, resources);
                 }
                 else if (extesion.ToLower() == ".ppt" || extesion.ToLower() == ".pptx")
                 {
                     string openUrl = LantevanPathHelper.GetPPTIndexFile();
                     string filepath = mediapath.Replace(AppDomain.CurrentDomain.BaseDirectory, "").Replace(@"\", "/");
                     openUrl = openUrl + "?file=/" + filepath;
-                    mBookResHelper.OpenpptRes(openUrl, resources.H5PageNum, annotContent.Id,ad, this, resources);
+                    mBookResHelper.OpenpptRes(openUrl, resources?.H5PageNum ?? 0, annotContent.Id,ad, this, resources);
                 }
                 else if (extesion.ToLower() == ".xls" || extesion.ToLower() == ".xlsx")
                 {
