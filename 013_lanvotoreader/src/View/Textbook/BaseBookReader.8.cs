@@ -114,9 +114,9 @@ namespace lanvoto.reader.View.Textbook
 
                 var param = Tuple.Create(strUserid, strBookid, userResList);
 
-                mOpenTextBook.RunWorkerAsync(param);
-
                 mShowErrInfo = false;
+
+                mOpenTextBook.RunWorkerAsync(param);
             }
             catch (Exception ex)
             {
@@ -551,7 +551,7 @@ namespace lanvoto.reader.View.Textbook
                         strNewFilePath = mBookResHelper.DecryptH5Res(strName, strUserResUserFolder, strUserResUserFolder, false);
                         break;
                 }
-                if (!File.Exists(strNewFilePath))
+                if (!File.Exists(strNewFilePath) && !Directory.Exists(strNewFilePath))
                 {
                     CustomMessageBox.Info("该播放资源不存在!", "确定", "", owner == null ? (Window)this : owner);
                     return;
@@ -655,7 +655,7 @@ namespace lanvoto.reader.View.Textbook
                 }
                 else
                 {
-                    mBookResHelper.OpenPDF(strFilePath, mTextbookOverlay);
+                    mBookResHelper.OpenPDF(strNewFilePath, mTextbookOverlay);
                 }
             }
             else
@@ -718,7 +718,7 @@ namespace lanvoto.reader.View.Textbook
                 int curPageNum = mTextbookHelper.GetCurPageNum();
                 var curChapterTuple = mTextBookReaderVM.GetChapterInfo(bookId, curPageNum);
                 var resSourceId = curChapterTuple?.Item1;
-                var resChapterSourceId = curChapterTuple.Item2;
+                var resChapterSourceId = curChapterTuple?.Item2;
                 if (string.IsNullOrEmpty(resSourceId))
                 {
                     LogHelper.Instance.Error(string.Format("GGB资源保存失败，页码:{0}，没有获取到章节id信息", curPageNum));
