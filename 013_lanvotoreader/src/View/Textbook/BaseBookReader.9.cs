@@ -366,7 +366,7 @@ namespace lanvoto.reader.View.Textbook
                 string strTip = line;
                 if (index > 0)
                 {
-                    if (int.TryParse(line.Substring(index + 4, 4).TrimEnd(new char[] { '>' }), out int iPageNum))
+                    if (int.TryParse(line.Substring(index + 4, Math.Min(4, line.Length - index - 4)).TrimEnd(new char[] { '>' }), out int iPageNum))
                     {
                         int iNewPageNum = iPageNum + 1; //+1页的原因是，在获取页码的时候时减一的，
                         strTip = line.Replace($"Page {iPageNum}", $"Page {iNewPageNum}");
