@@ -575,10 +575,13 @@ namespace lanvoto.reader.View.Textbook
                 Directory.CreateDirectory(strAnnotFolderPath);
             }
             string strFile = Path.Combine(strAnnotFolderPath, strBookID);
-            UtilityHelper.DelFile(strFile);
+            string strTempFile = Path.Combine(strAnnotFolderPath, "~" + strBookID);
+            UtilityHelper.DelFile(strTempFile);
             try
             {
-                ucReader.ExportAnnotsToFDFFile(strFile);
+                ucReader.ExportAnnotsToFDFFile(strTempFile);
+                UtilityHelper.DelFile(strFile);
+                System.IO.File.Move(strTempFile, strFile);
                 FdfEditFlg = false;
             }
             catch (Exception ex)
