@@ -196,7 +196,7 @@ namespace lanvoto.reader.View
                 DataGridCell cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(columnIndex);
                 if (cell == null)
                 {
-                    datagrid.ScrollIntoView(rows, datagrid.Columns[columnIndex]);
+                    datagrid.ScrollIntoView(datagrid.Items[rowIndex], datagrid.Columns[columnIndex]);
                     cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(columnIndex);
                 }
                 return cell;
