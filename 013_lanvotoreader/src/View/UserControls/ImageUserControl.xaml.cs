@@ -435,7 +435,7 @@ namespace lanvoto.reader.View.UserControls
         {
             var tarnsformGroup = mImage.RenderTransform as TransformGroup;
             var m = (tarnsformGroup.Children[0] as ScaleTransform).Value;
-            if (ImageHeight * (m.M11 + 0.1) > mScreenWidth || ImageHeight * (m.M11 + 0.1) > mScreenHeight)
+            if (ImageWidth * (m.M11 + 0.1) > mScreenWidth || ImageHeight * (m.M11 + 0.1) > mScreenHeight)
             {
                 return true;
             }
