@@ -176,6 +176,7 @@ namespace lanvoto.reader.View.UserControls
                     else
                     {
                         SetContent(3);
+                        this.myBook.UsedCount = 0;
                         this.image3Path = this.PageReader.ExportPdfToFlipPng(CurrentIndex, dir, factor);
                         (this.myBook.Items[0] as BookPageControl).ImagePath = image3Path;
                         this.myBook.UsedCount++;
@@ -211,6 +212,7 @@ namespace lanvoto.reader.View.UserControls
                     else
                     {
                         SetContent(3);
+                        this.myBook.UsedCount = 0;
 
                         this.image3Path = this.PageReader.ExportPdfToFlipPng(CurrentIndex, dir, factor);
                         (this.myBook.Items[0] as BookPageControl).ImagePath = image3Path;
@@ -276,7 +278,7 @@ namespace lanvoto.reader.View.UserControls
                         i++;
                     }
 
-                    this.myBook.UsedCount = i + 1;
+                    this.myBook.UsedCount = i;
                 }
                 else if (CurrentIndex == TotalPageCount - 2)//当前显示最后一页
                 {
@@ -342,7 +344,7 @@ namespace lanvoto.reader.View.UserControls
                 isProcessing = true;
                 Task.Factory.StartNew(() =>
                 {
-                    this.Dispatcher.BeginInvoke(new Action(() =>
+                    this.Dispatcher.Invoke(new Action(() =>
                     {
                         if (isGoToNext)
                         {
