@@ -1,3 +1,4 @@
+using SELMELIO.Logs;
 using SELMELIO.ZaldeNix;
 using SELMELIO.Reader.View.UserControls;
 using System;
@@ -73,6 +74,7 @@ namespace lanvoto.reader.View.UserControls
         void PDFSliping_Loaded(object sender, RoutedEventArgs e)
         {
             Storyboard = (Storyboard)this.FindResource("Storyboard");
+            Storyboard.Completed -= new EventHandler(Storyboard_Completed);
             Storyboard.Completed += new EventHandler(Storyboard_Completed);
         }
         /// <summary>
@@ -142,8 +144,9 @@ namespace lanvoto.reader.View.UserControls
 
                 return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogHelper.Instance.Error(ex.ToString());
                 return false;
             }
         }
@@ -180,8 +183,9 @@ namespace lanvoto.reader.View.UserControls
 
                 return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogHelper.Instance.Error(ex.ToString());
                 return false;
             }
         }
