@@ -409,15 +409,15 @@ namespace lanvoto.reader.View
         //结束音频
         private void Events_MediaEnded(object sender, System.EventArgs e)
         {
-            if (this.mMedia != null)
-            {
-                this.mMedia.Events.DurationChanged -= Events_DurationChanged;
-                this.mMedia.Events.StateChanged -= Events_StateChanged;
-                this.mMedia.Dispose();
-            }
-            this.mMedia = null;
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
+                if (this.mMedia != null)
+                {
+                    this.mMedia.Events.DurationChanged -= Events_DurationChanged;
+                    this.mMedia.Events.StateChanged -= Events_StateChanged;
+                    this.mMedia.Dispose();
+                }
+                this.mMedia = null;
                 StopPlayMedia();
                 //播放视频基本结束后把窗体进行自动关闭 
 

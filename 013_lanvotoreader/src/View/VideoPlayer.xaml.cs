@@ -243,7 +243,7 @@ namespace lanvoto.reader.View
                         Dispatcher.BeginInvoke(DispatcherPriority.Loaded,
                             new Action(() =>
                             {
-                                mPlayer.Play();
+                                mPlayer?.Play();
                             }));
                     });
             }
@@ -625,6 +625,7 @@ namespace lanvoto.reader.View
 
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
+                    if (mPlayerOverlay == null) return;
                     if (!MouseMonitorHelper.HaveUsedTo())
                     {
                         MouseMonitorHelper.CheckCount++;
@@ -802,13 +803,13 @@ namespace lanvoto.reader.View
             {
                 Top = screenRect.Y;
             }
-            if (wRect.Right >= screenRect.Width)
+            if (wRect.Right >= screenRect.Right)
             {
-                Left = screenRect.Width - wRect.Width;
+                Left = screenRect.Right - wRect.Width;
             }
-            if (wRect.Bottom >= screenRect.Height)
+            if (wRect.Bottom >= screenRect.Bottom)
             {
-                Top = screenRect.Height - wRect.Height;
+                Top = screenRect.Bottom - wRect.Height;
             }
         }
 
@@ -875,16 +876,15 @@ namespace lanvoto.reader.View
 
         private void Events_MediaEnded(object sender, EventArgs e)
         {
-            if (mMedia != null)
-            {
-                mMedia.Events.DurationChanged -= Events_DurationChanged;
-                mMedia.Events.StateChanged -= Events_StateChanged;
-                mMedia.Dispose();
-            }
-            mMedia = null;
-            
             Dispatcher.BeginInvoke(new Action(() =>
             {
+                if (mMedia != null)
+                {
+                    mMedia.Events.DurationChanged -= Events_DurationChanged;
+                    mMedia.Events.StateChanged -= Events_StateChanged;
+                    mMedia.Dispose();
+                }
+                mMedia = null;
 // ReSharper disable PossibleNullReferenceException
                 mLogoRotation?.Stop();
 // ReSharper restore PossibleNullReferenceException
