@@ -722,10 +722,10 @@ namespace lanvoto.reader.View
                 this.Left = devicesBounds.X;
             if (windowRestoreBounds.Y <= devicesBounds.Y)
                 this.Top = devicesBounds.Y;
-            if (windowRestoreBounds.Right >= devicesBounds.Width)
-                this.Left = devicesBounds.Width - windowRestoreBounds.Width;
-            if (windowRestoreBounds.Bottom >= devicesBounds.Height)
-                this.Top = devicesBounds.Height - windowRestoreBounds.Height;
+            if (windowRestoreBounds.Right >= devicesBounds.Right)
+                this.Left = devicesBounds.Right - windowRestoreBounds.Width;
+            if (windowRestoreBounds.Bottom >= devicesBounds.Bottom)
+                this.Top = devicesBounds.Bottom - windowRestoreBounds.Height;
         }
         #endregion
 
@@ -814,8 +814,8 @@ namespace lanvoto.reader.View
             TaskEx.Run(() =>
                        {
                            vlcControl.Provider.Player.Stop();
-                           mMedia.Dispose();
                            this.mMedia.Events.DurationChanged -= Events_DurationChanged;
+                           mMedia.Dispose();
 
                            mMedia = null;
                        }).ContinueWith(preTask =>
