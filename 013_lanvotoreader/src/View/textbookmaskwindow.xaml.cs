@@ -20,6 +20,13 @@ namespace lanvoto.reader.View
         public TextbookMaskWindow()
         {
             InitializeComponent();
+            this.Closed += (s, e) =>
+            {
+                if (mTextBookMaskWindow == this)
+                {
+                    mTextBookMaskWindow = null;
+                }
+            };
         }
 
         public static TextbookMaskWindow SingleInstance()
