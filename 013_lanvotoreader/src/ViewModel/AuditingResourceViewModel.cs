@@ -83,6 +83,10 @@ namespace lanvoto.reader.ViewModel
         /// 审核列表数据绑定
         /// </summary>
         private AuditViewList mAuditModelList = new AuditViewList();
+        /// <summary>
+        /// 刷新批次号
+        /// </summary>
+        private int mRefreshVersion;
         #endregion
 
         #region properties
@@ -230,6 +234,7 @@ namespace lanvoto.reader.ViewModel
         /// </summary>
         internal void RefreshResourceData()
         {
+            var version = System.Threading.Interlocked.Increment(ref mRefreshVersion);
             Task.Factory.StartNew(() =>{
                 //--增加try catch，防止线程异常影响cef主线程
                 try
@@ -239,7 +244,8 @@ namespace lanvoto.reader.ViewModel
                     mCurPageNum = 1;
                     //清空原有的审核List数据
                     Application.Current.Dispatcher.Invoke((Action)(() => {
-                        AuditModelList.Clear();
+                        if (version == System.Threading.Volatile.Read(ref mRefreshVersion))
+                            AuditModelList.Clear();
                     }));
 
                     var targetUrl = string.Format("{0}{1}",
@@ -270,7 +276,8 @@ namespace lanvoto.reader.ViewModel
                             //添加审核List数据并前端刷新状态
                             Application.Current.Dispatcher.BeginInvoke((Action)(() =>
                             {
-                                AuditModelList.Add(au);
+                                if (version == System.Threading.Volatile.Read(ref mRefreshVersion))
+                                    AuditModelList.Add(au);
                             }));
                         }
                         break;
