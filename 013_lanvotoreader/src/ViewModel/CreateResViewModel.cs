@@ -400,7 +400,7 @@ namespace lanvoto.reader.ViewModel
                 Thread.Sleep(1500);
                 try
                 {
-                    var ProcessList = System.Diagnostics.Process.GetProcessesByName("ffmpeg.exe");
+                    var ProcessList = System.Diagnostics.Process.GetProcessesByName("ffmpeg");
                     foreach (var p in ProcessList)
                     {
                         p.Kill();
@@ -508,6 +508,7 @@ namespace lanvoto.reader.ViewModel
                     }
 
                     LogHelper.Instance.Error("新建资源内上传文件成功之后上报数据失败:[" + returnResDatas?.Result + "]。");
+                    return;
                 }
             }
             else //断网要插入两张表
