@@ -67,6 +67,7 @@ namespace lanvoto.reader.ViewModel
 
                         if (GroupList.Any(a => a.GroupID == groupItem.GroupID))
                         {
+                            GroupList.First(a => a.GroupID == groupItem.GroupID).IsChecked = lstInitGroupId.Contains(groupItem.GroupID);
                             lstAllGroupId.Remove(groupItem.GroupID);
                         }
                         else
