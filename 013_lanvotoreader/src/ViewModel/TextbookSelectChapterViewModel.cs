@@ -523,12 +523,16 @@ namespace lanvoto.reader.ViewModel
             }
 
             string strCurid = this.SelectXK?.Id;
-            var b = lstConstData.Any(a => a.Id == strCurid);
+            var b = xks.Any(a => a.Id == strCurid);
 
             this.XKLst = xks;
             if (b)
             {
-                this.SelectXK = lstConstData.Where(a => a.Id == strCurid).FirstOrDefault();
+                this.SelectXK = xks.Where(a => a.Id == strCurid).FirstOrDefault();
+            }
+            else
+            {
+                this.SelectXK = xks.FirstOrDefault();
             }
         }
 
