@@ -437,6 +437,7 @@ namespace lanvoto.reader.ViewModel
                 return;
             }
 
+            int requestVersion = System.Threading.Interlocked.Increment(ref mAuditRequestVersion);
             Task.Factory.StartNew(() =>
             {
                 lock (AuditStateListLocker)
@@ -478,6 +479,7 @@ namespace lanvoto.reader.ViewModel
                             {
                                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                                 {
+                                    if (requestVersion != System.Threading.Volatile.Read(ref mAuditRequestVersion)) return;
                                     CurrentPageAuditList.Add(page);
                                     if (page.page == pageNum)
                                     {
@@ -528,6 +530,8 @@ namespace lanvoto.reader.ViewModel
         }
 
         private static object AuditStateListLocker = new object();
+
+        private int mAuditRequestVersion;
     }
 
     public class TextBookAuditInfoRoot
