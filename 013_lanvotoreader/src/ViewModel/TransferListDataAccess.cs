@@ -294,7 +294,7 @@ namespace lanvoto.reader.ViewModel
                 }
                 catch
                 {
-
+                    return null;
                 }
             }
             string strPath = Path.Combine(fdfFolderPath, mTextBookAnnotFileName);
@@ -384,6 +384,7 @@ namespace lanvoto.reader.ViewModel
                 }
                 catch
                 {
+                    return null;
                 }
             }
 
