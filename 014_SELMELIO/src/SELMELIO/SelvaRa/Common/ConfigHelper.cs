@@ -69,7 +69,7 @@ namespace SELMELIO.SelvaRa.Common
             if (File.Exists(fileName))
             {
                 XDocument xDocument;
-                using (System.IO.Stream stream = new System.IO.FileStream(fileName, System.IO.FileMode.Open))
+                using (System.IO.Stream stream = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
                 {
                     xDocument = XDocument.Load(stream);
                 }
