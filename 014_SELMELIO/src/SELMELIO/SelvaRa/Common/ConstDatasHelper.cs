@@ -204,7 +204,7 @@ namespace SELMELIO.SelvaRa.Common
                             {
                                 if (localConstants.Datas.Find(a => a.CSID == pair.Value.ToString()) == null)
                                 {
-                                    ls.Remove(pair.Value.ToString());
+                                    ls.Add(pair.Value.ToString());
                                 }
                             }
                         }
@@ -287,11 +287,11 @@ namespace SELMELIO.SelvaRa.Common
         }
 
         //更新Constans完成后，刷新设备列表
-        private void mWorkerUpdate_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private async void mWorkerUpdate_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             try
             {
-                GetDeviceList(sdkConstants.GetClientId());
+                await GetDeviceList(sdkConstants.GetClientId());
             }
             catch (Exception ex)
             {
@@ -348,6 +348,7 @@ namespace SELMELIO.SelvaRa.Common
                 if (parentHashtable.ContainsKey(key))
                 {
                     hash = parentHashtable;
+                    parentHashtable = parentHashtable[key] as Hashtable;
                 }
             }
 
@@ -362,7 +363,7 @@ namespace SELMELIO.SelvaRa.Common
                 string jsonCascade = File.ReadAllText(mCascadeFileName);
                 Hashtable h = new Hashtable();
                 SELMELIO.Utilities.JsonHelper json = SELMELIO.Utilities.JsonHelper.DeserializeJsonToObject<SELMELIO.Utilities.JsonHelper>(jsonCascade);
-                var cst = SELMELIO.Utilities.JsonHelper.DeserializeJsonToObject<ConstantsModelList>(json.data.ToString());
+                var cst = SELMELIO.Utilities.JsonHelper.DeserializeJsonToObject<ConstantsModelList>(json != null && json.data != null ? json.data.ToString() : jsonCascade);
                 if (cst != null)
                 {
                     var cr001 = cst.Datas.Find(a => a.CSID == "CR001");
@@ -399,7 +400,7 @@ namespace SELMELIO.SelvaRa.Common
             {
                 string jsonCascade = File.ReadAllText(mCascadeFileName);
                 SELMELIO.Utilities.JsonHelper json = SELMELIO.Utilities.JsonHelper.DeserializeJsonToObject<SELMELIO.Utilities.JsonHelper>(jsonCascade);
-                var cst = SELMELIO.Utilities.JsonHelper.DeserializeJsonToObject<ConstantsModelList>(json.data.ToString());
+                var cst = SELMELIO.Utilities.JsonHelper.DeserializeJsonToObject<ConstantsModelList>(json != null && json.data != null ? json.data.ToString() : jsonCascade);
                 if (cst != null)
                 {
                     var cr001 = cst.Datas.Find(a => a.CSID == "CR001");
@@ -407,7 +408,7 @@ namespace SELMELIO.SelvaRa.Common
                     string mctod = "fj";
                     if (hash != null)
                     {
-                        if (hash.ContainsKey(mctod) && hash.ContainsKey(xdKey))
+                        if (hash.ContainsKey(mctod) && hash[mctod] is Hashtable && ((Hashtable)hash[mctod]).ContainsKey(xdKey))
                         {
                             Hashtable hash_Cool = (Hashtable)hash[mctod];
 
