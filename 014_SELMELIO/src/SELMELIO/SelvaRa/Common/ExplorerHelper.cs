@@ -141,7 +141,7 @@ namespace SELMELIO.SelvaRa.Common
         /// <returns></returns>
         public static string CreateRequestAliyunUrl(string devId, string fileName, string signType)
         {
-            return $"{GetHttpsOrHttp()}{SystemConfigModel.ApiUrl}/ossservice.svc/getaliyunsignatures3?a_device_id={devId}&fileAbsName={fileName}&signType={signType}";
+            return $"{GetHttpsOrHttp()}{SystemConfigModel.ApiUrl}/ossservice.svc/getaliyunsignatures3?a_device_id={devId}&fileAbsName={Uri.EscapeDataString(fileName ?? string.Empty)}&signType={signType}";
         }
 
 
@@ -203,7 +203,7 @@ namespace SELMELIO.SelvaRa.Common
                 var myResponse = (HttpWebResponse)httpRequest.GetResponse();
 
                 using (StreamReader reader = new StreamReader(
-                    myResponse.GetResponseStream(), System.Text.Encoding.Default))
+                    myResponse.GetResponseStream(), System.Text.Encoding.UTF8))
                 {
                     string retString = reader.ReadToEnd();
                     if (retString != string.Empty)
@@ -231,6 +231,7 @@ namespace SELMELIO.SelvaRa.Common
             catch (Exception ex)
             {
                 LogHelper.Logger.Error(ex.Message);
+                resultModel.ErrorMessage = ex.Message;
             }
             return resultModel;
         }
