@@ -368,6 +368,7 @@ namespace SELMELIO.SelvaRa.Common
                 {
                     if (!isOverride)
                     {//是否覆盖
+                        response.Close();
                         return true;
                     }
                     else
@@ -376,16 +377,22 @@ namespace SELMELIO.SelvaRa.Common
                     }
                 }
                 Stream stream = new FileStream(savePath, FileMode.CreateNew, FileAccess.Write, FileShare.ReadWrite);
-                byte[] bArr = new byte[4096];
-                int size = 0;
-                size = responseStream.Read(bArr, 0, bArr.Length);
-                while (size > 0)
+                try
                 {
-                    stream.Write(bArr, 0, size);
+                    byte[] bArr = new byte[4096];
+                    int size = 0;
                     size = responseStream.Read(bArr, 0, bArr.Length);
+                    while (size > 0)
+                    {
+                        stream.Write(bArr, 0, size);
+                        size = responseStream.Read(bArr, 0, bArr.Length);
+                    }
                 }
-                responseStream.Dispose();
-                stream.Close();
+                finally
+                {
+                    responseStream.Dispose();
+                    stream.Close();
+                }
                 return true;
             }
             catch(Exception e)
@@ -446,7 +453,7 @@ namespace SELMELIO.SelvaRa.Common
                         try
                         {
                             response = (HttpWebResponse)downloadRequest.GetResponse();
-                            singleTime = watchTotal.Elapsed.Milliseconds;
+                            singleTime = (int)watchTotal.Elapsed.TotalMilliseconds;
                             transInfo.TransferDownTimeMilSec += singleTime;
                             transInfo.LogResponse(response);
                             fileLength = (long)response.ContentLength;
@@ -468,6 +475,7 @@ namespace SELMELIO.SelvaRa.Common
                                         List<SdkReport> reports = new List<SdkReport>();
                                         reports.Add(sdkReport);
                                         new SdkReportDataMgr().InsertReport(reports, Global.SdkSQLiteDB);
+                                        response.Close();
                                         return true;
                                     }
                                 }
@@ -476,7 +484,7 @@ namespace SELMELIO.SelvaRa.Common
                         catch(WebException e) {
                             var mHttpStatusCode = e.Response is HttpWebResponse ? ((HttpWebResponse)e.Response).StatusCode : default(HttpStatusCode);
                             OutputLogWhen412(mHttpStatusCode);
-                            singleTime = watchTotal.Elapsed.Milliseconds;
+                            singleTime = (int)watchTotal.Elapsed.TotalMilliseconds;
                             string err = "文件"+downFileUrl+""+mHttpStatusCode+"，耗时"+singleTime + "ms";
                             Global.DLogger.LogInformation(err);
                             SdkReportDataMgr.flushId++;
@@ -488,7 +496,7 @@ namespace SELMELIO.SelvaRa.Common
                             new SdkReportDataMgr().InsertReport(reports, Global.SdkSQLiteDB);
                         }
                         catch (Exception e) {
-                            singleTime = watchTotal.Elapsed.Milliseconds;
+                            singleTime = (int)watchTotal.Elapsed.TotalMilliseconds;
                             string err = "文件(" + downFileUrl + "）请求header发生异常：" + e.Message + "，耗时" + singleTime + "ms";
                             Global.DLogger.LogInformation(err);
                             SdkReportDataMgr.flushId++;
@@ -503,10 +511,12 @@ namespace SELMELIO.SelvaRa.Common
                     }
                     if (response != null && tranFileSize >= (long)response.ContentLength)
                     {
+                        response.Close();
                         return true;
                     }
                     else
                     {
+                        response?.Close();
                         if (isMinEnable)
                         {
                             DataTable dt = DataAccessMgr.GetDataTable(Global.SdkSQLiteDB, "SELECT DownSize FROM WT_DOWNSTATUS WHERE URLPATH='" + downFileUrl.Replace("'", "''") + "';");
@@ -539,12 +549,12 @@ namespace SELMELIO.SelvaRa.Common
                     sktMgr.TransferChild += new TransportChildHandler(OnDownChildTransfering);
                     MultiResumeDownFileThred(downFileUrl, transFile.FileFullName, unitSize, transFile.totalCfgName, transFile.multiCount);
                     watchTotal.Stop();
-                    singleTime = watchTotal.Elapsed.Milliseconds;
+                    singleTime = (int)watchTotal.Elapsed.TotalMilliseconds;
                     transInfo.TransferDownTimeMilSec += singleTime;
                 }
                 else{
                     response = (HttpWebResponse)request.GetResponse();
-                    singleTime = watchTotal.Elapsed.Milliseconds;
+                    singleTime = (int)watchTotal.Elapsed.TotalMilliseconds;
                     transInfo.TransferDownTimeMilSec += singleTime;
                     transInfo.LogResponse(response);
 
@@ -556,8 +566,9 @@ namespace SELMELIO.SelvaRa.Common
                     Global.DLogger.LogInformation("Http_DownLoad_File-(" + Path.GetFileName(transFile.FileFullName) + etag + "）远程ETag");
                     long fileLength = transFile.FileLength;
                     fileLength = (long)response.ContentLength;
-                    Stream responseStream = response.GetResponseStream();
                     FileStream stream = null;
+                    using (response)
+                    using (Stream responseStream = response.GetResponseStream())
                     using (stream = new FileStream(transFile.FileFullName, FileMode.OpenOrCreate, System.IO.FileAccess.Write))
                     {
                         byte[] bArr = new byte[4096];
@@ -681,6 +692,7 @@ namespace SELMELIO.SelvaRa.Common
                 req.Timeout = SdkConstant.DefaultTimeout;
                 res = (HttpWebResponse)req.GetResponse();
                 Debug.WriteLine(((int)res.StatusCode).ToString());
+                res.Close();
                 return true;
             }
             catch (Exception ex) {
