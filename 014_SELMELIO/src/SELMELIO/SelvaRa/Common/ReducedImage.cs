@@ -75,7 +75,7 @@ namespace SELMELIO.SelvaRa.Common
 
             //保存图片
             var cachePath = string.Format("{0}image.jpg", Path.GetTempPath());
-            newBitmap.Save(cachePath);
+            newBitmap.Save(cachePath, ImageFormat.Jpeg);
             _bitmap.Dispose();
             return cachePath;
         }
