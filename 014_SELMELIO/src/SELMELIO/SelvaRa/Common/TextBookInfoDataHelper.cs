@@ -95,13 +95,19 @@ namespace SELMELIO.SelvaRa.Common
                         string attachPath = string.Format("{0}_{1}", userId2, book.BookID);
                         string attachPathAbsolute = Path.Combine(GlobalData.GetAppPath(), attachPath);
                         serverBookInfo.AttachPath = attachPathAbsolute;
-                        var httpClient = new HttpClient();
-                        httpClient.DefaultRequestHeaders.Accept.Clear();
-                        httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                        //获取每一册书的目录结构
-                        var content = httpClient.GetAsync(book.BookInfoUrl).Result.Content;
-                        //把内容读取为Json对象
-                        string json = content.ReadAsStringAsync().Result;
+                        string json;
+                        using (var httpClient = new HttpClient())
+                        {
+                            httpClient.DefaultRequestHeaders.Accept.Clear();
+                            httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+                            //获取每一册书的目录结构
+                            using (var response = httpClient.GetAsync(book.BookInfoUrl).Result)
+                            {
+                                var content = response.Content;
+                                //把内容读取为Json对象
+                                json = content.ReadAsStringAsync().Result;
+                            }
+                        }
                         json = json.TrimStart('[').TrimEnd(']');
                         var bookDir = mJsHelper.DeserializeJson<TextBookDirModel>(json);
                         //第1级目录（如 上册）
