@@ -77,7 +77,6 @@ namespace SELMELIO.SelvaRa.Common
         /// </summary>
         private void Init()
         {
-            mIsAllFinishworker.RunWorkerAsync();
             for (int i = 0; i < this.mMaxThreadCount; i++)
             {
                 Thread workThread = new Thread(new ThreadStart(TransFileFunc));
@@ -109,6 +108,10 @@ namespace SELMELIO.SelvaRa.Common
                 else
                 {
                     transList.TransState = TransferState.WaitTransfer;
+                }
+                if (!mIsAllFinishworker.IsBusy)
+                {
+                    mIsAllFinishworker.RunWorkerAsync();
                 }
             }
         }
@@ -170,11 +173,18 @@ namespace SELMELIO.SelvaRa.Common
         {
             while (true)
             {
-                var transModel = this.WaitTransList.Where(t => t.TransState == TransferState.WaitTransfer).FirstOrDefault();
+                TransferFileModel transModel;
+                lock (objLock)
+                {
+                    transModel = this.WaitTransList.Where(t => t.TransState == TransferState.WaitTransfer).FirstOrDefault();
+                    if (transModel != null)
+                    {
+                        transModel.TransState = TransferState.Transferring;
+                    }
+                }
                 if (transModel != null)
                 {
                     bool isSuccessful = false;
-                    transModel.TransState = TransferState.Transferring;
                     switch (transModel.TransType)
                     {
                         case TransferType.Download:
@@ -187,13 +197,16 @@ namespace SELMELIO.SelvaRa.Common
                         default:
                             break;
                     }
-                    if (isSuccessful)
+                    if (transModel.TransState == TransferState.Transferring)
                     {
-                        transModel.TransState = TransferState.Success;
-                    }
-                    else
-                    {
-                        transModel.TransState = TransferState.Failed;
+                        if (isSuccessful)
+                        {
+                            transModel.TransState = TransferState.Success;
+                        }
+                        else
+                        {
+                            transModel.TransState = TransferState.Failed;
+                        }
                     }
 
                 }
