@@ -179,7 +179,7 @@ namespace SELMELIO.SelvaRa.PackPorts
                 {
                     isSuccessed = ImportBookFilesInfo(strOutDir, out transTBMdl, UpdateDownloadBookCallback, (id) =>
                      {
-                         return !isShow;
+                         return !isShow || !CheckBookIsShowCallback(id);
                      });
                 }
                 if (isSuccessed == true)
