@@ -192,12 +192,14 @@ namespace SELMELIO.SelvaRa.PackPorts
         {
             if (!string.IsNullOrWhiteSpace(fileFullName))
             {
-                FileStream fs = new FileStream(fileFullName, FileMode.Create,FileAccess.Write);
-                StreamWriter sw = new StreamWriter(fs, Encoding.UTF8);
-                sw.Write(json);
-                sw.Flush();
-                sw.Close();
-                fs.Close();
+                using (FileStream fs = new FileStream(fileFullName, FileMode.Create,FileAccess.Write))
+                using (StreamWriter sw = new StreamWriter(fs, Encoding.UTF8))
+                {
+                    sw.Write(json);
+                    sw.Flush();
+                    sw.Close();
+                    fs.Close();
+                }
             }
         }
         /// <summary>
@@ -209,12 +211,14 @@ namespace SELMELIO.SelvaRa.PackPorts
         {
             if (!string.IsNullOrWhiteSpace(fileFullName)&&File.Exists(fileFullName))
             {
-                FileStream fs = new FileStream(fileFullName, FileMode.Open, FileAccess.Read);
-                StreamReader sw = new StreamReader(fs, Encoding.UTF8);
-                string content = sw.ReadToEnd();
-                sw.Close();
-                fs.Close();
-                return content;
+                using (FileStream fs = new FileStream(fileFullName, FileMode.Open, FileAccess.Read))
+                using (StreamReader sw = new StreamReader(fs, Encoding.UTF8))
+                {
+                    string content = sw.ReadToEnd();
+                    sw.Close();
+                    fs.Close();
+                    return content;
+                }
             }
             return null;
 
