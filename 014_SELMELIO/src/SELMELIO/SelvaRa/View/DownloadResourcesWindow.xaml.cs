@@ -725,7 +725,7 @@ namespace SELMELIO.SelvaRa.View
                     var transfer = DownloadList.FirstOrDefault(m => m.ResourceID == resourceId);
                     if (transfer == null)
                         return;
-                    Task.Factory.StartNew(() => { transfer.IsUserCancelled = true; });
+                    ReStartDownload(transfer.ResourceID);
                 }
             }
         }
@@ -853,7 +853,7 @@ namespace SELMELIO.SelvaRa.View
         {
             if (this.Dispatcher.CheckAccess())
             {
-                int time = ((TimeSpan)(DateTime.Now - DownloadInfoInsert.LastResUploadTime)).Seconds;
+                int time = (int)((TimeSpan)(DateTime.Now - DownloadInfoInsert.LastResUploadTime)).TotalSeconds;
                 DownloadInfoInsert.LastResUploadTime = DateTime.Now.AddSeconds(-15);
                 foreach (TransferFileModel item in this.DownloadList.Where(t => t.TransferState == TransferState.Error))
                 {
@@ -881,7 +881,7 @@ namespace SELMELIO.SelvaRa.View
             {
                 this.Dispatcher.Invoke(() =>
                 {
-                    int time = ((TimeSpan)(DateTime.Now - DownloadInfoInsert.LastResUploadTime)).Seconds;
+                    int time = (int)((TimeSpan)(DateTime.Now - DownloadInfoInsert.LastResUploadTime)).TotalSeconds;
                     DownloadInfoInsert.LastResUploadTime = DateTime.Now.AddSeconds(-15);
                     foreach (TransferFileModel item in this.DownloadList.Where(t => t.TransferState == TransferState.Error))
                     {
@@ -963,7 +963,7 @@ namespace SELMELIO.SelvaRa.View
                 #region 动画
                 DoubleAnimationUsingKeyFrames daukf = new DoubleAnimationUsingKeyFrames();
                 daukf.FillBehavior = FillBehavior.Stop;
-                daukf.SpeedRatio = -35;
+                daukf.SpeedRatio = 35;
                 daukf.Duration = TimeSpan.FromSeconds(1);
                 daukf.KeyFrames.Add(new SplineDoubleKeyFrame() { KeyTime = TimeSpan.FromMilliseconds(100), Value = this.Height });
                 daukf.KeyFrames.Add(new SplineDoubleKeyFrame() { KeyTime = TimeSpan.FromMilliseconds(300), Value = this.Height * .6 });
@@ -971,7 +971,7 @@ namespace SELMELIO.SelvaRa.View
                 daukf.KeyFrames.Add(new SplineDoubleKeyFrame() { KeyTime = TimeSpan.FromMilliseconds(1000), Value = 0 });
                 DoubleAnimationUsingKeyFrames daukfw = new DoubleAnimationUsingKeyFrames();
                 daukfw.FillBehavior = FillBehavior.Stop;
-                daukfw.SpeedRatio = -35;
+                daukfw.SpeedRatio = 35;
                 daukfw.Duration = TimeSpan.FromSeconds(1);
                 daukfw.KeyFrames.Add(new SplineDoubleKeyFrame() { KeyTime = TimeSpan.FromMilliseconds(100), Value = this.Width });
                 daukfw.KeyFrames.Add(new SplineDoubleKeyFrame() { KeyTime = TimeSpan.FromMilliseconds(300), Value = this.Width * .6 });
@@ -1027,7 +1027,7 @@ namespace SELMELIO.SelvaRa.View
                     if (download != null)
                         download.Visibility = System.Windows.Visibility.Collapsed;
                     if (result != null)
-                        result.Visibility = System.Windows.Visibility.Collapsed;
+                        result.Visibility = System.Windows.Visibility.Visible;
                     resultrbtn.IsChecked = true;
                 }
             }
@@ -1040,7 +1040,7 @@ namespace SELMELIO.SelvaRa.View
                     if (download != null)
                         download.Visibility = System.Windows.Visibility.Collapsed;
                     if (result != null)
-                        result.Visibility = System.Windows.Visibility.Collapsed;
+                        result.Visibility = System.Windows.Visibility.Visible;
                     resultrbtn.IsChecked = true;
                 }
             }
