@@ -16,7 +16,7 @@ namespace SELMELIO.ZaldeNix
            DependencyProperty.Register("Data", typeof(object), typeof(BindingProxy), new UIPropertyMetadata(null));
         protected override Freezable CreateInstanceCore()
         {
-            return null;
+            return new BindingProxy();
         }
         /// <summary>
         /// 用于绑定的数据
