@@ -56,6 +56,7 @@ namespace lanvoto.utility.Common
                     icoPackage = classPackage.CreateSubKey("DefaultIcon");
                 //该文件自定义关联图标
                 icoPackage.SetValue("", Setting.StartupPath.TrimEnd('\\') + @"\res\" + icoName);
+                icoPackage.Close();
 
                 //注册打开类型
                 RegistryKey startPackage = classPackage.OpenSubKey(@"shell\open", true);
@@ -73,6 +74,9 @@ namespace lanvoto.utility.Common
                 // Both the executable and %1 are quoted; Windows replaces %1 with the opened
                 // file's path, so paths with spaces arrive as one argument.
                 openPackage.SetValue("", "\"" + Setting.AppUIPath + "\" \"%1\"");
+                openPackage.Close();
+                startPackage.Close();
+                classPackage.Close();
             }
             catch (Exception)
             {
