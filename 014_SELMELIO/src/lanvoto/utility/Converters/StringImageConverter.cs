@@ -54,9 +54,9 @@ namespace lanvoto.utility.Converters
                     return finfo.ImageCache;
                 }
 
-                if (FileHelper.Exists(finfo.InUsePath))
+                if (!FileHelper.Exists(finfo.InUsePath))
                 {
-                    return finfo.ImageCache;
+                    return Setting.DefaultImage;
                 }
 
                 // Spreadsheets pass the outer test but match none of these branches: "data.xlsx"
@@ -117,12 +117,13 @@ namespace lanvoto.utility.Converters
                 || ext == ".mov" || ext == ".3gp")
             {
                 // A path missing on disk is treated as remote: MakePath turns it into a URL, the
-                // file is downloaded, and the local copy's path replaces it for the checks below.
+                // file is downloaded, and the local copy's path is then resolved as ConvertFrom does.
                 if (!FileHelper.Exists(path))
                 {
                     var url = path.MakePath();
                     var mpath = FileRequestDispatcher.DownloadFromWeb(url);
                     path = mpath.FilePath;
+                    return ConvertFrom(path);
                 }
                 else
                 {
