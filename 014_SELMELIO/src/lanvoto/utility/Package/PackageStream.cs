@@ -131,11 +131,11 @@ namespace lanvoto.utility.Package
 
             if (origin == SeekOrigin.Begin)
             {
-                return this.mUnderlyingStream.Seek(this.mMeta.HeaderLength + offset, SeekOrigin.Begin);
+                return this.mUnderlyingStream.Seek(this.mMeta.HeaderLength + offset, SeekOrigin.Begin) - this.mMeta.HeaderLength;
             }
             else
             {
-                return this.mUnderlyingStream.Seek(offset, origin);
+                return this.mUnderlyingStream.Seek(offset, origin) - this.mMeta.HeaderLength;
             }
         }
 
