@@ -107,6 +107,7 @@ namespace lanvoto.utility.View
 
         protected override void OnSourceInitialized(EventArgs e)
         {
+            base.OnSourceInitialized(e);
         }
         /// <summary>
         /// token失效的回调
