@@ -136,7 +136,7 @@ namespace WELDEDEX.TeacherSpace.Login.ViewModels
             {
                 this.ConfirmPasswordHintContent = "";
             }
-            if (pwd.Trim() != confPwd.Trim())
+            if (pwd != confPwd)
             {
                 this.ConfirmPasswordHintVisibility = Visibility.Visible;
                 this.ConfirmPasswordHintContent = "两次密码不一致！";
