@@ -957,7 +957,7 @@ namespace WELDEDEX.TeacherSpace.Login.ViewModels
                                     string Token = userInfo.user.token;
                                     //更新登录人
                                     LoginUser = userInfo;
-                                    LoginType = LoginType.Account;
+                                    LoginType = string.IsNullOrWhiteSpace(loginInfo.tenantId) ? LoginType.Account : LoginType.Area;
                                     LoginShowWindow(Token);
                                 }
                             });
