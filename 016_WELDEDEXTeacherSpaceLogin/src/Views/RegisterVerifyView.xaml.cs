@@ -189,7 +189,7 @@ namespace WELDEDEX.TeacherSpace.Login.Views
                 InputNumText.Visibility = Visibility.Visible;
                 return;
             }
-            if (schoolInfo == null || schoolInfo.id == "" || schoolInfo.id == null)
+            if (schoolInfo == null || schoolInfo.id == "" || schoolInfo.id == null || schoolInfo.unitName != this.textBox.Text)
             {
                
                 new TipsView() { ViewModel = { Info = "请选择正确的学校" } }.ShowDialog();
