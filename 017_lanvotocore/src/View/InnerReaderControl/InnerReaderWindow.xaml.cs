@@ -205,7 +205,8 @@ namespace lanvoto.core.View.InnerReaderControl
                     // is cleared. Without this step the texts would be lost.
                     for (int i = 0; i < this.myresregion.lsbMyMenu.Items.Count; i++)//将那一页中的章节名称对应到中部窗格中
                     {
-                        this.myresregion.ListChapterNameBoxBak[i].Text = ((TextBlock)(this.myresregion.lsbMyMenu.Items[i])).Text;
+                        object menuItem = this.myresregion.lsbMyMenu.Items[i];
+                        this.myresregion.ListChapterNameBoxBak[i].Text = (menuItem is Border ? (TextBlock)((Border)menuItem).Child : (TextBlock)menuItem).Text;
                     }
                     // Leftover backup slots are blanked, because the paging loop stops at the
                     // first empty text.
