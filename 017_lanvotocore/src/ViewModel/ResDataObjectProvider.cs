@@ -151,7 +151,7 @@ namespace lanvoto.core.ViewModel
                 {
                     RJCloudResourceModel rJCloudResMdl = UserResService.GetResModel(resId);
 
-                    UserResourceModel userResMdl = CloudResConvertUserRes(rJCloudResMdl);
+                    UserResourceModel userResMdl = CloudResConvertUserRes(rJCloudResMdl, isCreateNewId);
                     return userResMdl;
                 });
                 bool? isSuccess = loadingWdw.ShowDialog();
