@@ -61,6 +61,7 @@ namespace lanvoto.dao
             }
             catch (Exception er)
             {
+                throw;
             }
         }
 
@@ -104,6 +105,7 @@ namespace lanvoto.dao
             }
             catch (Exception er)
             {
+                throw;
             }
 
           
@@ -179,6 +181,7 @@ namespace lanvoto.dao
             }
             catch (Exception er)
             {
+                throw;
             }
         }
 
