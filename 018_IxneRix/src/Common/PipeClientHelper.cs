@@ -25,6 +25,9 @@ namespace IxneRix.Common
 
         StreamWriter sender;
 
+        readonly object sendLock = new object();
+        Task sendTask;
+
         /// <summary>
         /// 客户端构建
         /// </summary>
@@ -71,6 +74,8 @@ namespace IxneRix.Common
                     catch (Exception ex)
                     {
                         Console.WriteLine("server " + ex.Message);
+                        this.Closed?.Invoke();
+                        try { clientStream.Close(); } catch (Exception) { }
                     }
                 });
             }
@@ -85,16 +90,20 @@ namespace IxneRix.Common
         {
             if (!string.IsNullOrWhiteSpace(msgData) && sender != null)
             {
-                Task.Factory.StartNew(() =>
+                lock (sendLock)
                 {
-                    try
+                    Action write = () =>
                     {
-                        sender.WriteLine(msgData);
-                    }
-                    catch (Exception)
-                    {
-                    }
-                });
+                        try
+                        {
+                            sender.WriteLine(msgData);
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    };
+                    sendTask = sendTask == null ? Task.Factory.StartNew(write) : sendTask.ContinueWith(t => write());
+                }
             }
         }
 
