@@ -168,7 +168,7 @@ namespace IxneRix
 
             try
             {
-                string paramer = SELMELIO.SelvaRa.Common.WebRequestHelper.HttpGetRequest(string.Format("textbook/clist.json?ids={0}", bookId), 5000);
+                string paramer = SELMELIO.SelvaRa.Common.WebRequestHelper.HttpGetRequest(string.Format("textbook/clist.json?ids={0}", bookId), 5000, 0, true);
                 ChaptersResultModel returnMod = JsonHelper.Instance.JsonsDeserialize<ChaptersResultModel>(paramer);
                 if (returnMod == null || returnMod.Result != "110")
                 {
@@ -179,6 +179,7 @@ namespace IxneRix
             catch (Exception ex)
             {
                 LogHelper.Instance.Error(string.Format("章节选择页面中获取章节信息失败.[Reason:{0}]", ex));
+                throw;
             }
             return null;
         }
