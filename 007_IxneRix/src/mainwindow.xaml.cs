@@ -184,6 +184,10 @@ namespace IxneRix
             //取我的书架数据
             var list = SDKContext.Instance.GetTextbookList("", "", "", "", 1, 500, 1, "");
             LANTEVANOrderBook lanteVanOrderBook = Newtonsoft.Json.JsonConvert.DeserializeObject<LANTEVANOrderBook>(list);
+            if (lanteVanOrderBook == null || lanteVanOrderBook.Data == null)
+            {
+                return;
+            }
             MessageBox.Show( lanteVanOrderBook.Data.list.Count.ToString() ?? "");
             //公司平台需要的JSON参数jsonData 
             lanteVanOrderBook.OrderId = AppConstants.ORDER_NO;

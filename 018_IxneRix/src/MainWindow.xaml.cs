@@ -206,6 +206,10 @@ namespace IxneRix
         {
             string books = SDKContext.Instance.GetTextbookList("", "", "", "", 1, 500, 1, "");
             LANTEVANOrderBook bookInfo = JsonConvert.DeserializeObject<LANTEVANOrderBook>(books);
+            if (bookInfo == null || bookInfo.Data == null)
+            {
+                return;
+            }
             MessageBox.Show(bookInfo.Data.list.Count.ToString());
 
             bookInfo.OrderId = AppConstants.ORDER_NO;
@@ -364,7 +368,10 @@ namespace IxneRix
 
             using (callback)
             {
-                callback.Continue(tempPath, showDialog: false);
+                if (!String.IsNullOrEmpty(tempPath))
+                {
+                    callback.Continue(tempPath, showDialog: false);
+                }
             }
 
             base.OnBeforeDownload(browser, downloadItem, suggestedName, callback);
