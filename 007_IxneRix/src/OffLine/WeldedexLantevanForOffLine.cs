@@ -427,6 +427,8 @@ namespace IxneRix.OffLine
                     else if (type == "chapter")
                     {
                         result = SDKContext.Instance.AddNewDownloadTask(OffLineAppConstants.BOOK_ID, 1, ChaptersTree, true);
+                        if (result == false)
+                            return false;
                     }
                     offlineDAEevent(true);
                 }

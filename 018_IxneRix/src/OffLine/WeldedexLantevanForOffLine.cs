@@ -415,6 +415,10 @@ namespace IxneRix.OffLine
                          else if (type == "chapter")
                          {
                              bRes = SDKContext.Instance.AddNewDownloadTask(OffLineAppConstants.BOOK_ID, 1, ChaptersTree, true);
+                             if (!bRes)
+                             {
+                                 return false;
+                             }
                          }
                          offlineDAEevent(true);
                      }
@@ -430,6 +434,7 @@ namespace IxneRix.OffLine
              }
              catch (Exception exce)
              {
+                 LogHelper.Instance.Error("下载或导出书籍失败：" + exce);
                  return false;
              }
          }
@@ -623,10 +628,9 @@ namespace IxneRix.OffLine
                          if (OffLineAppConstants.PAGE_NUMBER != -1)
                          {
                              Thread thread = new Thread(()=>{
-                                 
+                                            Thread.Sleep(1000);
                                             ProgressToOffLine.Dispatcher.Invoke(new Action(() =>
                                             {
-                                                  Thread.Sleep(1000);
                                                   SDKContext.Instance.OpenBook(transmodel.TextBookId.ToString(), OffLineAppConstants.PAGE_NUMBER);
                                                   
                                                 SDKContext.Instance.SetNotificationDownloadProgressCallBack(null);
@@ -710,6 +714,7 @@ namespace IxneRix.OffLine
              }
              catch (Exception ee)
              {
+                 LogHelper.Instance.Error("导出书籍失败：" + ee);
                  return false;
              }
          }
