@@ -94,7 +94,7 @@ namespace IxneRix {
                     RunManager.Instance.Run(param);
                 }
                 else {
-                    auditingStoreService.SaveAsync("不支持的协议", "param", WeldedexModel.ELogLevel.Info);
+                    auditingStoreService.SaveAsync("不支持的协议", param, WeldedexModel.ELogLevel.Info);
                     Application.Current.Shutdown();
                 }
             }
