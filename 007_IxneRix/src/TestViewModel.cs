@@ -659,7 +659,7 @@ namespace IxneRix
         /// </summary>
         internal void CancelDownloadTextBookByTBId(string tbId, bool bShowMessage = true)
         {
-            var ret = CustomMessageBox.Question("确定要取消下载该本教材?", "确定", "取消", null);
+            var ret = !bShowMessage || CustomMessageBox.Question("确定要取消下载该本教材?", "确定", "取消", null);
             if (!ret)
             {
                 return;

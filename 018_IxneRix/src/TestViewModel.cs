@@ -235,9 +235,9 @@ namespace IxneRix
                 Interlocked.Exchange(ref countRequest, 0);
             }
 
+            int requestCount = countRequest;
             Task.Factory.StartNew(() =>
             {
-                int requestCount = countRequest;
                 lock (locker)
                 {
                     try
@@ -260,7 +260,7 @@ namespace IxneRix
                             LogHelper.Instance.Error("获取教材列表失败：获取缓存或缓存数据失败");
                             return;
                         }
-                        if (QueryResultItem.ErrorMsg != "success" || QueryResultItem.Data.BookList.Count() == 0)
+                        if (QueryResultItem.ErrorMsg != "success" || QueryResultItem.Data?.BookList.Count() == 0)
                         {
                             CurPageNum = 1;
                             TotlePage = 0;
@@ -320,6 +320,7 @@ namespace IxneRix
                     }
                     catch (Exception ex)
                     {
+                        LogHelper.Instance.Error("获取教材列表失败：" + ex);
                         return;
                     }
                     finally
@@ -487,7 +488,8 @@ namespace IxneRix
                 return;
 
             //检查教材是否有更新
-            foreach (TransferTextbookModel textbook in TextbookList)
+            var books = Application.Current.Dispatcher.Invoke(() => TextbookList.ToList());
+            foreach (TransferTextbookModel textbook in books)
             {
                 var bookID = textbook.ID;
                 var tbIsUpdate = tbUpdateList.Where(a => a.Tbid == bookID).FirstOrDefault();
@@ -780,7 +782,7 @@ namespace IxneRix
         /// <param name="tbId"></param>
         internal void CancelDownloadTextBookByTBId(string tbId, bool bShowMessage = true)
         {
-            if (!CustomMessageBox.Question("确定要取消下载该本教材?", "确定", "取消")) return;
+            if (bShowMessage && !CustomMessageBox.Question("确定要取消下载该本教材?", "确定", "取消")) return;
 
             var transTb = TextbookList.FirstOrDefault(book => book.ID == tbId);
             if (transTb == null || transTb.TransProgress == 100)
