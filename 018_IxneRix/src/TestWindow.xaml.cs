@@ -55,6 +55,8 @@ namespace IxneRix
         {
             SDKContext.Instance.RemoveOwnerVisibilityCallBack(OwnerStateChange);
             SDKContext.Instance.RemoveNotifyOpenBookReusltCallBack(OpenResult);
+            ConstDatasHelper.WhenConstDataRefreshHandler -= RefreshConstData;
+            SDKContext.Instance.WhenTokenInvalidHandler -= TokenInvalid;
         }
 
         #endregion 构造
@@ -166,8 +168,10 @@ namespace IxneRix
 
                 }));
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                LogHelper.Instance.Error("教材中心翻页加载列表失败！" + ex);
+            }
         }
 
         private void RefreshConstData(object o, EventArgs e)
@@ -257,6 +261,11 @@ namespace IxneRix
 
         private void btn_Active_Click(object sender, RoutedEventArgs e)
         {
+            if (mTBViewModel.SelectBookInfo == null)
+            {
+                CustomMessageBox.Info("请先选中左侧教材", "确定", "", null, WindowStartupLocation.CenterOwner);
+                return;
+            }
             var cw = new ActiveCodeWindow() { TextBookId = mTBViewModel.SelectBookInfo.ID };
             var res = cw.ShowDialog();
             if (res.Value)
@@ -501,7 +510,7 @@ namespace IxneRix
                     CustomMessageBox.Info("导入教材失败！", "确定", "", null, WindowStartupLocation.CenterOwner);
                     LogHelper.Instance.Error("导入教材失败！[MImportBookWorker_RunWorkerCompleted +e.Error]。" + e.Error);
                 }
-                if (e.Cancelled)
+                else if (e.Cancelled)
                 {
                     CustomMessageBox.Info("操作已取消", "确定", "", null, WindowStartupLocation.CenterOwner);
                 }
