@@ -55,6 +55,7 @@ namespace IxneRix.action.httpserver
                 ResponseHelper.WriteToClient(msg);
                 dispatch.dispatch(msg, resourceId, userId, clientId, pageNumber);
             });
+            response.Close();
         }
     }
 
@@ -83,9 +84,11 @@ namespace IxneRix.action.httpserver
         /// <returns></returns>
         private byte[] ReadPic()
         {
-            FileStream fileStream = new FileStream(AppDomain.CurrentDomain.BaseDirectory + @"1.png", FileMode.Open, FileAccess.Read);
-            BinaryReader binary = new BinaryReader(fileStream);
-            return binary.ReadBytes((int)fileStream.Length);
+            using (FileStream fileStream = new FileStream(AppDomain.CurrentDomain.BaseDirectory + @"1.png", FileMode.Open, FileAccess.Read))
+            using (BinaryReader binary = new BinaryReader(fileStream))
+            {
+                return binary.ReadBytes((int)fileStream.Length);
+            }
         }
 
         //响应数据给客户端
@@ -213,7 +216,7 @@ namespace IxneRix.action.httpserver
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.ToString());
+                System.Threading.Tasks.Task.Run(() => MessageBox.Show(ex.ToString()));
             }
         }
 
