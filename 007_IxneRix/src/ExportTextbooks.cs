@@ -174,6 +174,11 @@ namespace IxneRix
                 return;
             foreach (ExportBookModel tbMdl in selectedTbs)
             {
+                if (this.mExportBookWorker.CancellationPending)
+                {
+                    e.Cancel = true;
+                    return;
+                }
                 if (tbMdl.IsCancel)
                 {
                     Console.WriteLine("教材" + tbMdl.Name + "已取消导出");
@@ -192,6 +197,11 @@ namespace IxneRix
                         return;
                     }
                 }
+            }
+            if (this.mExportBookWorker.CancellationPending)
+            {
+                e.Cancel = true;
+                return;
             }
             e.Result = true;
         }

@@ -149,7 +149,7 @@ namespace IxneRix
                 return;
             }
 
-            IEnumerable<ExportBookModel> selectedExBooks = mExportTextbooksVM.TextbookList.Where(a => a.IsChecked);
+            IEnumerable<ExportBookModel> selectedExBooks = mExportTextbooksVM.TextbookList.Where(a => a.IsChecked).ToList();
             if (selectedExBooks == null || selectedExBooks.Count() == 0)
             {
                 CustomMessageBox.Info($"请先选择教材再导出。", "确定", "", this);
@@ -190,6 +190,12 @@ namespace IxneRix
 
             foreach (ExportBookModel tbMdl in books)
             {
+                if (mExportBookWorker.CancellationPending)
+                {
+                    e.Cancel = true;
+                    return;
+                }
+
                 if (tbMdl.IsCancel)
                 {
                     System.Console.WriteLine("教材" + tbMdl.Name + "已取消导出");
@@ -207,6 +213,11 @@ namespace IxneRix
                     e.Result = false;
                     return;
                 }
+            }
+            if (mExportBookWorker.CancellationPending)
+            {
+                e.Cancel = true;
+                return;
             }
             e.Result = true;
         }
