@@ -82,7 +82,7 @@ namespace IxneRix.updater
 
 
             //获取有效的build版本
-            if (Convert.ToDouble(AppConstants.VERSION) >= Convert.ToDouble(updateInfo.AppVersion))
+            if (FullVersion(CurrentVersion) >= FullVersion(new Version(updateInfo.AppVersion)))
                 return false;
 
             #region 复制更新程序到ReaderUpdate目录下
@@ -105,6 +105,7 @@ namespace IxneRix.updater
             }
             catch (Exception ex)
             {
+                throw;
             }
             #endregion
 
@@ -148,6 +149,12 @@ namespace IxneRix.updater
         public virtual Version CurrentVersion
         {
             get { return new Version(AppConstants.VERSION); }
+        }
+
+        /// <summary>  补齐四段再比较："2.1" 与 "2.1.0" 是同一版本 </summary>
+        private static Version FullVersion(Version version)
+        {
+            return new Version(version.Major, version.Minor, Math.Max(version.Build, 0), Math.Max(version.Revision, 0));
         }
 
         /// <summary>  App当前的路径(更新也是在这个路径内) </summary>
