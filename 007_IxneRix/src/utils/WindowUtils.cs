@@ -1,6 +1,5 @@
 /*
- * Shows a message box with the Name of each open window whose Name is not null; CheckFormIsOpen
- * returns ret, which stays false.
+ * CheckFormIsOpen tells whether an open window has the given Name.
  */
 namespace IxneRix.utils
 {
@@ -11,9 +10,10 @@ namespace IxneRix.utils
             bool ret = false;
             foreach (System.Windows.Window w in System.Windows.Application.Current.Windows)
             {
-                if (w.Name != null)
+                if (w.Name != null && w.Name == asFormName)
                 {
-                    System.Windows.MessageBox.Show(w.Name);
+                    ret = true;
+                    break;
                 }
             }
             return ret;

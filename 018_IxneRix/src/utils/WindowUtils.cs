@@ -22,9 +22,10 @@ namespace IxneRix.utils
 
             foreach (System.Windows.Window Form in System.Windows.Application.Current.Windows)
             {
-                if (Form.Name != null)
+                if (Form.Name != null && Form.Name == asFormName)
                 {
-                    MessageBox.Show(Form.Name);
+                    lbIsOpen = true;
+                    break;
                 }
             }
             return lbIsOpen;
