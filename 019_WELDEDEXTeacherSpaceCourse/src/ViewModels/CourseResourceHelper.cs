@@ -57,7 +57,7 @@ namespace WELDEDEX.TeacherSpace.Course.ViewModels
             FileNameImages.Add("jpg", "image.png");
             FileNameImages.Add("png", "image.png");
             FileNameImages.Add("tif", "image.png");
-            FileNameImages.Add("gig", "image.png");
+            FileNameImages.Add("gif", "image.png");
             FileNameImages.Add("svg", "image.png");
             FileNameImages.Add("psd", "image.png");
             FileNameImages.Add("webp", "image.png");
@@ -91,7 +91,7 @@ namespace WELDEDEX.TeacherSpace.Course.ViewModels
                     else if (clip.resourceFormatName == "视频" || clip.resourceFormatName == "音频" || clip.resourceFormatName == "图片" || clip.resourceFormatName == "网页链接" ||clip.resourceFormatName=="动画")
                     {
 
-                        resImagePath = FileFormatImages[clip.resourceFormatName];
+                        resImagePath = FileFormatImages.ContainsKey(clip.resourceFormatName) ? FileFormatImages[clip.resourceFormatName] : FileTypeImages[clip.resourceType];
                     }
                     //三：通过部分资源类型coverFileId 进行识别
                     else if (clip.coverFileId == "mp3")
