@@ -60,6 +60,16 @@ namespace TeacherSpace.Tests.CommonUI
         }
 
         [Fact]
+        public void ExportCourse_type_change_without_book_keeps_course_size_only()
+        {
+            var dialog = new ExportCourseViewModel();
+            dialog.UpdateState(Loaded(0));
+            dialog.CheckedExportType = 1;
+            dialog.CheckedExportType = 0;
+            Assert.Equal("预计文件大小 " + FileHelper.GetFileSizeStr(3 * 1048576), dialog.Status);
+        }
+
+        [Fact]
         public void ExportCourse_long_forbidden_list_scrolls_at_fixed_height()
         {
             var dialog = new ExportCourseViewModel();
