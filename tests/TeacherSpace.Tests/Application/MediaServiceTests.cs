@@ -46,6 +46,19 @@ namespace TeacherSpace.Tests.Application
         }
 
         [Fact]
+        public async Task Upload_RefusedByTheStorage_IsReportedAsFailed()
+        {
+            using (var server = new TestServer(r => null))
+            {
+                var file = Path.GetTempFileName();
+                File.WriteAllText(file, "slides");
+
+                Assert.False(await AppServices.Resolve<IMediaService>().UploadFileToObs(server.Url + "obs/f1?signature=s", file));
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void Signature_RefusedByTheServer_GivesNoUploadAddress()
         {
             using (var server = new TestServer(r => "{\"code\":1,\"message\":\"no\"}"))

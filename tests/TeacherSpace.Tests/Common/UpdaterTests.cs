@@ -13,6 +13,7 @@ namespace TeacherSpace.Tests.Common
         [InlineData("1.5.0.0", "1.5.0")]
         [InlineData("1.4.0.1", "")]
         [InlineData("1.3.9", "")]
+        [InlineData("1.5", "1.5.0")]
         public void UpdateCheck_OffersOnlyANewerVersion(string serverVersion, string offered)
         {
             var answer = JsonConvert.SerializeObject(new { code = "0", result = new { versionCode = serverVersion, versionName = "1.5.0", downloadUrl = "setup.exe" } });
