@@ -59,5 +59,24 @@ namespace TeacherSpace.Tests.Reader
                 Assert.Contains("\"tb1p5\"", upload.Body);
             }
         }
+
+        /// <summary>A cloud bookmark file that cannot be read is not taken for an empty one, so the local list is not uploaded over it.</summary>
+        [Fact]
+        public void UnreadableCloudBookmarks_AreNotOverwritten()
+        {
+            using (var server = new TestServer(r => r.Path.EndsWith("/TextBookmarkList.json") ? "<html>busy</html>" : null))
+            {
+                ConfigHelper.WebServerUrl = server.Url;
+                new BookmarkDataAccess().InsertBookMarks(new[]
+                {
+                    new BookMarkModel { ID = "tb1p5", TbID = "tb1", UsreID = "u1", FileName = "5", PageNum = 5, MarkName = "five", LastModifyTime = "2024-01-01 00:00:00" }
+                });
+
+                BookmarkTransferModel bookmark = new TransferListDataAccess().GetSyncBookmarkData("/my_cloud/org/u1/sys/annot/tb1", "tb1", "u1");
+
+                Assert.True(server.Requests.Any(r => r.Path.EndsWith("/TextBookmarkList.json")));
+                Assert.Null(bookmark);
+            }
+        }
     }
 }
