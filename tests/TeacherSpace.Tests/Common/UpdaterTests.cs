@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Newtonsoft.Json;
 using WELDEDEX.TeacherSpace.Common.HelperCommon;
@@ -36,6 +37,19 @@ namespace TeacherSpace.Tests.Common
             AppVersion.SetLoginUrl(server.Url);
 
             Assert.Equal("", Updater.GetNewVersion());
+        }
+
+        [Theory]
+        [InlineData("2.1.0")]
+        [InlineData("2.0.9")]
+        public void PlugInUpdate_SameOrOlderServerVersion_DoesNotUpdate(string serverVersion)
+        {
+            // the plug-in (version 2.1) has its own Updater; its UpdateInfo has the same full name as the client's
+            var updater = IxneRix.updater.Updater.Instance;
+            var info = Activator.CreateInstance(updater.GetType().Assembly.GetType("IxneRix.updater.UpdateInfo"));
+            info.GetType().GetProperty("AppVersion").SetValue(info, serverVersion);
+
+            Assert.False((bool)updater.GetType().GetMethod("StartUpdate").Invoke(updater, new[] { info }));
         }
     }
 }
