@@ -96,8 +96,10 @@ namespace TeacherSpace.Tests.Course
         [InlineData("3", "音频", null, null, "audio.png")]
         [InlineData("11", null, "mp3", null, "audio.png")]
         [InlineData("4", "文本", null, "plan.docx", "word.png")]
+        [InlineData("4", "文本", null, "anim.gif", "image.png")]
         [InlineData("4", "文本", null, "plan.xyz", "lessonBook.png")]
         [InlineData("4", "文本", null, "plan", "lessonBook.png")]
+        [InlineData("2", "动画", null, null, "teachPlan.png")]
         [InlineData("2", "其他", null, null, "teachPlan.png")]
         [InlineData("99", "视频", null, null, "default.png")]
         public void ResourceIcon_FollowsTypeThenFormatThenFileName(string type, string format, string cover, string fileName, string icon)
