@@ -30,6 +30,19 @@ namespace TeacherSpace.Tests.Utility
         }
 
         [Fact]
+        public void Seek_ReturnsPositionWithinContent()
+        {
+            var ms = new MemoryStream();
+            PackageUtil.WriteHeader(ms, new PackageMeta { Version = 1, CreateTime = DateTime.Now });
+            ms.Write(new byte[] { 1, 2, 3 }, 0, 3);
+            var stream = new PackageStream(new MemoryStream(ms.ToArray()));
+
+            Assert.Equal(1, stream.Seek(1, SeekOrigin.Begin));
+            Assert.Equal(2, stream.Seek(1, SeekOrigin.Current));
+            Assert.Equal(2, stream.Position);
+        }
+
+        [Fact]
         public void StreamWithoutHeader_IsAllContent()
         {
             PackageMeta meta;
