@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Threading;
 using System.Threading.Tasks;
 using SELMELIO.LocalDB;
 using SELMELIO.Models;
@@ -108,6 +109,22 @@ namespace TeacherSpace.Tests.Utility
             Assert.Equal(mBody, File.ReadAllBytes(file));
             Assert.Equal(4, mRanges.Count);
             Assert.False(File.Exists(file + ".cfg"));
+        }
+
+        [Fact]
+        public void TransferList_ReportsAllFinished_ForFileQueuedAfterStart()
+        {
+            string file = Path.Combine(mDir, "queued.zip");
+            var finished = new ManualResetEventSlim();
+            var list = new TransferListHelper(1);
+            list.AllIsFinishedCallBack = () => finished.Set();
+            Thread.Sleep(500); // the list is still empty while the helper starts
+
+            list.StartTrans(new TransferFileModel { TransType = TransferType.Download, SrcFilePath = mUrl, DestDir = mDir, DownFileUrl = mUrl, FileFullName = file });
+
+            Assert.True(finished.Wait(TimeSpan.FromSeconds(20)));
+            Assert.Equal(TransferState.Success, list.WaitTransList.Single().TransState);
+            Assert.Equal(mBody, File.ReadAllBytes(file));
         }
     }
 }
