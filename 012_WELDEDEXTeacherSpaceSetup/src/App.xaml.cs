@@ -41,7 +41,7 @@ namespace WELDEDEX.TeacherSpace.Setup
                     plugInArgList.Add(t);
             }
             #endregion
-            var plugInArgs = string.Join(" ", plugInArgList.Select(QuoteArg));
+            var plugInArgs = string.Join(" ", plugInArgList.Select(AppHelper.QuoteArg));
             downloadWnd = new DownloadWindow();
             downloadWnd.Closed += DownloadWnd_Closed;
             downloadWnd.DataContext = DownloadVM;
@@ -127,29 +127,6 @@ namespace WELDEDEX.TeacherSpace.Setup
                 }
                 System.Environment.Exit(2);
             }
-        }
-        private static string QuoteArg(string arg)
-        {
-            if (arg.IndexOfAny(new[] { ' ', '\t', '"' }) < 0)
-                return arg;
-            var sb = new System.Text.StringBuilder("\"");
-            int backslashes = 0;
-            foreach (var c in arg)
-            {
-                if (c == '\\')
-                {
-                    backslashes++;
-                    continue;
-                }
-                if (c == '"')
-                    sb.Append('\\', backslashes * 2 + 1);
-                else
-                    sb.Append('\\', backslashes);
-                sb.Append(c);
-                backslashes = 0;
-            }
-            sb.Append('\\', backslashes * 2).Append('"');
-            return sb.ToString();
         }
         private void ShowProgress_Tick(object sender, EventArgs e)
         {

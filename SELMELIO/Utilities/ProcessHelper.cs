@@ -22,5 +22,25 @@ namespace SELMELIO.Utilities
             }
             return Process.Start(info);
         }
+
+        /// <summary>
+        /// 作为单个命令行参数：为空或含空白、引号时加引号并转义
+        /// </summary>
+        public static string QuoteArgument(string arg)
+        {
+            if (arg.Length > 0 && arg.IndexOfAny(new[] { ' ', '\t', '"' }) < 0) return arg;
+            var sb = new System.Text.StringBuilder("\"");
+            int backslashes = 0;
+            foreach (char c in arg)
+            {
+                if (c == '\\') { backslashes++; continue; }
+                sb.Append('\\', c == '"' ? backslashes * 2 + 1 : backslashes);
+                backslashes = 0;
+                sb.Append(c);
+            }
+            sb.Append('\\', backslashes * 2);
+            sb.Append('"');
+            return sb.ToString();
+        }
     }
 }

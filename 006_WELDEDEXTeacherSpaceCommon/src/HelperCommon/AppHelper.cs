@@ -59,8 +59,13 @@ namespace WELDEDEX.TeacherSpace.Common.HelperCommon
 
 
 
-        private static string QuoteArg(string arg)
+        /// <summary>
+        /// 作为单个命令行参数：为空或含空白、引号时加引号并转义
+        /// </summary>
+        public static string QuoteArg(string arg)
         {
+            if (arg.Length > 0 && arg.IndexOfAny(new[] { ' ', '\t', '"' }) < 0)
+                return arg;
             var sb = new System.Text.StringBuilder("\"");
             int backslashes = 0;
             foreach (var c in arg)

@@ -296,31 +296,7 @@ namespace lanvoto.reader.View.Textbook
         /// </summary>
         private static string QuoteArgument(object value)
         {
-            string text = value?.ToString() ?? string.Empty;
-            StringBuilder sb = new StringBuilder("\"");
-            int backslashes = 0;
-            foreach (char ch in text)
-            {
-                if (ch == '\\')
-                {
-                    backslashes++;
-                    continue;
-                }
-                if (ch == '"')
-                {
-                    sb.Append('\\', backslashes * 2 + 1);
-                    sb.Append('"');
-                }
-                else
-                {
-                    sb.Append('\\', backslashes);
-                    sb.Append(ch);
-                }
-                backslashes = 0;
-            }
-            sb.Append('\\', backslashes * 2);
-            sb.Append('"');
-            return sb.ToString();
+            return ProcessHelper.QuoteArgument(value?.ToString() ?? string.Empty);
         }
 
         private void ClearVoiceRes()

@@ -58,7 +58,7 @@ namespace WELDEDEX.TeacherSpace.Common.HelperCommon
                     string fileName = process.MainModule.FileName;
                     startInfo.FileName = fileName;
                     //设置启动参数
-                    startInfo.Arguments = string.Join(" ", Array.ConvertAll(args, QuoteArgument));
+                    startInfo.Arguments = string.Join(" ", Array.ConvertAll(args, SELMELIO.Utilities.ProcessHelper.QuoteArgument));
                     //设置启动动作,确保以管理员身份运行
                     startInfo.Verb = "runas";
                     //指定启动目录
@@ -74,23 +74,6 @@ namespace WELDEDEX.TeacherSpace.Common.HelperCommon
                 //退出应用程序
                 System.Environment.Exit(0);
             }
-        }
-
-        private static string QuoteArgument(string arg)
-        {
-            if (arg.Length > 0 && arg.IndexOfAny(new[] { ' ', '\t', '"' }) < 0) return arg;
-            var sb = new System.Text.StringBuilder("\"");
-            int backslashes = 0;
-            foreach (char c in arg)
-            {
-                if (c == '\\') { backslashes++; continue; }
-                sb.Append('\\', c == '"' ? backslashes * 2 + 1 : backslashes);
-                backslashes = 0;
-                sb.Append(c);
-            }
-            sb.Append('\\', backslashes * 2);
-            sb.Append('"');
-            return sb.ToString();
         }
 
         /// <summary>
