@@ -371,28 +371,20 @@ namespace SELMELIO.SelvaRa.Transfer
                         lstChapterRes.Add(resMdl);
                         if(CheckPicIsIncloudThumbAndText(resMdl))
                         {
-                            lstChapterRes.Add(new ResourcesModel()
+                            foreach (string url in new[] { resMdl.URL.Replace(".png", ".thumb.jpg"), strPreUrl.Replace(".png", ".0.t.txt") })
                             {
-                                ProdID = resMdl.ProdID,
-                                ID = resMdl.ID,
-                                ChapterID = resMdl.ChapterID,
-                                ResFormat = resMdl.ResFormat,
-                                IsSelected = resMdl.IsSelected,
-                                ResType = resMdl.ResType,
-                                URL = resMdl.URL.Replace(".png", ".thumb.jpg"),
-                                DownCache = true
-                            });
-                            lstChapterRes.Add(new ResourcesModel()
-                            {
-                                ProdID = resMdl.ProdID,
-                                ID = resMdl.ID,
-                                ChapterID = resMdl.ChapterID,
-                                ResFormat = resMdl.ResFormat,
-                                IsSelected = resMdl.IsSelected,
-                                ResType = resMdl.ResType,
-                                URL = strPreUrl.Replace(".png", ".0.t.txt"),
-                                DownCache = true
-                            });
+                                lstChapterRes.Add(new ResourcesModel()
+                                {
+                                    ProdID = resMdl.ProdID,
+                                    ID = resMdl.ID,
+                                    ChapterID = resMdl.ChapterID,
+                                    ResFormat = resMdl.ResFormat,
+                                    IsSelected = resMdl.IsSelected,
+                                    ResType = resMdl.ResType,
+                                    URL = url,
+                                    DownCache = true
+                                });
+                            }
                         }
                     }
                     continue;
