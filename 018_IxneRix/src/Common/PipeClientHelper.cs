@@ -26,7 +26,7 @@ namespace IxneRix.Common
         StreamWriter sender;
 
         readonly object sendLock = new object();
-        Task sendTask;
+        Task sendTask = Task.FromResult(0);
 
         /// <summary>
         /// 客户端构建
@@ -92,7 +92,7 @@ namespace IxneRix.Common
             {
                 lock (sendLock)
                 {
-                    Action write = () =>
+                    sendTask = sendTask.ContinueWith(_ =>
                     {
                         try
                         {
@@ -101,8 +101,7 @@ namespace IxneRix.Common
                         catch (Exception)
                         {
                         }
-                    };
-                    sendTask = sendTask == null ? Task.Factory.StartNew(write) : sendTask.ContinueWith(t => write());
+                    });
                 }
             }
         }
