@@ -41,7 +41,7 @@ namespace WELDEDEX.TeacherSpace.Course.ViewModels
                 CommonUI.ViewModels.DiscussViewModel discuss = para.DiscussViewModel;
                 if (view != null)
                 {
-                    if (fontSize <= scopeFontSize.Item1) return;
+                    if (fontSize - 6 < scopeFontSize.Item1) return;
                     discuss.DiscussFontSize = fontSize - 6;
                     discuss.ImageWidth = imageWidth - 10;
 
@@ -71,7 +71,7 @@ namespace WELDEDEX.TeacherSpace.Course.ViewModels
                 CommonUI.ViewModels.DiscussViewModel discuss = para.DiscussViewModel;
                 if (view != null)
                 {
-                    if (fontSize >= scopeFontSize.Item2) return;
+                    if (fontSize + 6 > scopeFontSize.Item2) return;
                     discuss.DiscussFontSize = fontSize + 6;
                     discuss.ImageWidth = imageWidth + 10;
                     fontSize += 6;

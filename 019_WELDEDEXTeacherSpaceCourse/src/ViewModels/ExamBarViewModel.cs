@@ -39,7 +39,7 @@ namespace WELDEDEX.TeacherSpace.Course.ViewModels
                 var cefSharpView = browser as CefSharp.Views.CefSharpView;
                 if (cefSharpView != null)
                 {
-                    if (fontSize <= scopeFontSize.Item1) return;
+                    if (fontSize - 6 < scopeFontSize.Item1) return;
                     cefSharpView.Browser.ExecuteScriptAsync(string.Format("window.setFontSize({0})", (fontSize - 6)));
                     fontSize -= 6;
                 }
@@ -66,7 +66,7 @@ namespace WELDEDEX.TeacherSpace.Course.ViewModels
                 var cefSharpView = browser as CefSharp.Views.CefSharpView;
                 if (cefSharpView != null)
                 {
-                    if (fontSize >= scopeFontSize.Item2) return;
+                    if (fontSize + 6 > scopeFontSize.Item2) return;
                     cefSharpView.Browser.ExecuteScriptAsync(string.Format("window.setFontSize({0})", (fontSize + 6)));
                     fontSize += 6;
                 }
