@@ -904,8 +904,8 @@ namespace WELDEDEX.TeacherSpace.Course.ViewModels
         void ExecuteUpCommand()
         {
             int selectIdx = AllResItems.IndexOf(selectedItem);
-            SelectedItem = null;
             CommonItem tmp = selectedItem;
+            SelectedItem = null;
             while (CanUp(selectIdx--))
             {
                 var ci = AllResItems[selectIdx];
@@ -917,7 +917,7 @@ namespace WELDEDEX.TeacherSpace.Course.ViewModels
             }
             SelectedItem = tmp;
 
-            UpdateState(selectIdx);
+            UpdateState(AllResItems.IndexOf(tmp));
 
 
             var data = DataManager.Instance.GetMessageInfo("teacher_click_teaching_last", "", "");
@@ -959,8 +959,8 @@ namespace WELDEDEX.TeacherSpace.Course.ViewModels
         void ExecuteDownCommand()
         {
             int selectIdx = AllResItems.IndexOf(selectedItem);
-            SelectedItem = null;
             CommonItem tmp = selectedItem;
+            SelectedItem = null;
             while (CanDown(selectIdx++))
             {
 
@@ -973,7 +973,7 @@ namespace WELDEDEX.TeacherSpace.Course.ViewModels
             }
             SelectedItem = tmp;
 
-            UpdateState(selectIdx);
+            UpdateState(AllResItems.IndexOf(tmp));
 
 
             var data = DataManager.Instance.GetMessageInfo("teacher_click_teaching_next", "", "");
@@ -1553,7 +1553,7 @@ namespace WELDEDEX.TeacherSpace.Course.ViewModels
             {
                 var classId = CourseInfo.ClassId;
 
-                var strUrl = $"{AppVersion.GetPageBaseUrl()}#/teaching/solo/test-paper?resourceId={clip.resourceId}&courseId={clip.CourseID}&classId={classId}&id={clip.ID}&resourceName={clip.resourceName}";
+                var strUrl = $"{AppVersion.GetPageBaseUrl()}#/teaching/solo/test-paper?resourceId={clip.resourceId}&courseId={clip.CourseID}&classId={classId}&id={clip.ID}&resourceName={Uri.EscapeDataString(clip.resourceName ?? string.Empty)}";
 
                 var chromeView = _container.Resolve<CefSharpView>();
                 chromeView.StopCheck = false;
@@ -1887,7 +1887,7 @@ namespace WELDEDEX.TeacherSpace.Course.ViewModels
                             this._remoteLogService.SaveErrorAsync(new Exception("下载课件失败"), "下载课件失败", item?.ToJson() ?? "");
                             this._log.Info($"重新下载资源 {item.ToJson()}");
                             DataManager.Instance.WatcheredDownloadResource.TryAdd(item.resourceId, item);
-                            this.DownloadResource(item);
+                            Task.Run(() => this.DownloadResource(item));
                         }
 
                     });
@@ -2113,12 +2113,15 @@ namespace WELDEDEX.TeacherSpace.Course.ViewModels
                         }
                     }
 
-                    needDown = true;
+                    needDown = this.NeedDownloadResource != null;
                     // 下载资源 
-                    new System.Threading.Thread(this.DownloadResourceProc)
+                    if (needDown)
                     {
-                        IsBackground = true
-                    }.Start();
+                        new System.Threading.Thread(this.DownloadResourceProc)
+                        {
+                            IsBackground = true
+                        }.Start();
+                    }
                 }
             }
             if (!needDown)
