@@ -708,7 +708,11 @@ namespace WELDEDEX.TeacherSpace.Course.ViewModels
             _showClipView.gridContent.RenderTransform.BeginAnimation(TranslateTransform.YProperty, transAnimation);
             downStoryboard.Begin();
             if (PPTContent != null)
+            {
+                if (PPTContent.RenderTransform == null || PPTContent.RenderTransform.IsFrozen)
+                    PPTContent.RenderTransform = new TranslateTransform();
                 PPTContent.RenderTransform.BeginAnimation(TranslateTransform.YProperty, transAnimation);
+            }
             var msg = DataManager.Instance.GetMessageInfo("teacher_click_teaching_screenretract");
             msg.AddInfo("coursetype", "offlineclass");
             _bigDataService?.SendMessageAsync(msg);
