@@ -40,6 +40,7 @@ namespace WELDEDEX.TeacherSpace.Course.Views
             new MouseWheelEventArgs(e.MouseDevice, e.Timestamp, e.Delta);
             eventArg.RoutedEvent = UIElement.MouseWheelEvent;
             eventArg.Source = sender;
+            e.Handled = true;
             (sender as UIElement).RaiseEvent(eventArg);
         }
     }
