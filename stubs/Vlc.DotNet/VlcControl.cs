@@ -49,6 +49,12 @@ namespace Vlc.DotNet.Core
         {
             Media = media;
         }
+
+        /// <summary>Stops playback: the time goes back to the start.</summary>
+        public void Stop()
+        {
+            Time = 0;
+        }
     }
 
     public class VlcMediaPlayerLogEventArgs : EventArgs

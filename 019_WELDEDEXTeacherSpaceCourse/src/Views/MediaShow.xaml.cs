@@ -35,22 +35,29 @@ namespace WELDEDEX.TeacherSpace.Course.Views
         private void btnPlay_Click(object sender, RoutedEventArgs e)
         {
             var entryPath = System.AppDomain.CurrentDomain.BaseDirectory;
-            var curDir = new DirectoryInfo($@"libvlc\win-x86");
+            var curDir = new DirectoryInfo(Path.Combine(entryPath, @"libvlc\win-x86"));
             var options = new string[]
             {
             };
+            if (mediaPlayer.SourceProvider.MediaPlayer == null)
+            {
             mediaPlayer.SourceProvider.CreatePlayer(curDir, options);
             
             mediaPlayer.SourceProvider.MediaPlayer.Log += (_, args) =>
             {
                 var message = $"libVlc : {args.Level} {args.Message} @ {args.Module}";
             };
+            }
             mediaPlayer.SourceProvider.MediaPlayer.Play(new Uri($@"{entryPath}clip.mp4"));
         }
 
         private void btnStop_Click(object sender, RoutedEventArgs e)
         {
-            mediaPlayer.SourceProvider.MediaPlayer.Time = 0;
+            if (mediaPlayer.SourceProvider.MediaPlayer == null)
+            {
+                return;
+            }
+            mediaPlayer.SourceProvider.MediaPlayer.Stop();
         }
     }
 }
