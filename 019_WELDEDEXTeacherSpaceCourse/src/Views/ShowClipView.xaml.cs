@@ -103,6 +103,7 @@ namespace WELDEDEX.TeacherSpace.Course.Views
         private void ListBox_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
             //防止listBox的滚轮事件被遮盖
+            e.Handled = true;
             MouseWheelEventArgs eventArg = new MouseWheelEventArgs(e.MouseDevice, e.Timestamp, e.Delta);
             eventArg.RoutedEvent = UIElement.MouseWheelEvent;
             eventArg.Source = sender;
