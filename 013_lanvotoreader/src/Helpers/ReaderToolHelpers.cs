@@ -5,7 +5,7 @@ using System.IO;
 namespace lanvoto.reader
 {
     /// <summary>
-    /// 串行执行从PDF控件读取页面批注的调用(BaseBookReader.3.cs会从两个线程删除两页的批注)
+    /// 串行执行从PDF控件读取页面批注的调用(BaseBookReader.Tools.cs会从两个线程删除两页的批注)
     /// </summary>
     public static class LANVOTOHelper
     {
@@ -26,7 +26,7 @@ namespace lanvoto.reader
     }
 
     /// <summary>
-    /// NTFS目录联接(用户数据文件夹经链接文件夹访问，BaseBookReader.8.cs)
+    /// NTFS目录联接(用户数据文件夹经链接文件夹访问，BaseBookReader.OpenTextbook.cs)
     /// </summary>
     public static class DiskJunctionHelper
     {

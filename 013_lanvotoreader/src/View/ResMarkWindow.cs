@@ -7,7 +7,7 @@ using SELMELIO.Utilities;
 namespace lanvoto.reader.View
 {
     /// <summary>
-    /// 资源拖到书上时覆盖屏幕的透明窗口(BaseBookReader.4.cs)：在光标处显示十字线，
+    /// 资源拖到书上时覆盖屏幕的透明窗口(BaseBookReader.ResourceDragAndPointer.cs)：在光标处显示十字线，
     /// 在其下的热区上显示边框，放下时以打开时的资源触发ResourceDraged
     /// </summary>
     public class ResMarkWindow : Window

@@ -1,7 +1,7 @@
 namespace SELMELIO.SelvaRa.Model
 {
     /// <summary>
-    /// 用户资源从页面移除时(BaseBookReader.6.cs)发给SAVE_RESOURCE_URL的resList中的一项
+    /// 用户资源从页面移除时(BaseBookReader.AnnotMenu.cs)发给SAVE_RESOURCE_URL的resList中的一项
     /// </summary>
     public class UserResourceJsonPartModel
     {
@@ -11,7 +11,7 @@ namespace SELMELIO.SelvaRa.Model
     }
 
     /// <summary>
-    /// 用户资源改名时(BaseBookReader.6.cs)发给SAVE_RESOURCE_URL的resList中的一项
+    /// 用户资源改名时(BaseBookReader.AnnotMenu.cs)发给SAVE_RESOURCE_URL的resList中的一项
     /// </summary>
     public class UserResourceJsonPart2Model
     {

@@ -1,7 +1,7 @@
 namespace SELMELIO.SelvaRa.Paramter
 {
     /// <summary>
-    /// BaseBookReader打开教材PDF所需的参数(BaseBookReader.8.cs → OpenPDFByBookID)
+    /// BaseBookReader打开教材PDF所需的参数(BaseBookReader.OpenTextbook.cs → OpenPDFByBookID)
     /// </summary>
     public class OpenPDFFileParamter
     {
