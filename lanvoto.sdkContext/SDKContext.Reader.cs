@@ -7,7 +7,7 @@ using SELMELIO.SelvaRa.Paramter;
 
 namespace lanvoto.sdkContext
 {
-    /// <summary>在阅读器窗口中打开教材（013 BaseBookReader；插件把 BaseBookReader.Instance 设为它的 TextBookReader）</summary>
+    /// <summary>在阅读器窗口中打开教材（lanvoto.reader BaseBookReader；插件把 BaseBookReader.Instance 设为它的 TextBookReader）</summary>
     public partial class SDKContext
     {
         private NotifyOpenBookReuslt mNotifyOpenBookReusltCallBack;

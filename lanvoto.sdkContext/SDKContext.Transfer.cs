@@ -10,7 +10,7 @@ using SELMELIO.Utilities;
 namespace lanvoto.sdkContext
 {
     /// <summary>
-    /// 教材下载（008/011 TBsDownloadManager）、教材包导出导入（011 ExportHelper/ImportHelper，基于 014 的
+    /// 教材下载（lanvoto.books TBsDownloadManager）、教材包导出导入（lanvoto.books ExportHelper/ImportHelper，基于 lanvoto.utility 的
     /// PackHelper/ExportTbFiles/ImportTbFiles），以及通知插件的各回调
     /// </summary>
     public partial class SDKContext

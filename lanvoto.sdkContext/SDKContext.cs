@@ -13,7 +13,7 @@ using SELMELIO.Utilities;
 namespace lanvoto.sdkContext
 {
     /// <summary>
-    /// 插件使用的教材 SDK：保存 SDK 服务器、客户端和登录用户，在 SDK 服务器上登录和查询教材（014 HttpHelper），
+    /// 插件使用的教材 SDK：保存 SDK 服务器、客户端和登录用户，在 SDK 服务器上登录和查询教材（lanvoto.utility HttpHelper），
     /// 从本地数据库读取用户书架，并转交下载、导出导入（SDKContext.Transfer.cs）和阅读器（SDKContext.Reader.cs）
     /// </summary>
     public partial class SDKContext

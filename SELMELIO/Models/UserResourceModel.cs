@@ -133,7 +133,7 @@ namespace SELMELIO.Models
         public SELMELIO.Enums.ResourceType BaseResType { get { return resType; } }
 
         private bool mIsChecked;
-        /// <summary>在"我的资源"列表（017 MyResourcesControl）中勾选；不保存</summary>
+        /// <summary>在"我的资源"列表（lanvoto.core MyResourcesControl）中勾选；不保存</summary>
         [Ignore]
         public bool IsChecked
         {

@@ -7,7 +7,7 @@ using System.Windows.Markup;
 namespace Xceed.Wpf.Toolkit
 {
     /// <summary>
-    /// Keyword box of 017 KeywordSearchControl.xaml; the suite uses only its TextBox members.
+    /// Keyword box of lanvoto.core KeywordSearchControl.xaml; the suite uses only its TextBox members.
     /// </summary>
     public class WatermarkTextBox : TextBox
     {

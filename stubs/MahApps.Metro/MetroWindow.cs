@@ -7,7 +7,7 @@ using System.Windows.Markup;
 namespace MahApps.Metro.Controls
 {
     /// <summary>
-    /// Base class of the suite's main windows (004 MainWindow, 019 GoCourseView and
+    /// Base class of the suite's main windows (WELDEDEX.TeacherSpace MainWindow, WELDEDEX.TeacherSpace.Course GoCourseView and
     /// GoCourseOnlineViewWnd). They use only what Window has, so this adds nothing.
     /// </summary>
     public class MetroWindow : Window

@@ -7,7 +7,7 @@ using System.Windows.Markup;
 namespace SharpVectors.Converters
 {
     /// <summary>
-    /// SVG box named in 001 ToolWindow.xaml, which sets no SVG source on it; it shows nothing.
+    /// SVG box named in WELDEDEX.TeacherBoard.CommonUI ToolWindow.xaml, which sets no SVG source on it; it shows nothing.
     /// </summary>
     public class SvgViewbox : Viewbox
     {

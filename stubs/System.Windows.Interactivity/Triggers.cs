@@ -1,5 +1,5 @@
 // Stand-in for System.Windows.Interactivity (not served here): only the members this suite calls.
-// The course views (019) bind view-model commands to window events with
+// The course views (WELDEDEX.TeacherSpace.Course) bind view-model commands to window events with
 // <i:Interaction.Triggers><i:EventTrigger EventName="Loaded"><i:InvokeCommandAction Command="{Binding X}"/>…
 // Triggers and actions are Freezables held as property values, so their bindings see the element's DataContext.
 using System.Collections.Specialized;

@@ -7,7 +7,7 @@ using Vlc.DotNet.Core;
 namespace Vlc.DotNet.Wpf
 {
     /// <summary>
-    /// Video surface of 019 MediaShow. It shows nothing; SourceProvider holds the player.
+    /// Video surface of WELDEDEX.TeacherSpace.Course MediaShow. It shows nothing; SourceProvider holds the player.
     /// </summary>
     public class VlcControl : Control
     {

@@ -8,8 +8,8 @@ using Declarations.Players;
 namespace Declarations
 {
     /// <summary>
-    /// How a player is set up: the suite passes File/Live (013 VideoPlayer) and
-    /// FilePlay/LiveRTSP (013 WpfVideoPlayer). The stand-in treats them alike.
+    /// How a player is set up: the suite passes File/Live (lanvoto.reader VideoPlayer) and
+    /// FilePlay/LiveRTSP (lanvoto.reader WpfVideoPlayer). The stand-in treats them alike.
     /// </summary>
     public enum MediaPlayerMode
     {

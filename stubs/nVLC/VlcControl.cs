@@ -8,7 +8,7 @@ using Implementation;
 namespace nVLC.WpfControl
 {
     /// <summary>
-    /// Video surface of 013 WpfVideoPlayer.xaml. It shows nothing; its Provider holds the player.
+    /// Video surface of lanvoto.reader WpfVideoPlayer.xaml. It shows nothing; its Provider holds the player.
     /// </summary>
     public class VlcControl : Control, IDisposable
     {

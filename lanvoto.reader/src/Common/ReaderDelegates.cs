@@ -12,6 +12,6 @@ namespace lanvoto.reader
 
 namespace SELMELIO.SelvaRa.ViewModel
 {
-    // 008在此命名空间中另有自己的SetProcess()(另一程序集)
+    // lanvoto.books在此命名空间中另有自己的SetProcess()(另一程序集)
     public delegate void SetProcess(int value);
 }

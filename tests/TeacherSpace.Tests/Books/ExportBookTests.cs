@@ -14,7 +14,7 @@ namespace TeacherSpace.Tests.Books
 {
     /// <summary>
     /// A downloaded textbook (shelf row, book rows, files in its resource folder) exported by ExportHelper to a ".tb"
-    /// package and imported back by ImportHelper (014's ImportTbManager) onto the shelf of another database.
+    /// package and imported back by ImportHelper (lanvoto.utility's ImportTbManager) onto the shelf of another database.
     /// </summary>
     [Collection("LocalDB")]
     public class ExportBookTests : LocalDatabases

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace TeacherSpace.Tests.Books
 {
-    /// <summary>A textbook download through TBsDownloadManager (008/011) from a local server into the local DB and folder.</summary>
+    /// <summary>A textbook download through TBsDownloadManager (lanvoto.books) from a local server into the local DB and folder.</summary>
     [Collection("LocalDB")]
     public class TextbookDownloadTests : IDisposable
     {

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace TeacherSpace.Tests.Books
 {
-    /// <summary>The textbook file queue (TransFileList over 014's TransFileCommonHelper) against a local server.</summary>
+    /// <summary>The textbook file queue (TransFileList over lanvoto.utility's TransFileCommonHelper) against a local server.</summary>
     public class TransFileListTests
     {
         [Fact]

@@ -11,7 +11,7 @@ using Xunit;
 namespace TeacherSpace.Tests.Course
 {
     /// <summary>
-    /// What the class windows (019) do without a window: the start/end calls and click messages their view models send,
+    /// What the class windows (WELDEDEX.TeacherSpace.Course) do without a window: the start/end calls and click messages their view models send,
     /// and the icons of the resource lists. The view models themselves build windows and browser views in their constructors.
     /// </summary>
     [Collection("AppVersion")]

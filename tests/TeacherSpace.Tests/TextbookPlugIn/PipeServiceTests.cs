@@ -23,7 +23,7 @@ using Client = WELDEDEX.TeacherSpace.Application;
 namespace TeacherSpace.Tests.TextbookPlugIn
 {
     /// <summary>
-    /// The plug-in's pipe service against the teacher client's commands (010). Message-mode named pipes do not run
+    /// The plug-in's pipe service against the teacher client's commands (WELDEDEX.TeacherSpace.Application). Message-mode named pipes do not run
     /// under Mono (PlatformNotSupportedException), so the lines go straight to RunManager.Dispatch, the method the
     /// pipe server calls for each line; replies are read back with the teacher client's classes.
     /// One SDK server for the class: the plug-in reads its address from Config.xml once (RunManager's first use).
@@ -88,7 +88,7 @@ namespace TeacherSpace.Tests.TextbookPlugIn
                         + "{\"book_size\":\"1000\",\"res_size\":\"0\",\"rkxd_name\":\"小学\",\"zxxkc_name\":\"数学\",\"fascicule_name\":\"上册\",\"edition\":\"人教版\"}}]}}";
                 return null;
             });
-            // 014's ConfigHelper reads the plug-in's settings from BaseDirectory + "Config.xml" (no separator under Mono)
+            // lanvoto.utility's ConfigHelper reads the plug-in's settings from BaseDirectory + "Config.xml" (no separator under Mono)
             File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + "Config.xml",
                 $"<appSettings productHost=\"{server.Url}\" WebServerUrl=\"{server.Url}\" testHost=\"{server.Url}\" httpMode=\"http\" httpListenerPort=\"18888\" />");
             return server;
