@@ -130,7 +130,7 @@ namespace WELDEDEX.TeacherSpace.CommonUI.Views
                     h = h * scale;
                 }
                 var barHeight = gridBar.ActualHeight * scale;
-                h = h - (double)(barHeight);
+                h = h - barHeight;
                 int pptWidth = 0, pptHeight = 0;
                 var viewModel = DataContext as PPTViewModel;
                 if (viewModel != null)

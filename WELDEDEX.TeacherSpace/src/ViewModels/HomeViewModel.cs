@@ -2394,7 +2394,7 @@ namespace WELDEDEX.TeacherSpace.ViewModels
                                 var downloadProgress = downloadInfo.GetProgress();
                                 while (!downloadInfo.DownloadBookError && downloadInfo.BookDownloadProgress < 100)
                                 {
-                                    float curProgress = downloadProgress + (float)((float)downloadInfo.BookDownloadProgress * (float)bookDownloadProgress / 100f);
+                                    float curProgress = downloadProgress + (float)downloadInfo.BookDownloadProgress * (float)bookDownloadProgress / 100f;
                                     downloadInfo.SetProgress((int)curProgress);
                                     await Task.Delay(500);
                                     if (downloadInfo.BookPackProgress != 0)//表示开始打包
@@ -2427,7 +2427,7 @@ namespace WELDEDEX.TeacherSpace.ViewModels
                                         _log.Error(string.Format("打包进度倒退了 cur:{0},{1}", downloadInfo.BookPackProgress, oldPackProgress));
                                     }
                                     oldPackProgress = downloadInfo.BookPackProgress;
-                                    float p = curProgress2 + (float)((float)downloadInfo.BookPackProgress * (float)bookPackProgress / 100f);
+                                    float p = curProgress2 + (float)downloadInfo.BookPackProgress * (float)bookPackProgress / 100f;
                                     downloadInfo.SetProgress((int)p);
                                     await Task.Delay(500);
 

@@ -163,8 +163,8 @@ namespace SELMELIO.SpotLightLib.SpotLight.View
                         canvas.rectangleFill.Children.Add(rect);
                         // Placed with InkCanvas attached Top/Left, which the fill uses for layout.
                         // The move handler reads and rewrites the same properties while resizing.
-                        rect.SetValue(InkCanvas.TopProperty, (double)((sp.Y > ep.Y) ? ep.Y : sp.Y));
-                        rect.SetValue(InkCanvas.LeftProperty, (double)((sp.X > ep.X) ? ep.X : sp.X));
+                        rect.SetValue(InkCanvas.TopProperty, (sp.Y > ep.Y) ? ep.Y : sp.Y);
+                        rect.SetValue(InkCanvas.LeftProperty, (sp.X > ep.X) ? ep.X : sp.X);
 
                         visualObjectModel.VisualObject = rect;
                         visualObjectModel.MouseStartPoint = sp;
@@ -188,8 +188,8 @@ namespace SELMELIO.SpotLightLib.SpotLight.View
                         ellipse.Stroke = SelectedColor;
                         ellipse.StrokeThickness = this.LineWidth;
                         this.canvas.rectangleFill.Children.Add(ellipse);
-                        ellipse.SetValue(InkCanvas.TopProperty, (double)((sp.Y > ep.Y) ? ep.Y : sp.Y));
-                        ellipse.SetValue(InkCanvas.LeftProperty, (double)((sp.X > ep.X) ? ep.X : sp.X));
+                        ellipse.SetValue(InkCanvas.TopProperty, (sp.Y > ep.Y) ? ep.Y : sp.Y);
+                        ellipse.SetValue(InkCanvas.LeftProperty, (sp.X > ep.X) ? ep.X : sp.X);
 
                         visualObjectModel.VisualObject = ellipse;
                         visualObjectModel.MouseStartPoint = sp;
@@ -272,8 +272,8 @@ namespace SELMELIO.SpotLightLib.SpotLight.View
                         textBox.BorderBrush = (new SolidColorBrush(Colors.SkyBlue));
                         textBox.BorderThickness = new Thickness(1);
                         textBox.AcceptsReturn = true;
-                        textBox.SetValue(InkCanvas.TopProperty, (double)((sp.Y > ep.Y) ? ep.Y : sp.Y));
-                        textBox.SetValue(InkCanvas.LeftProperty, (double)((sp.X > ep.X) ? ep.X : sp.X));
+                        textBox.SetValue(InkCanvas.TopProperty, (sp.Y > ep.Y) ? ep.Y : sp.Y);
+                        textBox.SetValue(InkCanvas.LeftProperty, (sp.X > ep.X) ? ep.X : sp.X);
 
                         visualObjectModel.VisualObject = textBox;
                         visualObjectModel.MouseStartPoint = sp;
@@ -516,8 +516,8 @@ namespace SELMELIO.SpotLightLib.SpotLight.View
                             // width 30 and height 30.
                             visualObjectModel.VisualObject.Width = Math.Abs(sp.X - ep.X);
                             visualObjectModel.VisualObject.Height = Math.Abs(sp.Y - ep.Y);
-                            visualObjectModel.VisualObject.SetValue(InkCanvas.TopProperty, (double)((sp.Y > ep.Y) ? ep.Y : sp.Y));
-                            visualObjectModel.VisualObject.SetValue(InkCanvas.LeftProperty, (double)((sp.X > ep.X) ? ep.X : sp.X));
+                            visualObjectModel.VisualObject.SetValue(InkCanvas.TopProperty, (sp.Y > ep.Y) ? ep.Y : sp.Y);
+                            visualObjectModel.VisualObject.SetValue(InkCanvas.LeftProperty, (sp.X > ep.X) ? ep.X : sp.X);
                             if (visualObjectModel.UserOperate == UserDrawOpreateType.DrawArrow)
                             {
                                 Path path = visualObjectModel.VisualObject as Path;
