@@ -883,7 +883,7 @@ namespace IxneRix
                                 sTbDetailModel.ID = model.ID;
                                 sTbDetailModel.SubHeading = string.IsNullOrEmpty(model.Detail.SubHeading) ? "" : model.Detail.SubHeading;
                                 sTbDetailModel.ModifyTime = model.Detail.PubTime;
-                                sTbDetailModel.Name = sTbDetailModel.Name;
+                                sTbDetailModel.Name = model.Name;
                                 sTbDetailModel.IsHasDownloadAccess = model.Detail.Show == 1 ? true : false;
                                 sTbDetailModel.Show = model.Detail.Show;
                                 sTbDetailModel.IsHasDownload = true;

@@ -307,7 +307,7 @@ namespace IxneRix
                             resultTextbookCenterModel.SubHeading = string.IsNullOrEmpty(item.Detail.SubHeading) ? "" : item.Detail.SubHeading;
                             resultTextbookCenterModel.ModifyTime = item.Detail.PubTime;
 
-                            resultTextbookCenterModel.Name = resultTextbookCenterModel.Name;
+                            resultTextbookCenterModel.Name = item.Name;
                             resultTextbookCenterModel.IsHasDownloadAccess = (item.Detail.Show == 1 ? 1 : 0) != 0 ? true : false;
                             resultTextbookCenterModel.Show = item.Detail.Show;
                             resultTextbookCenterModel.IsHasDownload = true;

@@ -501,6 +501,9 @@ namespace WELDEDEX.TeacherSpace.Course.Domain
             public override UserControl Create(ResourceItem item, Core.Model.Course course)
             {
                 this.Course = course;
+                //PGC资源交给下一个工厂
+                if (item.contentType == "PGC")
+                    return NextFactory?.Create(item, course);
                 var control = GetViewByResourceItem(item);
                 return control;
             }

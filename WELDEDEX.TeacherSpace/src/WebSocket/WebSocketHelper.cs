@@ -48,6 +48,7 @@ namespace WELDEDEX.TeacherSpace.WebSocket
         public string ImagePath = string.Empty;
         private DateTime LastRotateTime = DateTime.Now;
         public int LastOrient = 1;
+        private string connectTime = null;
 
         public WebSocketHelper()
         {
@@ -177,6 +178,13 @@ namespace WELDEDEX.TeacherSpace.WebSocket
                 {
                     ActionConnect actCon = action as ActionConnect;
                     Logger.Info("receive:" + value);
+                    //须带扫码所得的账号和时间
+                    if (connectTime == null || actCon.Time != connectTime || actCon.Account != DataManager.Instance.LoginUser?.ID)
+                    {
+                        Logger.Error("连接码无效:" + session.SessionID);
+                        session.Close(CloseReason.ProtocolError);
+                        return;
+                    }
                     actCon.Platform = System.Environment.MachineName;
                     string remoteIP = session.RemoteEndPoint.Address.ToString();
                     RemoteClient client;
@@ -439,7 +447,8 @@ namespace WELDEDEX.TeacherSpace.WebSocket
         {
             string url = ConfigurationManager.AppSettings["phoneAddress"];
             string address = $"{url}?ip={Instance.IPAddress}:{Instance.Port}";
-            address += $"&account={DataManager.Instance.LoginUser?.ID}&time={Common.DateTimeExtension.ToTicks(DateTime.Now)}";
+            connectTime = Common.DateTimeExtension.ToTicks(DateTime.Now).ToString();
+            address += $"&account={DataManager.Instance.LoginUser?.ID}&time={connectTime}";
             return address;
         }
 

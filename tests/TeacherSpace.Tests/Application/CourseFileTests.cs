@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading.Tasks;
 using WELDEDEX.TeacherSpace.Application;
@@ -92,6 +93,20 @@ namespace TeacherSpace.Tests.Application
                 Assert.Null(info.Course);
                 Assert.Null(info.User);
             }
+        }
+
+        [Fact]
+        public void ParseCourseFile_ObjectOfAnotherType_IsNotRead()
+        {
+            var file = Path.GetTempFileName();
+            using (var stream = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(stream, new System.Collections.Hashtable { { "k", "v" } });
+                File.WriteAllBytes(file, BitConverter.GetBytes((int)stream.Length).Concat(stream.ToArray()).ToArray());
+            }
+
+            Assert.Throws<SerializationException>(() => AppServices.Resolve<ICourseFile>().ParseCourseFile(file));
+            File.Delete(file);
         }
 
         [Fact]

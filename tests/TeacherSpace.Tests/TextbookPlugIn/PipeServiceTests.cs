@@ -243,6 +243,13 @@ namespace TeacherSpace.Tests.TextbookPlugIn
         }
 
         [Fact]
+        public void ChangeUser_WhenTheNewUsersLoginIsRefused_LogsInAgainOnTheNextSwitch()
+        {
+            Assert.ThrowsAny<Exception>(() => RunManager.Instance.ChangeUser("c1", "refused-switch"));
+            Assert.ThrowsAny<Exception>(() => RunManager.Instance.ChangeUser("c1", "refused-switch"));
+        }
+
+        [Fact]
         public void OpenBook_LinkForABookOnTheShelf_PassesTheUpdateCheckOnItsWayToTheReader()
         {
             ShelfOf("open-user", "b1", "b2");

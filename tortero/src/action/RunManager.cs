@@ -405,13 +405,23 @@ namespace IxneRix.action
         {
             if (!AppConstants.USER_ID.Equals(userId)&&!this.isDownLoadBooking)
             {
+                string lastUserId = AppConstants.USER_ID;
                 AppConstants.USER_ID = userId;
                 if (AppConstants.CLIENT_ID != clientID)
                 {
                     AppConstants.CLIENT_ID = clientID;
                     SDKContext.Instance.ReInit(AppConstants.CLIENT_ID);
                 }
-                 Login();
+                try
+                {
+                    Login();
+                }
+                catch
+                {
+                    //登录失败时还原用户ID，下次切换重新登录
+                    AppConstants.USER_ID = lastUserId;
+                    throw;
+                }
             }
         }
 

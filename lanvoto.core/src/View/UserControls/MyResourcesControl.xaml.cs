@@ -176,7 +176,8 @@ namespace lanvoto.core.View.UserControls
         /// <param name="e"></param>
         private void MGetLstworker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            List<UserResourceModel> lstUserRes = e.Result as List<UserResourceModel>;
+            //获取出错时按空列表显示
+            List<UserResourceModel> lstUserRes = e.Error == null ? e.Result as List<UserResourceModel> : null;
 
             // 分页
             mMyResesVM.SetData(lstUserRes);

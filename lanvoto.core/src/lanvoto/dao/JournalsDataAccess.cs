@@ -272,14 +272,18 @@ namespace lanvoto.dao
                 parm.Set("newId", strNewID);
                 parm.Set("oldId", strOldID);
 
-                string updatePageSql = "update PageCollection set BookID=@newId where BookID=@oldId;";
-                Execute(updatePageSql, parm);
+                //三张表在一个事务中更新
+                SELMELIO.LocalDB.SQLiteHelper.SqliteConn.RunInTransaction(() =>
+                {
+                    string updatePageSql = "update PageCollection set BookID=@newId where BookID=@oldId;";
+                    Execute(updatePageSql, parm);
 
-                string updateBookSql = "update BookInfo set BookID=@newId where BookID=@oldId;";
-                Execute(updateBookSql, parm);
+                    string updateBookSql = "update BookInfo set BookID=@newId where BookID=@oldId;";
+                    Execute(updateBookSql, parm);
 
-                string updateVersionSql = "update BookVersionInfo set BookID=@newId where BookID=@oldId;";
-                Execute(updateVersionSql, parm);
+                    string updateVersionSql = "update BookVersionInfo set BookID=@newId where BookID=@oldId;";
+                    Execute(updateVersionSql, parm);
+                });
             }
             catch
             {

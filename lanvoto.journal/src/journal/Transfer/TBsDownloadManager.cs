@@ -182,8 +182,8 @@ namespace lanvoto.journal.Transfer
             int nType = 1;
             TransferJournalModel textbookInfo;
             // Looks up the stored textbook root by the id from the server reply.
-            // TSS_FILE_BOOK_EMPTY is accepted as the case where the book is not stored yet, and
-            // the flow continues; every other nonzero code ends the save with TSS_SQL_ERROR.
+            // TSS_FILE_BOOK_EMPTY is the case where the book is not stored yet, and is handled
+            // below; every other nonzero code ends the save with TSS_SQL_ERROR.
             gbResult = ((ChapterDao)this.mChaptersDAOper).GetBookChapters(chaptMdl.TbId, out textbookInfo);
             if (0 != gbResult.Code)
             {
@@ -208,7 +208,6 @@ namespace lanvoto.journal.Transfer
                 }
 
                 dataChanged = true;
-                this.InsertTansferTextBookInfo(chaptMdl.UserId, chaptMdl.TbId, nState, nType, textbookInfo);
                 //更新章节中更新过的内容
                 mResultOfAccessDB = ((ChapterDao)this.mChaptersDAOper).UpdateReadFlgAndCphtTitle(chaptMdl.TbId, chaptMdl.ChptrIds, chaptMdl.ChapterTitle);
                 // If resetting read flags and chapter titles fails, the save ends with
@@ -220,9 +219,14 @@ namespace lanvoto.journal.Transfer
                 }
             }
 
+            // A textbook with no stored info has nothing to copy into a transfer row, so the save
+            // ends with TSS_SQL_ERROR.
+            if (textbookInfo == null)
+            {
+                return Tuple.Create(false, (TransferJournalModel)null, lanvoto.journal.DAO.ODBC.ErrCode.TSS_SQL_ERROR, "本地没有电子教材信息");
+            }
             // Returns the model that carries the computed local cover and book paths, which
-            // DownloadTextBookFiles reads later. If textbookInfo is null, the exception is caught
-            // inside InsertTansferTextBookInfo, and the returned model has only UserJn set.
+            // DownloadTextBookFiles reads later.
             textbookInfo = this.InsertTansferTextBookInfo(chaptMdl.UserId, chaptMdl.TbId, nState, nType, textbookInfo);
             if (dataChanged)
             {

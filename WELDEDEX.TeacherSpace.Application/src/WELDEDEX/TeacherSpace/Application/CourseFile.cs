@@ -14,6 +14,7 @@ using WELDEDEX.TeacherSpace.Application.WebData;
 using System.Threading.Tasks;
 using WELDEDEX.TeacherSpace.Interface;
 using System.Reflection;
+using System.Runtime.Serialization;
 
 namespace WELDEDEX.TeacherSpace.Application
 {
@@ -301,12 +302,35 @@ namespace WELDEDEX.TeacherSpace.Application
             byte[] lenbyte = new byte[4];
             fileStream.Read(lenbyte,0,4);
             int length = BitConverter.ToInt32(lenbyte, 0);
+            if (length < 0 || length > fileStream.Length - fileStream.Position)
+                throw new Exception("非有效的课程文件");
             byte[] bdata = new byte[length];
             fileStream.Read(bdata, 0, length);
             using (MemoryStream stream = new MemoryStream(bdata))
             {
-                BinaryFormatter format = new BinaryFormatter();
+                BinaryFormatter format = new BinaryFormatter() { Binder = new CourseFileBinder() };
                 return format.Deserialize(stream);
+            }
+        }
+
+        //课程文件只能含课程模型和基本类型
+        private class CourseFileBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (type == null || !IsAllowed(type))
+                    throw new SerializationException("非有效的课程文件");
+                return type;
+            }
+
+            private static bool IsAllowed(Type type)
+            {
+                if (type.IsArray)
+                    return IsAllowed(type.GetElementType());
+                if (type.IsGenericType)
+                    return type.GetGenericTypeDefinition() == typeof(List<>) && type.GetGenericArguments().All(IsAllowed);
+                return type.Assembly == typeof(Course).Assembly || type.IsPrimitive || type == typeof(string) || type == typeof(DateTime) || type == typeof(decimal);
             }
         }
 

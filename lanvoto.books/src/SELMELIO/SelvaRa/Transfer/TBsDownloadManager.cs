@@ -623,7 +623,7 @@ namespace SELMELIO.SelvaRa.Transfer
                 }
             }
            
-            return false;
+            return true;
         }
 
         internal bool IsAllCheckedChapters(IEnumerable<ChaptersModel> treeChapters)

@@ -235,7 +235,7 @@ namespace lanvoto.books.View
         /// <param name="e">The <see cref="RoutedEventArgs"/> instance containing the event data.</param>
         private void BtnSearch_Click(object sender, RoutedEventArgs e)
         {
-            RefreshConstData(sender, e);
+            RefreshConstData(txtKeyWord, e);
         }
 
         /// <summary>

@@ -478,7 +478,7 @@ namespace lanvoto.books.ViewModel
             #endregion
 
             #region 初始化【学科】数据
-            string initXK = System.Web.HttpContext.Current.Request["subject"] ?? "";
+            string initXK = System.Web.HttpContext.Current?.Request["subject"] ?? "";
             if (SelectXD == null)
             {
                 SelectXD = XdXkAccess.FindXD(initXK);
@@ -561,7 +561,7 @@ namespace lanvoto.books.ViewModel
 
             #endregion
 
-            string keyStr = System.Web.HttpContext.Current.Request["key"];
+            string keyStr = System.Web.HttpContext.Current?.Request["key"];
             string rkxd = "";//入库学段 若为空表示全部
             string zxxkc = "";//学科 若为空表示全部
             string publisher = "";// 来源
@@ -952,7 +952,7 @@ namespace lanvoto.books.ViewModel
                     TipAccess.Instace().ShowText("无法找到学科信息");
                     return;
                 }
-                string xkId = System.Web.HttpContext.Current.Request["subject"] ?? "";
+                string xkId = System.Web.HttpContext.Current?.Request["subject"] ?? "";
                 var xk = XKLst.FirstOrDefault(o => o.id == xkId);
                 SelectXK = xk != null ? xk : XKLst.First();
             }

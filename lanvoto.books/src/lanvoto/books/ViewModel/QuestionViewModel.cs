@@ -202,6 +202,8 @@ namespace lanvoto.books.ViewModel
 			this.TotlePage = (int)Math.Ceiling(this.questionListRoot.Pagingparameter.Total / (double)PAGESIZE);
 			if (question_list == null ) { return; }
 			var ret_data = (from q in question_list select q.theme_name + " (" + q.question_times + ")").ToArray();
+			Questions = new QuestionList();
+			foreach (var q in question_list) Questions.Add(q);
 			SetPagingControlCallBack?.Invoke(CurPageNum, TotlePage);
 		}
 	}

@@ -192,6 +192,8 @@ namespace SELMELIO.SelvaRa.View
                 // its Closed handler clears mPrgBox and its cancel button calls CancelExport.
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
+                    //导出已结束时不再显示进度条
+                    if (!mExportWorker.IsBusy) return;
                     mPrgBox = new ProgressBox();
                     mPrgBox.Closed += MPrgBox_Closed;
                     mPrgBox.Title = "正在导出备课数据";

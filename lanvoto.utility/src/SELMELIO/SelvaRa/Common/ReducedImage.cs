@@ -51,9 +51,9 @@ namespace SELMELIO.SelvaRa.Common
             return b;
         }
 
-        public string GetReducedImageFullName()
+        public string GetReducedImageFullName(string imageFullName)
         {
-            Image _bitmap = Image.FromFile("");
+            Image _bitmap = Image.FromFile(imageFullName);
             double ratioW = (double)this.mMaxWidth / (double)_bitmap.Width;
             double ratioH = (double)mMaxHeight / (double)_bitmap.Height;
             double ratio = Math.Min(ratioW, ratioH);

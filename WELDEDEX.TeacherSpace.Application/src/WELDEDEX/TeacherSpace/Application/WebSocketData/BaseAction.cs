@@ -205,6 +205,9 @@ namespace WELDEDEX.TeacherSpace.Application.WebSocketData
         public string Platform { get; set; }
         public int ScreenWidth { get; set; }
         public int ScreenHeight { get; set; }
+        //扫码所得的账号和时间
+        public string Account { get; set; }
+        public string Time { get; set; }
     }
 
     //startClass操作，手机端进入上课界面
