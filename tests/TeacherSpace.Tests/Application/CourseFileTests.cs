@@ -95,15 +95,22 @@ namespace TeacherSpace.Tests.Application
             }
         }
 
-        [Fact]
-        public void ParseCourseFile_ObjectOfAnotherType_IsNotRead()
+        /// <summary>A temporary course file whose first object (length-prefixed, as PackCourseFile writes it) is the one given.</summary>
+        private static string CourseFileStartingWith(object first)
         {
             var file = Path.GetTempFileName();
             using (var stream = new MemoryStream())
             {
-                new BinaryFormatter().Serialize(stream, new System.Collections.Hashtable { { "k", "v" } });
+                new BinaryFormatter().Serialize(stream, first);
                 File.WriteAllBytes(file, BitConverter.GetBytes((int)stream.Length).Concat(stream.ToArray()).ToArray());
             }
+            return file;
+        }
+
+        [Fact]
+        public void ParseCourseFile_ObjectOfAnotherType_IsNotRead()
+        {
+            var file = CourseFileStartingWith(new System.Collections.Hashtable { { "k", "v" } });
 
             Assert.Throws<SerializationException>(() => AppServices.Resolve<ICourseFile>().ParseCourseFile(file));
             File.Delete(file);
@@ -112,12 +119,7 @@ namespace TeacherSpace.Tests.Application
         [Fact]
         public void ParseCourseFile_ForeignHeader_IsRefused()
         {
-            var file = Path.GetTempFileName();
-            using (var stream = new MemoryStream())
-            {
-                new BinaryFormatter().Serialize(stream, new CourseHeader { Header = "other" });
-                File.WriteAllBytes(file, BitConverter.GetBytes((int)stream.Length).Concat(stream.ToArray()).ToArray());
-            }
+            var file = CourseFileStartingWith(new CourseHeader { Header = "other" });
 
             var error = Assert.Throws<Exception>(() => AppServices.Resolve<ICourseFile>().ParseCourseFile(file));
 
