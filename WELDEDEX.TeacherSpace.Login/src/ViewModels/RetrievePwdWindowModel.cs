@@ -405,7 +405,7 @@ namespace WELDEDEX.TeacherSpace.Login.ViewModels
 
         private bool IsEmail(string inputData)
         {
-            System.Text.RegularExpressions.Regex RegEmail = new System.Text.RegularExpressions.Regex(@"^[\w-]+@[\w-]+\.(com|net|org|edu|mil|tv|biz|info)$");
+            System.Text.RegularExpressions.Regex RegEmail = new System.Text.RegularExpressions.Regex(@"^[\w-]+(\.[\w-]+)*@([\w-]+\.)+[a-zA-Z]{2,}$");
             return RegEmail.Match(inputData).Success;
         }
     }

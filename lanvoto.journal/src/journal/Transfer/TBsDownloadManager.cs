@@ -494,7 +494,7 @@ namespace lanvoto.journal.Transfer
                     transferChapter.LocalPath = Singleton.Get<GlobalParamMgr>().ResPath + tbId + "\\book\\" + transferChapter.ResId + GlobalConst.FILE_CONTENT_SDF_PLUS;
                     transferChapter.ResName = item.ChptrTitle;
 
-                    int nsdfflg = transferChapter.ResUrl.LastIndexOf(".") + 1;
+                    int nsdfflg = transferChapter.LocalPath.LastIndexOf(".");
                     string str1 = transferChapter.LocalPath.Substring(0, nsdfflg);
                     transferChapter.LocalSdfPath = str1 + ".sdf";
 
@@ -941,8 +941,8 @@ namespace lanvoto.journal.Transfer
                             }
                             fs.Close();
 
-                            //将内存中的js文件一次写入目标文件
-                            FileStream fsw = new FileStream(strDynamicJsFile, FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read);
+                            //将内存中的js文件写入目标文件：第一个覆盖，其后接在末尾
+                            FileStream fsw = new FileStream(strDynamicJsFile, file == arrFileInfo[0] ? FileMode.Create : FileMode.Append, FileAccess.Write, FileShare.Read);
                             StreamWriter sw = new StreamWriter(fsw);
                             sw.WriteLine(dataFile);//从文件流STREAM中读取所有的内容    
                             sw.Flush();//清空资料中流的内容

@@ -236,9 +236,9 @@ namespace lanvoto.reader.View.UserControls
             }
             else //双页模式
             {
-                if (TotalPageCount <= 6)//总页数不超过6
+                if (TotalPageCount <= 6 || CurrentIndex + 3 >= TotalPageCount && CurrentIndex != TotalPageCount - 2)//总页数不超过6，或奇数总页数的最后两版
                 {
-                    SetContent(TotalPageCount);
+                    SetContent(System.Math.Min(TotalPageCount, 6));
 
                     int i = 0;
                     if (CurrentIndex - 2 >= 0)

@@ -1049,7 +1049,7 @@ namespace SELMELIO.SelvaRa.Transfer
             {
                 Directory.Delete(path, true);
                 //删除文件还在zip目录
-                var tmppath = transTB.UserId + @"\" + transTB.TBId + @".tms";
+                var tmppath = string.Format(@"{0}\{1}\{2}.tms", AppClientConfig.ResourceDir, transTB.UserId, transTB.TBId);
                 tmsPath = File.Exists(tmppath);
                 File.Delete(tmppath);
             }

@@ -406,7 +406,8 @@ namespace lanvoto.books.ViewModel
         internal void GetUserDownloadBookList()
         {
             #region 1 从数据库获取数据信息
-            string didStr = string.Join(",", new TextbookLocalResMgr().GetUserTextbookIdList(SELMELIOAccount.UserID));
+            var didList = new TextbookLocalResMgr().GetUserTextbookIdList(SELMELIOAccount.UserID);
+            string didStr = string.Join(",", didList);
             Console.WriteLine(didStr);
             if (!string.IsNullOrEmpty(didStr))
             {
@@ -422,7 +423,7 @@ namespace lanvoto.books.ViewModel
                 downloadedBookList.Clear();
                 respModel.data.ForEach((book) =>
                 {
-                    if (!downloadedBookList.Contains(book.id))
+                    if (didList.Contains(book.id) && !downloadedBookList.Contains(book.id))
                     {
                         downloadedBookList.Add(book.id);
                     }

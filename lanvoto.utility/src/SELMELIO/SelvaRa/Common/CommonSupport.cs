@@ -171,6 +171,15 @@ namespace SELMELIO.SelvaRa.Common
             SQLiteHelper.SqliteConn.InsertOrReplace(info);
         }
 
+        public static void AddTextBookInfo(TextBookInfoModel info)
+        {
+            SQLiteHelper.SqliteConn.CreateTable<TextBookInfoModel>();
+            if (GetTextBookInfo(info.BookId.ToString()) == null)
+            {
+                SQLiteHelper.SqliteConn.Insert(info);
+            }
+        }
+
         public static TextBookInfoModel GetTextBookInfo(string bookId)
         {
             long id;

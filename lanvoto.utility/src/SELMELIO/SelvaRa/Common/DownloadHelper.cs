@@ -76,7 +76,7 @@ namespace SELMELIO.SelvaRa.Common
                 FileInfo tempFileInfo = new FileInfo(Path.Combine(downloadInfo.mSavePath, downloadInfo.mFileName));
                 DateTime fileCreateTime = tempFileInfo.LastWriteTime;
                 DateTime latestCreateTime = Convert.ToDateTime(downloadInfo.mLastWriteTime);
-                if (TimeSpan.Compare(fileCreateTime.TimeOfDay, latestCreateTime.TimeOfDay) == -1)
+                if (DateTime.Compare(fileCreateTime, latestCreateTime) == -1)
                 {                  
                     IsNeedDownload = true;
                 }

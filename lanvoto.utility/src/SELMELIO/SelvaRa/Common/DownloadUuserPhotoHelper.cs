@@ -68,7 +68,10 @@ namespace SELMELIO.SelvaRa.Common
                     ///获取到图片地址
                     string strPhotoPath = (string)e.Argument;
                     SELMELIO.SelvaRa.Common.DownloadHelper objectDown = new DownloadHelper();
-                    objectDown.DownLoadFileAsync(strPhotoPath, SelvaRaMain.UserPhotoDownloadPath, true, false, DeviceFlags.Win);
+                    if (objectDown.DownloadFileSync(strPhotoPath, SelvaRaMain.UserPhotoDownloadPath, true, false, DeviceFlags.Win, true))
+                    {
+                        e.Result = System.IO.Path.Combine(SelvaRaMain.UserPhotoDownloadPath, strPhotoPath.Substring(strPhotoPath.LastIndexOf("/") + 1));
+                    }
                     
                 }
                 catch (Exception ex)
@@ -84,7 +87,11 @@ namespace SELMELIO.SelvaRa.Common
             /// <param name="e"></param>
             private void mWorkerUpdate_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
             {
-               
+                //下载成功则通知界面设置头像
+                if (e.Error == null && e.Result != null && nh != null)
+                {
+                    nh((string)e.Result);
+                }
                 mWorkerUpdate.Dispose();
             }
         #endregion

@@ -95,6 +95,7 @@ namespace SELMELIO.SelvaRa.Common
                         string attachPath = string.Format("{0}_{1}", userId2, book.BookID);
                         string attachPathAbsolute = Path.Combine(GlobalData.GetAppPath(), attachPath);
                         serverBookInfo.AttachPath = attachPathAbsolute;
+                        DBBLL.AddTextBookInfo(serverBookInfo);
                         string json;
                         using (var httpClient = new HttpClient())
                         {
@@ -182,7 +183,7 @@ namespace SELMELIO.SelvaRa.Common
                                     //拼接第二级章节id和第三级章节id
                                     long secChapterId = 0;
                                     long.TryParse(chapter.tId.Substring(7), out secChapterId); //截取字符串的后半段弄成Int
-                                    var threeChapterId = chapterId |secChapterId;
+                                    var threeChapterId = long.Parse(secChapterId.ToString() + chapterId.ToString());
                                     string sqlModel = @"insert into chapterModel (PersonalBookId,CreateTime,[ChapterId],[ChapterName],[Path],[TaskUid],[TotalSize],[ParentId],[Preserve]) select {0}, {1}, {2}, {3}, {4}, {5}, {6}, {7}, '0' where not exists(select * from chapterModel where ChapterId={2} and PersonalBookId={0})";
                                     sqlModel = sqlModel + '\n';
                                     {

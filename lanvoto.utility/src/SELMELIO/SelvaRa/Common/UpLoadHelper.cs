@@ -4,6 +4,7 @@ using SELMELIO.Models;
 using SELMELIO.Utilities;
 using SELMELIO.Windows;
 using System;
+using System.Linq;
 using System.Windows;
 
 namespace SELMELIO.SelvaRa.Common
@@ -112,6 +113,13 @@ namespace SELMELIO.SelvaRa.Common
             var cdGuid = customDevice != null ? customDevice.DeviceGUID : null;
             var notifyInfo = VisitUserInfo.GetVisitInfoByID(cdGuid);
             UpLoadFile(notifyInfo.MsgRelateUrl, srcFile, false);
+            //等待传输列表传完该文件
+            var transFile = TransferList.WaitTransList.LastOrDefault(t => t.TransType == TransferType.UpLoad && t.SrcFilePath == srcFile);
+            while (transFile != null && (transFile.TransState == TransferState.WaitTransfer || transFile.TransState == TransferState.Transferring))
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+            isSuccessful = transFile != null && transFile.TransState == TransferState.Success;
             return isSuccessful;
         }
 
