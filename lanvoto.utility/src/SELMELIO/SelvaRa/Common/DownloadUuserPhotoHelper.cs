@@ -68,10 +68,7 @@ namespace SELMELIO.SelvaRa.Common
                     ///获取到图片地址
                     string strPhotoPath = (string)e.Argument;
                     SELMELIO.SelvaRa.Common.DownloadHelper objectDown = new DownloadHelper();
-                    if (objectDown.DownloadFileSync(strPhotoPath, SelvaRaMain.UserPhotoDownloadPath, true, false, DeviceFlags.Win, true))
-                    {
-                        e.Result = System.IO.Path.Combine(SelvaRaMain.UserPhotoDownloadPath, strPhotoPath.Substring(strPhotoPath.LastIndexOf("/") + 1));
-                    }
+                    objectDown.DownloadFileSync(strPhotoPath, SelvaRaMain.UserPhotoDownloadPath, true, false, DeviceFlags.Win, true, photoPath => e.Result = photoPath);
                     
                 }
                 catch (Exception ex)
